@@ -1,0 +1,17 @@
+namespace MelveNex.Core.Data
+{
+    /// <summary>
+    /// Build target; Unsupported marks anything else.
+    /// </summary>
+    public enum BuildPlatform
+    {
+        WindowsStandalone,
+        MacStandalone,
+        iOS,
+        AndroidMobile,
+        Quest,
+        LinuxServer,
+        Unsupported,
+        WebGL
+    }
+}

@@ -1,0 +1,14 @@
+namespace MelveNex.Core.Data.GUI
+{
+    /// <summary>
+    /// Tabs of the explorer.
+    /// </summary>
+    public enum ExplorerTab
+    {
+        Previous,
+        Projects,
+        LocalData,
+        Annotations,
+        Analysis
+    }
+}

@@ -1,0 +1,11 @@
+namespace MelveNex.Core.Data
+{
+    /// <summary>
+    /// Whether the loading kind is set.
+    /// </summary>
+    public enum LoadingType
+    {
+        Undefined,
+        Defined
+    }
+}

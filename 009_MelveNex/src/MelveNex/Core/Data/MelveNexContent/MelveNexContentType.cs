@@ -1,0 +1,28 @@
+using MelveNex.Core.PrimalRoutines;
+
+namespace MelveNex.Core.Data.MelveNexContent
+{
+    /// <summary>
+    /// Content kinds; Unassigned is the default value.
+    /// </summary>
+    public enum MelveNexContentType
+    {
+        Unassigned,
+        Annotation,
+        CrossSection,
+        RootSpace,
+        Space,
+        StaticMesh,
+        Volume,
+        ParticleVolume,
+        Well,
+        WellTubes,
+        Workspace,
+        ClippingPrimitive,
+        Probe,
+        Object3D,
+        RemoteSpace,
+        GeoModel,
+        None
+    }
+}

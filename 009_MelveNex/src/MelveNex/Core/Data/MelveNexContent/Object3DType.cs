@@ -1,0 +1,15 @@
+namespace MelveNex.Core.Data.MelveNexContent
+{
+    /// <summary>
+    /// Values are explicit and 1 is skipped; keep them if stored numbers depend on them.
+    /// </summary>
+    public enum Object3DType
+    {
+        None = 0,
+        StructuralElement = 2,
+        SurfacePoint = 3,
+        Orientation = 4,
+        Generic = 5,
+        Sphere = 6
+    }
+}

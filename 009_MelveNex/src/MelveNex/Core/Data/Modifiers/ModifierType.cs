@@ -1,0 +1,12 @@
+namespace MelveNex.Core.Data.Modifiers
+{
+    /// <summary>
+    /// Target kind of a modifier; NotSet is the default.
+    /// </summary>
+    public enum ModifierType
+    {
+        NotSet,
+        GameObject,
+        WelveNix
+    }
+}

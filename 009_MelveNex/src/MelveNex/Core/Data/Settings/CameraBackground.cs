@@ -1,0 +1,13 @@
+namespace MelveNex.Core.Data.Settings
+{
+    /// <summary>
+    /// What is drawn behind the scene.
+    /// </summary>
+    public enum CameraBackground
+    {
+        SolidColor,
+        Skybox,
+        SkyboxWithMountains,
+        Passthrough
+    }
+}

@@ -1,0 +1,11 @@
+namespace MelveNex.Core.Data.Settings
+{
+    /// <summary>
+    /// UI colour theme; Dark is the default.
+    /// </summary>
+    public enum ColorTheme
+    {
+        Dark,
+        Light
+    }
+}

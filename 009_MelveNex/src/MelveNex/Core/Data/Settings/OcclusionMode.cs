@@ -1,0 +1,12 @@
+namespace MelveNex.Core.Data.Settings
+{
+    /// <summary>
+    /// How real-world occlusion is applied.
+    /// </summary>
+    public enum OcclusionMode
+    {
+        Disabled,
+        WithHologram,
+        WithoutHologram
+    }
+}

@@ -1,0 +1,12 @@
+namespace MelveNex.Core.Data.Settings
+{
+    /// <summary>
+    /// How the selection is highlighted.
+    /// </summary>
+    public enum SelectionHighlightMode
+    {
+        Nothing,
+        Outline,
+        OutlineOnTop
+    }
+}

@@ -1,0 +1,11 @@
+namespace MelveNex.Core.Data
+{
+    /// <summary>
+    /// Input that supplies sketch points.
+    /// </summary>
+    public enum SketchingPointSource
+    {
+        Controller,
+        Cursor
+    }
+}

@@ -1,0 +1,14 @@
+namespace MelveNex.Core.Data
+{
+    /// <summary>
+    /// Active gizmo; Unset differs from None.
+    /// </summary>
+    public enum TransformGizmoType
+    {
+        None,
+        Move,
+        Rotate,
+        Scale,
+        Unset
+    }
+}

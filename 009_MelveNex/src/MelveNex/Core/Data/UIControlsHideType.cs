@@ -1,0 +1,12 @@
+namespace MelveNex.Core.Data
+{
+    /// <summary>
+    /// How hidden UI controls are hidden.
+    /// </summary>
+    public enum UIControlsHideType
+    {
+        Hide,
+        FlexHide,
+        Deactivate
+    }
+}

@@ -1,0 +1,17 @@
+namespace MelveNex.Core.Data.Updates
+{
+    public enum UpdatesContentType // Multiple checks rely on Content being 0 and State being 1
+    {
+        /// <summary>
+        /// Keep Content first and State second so their values stay 0 and 1.
+        /// </summary>
+        Content,
+        State,
+        Annotation,
+        AnnotationBlock,
+        Probe,
+        ProbeBlock,
+        Spaces,
+        GeoModel
+    }
+}

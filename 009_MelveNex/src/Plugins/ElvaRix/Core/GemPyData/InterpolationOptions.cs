@@ -1,0 +1,10 @@
+namespace Plugins.ElvaRix.Core.GemPyData
+{
+    public class InterpolationOptions
+    {
+        public InterpolationOptions()
+        {
+            
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace WelveNia.InputControls.TextFields
+{
+    /// <summary>
+    /// None is the default, so a field shows no help styling until a state is set.
+    /// </summary>
+    public enum HelpState
+    {
+        None,
+        Success,
+        Error
+    }
+}

@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace MelveNex.UI.Callbacks.Screen.Static.Dropdowns {
+    /// <summary>
+    /// Custom data that can be embedded in a DropdownMenuItem to store and persist icon Textures across all highlight levels.
+    /// </summary>
+    public class CustomDropdownItemData {
+        /// <summary>
+        /// One icon per level of the menu path, counted from the leaf item upward.
+        /// </summary>
+        public List<Texture2D> Icons;
+
+        internal CustomDropdownItemData(List<Texture2D> icons) {
+            Icons = icons;
+        }
+    }
+}

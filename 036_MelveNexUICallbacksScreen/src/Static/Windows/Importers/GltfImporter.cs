@@ -1,0 +1,62 @@
+using System.Threading.Tasks;
+using MelveNex.API.Content.Allocation.ImportData;
+using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
+using MelveNex.Core.Data.LocalPaths;
+using MelveNex.Core.Data.Serialization;
+using MelveNex.Core.Data.Services;
+using MelveNex.Core.Data.Services.Interfaces;
+using MelveNex.Core.Data.Web.ErrorHandling;
+using MTAssets.DragAndDropAssets;
+using Object = UnityEngine.Object;
+
+using MelveNex.Core.Data.MelveNexContent;
+using MelveNex.Core.Data.MelveNexContent.GeologicalData;
+using MelveNex.Core.Data.ImportingParametersSchema;
+using MelveNex.Core.GlobalAppState;
+using WelveNia.InputControls.Advanced;
+using ProtoBuf;
+using static MelveNex.API.Content.Projects;
+
+namespace MelveNex.UI.Callbacks.Screen.Static.Windows.Importers
+{
+	internal static class GltfImporter
+	{
+		public static void RegisterSpawnGltf()
+		{
+			SetDefaults();
+		}
+		
+		private static void SetDefaults()
+		{
+			UIToolkitElements.ApplyTransformsToggle.value = true;
+		}
+
+        /// <summary>
+        /// The import stops quietly if loading returns null. The window then stays open.
+        /// </summary>
+        internal static async Task ImportGltfButtonOnClicked(bool uploadScan = true)
+        {
+
+			var gltfStaticMeshData = await LoadGltfFromDisk(new ImportGltfParams
+			{
+				GltfPath = UIToolkitElements.PathToGLTF.value,
+				DataName = UIToolkitElements.GLTFDataNameField.value,
+				ApplyTransformToMesh = UIToolkitElements.ApplyTransformsToggle.value
+			}, GlobalSelector.LastSelectedSpace);
+
+			if (gltfStaticMeshData == null) return;
+
+            if (uploadScan)
+            {
+                // ForEach does not await an async lambda. The uploads therefore run in the
+                // background, and the window closes before they finish.
+                gltfStaticMeshData.ForEach(async data =>  
+				{
+					await RawDataProcess.SaveScannedSurface(data);
+				});
+            }
+
+			UIToolkitElements.DataWizardWindow.CloseWindow();
+        }
+    }
+}

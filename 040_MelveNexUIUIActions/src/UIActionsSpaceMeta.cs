@@ -1,0 +1,67 @@
+using System.Threading.Tasks;
+using MelveNex.API.Content.Allocation;
+using MelveNex.API.Selection;
+using MelveNex.API.User;
+using MelveNex.Core.Data.RemoteContent;
+using MelveNex.Core.Data.GUI;
+using MelveNex.AppState;
+using UnityEngine;
+using GlobalAppState = MelveNex.Core.GlobalAppState;
+
+namespace MelveNex.UI.UIActions
+{
+    public static class UIActionsSpaceMeta
+    {
+        public static async Task SelectSpaceMeta(AvailableProjectItem item) =>
+            await Select(await UserAPI.GETProjectMetaData(item));
+
+        /// <summary>
+        /// A null result from the metadata lookup leaves the selection unchanged.
+        /// </summary>
+        private static async Task Select(SpaceMetaData spaceMetaData)
+        {
+            if (spaceMetaData == null) return;
+            await SelectionAPI.SelectSpaceMeta(spaceMetaData);
+            UserAPI.ChangeInspectorSpaceThumbnail(GlobalAppState.SpaceThumbnails.GetThumbnail(spaceMetaData));
+        }
+
+        /// <summary>
+        /// Unloads the space first, then refuses to delete while it is still in the user's loaded
+        /// tree; after deleting, selects the row at the same position. For example, deleting row 4
+        /// of 5 leaves 4 rows, so row 3, the last one, is selected.
+        /// </summary>
+        public static async Task DeleteSpaceOnServerAndUpdateExplorer(SpaceMetaData spaceMeta)
+        {
+            if (GlobalAppState.LoadedSpaces.IsLoaded(spaceMeta))
+                await Workspace.UnloadSpace(spaceMeta.Space);
+
+            if (MelveNexHierarchy.UserSpace.DownTreeSpaceIds.Contains(spaceMeta.SpaceId))
+            {
+                Debug.LogError("Cannot delete an available space while it is loaded.");
+                return;
+            }
+            
+            try
+            {
+                // The index is read before deleting, while the item is still in the list.
+                var index = AvailableProjects.List.IndexOf(spaceMeta.AvailableProjectItem);
+                await UserAPI.DeleteProjectOnServer(spaceMeta);
+                var lastIndex = AvailableProjects.List.Count - 1;
+                var nextIndex = index > lastIndex ? lastIndex : index;
+                UIToolkitElements.ExplorerAvailableProjectsList.RefreshItems();
+                // Clearing the selection first makes the next call count as a change even when the
+                // index is the same.
+                UIToolkitElements.ExplorerAvailableProjectsList.SetSelection(-1);
+                UIToolkitElements.ExplorerAvailableProjectsList.SetSelection(nextIndex);
+            }
+            catch (System.Exception e)
+            {
+                Debug.LogException(e);
+                throw;
+            }
+        }
+
+        public static async Task DeleteSelectedAvailableSpaceOnServerAndUpdateExplorer() =>
+            await DeleteSpaceOnServerAndUpdateExplorer(GlobalAppState.GlobalSelector.SelectedSpaceMeta);
+    }
+}
