@@ -382,7 +382,7 @@ namespace MelveNex.Core.PrimalRoutines {
       /// Checks the transform itself first, then up to levels minus one parents. It logs a warning
       /// and returns null when the root is reached first as well as when the level limit runs out.
       /// </summary>
-      public static T GetFirstComponentInAncestors<T>(Transform transform, int levels = 12) where T : Component {
+      public static T GetFirstComponentInAncestors<T>(this Transform transform, int levels = 12) where T : Component {
          var candidateTransform = transform;
 
          for (var i = 0; i < levels; i++) {
@@ -406,7 +406,7 @@ namespace MelveNex.Core.PrimalRoutines {
       /// Each axis is tested on its own and the two corners may be in either order, so this is an
       /// axis-aligned box test in world space.
       /// </summary>
-      public static bool PointIsBetween(Vector3 pointInWorldSpace, GameObject boundsMin, GameObject boundsMax) {
+      public static bool PointIsBetween(this Vector3 pointInWorldSpace, GameObject boundsMin, GameObject boundsMax) {
          return MelveNexMath.IsBetween(pointInWorldSpace.x, boundsMin.transform.position.x, boundsMax.transform.position.x) &&
                 MelveNexMath.IsBetween(pointInWorldSpace.y, boundsMin.transform.position.y, boundsMax.transform.position.y) &&
                 MelveNexMath.IsBetween(pointInWorldSpace.z, boundsMin.transform.position.z, boundsMax.transform.position.z);

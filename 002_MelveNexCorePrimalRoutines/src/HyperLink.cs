@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UIElements;
-using Random = MelveNex.Core.PrimalRoutines.Algorithms.Random;
+using Random = MelveNex.Core.PrimalRoutines.Random;
 
 namespace MelveNex.Core.PrimalRoutines
 {

@@ -18,7 +18,7 @@ namespace MelveNex.Core.PrimalRoutines
       }
 
       [JetBrains.Annotations.Pure]
-      public static Vector3 RoundedVector3(Vector3 modelScaleVector3, int decimals = 5)
+      public static Vector3 RoundedVector3(this Vector3 modelScaleVector3, int decimals = 5)
       {
          return new Vector3(
             Mathf.Round(modelScaleVector3.x * Mathf.Pow(10, decimals)) / Mathf.Pow(10, decimals),

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using MelveNex.Core.Helpers;
 using MelveNex.Core.PrimalAppState;
 using UnityEngine;
 

@@ -56,7 +56,7 @@ namespace MelveNex.Core.PrimalRoutines
             };
         }
 
-        public static T QueryFirst<T>(VisualElement parent, string name) where T : VisualElement
+        public static T QueryFirst<T>(this VisualElement parent, string name) where T : VisualElement
         {
             if (parent == null)
             {
@@ -67,7 +67,7 @@ namespace MelveNex.Core.PrimalRoutines
             return parent.Q<T>(name);
         }
 
-        public static T QueryFirst<T>(VisualElement parent) where T : VisualElement
+        public static T QueryFirst<T>(this VisualElement parent) where T : VisualElement
         {
             if (parent == null)
             {
@@ -82,7 +82,7 @@ namespace MelveNex.Core.PrimalRoutines
         /// If any entry is null, nothing is searched and null is returned; otherwise the first
         /// match in list order wins.
         /// </summary>
-        public static T QueryFirst<T>(List<VisualElement> parents, string name) where T : VisualElement
+        public static T QueryFirst<T>(this List<VisualElement> parents, string name) where T : VisualElement
         {
             foreach (var parent in parents)
             {
@@ -96,7 +96,7 @@ namespace MelveNex.Core.PrimalRoutines
             return parents.Select(parent => parent.Q<T>(name)).FirstOrDefault(element => element != null);
         }
 
-        public static List<T> QueryAll<T>(VisualElement parent, string name) where T : VisualElement
+        public static List<T> QueryAll<T>(this VisualElement parent, string name) where T : VisualElement
         {
             if (parent == null)
             {
@@ -107,7 +107,7 @@ namespace MelveNex.Core.PrimalRoutines
             return parent.Query<T>(name).ToList();
         }
 
-        public static List<T> QueryAll<T>(VisualElement parent) where T : VisualElement
+        public static List<T> QueryAll<T>(this VisualElement parent) where T : VisualElement
         {
             if (parent == null)
             {
@@ -121,7 +121,7 @@ namespace MelveNex.Core.PrimalRoutines
         /// <summary>
         /// One null entry makes the whole call return null, not a partial list.
         /// </summary>
-        public static List<T> QueryAll<T>(List<VisualElement> parents, string name) where T : VisualElement
+        public static List<T> QueryAll<T>(this List<VisualElement> parents, string name) where T : VisualElement
         {
             foreach (var parent in parents)
             {
@@ -139,7 +139,7 @@ namespace MelveNex.Core.PrimalRoutines
             return list;
         }
 
-        public static List<T> QueryAll<T>(List<VisualElement> parents) where T : VisualElement
+        public static List<T> QueryAll<T>(this List<VisualElement> parents) where T : VisualElement
         {
             foreach (var parent in parents)
             {
@@ -162,14 +162,14 @@ namespace MelveNex.Core.PrimalRoutines
         /// <summary>
         /// Searches at most maxLevels ancestors, so a matching ancestor higher up reports false.
         /// </summary>
-        public static bool HasAncestorOfType<T>(VisualElement element, out T firstAncestorOfType, int maxLevels = 16)
+        public static bool HasAncestorOfType<T>(this VisualElement element, out T firstAncestorOfType, int maxLevels = 16)
             where T : VisualElement
         {
             firstAncestorOfType = FirstAncestorOfType<T>(element, maxLevels);
             return firstAncestorOfType != null;
         }
 
-        public static bool HasAncestorOfType<T>(VisualElement element, int maxLevels = 16) where T : VisualElement
+        public static bool HasAncestorOfType<T>(this VisualElement element, int maxLevels = 16) where T : VisualElement
         {
             var firstAncestorOfType = FirstAncestorOfType<T>(element, maxLevels);
             return firstAncestorOfType != null;
@@ -179,7 +179,7 @@ namespace MelveNex.Core.PrimalRoutines
         /// Compares by reference and counts one level per parent step; the element itself is never
         /// matched.
         /// </summary>
-        public static bool HasAncestor(VisualElement element, VisualElement ancestor, int maxLevels = 16)
+        public static bool HasAncestor(this VisualElement element, VisualElement ancestor, int maxLevels = 16)
         {
             var currentElement = element;
             var levels = 0;

@@ -14,6 +14,11 @@ namespace MelveNex.Core
         [Description("this should be a custom connection string")]
         Connected,
         [Description("stopping Live session...")]
-        Disconnecting
+        Disconnecting,
+        ConnectedToServer = Connected,
+        MultiplayerConnected = Connected,
+        Active = Connected,
+        Disconnected = NotConnected,
+        MultiplayerDisconnected = NotConnected,
     }
 }

@@ -13,7 +13,7 @@ namespace MelveNex.Modules.Guides
             return element.style.display == DisplayStyle.Flex;
         }
 
-        internal static void SetDisplayed(VisualElement element, bool displayed)
+        internal static void SetDisplayed(this VisualElement element, bool displayed)
         {
             element.style.display = displayed ? DisplayStyle.Flex: DisplayStyle.None;
         }
@@ -23,7 +23,7 @@ namespace MelveNex.Modules.Guides
         /// in the flow layout. Its first child is measured, and false means no child, no position
         /// that fits, or no movement needed.
         /// </summary>
-        internal static bool MoveNextTo(TemplateContainer container, VisualElement target, float spacing = 7)
+        internal static bool MoveNextTo(this TemplateContainer container, VisualElement target, float spacing = 7)
         {
             if (container.style.position != Position.Absolute)
             {

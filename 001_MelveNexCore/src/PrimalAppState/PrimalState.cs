@@ -12,6 +12,7 @@ namespace MelveNex.Core.PrimalAppState
         Awake,
         Start,
         FirstFrame,
-        AfterFirstFrame
+        AfterFirstFrame,
+        WaitingForUIToBeInitialized,
     }
 }

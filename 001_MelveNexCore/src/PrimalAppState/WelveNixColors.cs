@@ -9,6 +9,7 @@ namespace MelveNex.Core.PrimalAppState
         public static Color Red = new Color(199f / 255f, 81f / 255f, 70f / 255f, 1);
         public static Color Green = new Color(165f / 255f, 204f / 255f, 107f / 255f, 1);
         public static Color Yellow = new Color(224f / 255f, 171f / 255f, 76f / 255f, 1);
+        public static Color White = Color.white;
 
 
         public static readonly string RedHex = "#C75146FF";

@@ -1,4 +1,3 @@
-using MelveNex.Core.WelveNixUI;
 using MelveNex.Core.PrimalRoutines;
 using UnityEngine;
 using UnityEngine.Scripting;

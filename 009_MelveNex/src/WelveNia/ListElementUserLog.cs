@@ -1,4 +1,3 @@
-using MelveNex.Core.WelveNixUI;
 using UnityEngine;
 using UnityEngine.Scripting;
 using UnityEngine.UIElements;

@@ -14,6 +14,7 @@ using UnityEngine.Scripting;
 using UnityEngine.Serialization;
 using UnityEngine.UIElements;
 using MelveNex.Core.GUI.WelveNia;
+using MelveNexContent = MelveNex.Core.Data.MelveNexContent;
 
 namespace WelveNia
 {
@@ -22,7 +23,7 @@ namespace WelveNia
     /// license-driven visibility. The static lists below are shared by every instance.
     /// </summary>
     [Serializable]
-    public class WelveNixVisualElement : VisualElement
+    public partial class WelveNixVisualElement : VisualElement
     {
         public WelveNixMods WelveNixMods;
 

@@ -5,6 +5,7 @@ using UnityEngine.UIElements;
 using System.Threading.Tasks;
 using MelveNex.Core.Data.GUI;
 using MelveNex.Core.GUI.WelveNia;
+using MelveNex.Core.PrimalRoutines;
 using UnityEngine;
 
 namespace WelveNia

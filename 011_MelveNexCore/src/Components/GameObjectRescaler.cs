@@ -43,7 +43,7 @@ namespace MelveNex.Core.Components {
             );
             // The helper is not shown, so take the world-to-local conversion on trust from its
             // name.
-            GameObjectsUtilities.SetLocalScaleFromGlobal(ref _transform, ref scale);
+            GameObjectsUtilities.SetLocalScaleFromGlobal(ref _transform, in scale);
         }
     }
 }

@@ -4,7 +4,6 @@ using MelveNex.Core.GUI.WelveNia;
 using MelveNex.Core.PrimalAppState;
 using MelveNex.Core.PrimalRoutines;
 using WelveNia.Container.Advanced;
-using WelveNia.Controls.SidePanel;
 using UnityEngine;
 using UnityEngine.Scripting;
 using UnityEngine.UIElements;

@@ -6,7 +6,6 @@ using MelveNex.Core.Data.MelveNexContent.GeoModelling;
 using MelveNex.Core.Data.GeoModeling;
 using WelveNia.Container.Advanced;
 using MelveNex.Core.GUI.WelveNia;
-using MelveNex.Core.GUI.WelveNia.Containers;
 using MelveNex.Core.PrimalRoutines;
 using WelveNia.InputControls.Buttons;
 using WelveNia.InputControls.SelectionToggles;

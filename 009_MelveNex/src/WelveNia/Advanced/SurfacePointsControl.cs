@@ -2,7 +2,6 @@ using System.Linq;
 using MelveNex.Core.Data.GeoModeling;
 using WelveNia.Container.Advanced;
 using MelveNex.Core.GUI.WelveNia;
-using MelveNex.Core.GUI.WelveNia.Containers;
 using MelveNex.Core.PrimalRoutines;
 using UnityEngine;
 using UnityEngine.UIElements;

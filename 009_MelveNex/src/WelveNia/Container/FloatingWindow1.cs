@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using MelveNex.Core.Data;
 using MelveNex.Core.Data.GUI;
 using MelveNex.Core.GUI.WelveNia;
+using MelveNex.Core.PrimalRoutines;
 using WelveNia.InputControls.Buttons;
 using WelveNia.InputControls.TextFields;
 using UnityEngine;
@@ -10,6 +11,7 @@ using UnityEngine.Rendering;
 using UnityEngine.Scripting;
 using UnityEngine.UIElements;
 using Task = System.Threading.Tasks.Task;
+using UIToolkitElementsQueries = MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 
 
 namespace WelveNia.Container

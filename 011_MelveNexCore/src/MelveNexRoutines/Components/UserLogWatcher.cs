@@ -10,6 +10,7 @@ using WelveNia;
 using UnityEngine;
 using UnityEngine.UIElements;
 using Length = UnityEngine.UIElements.Length;
+using UIToolkitElementsQueries = MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 
 namespace MelveNex.Core.MelveNexRoutines.Components
 {

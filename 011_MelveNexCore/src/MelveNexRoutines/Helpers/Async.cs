@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using MelveNex.Core.Data.CustomExceptions;
+using MelveNex.Core.Helpers;
 using MelveNex.Core.PrimalAppState;
 using MelveNex.Core.PrimalRoutines;
 using UnityEngine;

@@ -11,6 +11,7 @@ namespace MelveNex.Core.Data
         iOS,
         Android,
         Linux,
-        WebGL
+        WebGL,
+        MacOs = macOS,
     }
 }

@@ -12,6 +12,12 @@ namespace MelveNex.Core.Data
         Quest,
         LinuxServer,
         Unsupported,
-        WebGL
+        WebGL,
+        Windows = WindowsStandalone,
+        MacOs = MacStandalone,
+        iOs = iOS,
+        Android = AndroidMobile,
+        Html = WebGL,
+        Editor,
     }
 }

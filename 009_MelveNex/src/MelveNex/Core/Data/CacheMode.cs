@@ -7,6 +7,11 @@ namespace MelveNex.Core.Data
     {
         AutoCache,
         AlwaysCache,
-        NeverCache
+        NeverCache,
+        Default = AutoCache,
+        Permanet = AlwaysCache,
+        NoCache = NeverCache,
+        Memory,
+        DirtyIfStaleOrMissing,
     }
 }

@@ -1,4 +1,3 @@
-using MelveNex.Core.General.Bricks.GemPr;
 using Newtonsoft.Json;
 using UnityEngine;
 // ReSharper disable All

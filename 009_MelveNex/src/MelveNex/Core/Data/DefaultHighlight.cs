@@ -7,6 +7,8 @@ namespace MelveNex.Core.Data
     {
         ChildRenderers,
         FirstAncestorWorldInteractable,
-        None
+        None,
+        OnlyThis = ChildRenderers,
+        WholeShelf = FirstAncestorWorldInteractable,
     }
 }

@@ -8,6 +8,10 @@ namespace MelveNex.Core.Data
         screenshot,
         ViewBlock,
         QRCode,
-        UserImage
+        UserImage,
+        QrCode = QRCode,
+        View = ViewBlock,
+        User = UserImage,
+        SpaceMetaThumbnail,
     }
 }

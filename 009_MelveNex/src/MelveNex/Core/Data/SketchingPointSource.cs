@@ -6,6 +6,7 @@ namespace MelveNex.Core.Data
     public enum SketchingPointSource
     {
         Controller,
-        Cursor
+        Cursor,
+        QController = Controller,
     }
 }

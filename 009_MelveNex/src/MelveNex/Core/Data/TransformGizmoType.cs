@@ -9,6 +9,10 @@ namespace MelveNex.Core.Data
         Move,
         Rotate,
         Scale,
-        Unset
+        Unset,
+        NoGizmo = None,
+        Off = None,
+        Translate = Move,
+        Universal = 5,
     }
 }

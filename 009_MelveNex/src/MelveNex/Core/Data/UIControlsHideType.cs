@@ -7,6 +7,9 @@ namespace MelveNex.Core.Data
     {
         Hide,
         FlexHide,
-        Deactivate
+        Deactivate,
+        OnlyVisuals = Hide,
+        Display = FlexHide,
+        VisualsAndNavigation = Deactivate,
     }
 }

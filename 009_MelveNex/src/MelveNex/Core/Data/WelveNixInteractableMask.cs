@@ -11,6 +11,7 @@ namespace MelveNex.Core.Data
         Any = 0,
         None = 1,
         SketchCanvas = 2,
-        SketchContent = 4
+        SketchContent = 4,
+        Gemstones = 8,
     }
 }

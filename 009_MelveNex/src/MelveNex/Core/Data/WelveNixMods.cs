@@ -40,6 +40,25 @@ namespace MelveNex.Core.Data
         PreviewModeEnabled = 1 << 29,
         DevModeEnabled = 1 << 30,
 
+        // flags set by the app itself (platform restrictions, login and collaboration switches), on the free bits
+        UnlockFeatures = 1 << 12,
+        UnlockFeaturesFromPrimals = 1 << 13,
+        PreventsBuilderMenu = 1 << 14,
+        PreventsMemberOnlyMenu = 1 << 15,
+        WebGLRestrictions = 1 << 16,
+        LinuxRestrictions = 1 << 17,
+        PreventsLogin = 1 << 18,
+        PreventsCollaboration = 1 << 19,
+        PrimalCollaborationAutoConnect = 1 << 20,
+        LoginWithTelegram = 1 << 21,
+        ShowLoginPanel = 1 << 22,
+        /// <summary>
+        /// Shares bit 28 with the unused Bit28; compared as a threshold, so only the preview and
+        /// dev bits above it reach it.
+        /// </summary>
+        LACKING_SOURCE_CODE = Bit28,
+        PM = 1 << 31,
+
         // pure license access masks
         GuestViewerLicense = GuestViewer | LiveSession | LoggedIn,
         /// <summary>
@@ -75,5 +94,44 @@ namespace MelveNex.Core.Data
         [UsedImplicitly]ARCameraOptional = PreviewModeEnabled | MobilePlatform,
         Analysis = DevModeEnabled | SpaceAnnotation,
         [UsedImplicitly]Field = DevModeEnabled | SpaceContribution,
+
+        // names the callers use for the rights above
+        ANY = Undefined,
+        Activated = LoggedIn,
+        Online = LoggedIn,
+        WriteUserData = LoggedIn,
+        WriteToUser = LoggedIn,
+        Super = SuperAccess,
+        GeoModeling = Geomodelling,
+        Red = Geomodelling,
+        Administrator = SpaceAdministration,
+        EDIT_SUBSPACES = SpaceAdministration,
+        AccessOtherUserData = SpaceAdministration,
+        TURN_USER_TO_ADMIN = SpaceOwnership,
+        ALL_PERMISSION = SpaceOwnership,
+        CanPushMyPersonalSpaceState = SpaceOwnership,
+        WriteRights = SpaceContribution,
+        ObjectContribution = SpaceContribution,
+        BaseAllowSceneManipulations = SpaceContribution,
+        BlockPushRestriction = SpaceContribution,
+        PushingStates = SpaceContribution,
+        PushingContentState = SpaceContribution,
+        CanPushSharedState = SpaceContribution,
+        StateAndVersionPersistenceInServer = SpaceContribution,
+        Multiplayer = LiveSession,
+        FEATURE_MULTIPLAYER = LiveSession,
+        CollaborationSystem = LiveSession,
+        PrimalCollaboration = LiveSession,
+        Chat = LiveSession,
+        OfflineMod = OfflineModeAdds,
+        MultiplayerServer = StandaloneServerPlatform,
+        UI_ShowMRTKLevelDesignTools = XRPlatform,
+        Preview = PreviewModeEnabled,
+        Dev = DevModeEnabled,
+        Developer = DevModeEnabled,
+        Debug = DevModeEnabled,
+        AnalysisModifiers = Analysis,
+        ConstructionFieldTrip = Field,
+        GeoTrailAugmentedReality = ARCameraOptional,
     }
 }

@@ -3,6 +3,7 @@ namespace WelveNia.Container.Advanced
     using MelveNex.Core.GUI.WelveNia;
     using MelveNex.Core.Data.GUI;
     using MelveNex.Core.PrimalAppState;
+    using MelveNex.Core.PrimalRoutines;
     using UnityEngine.UIElements;
     using ExpansionPanel;
     using Lists;

@@ -6,7 +6,6 @@ namespace WelveNia.Container.Advanced
     using MelveNex.Core.PrimalAppState;
     using UnityEngine.UIElements;
     using Preservation = UnityEngine.Scripting.PreserveAttribute;
-    using UI;
     
     /// <summary>
     /// Row whose children go into a large section page opened at the right instead of below.

@@ -1,7 +1,5 @@
-using MelveNex.Core.Data.Blocks;
 using MelveNex.Core.Data.GUI;
 using MelveNex.Core.GUI.WelveNia;
-using MelveNex.Core.GUI.WelveNia.Form;
 using MelveNex.Core.PrimalRoutines;
 using WelveNia.Container.ExpansionPanel;
 using Microsoft.MixedReality.Toolkit.UI;

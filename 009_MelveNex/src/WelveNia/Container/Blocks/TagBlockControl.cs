@@ -3,7 +3,6 @@ using WelveNia.Container.Blocks;
 using WelveNia.InputControls.Buttons;
 using WelveNia.InputControls.SelectionToggles;
 using WelveNia.InputControls.TextFields;
-using WelveNia.NavigationalControls.DropDownLists;
 using WelveNia.NavigationalControls.Sliders;
 using UnityEngine;
 using UnityEngine.Scripting;

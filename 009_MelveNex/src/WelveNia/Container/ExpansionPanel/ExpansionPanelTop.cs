@@ -1,11 +1,8 @@
 using System;
 using System.Linq;
 using MelveNex.Core.GUI.WelveNia;
-using MelveNex.Core.GUI.WelveNia.Windows;
-using MelveNex.Core.GUI.Utilities;
 using MelveNex.Core.PrimalRoutines;
 using WelveNia.InputControls.Buttons;
-using WelveNia.InputControls.Sliders;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.Scripting;

@@ -9,7 +9,6 @@ using WelveNia.InputControls.Buttons;
 using UnityEngine;
 using UnityEngine.Scripting;
 using UnityEngine.UIElements;
-using UIElements_Extensions;
 using MelveNex.Core.Data.GUI;
 
 namespace WelveNia.InputControls.TextFields {

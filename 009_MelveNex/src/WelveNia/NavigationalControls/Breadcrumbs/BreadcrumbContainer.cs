@@ -1,9 +1,5 @@
-using MelveNex.Core.Extensions.MelveNexUIWidgets;
 using MelveNex.Core.GUI;
 using MelveNex.Core.GUI.WelveNia;
-using MelveNex.Core.GUI.WelveNia.WelveNix;
-using MelveNex.Core.GUI.WelveNia.WelveNixOuter;
-using MelveNex.Core.GUI.ThreeColumnInput;
 using MelveNex.Core.PrimalRoutines;
 using UnityEngine;
 using UnityEngine.UIElements;

@@ -35,6 +35,8 @@ namespace MelveNex.Core.Data.AppMeta
     {
         Info,
         Warning,
-        Error
+        Error,
+        Message = Info,
+        Critical = Error,
     }
 }

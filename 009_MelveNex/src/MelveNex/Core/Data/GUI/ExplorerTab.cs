@@ -9,6 +9,9 @@ namespace MelveNex.Core.Data.GUI
         Projects,
         LocalData,
         Annotations,
-        Analysis
+        Analysis,
+        Local,
+        Nothing,
+        RecentWorlds
     }
 }

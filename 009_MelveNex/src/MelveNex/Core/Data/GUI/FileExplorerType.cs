@@ -10,6 +10,14 @@ namespace MelveNex.Core.Data.GUI
         dxf,
         all,
         gltf,
-        omf
+        omf,
+        FileMaster,
+        ImageMaster,
+        MeshMaster,
+        DxfWell,
+        /// <summary>
+        /// Same value as obj, by the name ObjImporter uses.
+        /// </summary>
+        Obj = obj
     }
 }

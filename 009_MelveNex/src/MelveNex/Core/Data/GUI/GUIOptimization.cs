@@ -51,7 +51,7 @@ namespace MelveNex.Core.Data.GUI
         /// Note that it won't show an element closed by default. You might need to call element.Show() after calling element.Close() if its display is set to none.
         /// </summary>
         [Obsolete("Anything we want to move should be WelveNixVisualElement")]
-        public static void Close(VisualElement element)
+        public static void Close(this VisualElement element)
         {
             RemoveFromTree(element);
         }
@@ -61,7 +61,7 @@ namespace MelveNex.Core.Data.GUI
         /// to call element.Hide() again if it was hidden.
         /// </summary>
         [Obsolete("Anything we want to move should be WelveNixVisualElement")]
-        public static void Open(VisualElement element)
+        public static void Open(this VisualElement element)
         {
             RestoreToTree(element);
         }

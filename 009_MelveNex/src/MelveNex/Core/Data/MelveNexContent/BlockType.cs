@@ -17,6 +17,20 @@ namespace MelveNex.Core.Data.MelveNexContent
         Gps,
         TapeMeasure,
         SurfacePoint,
-        OrientationPoint
+        OrientationPoint,
+        ProbeSensor = Sensor,
+        ProbeOrientation = Orientation,
+        ProbeGps = Gps,
+        ProbeTapeMeasure = TapeMeasure,
+        VideoPlayer = Video,
+        Sketch2D = Sketch,
+        ViewPoint3D = View,
+        AnnotationView = View,
+        Clipping = Clip,
+        Label = Callout,
+        ContentMessage = Note,
+        Text = 13,
+        Tag,
+        Magnetometer,
     }
 }

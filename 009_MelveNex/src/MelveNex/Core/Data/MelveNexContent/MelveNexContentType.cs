@@ -23,6 +23,17 @@ namespace MelveNex.Core.Data.MelveNexContent
         Object3D,
         RemoteSpace,
         GeoModel,
-        None
+        None,
+        Annotations = Annotation,
+        Probes = Probe,
+        Objects3D = Object3D,
+        GeoObject3D = Object3D,
+        Surface = StaticMesh,
+        Surface3D = StaticMesh,
+        Volume3D = Volume,
+        WellTrajectory = WellTubes,
+        WellFluidAllocation = 17,
+        Analysis,
+        Space2D,
     }
 }

@@ -14,6 +14,7 @@ namespace MelveNex.Core.Data.MelveNexContent
         public MeshRenderer MeshRenderer; 
         public VolumeState CrossSectionState;
         public override MelveNexContentType Type => MelveNexContentType.CrossSection;
+        public MelveNexContentBase ParentContent => Breadcrumbs.ParentBreadcrumb;
         
         public MelveNexCrossSection(MelveNexVolume melveNexVolume, string dataId, int melveNexContentId = 0) : base("Here Probably the volume id", 0)
         {

@@ -2,30 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Design;
 using System.Linq;
-using MelveNex.Core.Data.Collaboration;
 using MelveNex.Core.Data.MelveNexContent.Blocks;
 using MelveNex.Core.Data.MelveNexContent.GeologicalData;
 using MelveNex.Core.Data.MelveNexContent.GeoModelling;
 using MelveNex.Core.Data.MelveNexContent.Probes;
 using MelveNex.Core.Data.MelveNexContent.Space;
 using MelveNex.Core.Data.GeoReferencing;
-using MelveNex.Core.Data.GizmoUpdates;
 using MelveNex.Core.Data.RemoteContent;
 using MelveNex.Core.Data.State;
 using MelveNex.Core.Data.Updates;
-using MelveNex.Core.Expression;
 using MelveNex.Core.PrimalAppState;
 using MelveNex.Core.PrimalRoutines;
-using MelveNex.Core.UI;
 using WelveNia;
 using WelveNia.Advanced;
-using WelveNia.DynamicLists;
-using WelveNia.Markdown;
-using WelveNia.Tree;
-using WelveNia.Visuals;
-using MelveNexServices.Dtos;
 using Humanizer;
-using ProjNet.Converters.WellKnownText;
 using ProjNet.CoordinateSystems;
 
 using UnityEngine;
@@ -361,7 +351,7 @@ namespace MelveNex.Core.Data.MelveNexContent
             }
 
             var boundsSize = melveNexSpace.BoxScale;
-            objectTransform.SetLocalScaleFromGlobal(boundsSize);
+            GameObjectsUtilities.SetLocalScaleFromGlobal(ref objectTransform, boundsSize);
 
             melveNexSpace.UpdatePivotModifier();
         }

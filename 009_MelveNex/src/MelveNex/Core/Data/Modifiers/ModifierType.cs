@@ -7,6 +7,13 @@ namespace MelveNex.Core.Data.Modifiers
     {
         NotSet,
         GameObject,
-        WelveNix
+        WelveNix,
+        None = NotSet,
+        Local = 3,
+        Global,
+        GeoLocated,
+        Height,
+        Metadata,
+        FixAnchorClosest,
     }
 }

@@ -1,4 +1,3 @@
-using MelveNex.Core.Data.FileStorageContainers;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 

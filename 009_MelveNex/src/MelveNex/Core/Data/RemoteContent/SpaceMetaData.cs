@@ -3,8 +3,6 @@ using System.Linq;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 using MelveNex.Core.Data.Modifiers;
-using MelveNex.Core.MelveNexCursor.Manipulation.ManipulationElements;
-using MelveNex.Core.Serializer;
 using JetBrains.Annotations;
 using Newtonsoft.Json;
 using UnityEngine;

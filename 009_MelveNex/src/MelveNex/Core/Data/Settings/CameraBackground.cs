@@ -8,6 +8,10 @@ namespace MelveNex.Core.Data.Settings
         SolidColor,
         Skybox,
         SkyboxWithMountains,
-        Passthrough
+        Passthrough,
+        Default = SolidColor,
+        Simple = SolidColor,
+        SkyboxMountains = SkyboxWithMountains,
+        CameraFeed = Passthrough,
     }
 }

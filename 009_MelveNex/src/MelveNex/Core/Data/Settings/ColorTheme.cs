@@ -6,6 +6,7 @@ namespace MelveNex.Core.Data.Settings
     public enum ColorTheme
     {
         Dark,
-        Light
+        Light,
+        Default = Dark,
     }
 }

@@ -28,7 +28,7 @@ namespace MelveNex.Core.Data.Settings
         [JsonProperty]
         public readonly IntSetting GUIReferenceDPI = new()
         {
-            Value = AppConfig.BuildPlatform == Platform.Mobile ? 106 : 120,
+            Value = AppConfig.Platform == Platform.Mobile ? 106 : 120,
             Label = "GUI Reference DPI",
         };
 

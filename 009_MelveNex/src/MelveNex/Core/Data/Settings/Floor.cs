@@ -8,6 +8,8 @@ namespace MelveNex.Core.Data.Settings
         None,
         GridCheckers,
         GridLines,
-        GridLinesTransparent
+        GridLinesTransparent,
+        NoFloor = None,
+        Checkered = GridCheckers,
     }
 }

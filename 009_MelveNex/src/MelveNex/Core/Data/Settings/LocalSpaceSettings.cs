@@ -1,4 +1,3 @@
-using MelveNex.Core.Data.XR_Container;
 using UnityEngine;
 
 namespace MelveNex.Core.Data.Settings

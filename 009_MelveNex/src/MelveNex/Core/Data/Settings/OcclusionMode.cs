@@ -7,6 +7,9 @@ namespace MelveNex.Core.Data.Settings
     {
         Disabled,
         WithHologram,
-        WithoutHologram
+        WithoutHologram,
+        Off = Disabled,
+        OccludeWithHolograms = WithHologram,
+        OccludeWithoutHolograms = WithoutHologram,
     }
 }

@@ -7,6 +7,8 @@ namespace MelveNex.Core.Data.Settings
     {
         Nothing,
         Outline,
-        OutlineOnTop
+        OutlineOnTop,
+        HighlightNone = Nothing,
+        HighlightOnSelect = Outline,
     }
 }

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using MelveNex.Core.Data.Sketch.GameObjectControllers;
-using MelveNex.Core.Data.UserContainers.BaseContainers;
 using UnityEngine;
 
 namespace MelveNex.Core.Data.Sketch

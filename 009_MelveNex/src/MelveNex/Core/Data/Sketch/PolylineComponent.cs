@@ -1,4 +1,3 @@
-using MelveNex.Core.Data.Sketch.GameObjectControllers;
 using UnityEngine;
 
 namespace MelveNex.Core.Data.Sketch

@@ -2,7 +2,6 @@ using System;
 using System.Linq.Expressions;
 using System.Reflection;
 using System.Reflection.Emit;
-using MelveNex.Core.Data.CRUD_System;
 
 namespace MelveNex.Core.Data.State
 {

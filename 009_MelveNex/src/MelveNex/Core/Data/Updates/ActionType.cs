@@ -7,6 +7,12 @@ namespace MelveNex.Core.Data.Updates
     {
         Add,
         Delete,
-        Modify
+        Modify,
+        Create = Add,
+        Remove = Delete,
+        Change = Modify,
+        Modification = Modify,
+        Update = Modify,
+        Load,
     }
 }

@@ -112,7 +112,7 @@ namespace MelveNex.Core.Data.Updates
 		/// <summary>
 		/// Returns newest first, walking back from the cursor entry across earlier pages.
 		/// </summary>
-		public List<Update> GetLastUpdatesFromArrays(int numberOfUpdates)
+		public List<Update> GetLastUpdatesFromArrays(int takeCount)
 		{
 			List<Update> updatesList = new();
 			//The process must start from the current page and end in the oldest and process that page backwards as well
@@ -122,7 +122,7 @@ namespace MelveNex.Core.Data.Updates
 			int currentPage = CurrentPageIdx;
 			int currentEntry = CurrentPageOffset;
 
-			for (int i = 0; i < numberOfUpdates; ++i)
+			for (int i = 0; i < takeCount; ++i)
 			{
 				//check first if we need to access another page
 				if (currentEntry < 0)

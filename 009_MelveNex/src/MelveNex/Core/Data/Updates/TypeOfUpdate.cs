@@ -7,6 +7,9 @@ namespace MelveNex.Core.Data.Updates
     {
         Normal = 0, // standard
         GlobalCounterLessThanPage = 1, // previous page or completely missing - fetch more pages and insert after page update
-        GlobalCounterGreaterThanPage = 2 // future page - fetch previous pages 
+        GlobalCounterGreaterThanPage = 2, // future page - fetch previous pages 
+        AddUpdate = 3,
+        UndoUpdate = 4,
+        TextUpdate = 5,
     }
 }

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using MelveNex.Core.Data.AppMeta;
+using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.PrimalRoutines;
 using Humanizer;
 using Newtonsoft.Json;
@@ -145,24 +147,24 @@ namespace MelveNex.Core.Data.Updates
 			SetNewUpdateInPage(melveNexSpace.SpaceUpdatesManager, newUpdate);
 		}
 		
-		public static Update CreateUpdateForState(UpdatesContentType subjectContentType, ActionType actionType, string subjectId, string property, string value, string subjectParentId = null, string subjectName = null)
+		public static Update CreateUpdateForState(UpdatesContentType subjectContentType, ActionType actionType, string subjectId, string property, string value, string subjectParentId = null, string entryName = null)
 		{
 			return  new Update(subjectContentType, actionType, subjectId)
 			{
 				SubjectParentId = subjectParentId,
-				SubjectName = subjectName,
+				SubjectName = entryName,
 				Property = property,
 				Value = value
 			};
 		}
 
 		public static Update CreateUpdateForBlocks(UpdatesContentType subjectContentType, ActionType actionType,
-			string subjectId, string subjectParentId, string property, string value, string subjectName = null)
+			string subjectId, string subjectParentId, string property, string value = null, string entryName = null)
 		{
 			return new Update(subjectContentType, actionType, subjectId)
 			{
 				SubjectParentId = subjectParentId,
-				SubjectName = subjectName,
+				SubjectName = entryName,
 				Property = property,
 				Value = value
 			};

@@ -12,6 +12,15 @@ namespace MelveNex.Core.Data.Updates
         Probe,
         ProbeBlock,
         Spaces,
-        GeoModel
+        GeoModel,
+        MelveNexContent = Content,
+        MelveNex = Content,
+        Block = AnnotationBlock,
+        Object3D = 8,
+        Volume = 9,
+        Version = 10,
+        Text = 11,
+        Comment = 12,
+        Info = 13,
     }
 }

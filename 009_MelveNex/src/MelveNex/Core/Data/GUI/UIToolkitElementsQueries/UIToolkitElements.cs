@@ -16,6 +16,8 @@ using UnityEngine.UIElements;
 
 namespace MelveNex.Core.Data.GUI.UIToolkitElementsQueries
 {
+    using WelveNia = global::WelveNia;
+
     /// <summary>
     /// Static table of named references to UI Toolkit controls, each resolved once by element name
     /// through UIToolkitQueries. Fields are initialised in textual order when the class is first
@@ -928,6 +930,12 @@ namespace MelveNex.Core.Data.GUI.UIToolkitElementsQueries
         [Obsolete]
         public static readonly FloatingWindow1 StaticPopupWindow =
             UIToolkitQueries.QueryFirst<FloatingWindow1>("static-popup-floating-window");
+
+        /// <summary>
+        /// The same static popup window, by the name PopupWindow uses.
+        /// </summary>
+        [Obsolete]
+        public static FloatingWindow1 PopupWindow => StaticPopupWindow;
 
         public static readonly VisualElement PopupWindowParent =
                         UIToolkitQueries.QueryFirst<VisualElement>("popup-window-parent");

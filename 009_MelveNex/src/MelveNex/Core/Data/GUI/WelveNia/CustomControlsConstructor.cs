@@ -12,7 +12,6 @@ using WelveNia.Style;
 using WelveNia.NavigationalControls.Sliders;
 using WelveNia.NavigationalControls.Breadcrumbs;
 using WelveNia.InputControls.SelectionToggles;
-using Game.UI;
 
 namespace MelveNex.Core.Data.GUI.WelveNia
 {

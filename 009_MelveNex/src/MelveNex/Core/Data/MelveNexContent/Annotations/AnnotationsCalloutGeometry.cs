@@ -1,6 +1,4 @@
-using MelveNex.Core.General.Stratifraphies;
 using MelveNex.Core.PrimalRoutines;
-using MelveNex.Core.Scene.VisualContent;
 using Newtonsoft.Json;
 using UnityEngine;
 // ReSharper disable All

@@ -10,6 +10,18 @@ namespace MelveNex.Core.Data.MelveNexContent.Annotations
         FreeHand,
         PointWise,
         StraightLine,
-        Eraser
+        Eraser,
+        Undefined = Unset,
+        Sketch = FreeHand,
+        HandDrawingFreehand = FreeHand,
+        HandDrawingPointwise = PointWise,
+        Point = PointWise,
+        HandDrawingLine = StraightLine,
+        Erase = Eraser,
+        Polyline = 6,
+        Rectangle,
+        Move,
+        View,
+        ViewMode = View,
     }
 }

@@ -4,7 +4,6 @@ using MelveNex.Core.Data.Updates;
 using MelveNex.Core.PrimalRoutines;
 using static MelveNex.Core.PrimalRoutines.Random;
 using WelveNia.Container.Blocks;
-using WelveNia.Container.Rows;
 using Newtonsoft.Json;
 using UnityEngine;
 

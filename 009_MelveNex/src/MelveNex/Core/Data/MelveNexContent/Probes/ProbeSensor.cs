@@ -1,19 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using MelveNex.Core.Data.MelveNexContent.GeologicalData;
 using MelveNex.Core.Data.WelveNix;
-using MelveNex.Core.General.Probes;
+using MelveNex.Core.GlobalAppState;
 using MelveNex.Core.PrimalRoutines;
-using MelveNex.Core.PrimalRoutines.Loading;
-using MelveNex.Core.Scene.Containers;
-using MelveNex.Core.Scene.VisualContent.Probes;
 using Humanizer;
 using Microsoft.MixedReality.Toolkit;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UIElements;
-using PrimitiveModel;
-using Utilities;
 
 namespace MelveNex.Core.Data.MelveNexContent.Probes
 {

@@ -101,9 +101,9 @@ namespace MelveNex.Core.Data.MelveNexContent.Probes
             SplineMaker = GameObject.AddComponent<SplineMaker>();
             // Each spline segment between anchors is sampled into 16 points.
             SplineMaker.pointsPerSegment = 16;
-            TubesDrawer.SetTubeRendererDataAndBakeCollider(TubeRenderer, points: null, 
-                colors: null, 
-                radiusSettings: 0.02f);
+            TubesDrawer.SetTubeRendererDataAndBakeCollider(TubeRenderer, controlPoints: null, 
+                pointColors: null, 
+                radius: 0.02f);
             TubeRenderer.ForceUpdate();
             TubeRenderer.MarkDynamic();
             // Starts with two anchors: the start position and 5 units along the object's forward

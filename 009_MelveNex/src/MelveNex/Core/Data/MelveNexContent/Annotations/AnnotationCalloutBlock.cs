@@ -1,0 +1,67 @@
+using System;
+using MelveNex.Core.Data.MelveNexContent.Blocks;
+using MelveNex.Core.Data.Updates;
+using MelveNex.Core.PrimalRoutines;
+using Newtonsoft.Json;
+using UnityEngine;
+using WelveNia.Container.Blocks;
+
+namespace MelveNex.Core.Data.MelveNexContent.Annotations
+{
+    /// <summary>
+    /// A label pointing at a spot of the annotated content: a point and a label object, each with
+    /// a size, an interactable and a stored local transform.
+    /// </summary>
+    [JsonObject(MemberSerialization.OptIn)]
+    public class AnnotationCalloutBlock : AnnotationBaseBlock
+    {
+        public static Action<AnnotationCalloutBlock> OnValuesChanged;
+
+        public GameObject Point;
+        public GameObject Label;
+        public GameObject PointPosition;
+        public GameObject LabelPosition;
+        public Transform PointLocalTransform;
+        public Transform LabelLocalTransform;
+        public MelveNexWorldInteractableData PointWorldInteractable;
+        public MelveNexWorldInteractableData LabelWorldInteractable;
+
+        [JsonProperty("point_size")] public float PointSize = 1f;
+        [JsonProperty("label_size")] public float LabelSize = 1f;
+        [JsonProperty("point_shape")] public CalloutBlockPointShape BlockPointShape;
+        [JsonProperty("render")] public bool Render = true;
+
+        /// <summary>
+        /// Ten floats (position, rotation, scale) of the point, local to the annotated content.
+        /// </summary>
+        [JsonProperty("point_transform")] public float[] PointLocalTransformStore;
+        [JsonProperty("label_transform")] public float[] LabelLocalTransformStore;
+
+        public CalloutBlockControl Control => (CalloutBlockControl)VisualElement;
+
+        public AnnotationCalloutBlock(BaseBlockArgs baseBlockArgs, MelveNexAnnotation annotation) : base(baseBlockArgs, annotation)
+        {
+        }
+
+        [JsonConstructor]
+        private AnnotationCalloutBlock()
+        {
+        }
+
+        public override void UnityTransformsToSerializableObject()
+        {
+            if (PointLocalTransform != null)
+            {
+                PointLocalTransformStore = GameObjectsUtilities.SerializableObjectFromLocalTransform(PointLocalTransform);
+            }
+
+            if (LabelLocalTransform != null)
+            {
+                LabelLocalTransformStore = GameObjectsUtilities.SerializableObjectFromLocalTransform(LabelLocalTransform);
+            }
+
+            TrySetUpdateBuffer(UpdatesFactory.CreateUpdateCalloutBlock(this));
+            OnValuesChanged?.Invoke(this);
+        }
+    }
+}

@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using MelveNex.Core.Data.MelveNexContent.Blocks;
+using MelveNex.Core.Data.Updates;
+using Newtonsoft.Json;
+using UnityEngine;
+using WelveNia.Container.Blocks;
+
+namespace MelveNex.Core.Data.MelveNexContent.Annotations
+{
+    /// <summary>
+    /// A free-hand 3D sketch: the strokes drawn, the pen used for the next stroke, and where the
+    /// strokes' mesh is stored on the server.
+    /// </summary>
+    [JsonObject(MemberSerialization.OptIn)]
+    public class AnnotationSketchBlock : AnnotationBaseBlock
+    {
+        /// <summary>
+        /// Distance of the pen tip from the controller, shared by all sketches.
+        /// </summary>
+        public static float PenDistance = 0.1f;
+
+        public static Action<AnnotationSketchBlock> OnValuesChanged;
+
+        public PenMode ActivePenMode = PenMode.FreeHand;
+        public Color PenColor = Color.white;
+        public float PenSize = 0.01f;
+        public readonly List<SketchPolyline> Polylines = new();
+
+        [JsonProperty("is_active")] public bool IsActive = true;
+
+        public Color SelectedColor
+        {
+            get => PenColor;
+            set => PenColor = value;
+        }
+
+        public float SelectedThickness
+        {
+            get => PenSize;
+            set => PenSize = value;
+        }
+
+        /// <summary>
+        /// Blob path of the strokes' mesh, e.g. "sketches/annotation/42_7", without extension.
+        /// </summary>
+        public string MeshBlobPathWithoutExtension => $"sketches/{AnnotationId}_{WelveNixResourceId}";
+
+        public SketchBlockControl Control => (SketchBlockControl)VisualElement;
+
+        public AnnotationSketchBlock(BaseBlockArgs baseBlockArgs, MelveNexAnnotation annotation) : base(baseBlockArgs, annotation)
+        {
+        }
+
+        [JsonConstructor]
+        private AnnotationSketchBlock()
+        {
+        }
+
+        /// <summary>
+        /// Queues a change of the strokes for syncing and tells the listeners.
+        /// </summary>
+        public void NotifyBlockValuesChanged()
+        {
+            TrySetUpdateBuffer(UpdatesFactory.CreateUpdate(this));
+            OnValuesChanged?.Invoke(this);
+            OnBaseBlockChanged?.Invoke(this);
+        }
+    }
+}

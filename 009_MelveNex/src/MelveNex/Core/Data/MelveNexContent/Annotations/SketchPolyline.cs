@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace MelveNex.Core.Data.MelveNexContent.Annotations
+{
+    /// <summary>
+    /// One stroke of a sketch block: its control points, thickness and colour, and the tube mesh
+    /// objects it is drawn with once spawned.
+    /// </summary>
+    public class SketchPolyline
+    {
+        public int Id;
+        public float Thickness;
+        public Color Color;
+        public List<Vector3> ControlPoints = new();
+
+        public AnnotationSketchBlock Sketch;
+        public GameObject GameObject;
+        public MeshFilter TubeMeshFilter;
+        public MeshRenderer TubeMeshRenderer;
+        public MeshCollider TubeMeshCollider;
+        public MelveNexWorldInteractableData WorldInteractableData;
+
+        /// <summary>
+        /// True once the stroke has a scene object.
+        /// </summary>
+        public bool IsSpawned => GameObject != null;
+
+        public SketchPolyline(int id, float thickness, Color color)
+        {
+            Id = id;
+            Thickness = thickness;
+            Color = color;
+        }
+    }
+}

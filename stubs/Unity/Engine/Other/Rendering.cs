@@ -1,0 +1,70 @@
+// Stand-in for Unity's UnityEngine.Rendering / UnityEngine.Rendering.Universal (UnityEngine.CoreModule, URP):
+// pipeline assets and settings kept; nothing renders.
+using System.Collections.Generic;
+
+namespace UnityEngine.Rendering
+{
+    public abstract class RenderPipelineAsset : ScriptableObject
+    {
+    }
+
+    public static class GraphicsSettings
+    {
+        public static RenderPipelineAsset renderPipelineAsset { get; set; }
+        public static RenderPipelineAsset defaultRenderPipeline { get => renderPipelineAsset; set => renderPipelineAsset = value; }
+    }
+
+    public enum CompareFunction
+    {
+        Disabled = 0,
+        Never = 1,
+        Less = 2,
+        Equal = 3,
+        LessEqual = 4,
+        Greater = 5,
+        NotEqual = 6,
+        GreaterEqual = 7,
+        Always = 8
+    }
+
+    public enum BlendMode
+    {
+        Zero = 0,
+        One = 1,
+        DstColor = 2,
+        SrcColor = 3,
+        OneMinusDstColor = 4,
+        SrcAlpha = 5,
+        OneMinusSrcColor = 6,
+        DstAlpha = 7,
+        OneMinusDstAlpha = 8,
+        SrcAlphaSaturate = 9,
+        OneMinusSrcAlpha = 10
+    }
+
+    public enum CullMode { Off = 0, Front = 1, Back = 2 }
+}
+
+namespace UnityEngine.Rendering.Universal
+{
+    public abstract class ScriptableRendererFeature : ScriptableObject
+    {
+        public bool isActive { get; private set; } = true;
+        public void SetActive(bool active) => isActive = active;
+    }
+
+    public class ScriptableRendererData : ScriptableObject
+    {
+        public List<ScriptableRendererFeature> rendererFeatures { get; } = new List<ScriptableRendererFeature>();
+        public void SetDirty() { }
+    }
+
+    public class UniversalRenderPipelineAsset : RenderPipelineAsset
+    {
+        public float renderScale { get; set; } = 1f;
+        public int msaaSampleCount { get; set; } = 1;
+        public bool supportsHDR { get; set; } = true;
+        public float shadowDistance { get; set; } = 50f;
+        public ScriptableRendererData[] rendererDataList { get; set; } = new ScriptableRendererData[] { new ScriptableRendererData() };
+    }
+}

@@ -1,0 +1,49 @@
+// Stand-in helper (no Unity counterpart): what the Player uses to play the user's mouse and keyboard on
+// UI Toolkit elements. A click goes to the deepest pickable element at the element's centre (when it lies
+// inside the element, else to the element itself) as pointer and mouse down, up and click events.
+namespace UnityEngine.UIElements.StandIn
+{
+    public static class UIInput
+    {
+        /// <summary>Presses and releases the pointer on the element's centre.</summary>
+        public static void Click(VisualElement element, int button = 0, int clickCount = 1)
+        {
+            if (element == null) return;
+            var center = element.worldBound.center;
+            var picked = element.panel?.Pick(center);
+            var target = picked != null && element.Contains(picked) ? picked : element;
+            Send(target, PointerDownEvent.GetPooled(center, button, clickCount));
+            Send(target, MouseDownEvent.GetPooled(PointerDownEvent.GetPooled(center, button, clickCount)));
+            Send(target, PointerUpEvent.GetPooled(center, button, clickCount));
+            Send(target, MouseUpEvent.GetPooled(PointerUpEvent.GetPooled(center, button, clickCount)));
+            Send(target, ClickEvent.GetPooled(center, button, clickCount));
+        }
+
+        /// <summary>Types text into a text field (the element or the first TextField inside it), as the user's edit.</summary>
+        public static bool Type(VisualElement element, string text)
+        {
+            var field = element as TextField ?? element?.Q<TextField>();
+            if (field == null || field.isReadOnly || !field.enabledInHierarchy) return false;
+            field.Focus();
+            field.value = text;
+            return true;
+        }
+
+        /// <summary>Presses and releases a key on the element.</summary>
+        public static void Key(VisualElement target, KeyCode keyCode, char character = '\0')
+        {
+            if (target == null) return;
+            Send(target, KeyDownEvent.GetPooled(character, keyCode));
+            Send(target, KeyUpEvent.GetPooled(character, keyCode));
+        }
+
+        private static void Send(VisualElement target, EventBase e)
+        {
+            using (e)
+            {
+                e.target = target;
+                target.SendEvent(e);
+            }
+        }
+    }
+}

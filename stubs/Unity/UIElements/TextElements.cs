@@ -1,0 +1,118 @@
+// Stand-in for Unity's UnityEngine.UIElements.BindableElement, TextElement, Label and Button
+// (UIElementsModule): text is kept; a Button's Clickable fires clicked.
+using System;
+
+namespace UnityEngine.UIElements
+{
+    public class BindableElement : VisualElement
+    {
+        public string bindingPath { get; set; }
+    }
+
+    public class TextElement : BindableElement, INotifyValueChanged<string>
+    {
+        private string _text = string.Empty;
+
+        public TextElement()
+        {
+            AddToClassList("unity-text-element");
+        }
+
+        public virtual string text
+        {
+            get => _text;
+            set => ((INotifyValueChanged<string>)this).value = value;
+        }
+
+        public bool enableRichText { get; set; } = true;
+        public bool displayTooltipWhenElided { get; set; } = true;
+        public bool parseEscapeSequences { get; set; }
+        public bool isElided => false;
+
+        string INotifyValueChanged<string>.value
+        {
+            get => _text;
+            set
+            {
+                value ??= string.Empty;
+                if (_text == value) return;
+                if (panel != null)
+                {
+                    using (var e = ChangeEvent<string>.GetPooled(_text, value))
+                    {
+                        e.target = this;
+                        _text = value;
+                        SendEvent(e);
+                    }
+                }
+                else
+                {
+                    _text = value;
+                }
+            }
+        }
+
+        public void SetValueWithoutNotify(string newValue) => _text = newValue ?? string.Empty;
+
+        /// <summary>A rough text size: 8 px per character, one 20 px line per line of text.</summary>
+        public Vector2 MeasureTextSize(string textToMeasure, float width, MeasureMode widthMode, float height, MeasureMode heightMode)
+        {
+            var lines = (textToMeasure ?? string.Empty).Split('\n');
+            int longest = 0;
+            foreach (var l in lines) longest = Math.Max(longest, l.Length);
+            return new Vector2(longest * 8f, lines.Length * 20f);
+        }
+
+        public enum MeasureMode { Undefined, Exactly, AtMost }
+    }
+
+    public class Label : TextElement
+    {
+        public Label() : this(string.Empty) { }
+
+        public Label(string text)
+        {
+            AddToClassList("unity-label");
+            this.text = text;
+        }
+    }
+
+    public class Button : TextElement
+    {
+        private Clickable _clickable;
+
+        public Button() : this(null) { }
+
+        public Button(Action clickEvent)
+        {
+            AddToClassList("unity-button");
+            focusable = true;
+            clickable = new Clickable(clickEvent);
+        }
+
+        public Clickable clickable
+        {
+            get => _clickable;
+            set
+            {
+                if (_clickable != null && _clickable.target == this) this.RemoveManipulator(_clickable);
+                _clickable = value;
+                if (_clickable != null) this.AddManipulator(_clickable);
+            }
+        }
+
+        public event Action clicked
+        {
+            add
+            {
+                if (_clickable == null) clickable = new Clickable(value); else _clickable.clicked += value;
+            }
+            remove
+            {
+                if (_clickable != null) _clickable.clicked -= value;
+            }
+        }
+
+        public Texture2D iconImage { get; set; }
+    }
+}
