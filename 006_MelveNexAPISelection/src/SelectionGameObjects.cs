@@ -3,7 +3,6 @@ using System.Linq;
 using MelveNex.Core.Data;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.MelveNexContent.Annotations;
-using MelveNex.Core.Data.GUI.SettingsData;
 using MelveNex.Core.Data.RemoteContent;
 using MelveNex.Core.GlobalAppState;
 using MelveNex.Modules.HighlightPlus;

@@ -12,6 +12,7 @@ using Unity.Services.Core;
 using Unity.Services.Lobbies;
 using Unity.Services.Lobbies.Models;
 using UnityEngine;
+using MelveNexContent = MelveNex.Core.Data.MelveNexContent;
 using UnityEngine.SceneManagement;
 using Player = Unity.Services.Lobbies.Models.Player;
 

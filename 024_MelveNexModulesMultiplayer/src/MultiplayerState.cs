@@ -2,6 +2,7 @@
 using MelveNex.Core;
 using MelveNex.Core.Data;
 using UnityEngine;
+using MelveNexContent = MelveNex.Core.Data.MelveNexContent;
 using Unity.Netcode;
 using Unity.Services.Lobbies;
 using Unity.Services.Lobbies.Models;

@@ -2,7 +2,7 @@ using System;
 using MelveNex.Core.Data.MelveNexContent;
 using UnityEngine;
 using MelveNex.Core.PrimalRoutines;
-using MelveNex.Core.PrimalRoutines.Random;
+using static MelveNex.Core.PrimalRoutines.Random;
 
 namespace MelveNex.Modules.Objects3D
 {

@@ -2,7 +2,6 @@ using System.Linq;
 using MelveNex.Core.Data;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
-using MelveNex.Core.UI;
 using WelveNia;
 using UnityEngine;
 using UnityEngine.UIElements;

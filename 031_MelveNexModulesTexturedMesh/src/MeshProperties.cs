@@ -1,4 +1,3 @@
-using MelveNex.Core.BurstStructs;
 using System.Collections.Generic;
 
 namespace MelveNex.Modules.TexturedMesh

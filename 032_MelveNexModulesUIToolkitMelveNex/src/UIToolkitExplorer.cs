@@ -6,6 +6,7 @@ using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.RemoteContent;
 using MelveNex.Core.GlobalAppState;
 using UnityEngine.UIElements;
+using UIToolkitElementsQueries = MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 
 namespace MelveNex.Modules.UIToolkitMelveNex
 {

@@ -26,6 +26,7 @@ using Unity.Services.Lobbies.Models;
 using UnityEngine;
 using UnityEngine.UIElements;
 using Button = UnityEngine.UIElements.Button;
+using UIToolkitElementsQueries = MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 
 namespace MelveNex.Modules.UIToolkitMelveNex
 {

@@ -3,6 +3,7 @@ using MelveNex.Core.Data.State;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.GUI;
 using UnityEngine.UIElements;
+using UIToolkitElementsQueries = MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 
 namespace MelveNex.Modules.UIToolkitMelveNex
 {

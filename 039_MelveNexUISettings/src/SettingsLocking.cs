@@ -1,5 +1,4 @@
 using MelveNex.Core.Data.Settings;
-using MelveNex.Core.WelveNia.Widgets.Button;
 using System.Collections.Generic;
 using UnityEngine;
 

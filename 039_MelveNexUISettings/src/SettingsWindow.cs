@@ -1,6 +1,6 @@
 using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 using MelveNex.Core.GlobalAppState;
-using MelveNex.Core.GUI.WelveNia.Container;
+using WelveNia.Container;
 using MelveNex.Modules.DevTools;
 using System;
 using System.Globalization;

@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using MelveNex.API.Content;
 using MelveNex.API.Content.Allocation;
-using MelveNex.API.Content.Modification.SpaceDetection;
 using MelveNex.Core.Data.MelveNexContent;
 using GlobalAppState = MelveNex.Core.GlobalAppState;
 

@@ -42,6 +42,11 @@ namespace Microsoft.MixedReality.Toolkit.Input
         IMixedRealityInputSource InputSource { get; }
     }
 
+    /// <summary>A tracked articulated hand, as opposed to a motion controller.</summary>
+    public interface IMixedRealityHand : IMixedRealityController
+    {
+    }
+
     public interface IMixedRealityInputSource
     {
         IMixedRealityPointer[] Pointers { get; }

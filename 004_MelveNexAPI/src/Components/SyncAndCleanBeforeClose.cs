@@ -1,6 +1,5 @@
 using MelveNex.API.App.Routines;
 using MelveNex.API.Content.Allocation;
-using MelveNex.API.Content.Server.Space;
 using MelveNex.API.Content.Server.State;
 using UnityEngine;
 

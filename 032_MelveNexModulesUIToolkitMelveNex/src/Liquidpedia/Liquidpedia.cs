@@ -12,6 +12,7 @@ using LogicUI.FancyTextRendering;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.UIElements;
+using UIToolkitElementsQueries = MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 
 namespace MelveNex.Modules.UIToolkitMelveNex.Liquidpedia
 {

@@ -11,6 +11,7 @@ using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.UIElements;
 using Application = UnityEngine.Application;
+using UIToolkitElementsQueries = MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 
 namespace MelveNex.Modules.UIToolkitMelveNex.Tooltips
 {

@@ -19,6 +19,7 @@ using MelveNex.Core.PrimalAppState;
 using MelveNex.Modules.UIToolkitMelveNex;
 using MelveNex.Testing.MetaData;
 using MelveNex.UI.UIActions;
+using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 using UnityEngine;
 using UnityEngine.UIElements;
 using Debug = UnityEngine.Debug;

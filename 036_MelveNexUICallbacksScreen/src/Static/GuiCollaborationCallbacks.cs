@@ -8,7 +8,7 @@ using MelveNex.Modules.UIToolkitMelveNex;
 using Unity.Services.Lobbies.Models;
 using UnityEngine;
 using UnityEngine.UIElements;
-using static MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
+using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 using static MelveNex.Modules.UIToolkitMelveNex.UIToolkitInterface;
 
 namespace MelveNex.UI.Callbacks.Screen.Static

@@ -5,7 +5,7 @@ using MelveNex.Core.Data.GUI;
 using MelveNex.UI.UIActions;
 using UnityEngine;
 using UnityEngine.UIElements;
-using static MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
+using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 using static MelveNex.Core.PrimalRoutines.UIToolkitUtilities;
 
 namespace MelveNex.UI.Callbacks.Screen.Static

@@ -1,6 +1,6 @@
 using MelveNex.UI.UIActions;
 using UnityEngine;
-using static MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
+using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 using static MelveNex.UI.UIActions.UIActionsInterface;
 
 namespace MelveNex.UI.Callbacks.Screen.Static

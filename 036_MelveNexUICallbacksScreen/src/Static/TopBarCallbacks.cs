@@ -9,7 +9,7 @@ using MelveNex.UI.UIActions;
 using WelveNia;
 using UnityEngine;
 using UnityEngine.UIElements;
-using static MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
+using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 
 namespace MelveNex.UI.Callbacks.Screen.Static
 {

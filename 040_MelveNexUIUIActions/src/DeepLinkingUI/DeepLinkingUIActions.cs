@@ -7,7 +7,6 @@ using MelveNex.API.Content.Modification.Annotations;
 using MelveNex.API.Content.Server;
 using MelveNex.API.Selection;
 using MelveNex.API.User;
-using MelveNex.Core.CustomCollections.ObservableProperty;
 using MelveNex.Core.Data;
 using MelveNex.Core.Data.CustomExceptions;
 using MelveNex.Core.Data.MelveNexContent;

@@ -1,6 +1,5 @@
 using MelveNex.API.Selection;
 using MelveNex.AppState;
-using MelveNex.Core.CustomCollections.ObservableProperty;
 using MelveNex.Core.Data;
 using MelveNex.Core.Data.CustomExceptions;
 using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;

@@ -1,5 +1,4 @@
 using MelveNex.API.User;
-using MelveNex.Core.CustomCollections.ObservableProperty;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.RemoteContent;
 using MelveNex.Core.MelveNexRoutines.Helpers;

@@ -1,4 +1,3 @@
-using MelveNex.Core.PrimalRoutines.ExtensionMethods;
 using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.Utilities;
 using UnityEngine;

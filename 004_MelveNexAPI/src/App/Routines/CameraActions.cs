@@ -7,12 +7,10 @@ using MelveNex.Core.MelveNexRoutines;
 using MelveNex.Core.MelveNexRoutines.Helpers;
 using MelveNex.Core.GlobalAppState;
 using MelveNex.Core.PrimalAppState;
-using MelveNex.Modules.Interaction;
 using MelveNex.Modules.Guides;
 using MelveNex.Modules.Indicators;
 using MelveNex.Modules.RuntimeLevelDesign;
 using UnityEngine;
-using RenderingSettings = MelveNex.AppState.RenderingSettings;
 
 namespace MelveNex.API.App.Routines
 {

@@ -6,12 +6,13 @@ using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.RemoteContent;
 using MelveNex.Core.Data.Updates;
 using MelveNex.Core.GlobalAppState;
-using MelveNex.Core.PrimalRoutines.Random;
+using RandomNameGenerator = MelveNex.Core.PrimalRoutines.Random;
 using MelveNex.Modules.WelveNixClient;
 using MelveNex.Modules.Objects3D;
 using MelveNex.Modules.UIToolkitMelveNex;
 using UnityEngine;
 using Object = UnityEngine.Object;
+using GlobalAppState = MelveNex.Core.GlobalAppState;
 
 namespace MelveNex.API.Content.Allocation
 {

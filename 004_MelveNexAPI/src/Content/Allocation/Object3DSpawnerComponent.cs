@@ -6,6 +6,7 @@ using MelveNex.Core.GlobalAppState;
 using MelveNex.Modules.GeoModeling;
 using WelveNia.InputControls;
 using UnityEngine;
+using GlobalAppState = MelveNex.Core.GlobalAppState;
 
 namespace MelveNex.API.Content.Allocation
 {

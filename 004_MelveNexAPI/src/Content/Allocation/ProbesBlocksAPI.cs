@@ -3,7 +3,6 @@ using MelveNex.Core.Data;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.MelveNexContent.GeologicalData;
 using MelveNex.Core.Data.MelveNexContent.Probes;
-using MelveNex.Core.Data.WelveNixServices.Blocks;
 using MelveNex.Core.GlobalAppState;
 using MelveNex.Core.Helpers;
 using MelveNex.Modules.Probes;

@@ -16,6 +16,7 @@ using MelveNex.Core.MelveNexRoutines;
 using MelveNex.Modules.UniversalRenderPipeline;
 using JetBrains.Annotations;
 using UnityEngine;
+using GlobalAppState = MelveNex.Core.GlobalAppState;
 
 
 

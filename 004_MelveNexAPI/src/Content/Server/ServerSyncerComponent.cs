@@ -13,6 +13,7 @@ using MelveNex.Core.Data.Updates;
 using MelveNex.Core.PrimalRoutines;
 using JetBrains.Annotations;
 using UnityEngine;
+using GlobalAppState = MelveNex.Core.GlobalAppState;
 
 namespace MelveNex.API.Content.Server
 {

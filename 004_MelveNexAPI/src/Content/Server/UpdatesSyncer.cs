@@ -10,6 +10,7 @@ using MelveNex.Core.Data.Updates;
 using MelveNex.AppState;
 using MelveNex.Modules.WelveNixClient;
 using UnityEngine;
+using GlobalAppState = MelveNex.Core.GlobalAppState;
 
 namespace MelveNex.API.Content.Server
 {

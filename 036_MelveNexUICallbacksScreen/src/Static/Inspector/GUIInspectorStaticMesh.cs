@@ -2,6 +2,7 @@ using MelveNex.Core.Data.GUI;
 using MelveNex.UI;
 using MelveNex.UI.UIActions;
 using MelveNex.Core.GlobalAppState;
+using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 using UnityEngine.UIElements;
 
 namespace MelveNex.UI.Callbacks.Screen.Static.Inspector

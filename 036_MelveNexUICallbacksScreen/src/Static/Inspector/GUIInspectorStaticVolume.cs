@@ -4,6 +4,7 @@ using MelveNex.Core.Data.MelveNexContent;
 
 using MelveNex.API.Selection;
 using MelveNex.Core.GlobalAppState;
+using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 using WelveNia.InputControls.Buttons;
 using WelveNia.NavigationalControls.Sliders;
 using UnityEngine;

@@ -8,7 +8,6 @@ using MelveNex.Core.PrimalRoutines;
 using MelveNex.Modules.Guides;
 using MelveNex.UI.Guides.Tutorials.T1;
 using MelveNex.UI.UIActions;
-using WelveNia.Button;
 using WelveNia.Container.Advanced;
 
 namespace MelveNex.UI.Guides.Tutorials.T0

@@ -15,8 +15,6 @@ using MelveNex.Modules.GuestViewer;
 using MelveNex.Modules.HighlightPlus;
 using MelveNex.Modules.UIToolkitMelveNex;
 using MelveNex.UI.UIActions;
-using MelveNex.UI.UIActions.SettingsPanelUI;
-using Debug = MelveNex.Core.PrimalAppState.Debug;
 
 namespace MelveNex.UI.Guides.Tutorials.T0
 {

@@ -7,7 +7,7 @@ using MelveNex.Core.PrimalRoutines;
 using MelveNex.Modules.Guides;
 using MelveNex.Modules.UIToolkitMelveNex;
 using MelveNex.UI.Settings;
-using static MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
+using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 
 namespace MelveNex.UI.Guides.Tutorials.T0
 {

@@ -9,7 +9,7 @@ using MelveNex.Modules.Guides;
 using MelveNex.Modules.UIToolkitMelveNex;
 using WelveNia.Advanced;
 using UnityEngine.UIElements;
-using static MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
+using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 
 namespace MelveNex.UI.Guides.Tutorials.T0
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using WelveNia.Button;
 using MelveNex.API.App.Routines;
 using MelveNex.Modules.Guides;
 using MelveNex.Modules.UIToolkitMelveNex;

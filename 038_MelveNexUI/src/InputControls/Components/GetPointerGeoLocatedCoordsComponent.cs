@@ -1,6 +1,5 @@
 using MelveNex.Core.MelveNexRoutines.Helpers.Shapes3D;
 using MelveNex.Core.Data.MelveNexContent;
-using MelveNex.Core.Data.MelveNexContent.Scripting;
 using MelveNex.Core.GlobalAppState;
 using Plugins.elleLin.Core;
 using UnityEngine;

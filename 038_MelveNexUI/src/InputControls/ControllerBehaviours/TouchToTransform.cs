@@ -7,7 +7,6 @@ using MelveNex.Core.PrimalRoutines;
 using MelveNex.Modules.RuntimeLevelDesign;
 using Plugins.elleLin;
 using Plugins.elleLin.API;
-using Plugins.elleLin.Qualifiers;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

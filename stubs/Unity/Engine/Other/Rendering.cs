@@ -53,18 +53,34 @@ namespace UnityEngine.Rendering.Universal
         public void SetActive(bool active) => isActive = active;
     }
 
+    /// <summary>Renderer settings; the opaque layer mask sits in a private field, as URP keeps it.</summary>
     public class ScriptableRendererData : ScriptableObject
     {
+        private LayerMask m_OpaqueLayerMask = -1;
+
         public List<ScriptableRendererFeature> rendererFeatures { get; } = new List<ScriptableRendererFeature>();
         public void SetDirty() { }
     }
 
+    public class ScriptableRenderer
+    {
+        private readonly ScriptableRendererData m_Data;
+
+        public ScriptableRenderer(ScriptableRendererData data) { m_Data = data; }
+
+        protected List<ScriptableRendererFeature> rendererFeatures => m_Data.rendererFeatures;
+    }
+
     public class UniversalRenderPipelineAsset : RenderPipelineAsset
     {
+        private readonly ScriptableRendererData m_RendererData = new ScriptableRendererData();
+        private ScriptableRenderer m_Renderer;
+
         public float renderScale { get; set; } = 1f;
         public int msaaSampleCount { get; set; } = 1;
         public bool supportsHDR { get; set; } = true;
         public float shadowDistance { get; set; } = 50f;
-        public ScriptableRendererData[] rendererDataList { get; set; } = new ScriptableRendererData[] { new ScriptableRendererData() };
+        public ScriptableRenderer scriptableRenderer => m_Renderer ??= new ScriptableRenderer(m_RendererData);
+        internal ScriptableRendererData scriptableRendererData => m_RendererData;
     }
 }

@@ -6,13 +6,11 @@ using MelveNex.Modules.Annotations;
 using MelveNex.Modules.Multiplayer;
 using MelveNex.Modules.WelveNixClient.ContentState;
 using MelveNex.API.Content.Server;
-using MelveNex.API.SaveAndLoad;
 using MelveNex.Modules.WelveNixClient;
 using MelveNex.Core.Routines;
 using MelveNex.API.Selection;
 using JetBrains.Annotations;
 using MelveNex;
-using MelveNex.API.Blocks.ChatAndForum;
 
 
 namespace MelveNex.API.Content.Allocation.Annotations

@@ -4,7 +4,6 @@ using MelveNex.API.Content.Modification.Annotations;
 using MelveNex.API.User;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.MelveNexContent.Annotations;
-using MelveNex.Core.Locations;
 using Unity.Collections;
 using Unity.Netcode;
 using UnityEngine;

@@ -15,6 +15,7 @@ using MelveNex.Modules.Annotations;
 using MelveNex.Modules.Indicators;
 using UnityEngine;
 using UnityEngine.UIElements.Experimental;
+using GlobalAppState = MelveNex.Core.GlobalAppState;
 
 namespace MelveNex.API.Content.Modification.Annotations
 {

@@ -12,6 +12,7 @@ using MelveNex.Core.Data.Updates;
 using MelveNex.AppState;
 using MelveNex.Modules.WelveNixClient.ContentState;
 using UnityEngine;
+using GlobalAppState = MelveNex.Core.GlobalAppState;
 
 namespace MelveNex.API.Content.Server.State
 {

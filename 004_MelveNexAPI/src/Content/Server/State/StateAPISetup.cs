@@ -4,7 +4,6 @@ using MelveNex.AppState;
 using MelveNex.Core.Data;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.GlobalAppState;
-using MelveNex.Core.Routines.Extensions;
 using MelveNex.Modules.TexturedMesh;
 using Unity.Netcode;
 
@@ -103,7 +102,7 @@ namespace MelveNex.API.Content.Server.State
         /// </summary>
         private static void UpdateTransformStateByDragging(MelveNexContentBase lastSelectedMelveNexContent)
         {
-            Content.Server.UpdatesFactory.CreateUpdateTransformContent(lastSelectedMelveNexContent.BaseState);
+            Core.Data.Updates.UpdatesFactory.CreateUpdateTransformContent(lastSelectedMelveNexContent.BaseState);
             Content.Server.State.PushStateAPI.PushStateToServerAndAllClients(lastSelectedMelveNexContent.BaseState);
         }
     }

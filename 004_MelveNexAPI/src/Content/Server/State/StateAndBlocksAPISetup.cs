@@ -12,6 +12,7 @@ using MelveNex.Modules.WelveNixClient.ContentState;
 using MelveNex.Modules.RuntimeLevelDesign;
 using Plugins.elleLin.API;
 using UnityEngine;
+using GlobalAppState = MelveNex.Core.GlobalAppState;
 
 namespace MelveNex.API.Content.Server.State
 {

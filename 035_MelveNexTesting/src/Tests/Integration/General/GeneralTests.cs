@@ -12,6 +12,7 @@ using MelveNex.Core.GUI.MelveNexOutliner;
 using MelveNex.UI.UIActions;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.RemoteContent;
+using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 using UnityEngine;
 using UnityEngine.UIElements;
 using Debug = UnityEngine.Debug;

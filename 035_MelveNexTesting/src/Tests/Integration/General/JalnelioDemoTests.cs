@@ -9,6 +9,7 @@ using MelveNex.Core.Data.GUI;
 using MelveNex.Testing.Helpers;
 using MelveNex.Testing.Reporting;
 using MelveNex.Testing.TestActions;
+using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 
 namespace MelveNex.Testing.Tests.Integration.General
 {

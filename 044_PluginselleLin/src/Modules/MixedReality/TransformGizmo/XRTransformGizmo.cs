@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using MelveNex.Core.Data;
-using MelveNex.Core.EventMessages;
 using MelveNex.Core.GlobalAppState;
 using MelveNex.Core.PrimalRoutines;
 using Microsoft.MixedReality.Toolkit;

@@ -2,7 +2,7 @@ using UnityEngine;
 
 using System;
 using System.Linq;
-using Plugins.elleLin.Core.Tracking;
+using static Plugins.elleLin.Core.Tracking;
 using Plugins.elleLin.API;
 using MelveNex.AppState;
 using MelveNex.Core.Data;
@@ -154,7 +154,7 @@ namespace Plugins.elleLin.UI {
 
 			MelveNexSpace melveNexSpace = MelveNexHierarchy.UserSpace.DownTreeSpaces[0];
 
-			if (TrackingAPI.ControllerType != ControllerType.Motion) {
+			if (TrackingAPI.ControllerType != ControllerType.MotionController) {
 				blockedByWrongControllerType = true;
 				return;
 			}
