@@ -211,7 +211,7 @@ namespace MelveNex.Core.PrimalRoutines {
       /// Same steps as the ref overload; the ref passed to SetLocalScaleFromGlobal only reassigns
       /// the local parameter.
       /// </summary>
-      public static void ScaleAround(Transform transform, in Vector3 pivotPosition, in float scaleFactor)
+      public static void ScaleAround(this Transform transform, in Vector3 pivotPosition, in float scaleFactor)
       {
          PivotGameObject.transform.SetParent(transform);
          PivotGameObject.transform.position = pivotPosition;

@@ -10,7 +10,7 @@ namespace MelveNex.Core.PrimalRoutines
             return text == null ? null : $"<u>{text}</u>";
         }
 
-        public static string FullJustify(string text)
+        public static string FullJustify(this string text)
         {
             return text == null ? null : $"<align=\"justified\">{text}</align>";
         }

@@ -12,6 +12,7 @@ using MelveNex.Modules.Multiplayer;
 using WelveNia;
 using UnityEngine;
 using UnityEngine.UIElements;
+using MelveNexContent = MelveNex.Core.Data.MelveNexContent;
 
 #endregion
 

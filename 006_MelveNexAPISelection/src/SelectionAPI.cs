@@ -198,6 +198,24 @@ namespace MelveNex.API.Selection
             SelectionHistory.UpdateSelectionHistoryButtonStyle();
         }
         #endregion
+        /// <summary>
+        /// Selects the content; the same as SelectContent.
+        /// </summary>
+        public static Task Select(MelveNexContentBase content) => SelectContent(content);
+
+        /// <summary>
+        /// The game object the transform gizmo moves: the manipulator target of the world
+        /// interactable last handed to the gizmo, or null when the gizmo has no target.
+        /// </summary>
+        public static GameObject TransformGizmoTarget { get; internal set; }
+
+        /// <summary>
+        /// Moves the transform gizmo to the given world interactable without changing the
+        /// selection; null clears the gizmo's target.
+        /// </summary>
+        public static void GizmoTargetWorldInteractable(MelveNexWorldInteractableData worldInteractableData) =>
+            SelectionGameObjects.GizmoTargetWorldInteractable(worldInteractableData);
+
         public static async Task SelectContent(MelveNexContentBase content)
         {
             if(_selecting) return;

@@ -46,6 +46,7 @@ namespace MelveNex.API.Selection
         }
         internal static void GizmoTargetWorldInteractable(MelveNexWorldInteractableData worldInteractableData)
         {
+            SelectionAPI.TransformGizmoTarget = worldInteractableData != null ? worldInteractableData.manipulatorTarget : null;
             // Without the level design tools mod the gizmo type is forced off. The target is still
             // updated below, so it is ready if the mod is enabled later.
             if(!AppConfig.AppliedMods.HasFlag(WelveNixMods.UI_ShowMRTKLevelDesignTools))

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.MelveNexContent.Annotations;
 using MelveNex.Core.Data.MelveNexContent.Probes;
+using MelveNex.Core.Data.MelveNexContent.Blocks;
 
 namespace MelveNex.AppState {
 	/// <summary>

@@ -121,6 +121,11 @@ namespace MelveNex.Core.GlobalAppState
             }
         }
 
+        /// <summary>
+        /// The selected content, under the name older callers use; the same as SelectedContent.
+        /// </summary>
+        public static MelveNexContentBase LastSelectedMelveNexContent => SelectedContent;
+
         //* SELECTED BLOCK ====================================================================
         public static BaseBlock SelectedBlock 
         {

@@ -2,6 +2,7 @@ using System;
 using MelveNex.Core.Data;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.MelveNexContent.Annotations;
+using MelveNex.Core.Data.MelveNexContent.Blocks;
 using MelveNex.Core.PrimalRoutines;
 using MelveNex.Modules.Annotations.GameObjects;
 using MelveNex.Modules.Annotations.Sketching;
@@ -9,29 +10,32 @@ using UnityEngine;
 
 namespace MelveNex.Modules.Annotations
 {
-    internal static class AnnotationBlocks
+    internal static class AnnotationBlocksSpawning
     {
         private static readonly GameObject CalloutPrefab = MelveNexLoader
             .Addressable<GameObject>("Assets/MelveNex/Modules/Annotations/GameObjects/AnnotationCalloutBlock.prefab");
+
+        internal static readonly GameObject SketchPrefab = MelveNexLoader
+            .Addressable<GameObject>("Assets/MelveNex/Modules/Annotations/Sketching/GameObjects/Sketch.prefab");
 
         /// <summary>
         /// Parses an address of the form "blockType/resourceId", where the type part must match a
         /// BlockType member name exactly. Returns null and logs when the type is unknown.
         /// </summary>
-        public static MelveNexContent.BaseBlockArgs ParseBaseBlockArgs(string blockAddress, bool isNew)
+        public static BaseBlockArgs ParseBaseBlockArgs(string blockAddress, bool isNew)
         {
             // A string with no '/' yields a single part, so parts[1] throws
             // IndexOutOfRangeException. Any segments after the second are ignored.
             var parts = blockAddress.Split('/');
             var blockType = parts[0];
             var resourceId = parts[1];
-            if (!Enum.TryParse<MelveNexContent.BlockType>(blockType, out var blockTypeEnum))
+            if (!Enum.TryParse<BlockType>(blockType, out var blockTypeEnum))
             {
                 Debug.LogError($"Block type {blockType} is not supported");
                 return null;
             }
 
-            var baseBlockArgs = new MelveNexContent.BaseBlockArgs(blockTypeEnum, resourceId, isNew);
+            var baseBlockArgs = new BaseBlockArgs(blockTypeEnum, resourceId, isNew);
             return baseBlockArgs;
         }
 
@@ -39,34 +43,34 @@ namespace MelveNex.Modules.Annotations
         /// Creates the block for the given type and, for callouts, views and sketches, spawns its
         /// scene objects straight away. Returns null for any type without a case here.
         /// </summary>
-        public static MelveNexContent.Annotations.AnnotationBaseBlock AddNewBlock(MelveNexContent.BaseBlockArgs baseBlockArgs,
-            MelveNexContent.MelveNexAnnotation annotation)
+        public static AnnotationBaseBlock SpawnBlock(BaseBlockArgs baseBlockArgs,
+            MelveNexAnnotation annotation)
         {
             AnnotationBaseBlock block;
             switch (baseBlockArgs.BlockType)
             {
-                case MelveNexContent.BlockType.callout:
-                    block = new MelveNexContent.Annotations.AnnotationCalloutBlock(baseBlockArgs, annotation, true);
+                case BlockType.Callout:
+                    block = new AnnotationCalloutBlock(baseBlockArgs, annotation);
                     // The callout is built with its flag argument set to true before spawning, so
                     // the spawn step sees a fully constructed block.
-                    SpawnCallout(block as MelveNexContent.Annotations.AnnotationCalloutBlock);
+                    SpawnCallout(block as AnnotationCalloutBlock);
                     break;
-                case MelveNexContent.BlockType.image:
-                    block = new MelveNexContent.Annotations.AnnotationImageBlock(baseBlockArgs, annotation, "");
+                case BlockType.Image:
+                    block = new AnnotationImageBlock(baseBlockArgs, annotation);
                     break;
-                case MelveNexContent.BlockType.note:
-                    block = new MelveNexContent.Annotations.AnnotationNoteBlock(baseBlockArgs, annotation, "");
+                case BlockType.Note:
+                    block = new AnnotationNoteBlock(baseBlockArgs, annotation, "");
                     break;
-                case MelveNexContent.BlockType.view:
-                    block = new MelveNexContent.Annotations.AnnotationViewBlock(baseBlockArgs, annotation);
-                    SpawnViewBlock(block as MelveNexContent.Annotations.AnnotationViewBlock);
+                case BlockType.View:
+                    block = new AnnotationViewBlock(baseBlockArgs, annotation);
+                    SpawnViewBlock(block as AnnotationViewBlock);
                     break;
-                case MelveNexContent.BlockType.video:
-                    block = new MelveNexContent.Annotations.AnnotationVideoBlock(baseBlockArgs, annotation, "");
+                case BlockType.Video:
+                    block = new AnnotationVideoBlock(baseBlockArgs, annotation);
                     break;
-                case MelveNexContent.BlockType.sketch:
-                    block = new MelveNexContent.Annotations.AnnotationSketchBlock(baseBlockArgs, annotation, "");
-                    SketchingModule.SpawnSketch(block as MelveNexContent.Annotations.AnnotationSketchBlock);
+                case BlockType.Sketch:
+                    block = new AnnotationSketchBlock(baseBlockArgs, annotation);
+                    SketchingModule.SpawnSketch(block as AnnotationSketchBlock);
                     break;
                 default:
                     Debug.LogError("Unexpected annotation block type");
@@ -84,9 +88,9 @@ namespace MelveNex.Modules.Annotations
         public static void Remove(AnnotationBaseBlock block)
         {
             block.Annotation.RemoveBlockFromAnnotation(block);
-            if (block is AnnotationViewBlock view)
+            if (block is AnnotationViewBlock view && view.SerializedTransform != null)
             {
-                UnityEngine.Object.Destroy(view.CameraGameObjectAsProjectChild);
+                UnityEngine.Object.Destroy(view.SerializedTransform.gameObject);
             }
 
             if (block.GameObject != null)
@@ -95,15 +99,29 @@ namespace MelveNex.Modules.Annotations
             }
         }
 
+        /// <summary>
+        /// Builds the view's pose objects under the space: position, then rotation, then scale,
+        /// each the child of the one before, and apart from them the transform whose local values
+        /// are stored. Their local values are the stored pose, so the view sits in space
+        /// coordinates.
+        /// </summary>
         public static void SpawnViewBlock(AnnotationViewBlock view)
         {
-            // The proxy name carries both the annotation id and the resource id, which keeps
-            // proxies from different views apart in the hierarchy.
-            view.CameraGameObjectAsProjectChild = new GameObject(
-                $"ViewCameraProxy-Annotation{view.AnnotationId}-View{view.WelveNixResourceId}");
-            // The proxy is parented to the space before RebuildBlock runs, so the rebuild works in
-            // space coordinates.
-            view.CameraGameObjectAsProjectChild.transform.SetParent(view.Annotation.Space.GameObject.transform);
+            var spaceTransform = view.Annotation.Space.ContainerTransform;
+            var name = $"ViewBlock-Annotation{view.AnnotationId}-View{view.WelveNixResourceId}";
+
+            view.GameObject = new GameObject(name);
+            view.GameObject.transform.SetParent(spaceTransform, false);
+            view.PositionTransform = view.GameObject.transform;
+            view.RotationTransform = new GameObject("Rotation").transform;
+            view.RotationTransform.SetParent(view.PositionTransform, false);
+            view.ScaleTransform = new GameObject("Scale").transform;
+            view.ScaleTransform.SetParent(view.RotationTransform, false);
+            view.ModelGameObject = view.ScaleTransform.gameObject;
+            view.SerializedTransform = new GameObject(name + "-Serialized").transform;
+            view.SerializedTransform.SetParent(spaceTransform, false);
+
+            view.SetupCoreComponents(view.GameObject);
             view.RebuildBlock();
         }
 
@@ -120,11 +138,11 @@ namespace MelveNex.Modules.Annotations
             var offset = new Vector3(0.01f, 0, 0); // AnnotationsModule.NewCalloutOffset
             callout.GameObject = UnityEngine.Object.Instantiate(CalloutPrefab, callout.Annotation.Transform);
             
-            // add references to this block in their GP interactable data component
+            // The interactables find this block and the annotation through their ancestors.
+            callout.SetupCoreComponents(callout.GameObject);
             foreach (var gpInteractableData in 
                      callout.GameObject.GetComponentsInChildren<MelveNexWorldInteractableData>())
             {
-                gpInteractableData.contentToSelect = callout.Annotation.GameObject.GetComponent<MelveNexContent.MelveNexContentComponent>();
                 // Child names "Label" and "Point" must match the prefab. Any other name is left
                 // unassigned without a warning.
                 switch (gpInteractableData.gameObject.name)

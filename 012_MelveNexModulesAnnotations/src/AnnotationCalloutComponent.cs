@@ -100,7 +100,7 @@ namespace MelveNex.Modules.Annotations
 
                 var globalScale = _scaleFactor * _startScale;
 
-                GameObjectsUtilities.SetLocalScaleFromGlobal(ref _labelColliderTransform, ref globalScale);
+                GameObjectsUtilities.SetLocalScaleFromGlobal(ref _labelColliderTransform, in globalScale);
             }
 
             if (lookAtCamera)

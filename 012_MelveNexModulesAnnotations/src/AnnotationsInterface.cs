@@ -21,10 +21,16 @@ namespace MelveNex.Modules.Annotations
             AnnotationSpawning.Spawn(annotation);
             return annotation;
         }
+
+        public static void SpawnAnnotation(MelveNexAnnotation annotation)
+            => AnnotationSpawning.Spawn(annotation);
+
+        public static void RemoveAnnotation(MelveNexAnnotation annotation)
+            => AnnotationSpawning.Remove(annotation);
         
         // Blocks 
         
-        public static void MoveBlock(AnnotationBaseBlock block, bool up)
+        public static void MoveBlock(AnnotationBaseBlock block, bool up = true)
         {
             // Up moves the block one place earlier (order minus one), down one place later.
             var dir = -1;

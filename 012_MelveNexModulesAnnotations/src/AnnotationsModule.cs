@@ -42,24 +42,24 @@ namespace MelveNex.Modules.Annotations
             // Nested annotations are torn down first, and the annotation is unlinked from its
             // content only after everything is destroyed.
             RemoveInnerReferencesAndGameObjects(annotation);
-            annotation.AnnotatedContent.LinkedAnnotations.Remove(annotation);
+            annotation.AnnotatedContent.LinkedAnnotation = null;
         }
 
         private static void RemoveInnerReferencesAndGameObjects(MelveNexAnnotation annotation)
         {
             // Recursion has no cycle guard, so an annotation linked back to an ancestor would
             // recurse without end.
-            foreach (var linkedAnnotation in annotation.LinkedAnnotations)
+            if (annotation.LinkedAnnotation is { } linkedAnnotation)
             {
                 RemoveInnerReferencesAndGameObjects(linkedAnnotation);
             }
             
             // Selection is reset before destroying objects, so no selection keeps pointing at
             // destroyed GameObjects.
-            GlobalSelector.ResetLastSelectedObjects();
+            GlobalSelector.ResetSelection();
             foreach (var block in annotation.Blocks)
             {
-                var baseBlock = block as BaseBlock;
+                var baseBlock = block;
                 if(baseBlock is AnnotationCalloutBlock callout)
                 {
                     GameObjectsUtilities.DestroyGameObjectAndAllChildren(callout.GameObject);
@@ -68,9 +68,8 @@ namespace MelveNex.Modules.Annotations
                     UnityEngine.Object.Destroy(callout.LabelPosition);
                     UnityEngine.Object.Destroy(callout.PointPosition);
                 }
-                // The cast result is used without a null check, so every block must derive from
-                // BaseBlock.
-                baseBlock.VisualElement = null;
+                // The block's panel leaves the interface with it.
+                baseBlock.VisualElement?.RemoveFromHierarchy();
             }
 
             GameObjectsUtilities.DestroyGameObjectAndAllChildren(annotation.GameObject);

@@ -4,7 +4,6 @@ using MelveNex.Core.Data.Modifiers;
 using MelveNex.Core.GlobalAppState;
 using JetBrains.Annotations;
 using UnityEngine;
-using Logger = MelveNex.Core.Data.Logger;
 using static BrainFailProductions.PivotModderRuntime.PivotModderRuntime;
 namespace MelveNex.Modules.ContentAdditionalData
 {

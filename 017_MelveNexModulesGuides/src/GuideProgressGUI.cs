@@ -8,6 +8,7 @@ using WelveNia.Container.Dropdowns;
 using WelveNia.InputControls.Buttons;
 using UnityEngine;
 using UnityEngine.UIElements;
+using UIToolkitElementsQueries = MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 
 namespace MelveNex.Modules.Guides
 {

@@ -6,6 +6,7 @@ using MelveNex.Core.Data.GUI;
 using MelveNex.Core.PrimalRoutines;
 using UnityEngine;
 using UnityEngine.UIElements;
+using UIToolkitElementsQueries = MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 
 namespace MelveNex.Modules.Guides
 {

@@ -69,14 +69,14 @@ namespace MelveNex.Modules.Guides
                 "Either restart from the current section or exit the guide.",
                 "Restart guide",
                 "End guide",
-                onButtonOneClickedToClosePopup: ()=>
+                onAccept: ()=>
                 {
                     // Restart begins again from the section of the active step, not from the start
                     // of the guide.
                     GuidesInterface.Begin(GuideState.ActiveStep.Section);
                     return;
                 },
-                onButtonTwoClickedToClosePopup: ()=>
+                onCancel: ()=>
                 {
                     GuidesInterface.End();
                     return;

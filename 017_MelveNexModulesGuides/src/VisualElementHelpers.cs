@@ -8,7 +8,7 @@ namespace MelveNex.Modules.Guides
 {
     public static class VisualElementHelpers
     {
-        internal static bool IsDisplayed(VisualElement element)
+        internal static bool IsDisplayed(this VisualElement element)
         {
             return element.style.display == DisplayStyle.Flex;
         }

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using MelveNex.Core.Data;
 using MelveNex.Core.Data.MelveNexContent;
+using MelveNex.Core.Data.MelveNexContent.GeologicalData;
 using MelveNex.Core.Data.Settings;
 using HighlightPlus;
 using UnityEngine;
@@ -195,7 +196,7 @@ namespace MelveNex.Modules.HighlightPlus
         {
             var renderersToHighlight = worldInteractable.renderersToHighlight;
             // Both limits must be exceeded for the bounding box to replace the mesh outline.
-            if (worldInteractable.contentToSelect.Content is MelveNexStaticMeshData meshData
+            if (worldInteractable.ContentToSelect is MelveNexStaticMeshData meshData
                 && meshData.UnityMesh.vertexCount          > VisualThemeSettings.MaxVertexCountToAlwaysOutlineMesh
                 && meshData.VertexToCellRatio              > VisualThemeSettings.MaxVertexToCellRatioForMeshOutline)
             {

@@ -8,7 +8,7 @@ using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.Updates;
 using MelveNex.Core.GlobalAppState;
 using MelveNex.Core.PrimalAppState;
-using MelveNex.Core.PrimalRoutines.Random;
+using static MelveNex.Core.PrimalRoutines.Random;
 using MelveNex.Modules.WelveNixClient.ContentState;
 using UnityEngine;
 

@@ -98,7 +98,7 @@ namespace MelveNex.Modules.WelveNixClient.Rest
         {
             // This throws synchronously before any request is made, so a PostNewProject without
             // write rights fails before it starts its other writes.
-            if(!GlobalAppData.AppliedMods.HasFlag(WelveNixMods.WriteToUser))
+            if(!AppConfig.AppliedMods.HasFlag(WelveNixMods.WriteToUser))
                 throw new Exception("Cannot post available projects without rights to write to user data.");
             var endPoint = Endpoint + "/available_projects/";
             var stringContent = new StringContent(JsonConvert.SerializeObject(availableProjects), Encoding.UTF8, "application/json"); //Post Request

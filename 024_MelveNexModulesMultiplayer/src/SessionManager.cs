@@ -6,6 +6,7 @@ using MelveNex.Core;
 using MelveNex.Core.Data;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.GlobalAppState;
+using MelveNex.Core.Helpers;
 using MelveNex.Core.PrimalAppState;
 using MelveNex.Core.Routines;
 using MelveNex.Modules.Multiplayer.Relay;
@@ -87,7 +88,8 @@ namespace MelveNex.Modules.Multiplayer
                     Environment.NewLine +
                     "Make sure that UDP ports 5000-6000 are open." +
                     Environment.NewLine +
-                    "Collaboration is deactivated for now.");
+                    "Collaboration is deactivated for now.",
+                    "OK");
             }
             else
             {

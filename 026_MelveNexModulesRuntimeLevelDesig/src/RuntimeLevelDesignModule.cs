@@ -6,6 +6,7 @@ using MelveNex.Core.Data;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 using MelveNex.Core.GlobalAppState;
+using GlobalAppState = MelveNex.Core.GlobalAppState;
 using MelveNex.Core.PrimalRoutines;
 using MelveNex.Modules.RuntimeLevelDesign.Components;
 using RLD;

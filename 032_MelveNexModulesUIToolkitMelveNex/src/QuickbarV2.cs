@@ -8,7 +8,6 @@ using WelveNia;
 using WelveNia.Container;
 using WelveNia.InputControls.Buttons;
 using JetBrains.Annotations;
-using Toolkit;
 using UnityEngine;
 using UnityEngine.UIElements;
 using VisualElement = UnityEngine.UIElements.VisualElement;

@@ -2,6 +2,7 @@ using System;
 using MelveNex.Core.Data;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.MelveNexContent.Annotations;
+using MelveNex.Core.Data.MelveNexContent.Blocks;
 using MelveNex.Core.Data.MelveNexContent.Probes;
 using MelveNex.Core.Data.GUI;
 using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;

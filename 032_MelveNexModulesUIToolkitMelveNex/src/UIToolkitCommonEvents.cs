@@ -5,17 +5,16 @@ using MelveNex.Core;
 using MelveNex.Core.Data;
 using MelveNex.Core.Data.GUI;
 using MelveNex.Core.GlobalAppState;
-using MelveNex.Core.GlobalAppState.UserSessionState.UserTheme;
 using MelveNex.Core.PrimalAppState;
 using MelveNex.Core.PrimalRoutines;
 using MelveNex.Core.Routines;
 using WelveNia;
 using JetBrains.Annotations;
-using UIToolkit;
 using UnityEngine;
 using UnityEngine.UIElements;
 using UIToolkitElementsQueries = MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 using VisualElement = UnityEngine.UIElements.VisualElement;
+using MelveNexRoutines = MelveNex.Core.MelveNexRoutines;
 
 namespace MelveNex.Modules.UIToolkitMelveNex
 {
@@ -152,7 +151,7 @@ namespace MelveNex.Modules.UIToolkitMelveNex
                 WelveNixVisualElementContainer.PanelLocation.Background);
             _inspectorIsOpened = false;
         }
-        internal static void OpenInspector(bool triggerTransition)
+        internal static void OpenInspector(bool triggerTransition = true)
         {
             // The guard stops a second open from moving controls or replaying the transition.
             if (_inspectorIsOpened) return;

@@ -1,7 +1,6 @@
 using System.Linq;
 using MelveNex.Core.Data.GUI;
 using WelveNia;
-using WelveNia.InputControls.Dropdowns;
 using UnityEngine;
 using UnityEngine.UIElements;
 using UIToolkitElementsQueries = MelveNex.Core.Data.GUI.UIToolkitElementsQueries;

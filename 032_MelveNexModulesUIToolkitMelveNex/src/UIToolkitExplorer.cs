@@ -79,14 +79,12 @@ namespace MelveNex.Modules.UIToolkitMelveNex
 
         private static void RegisterExplorerTabButtons()
         {
-            var tabsQueries = UIToolkitElementsQueries.UIToolkitElements;
-            
             // The Projects button is reached through a wrapper's Button property, while the other
             // tab buttons are used directly.
-            tabsQueries.ProjectsTabButton.Button.clicked += () => ActivateExplorerTab(ExplorerTab.Projects);
-            tabsQueries.LocalDataTabButton.clicked += () => ActivateExplorerTab(ExplorerTab.LocalData);
-            tabsQueries.AnnotationsTabButton.clicked += () => ActivateExplorerTab(ExplorerTab.Annotations);
-            tabsQueries.AnalysisTabButton.clicked += () => ActivateExplorerTab(ExplorerTab.Analysis);
+            UIToolkitElementsQueries.UIToolkitElements.ProjectsTabButton.Button.clicked += () => ActivateExplorerTab(ExplorerTab.Projects);
+            UIToolkitElementsQueries.UIToolkitElements.LocalDataTabButton.clicked += () => ActivateExplorerTab(ExplorerTab.LocalData);
+            UIToolkitElementsQueries.UIToolkitElements.AnnotationsTabButton.clicked += () => ActivateExplorerTab(ExplorerTab.Annotations);
+            UIToolkitElementsQueries.UIToolkitElements.AnalysisTabButton.clicked += () => ActivateExplorerTab(ExplorerTab.Analysis);
         }
 
         /// <summary>

@@ -19,6 +19,7 @@ using WelveNia.Container;
 using WelveNia.Container.Blocks;
 using JetBrains.Annotations;
 using UnityEngine.UIElements;
+using Modifiers = MelveNex.Core.Data.Modifiers;
 
 namespace MelveNex.Modules.UIToolkitMelveNex
 {

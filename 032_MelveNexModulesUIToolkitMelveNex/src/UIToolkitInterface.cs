@@ -11,16 +11,12 @@ using MelveNex.Core.GUI.WelveNia;
 using MelveNex.Core.PrimalAppState;
 using MelveNex.Core.PrimalRoutines;
 using MelveNex.Modules.UIToolkitMelveNex.Components;
-using MelveNex.Modules.UIToolkitMelveNex.Inspector;
-using MelveNex.Modules.UIToolkitMelveNex.Inspector.Mods;
 using MelveNex.Modules.UIToolkitMelveNex.Liquidpedia;
 using WelveNia;
 using WelveNia.Container;
 using WelveNia.Container.Blocks;
 using WelveNia.Container.Lists;
 using WelveNia.InputControls.Buttons;
-using WelveNia.InputControls.Selector;
-using WelveNia.Text;
 using JetBrains.Annotations;
 using Unity.Services.Lobbies.Models;
 using UnityEngine;
@@ -203,8 +199,8 @@ namespace MelveNex.Modules.UIToolkitMelveNex
             // The target is reset on every exit from login, just as on logout.
             GUITargetContent = null;
 
-            UIToolkitElementsQueries.UIToolkitElements.LeftQB.ShowControl(quiet: false);
-            UIToolkitElementsQueries.UIToolkitElements.RightQB.ShowControl(quiet: false);
+            UIToolkitElementsQueries.UIToolkitElements.LeftQB.ShowControl(ignoreError: false);
+            UIToolkitElementsQueries.UIToolkitElements.RightQB.ShowControl(ignoreError: false);
         }
 
         #endregion

@@ -101,7 +101,7 @@ namespace MelveNex.Modules.UIToolkitMelveNex
                     
                     element.SetInvalid(!item.AllSpaceMetaDataPassed);
                     
-                    element.SetActive(LoadedSpaces.IsLoaded(item), playAnimation: false, WelveNixVisualElement.TabDirection.Right);
+                    element.SetActive(LoadedSpaces.IsLoaded(item), false, WelveNixVisualElement.TabDirection.Right);
 
                     var label1    = element.Label1;
                     var label2    = element.LabelMeta1;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using MelveNex.API.Routines.Mods;
 using MelveNex.AppState;
 using MelveNex.Core.Data;
 using MelveNex.Core.Data.MelveNexContent;
@@ -16,7 +15,6 @@ using MelveNex.API.Selection;
 using WelveNia;
 using WelveNia.Container.Lists;
 using WelveNia.InputControls.Advanced;
-using WelveNia.InputControls.PartControls;
 using UnityEngine;
 
 namespace MelveNex.UI.Callbacks.Screen

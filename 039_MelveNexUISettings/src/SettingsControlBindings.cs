@@ -1,7 +1,6 @@
 using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 using MelveNex.Core.Data.Settings;
 using MelveNex.Core.Data.GUI.Dropdown;
-using MelveNex.Core.GUI.WelveNia.Widgets;
 using MelveNex.Core.GUI.WelveNia;
 using MelveNex.Core.PrimalRoutines;
 using UnityEngine;

@@ -1,11 +1,9 @@
 using MelveNex.API.App.Routines.Settings;
 using MelveNex.AppState;
 using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
-using MelveNex.Core.Data.ResourceLoading;
 using MelveNex.Core.Data.Settings;
 using MelveNex.Core.GlobalAppState;
 using MelveNex.Core.GUI.WelveNia;
-using MelveNex.Core.GUI.WelveNia.Widgets;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -13,6 +11,7 @@ using UnityEngine;
 using UnityEngine.UIElements;
 using Math = System.Math;
 using Screen = UnityEngine.Device.Screen;
+using GlobalAppState = MelveNex.Core.GlobalAppState;
 
 namespace MelveNex.UI.Settings
 {

@@ -5,6 +5,7 @@ using MelveNex.Modules.DevTools;
 using System;
 using System.Globalization;
 using UnityEngine;
+using GlobalAppState = MelveNex.Core.GlobalAppState;
 
 namespace MelveNex.UI.Settings
 {

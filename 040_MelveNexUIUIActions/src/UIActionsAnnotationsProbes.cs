@@ -11,6 +11,7 @@ using MelveNex.Modules.UIToolkitMelveNex;
 using MelveNex.UI.InputControls;
 using MelveNex.UI.UIActions.Dynamic.Inspector;
 using UnityEngine;
+using MelveNex.Core.Data.MelveNexContent.Blocks;
 
 namespace MelveNex.UI.UIActions
 {
@@ -183,11 +184,11 @@ namespace MelveNex.UI.UIActions
 		    // unchanged.
 		    switch (ControlModes.ControlMode)
 		    {
-			    case ControlMode.Orbit:
+			    case ControlMode.Interact:
                    UIActionsInterface.SetWorldControlMode(ControlMode.Sketching);
 					    break;
 			    case ControlMode.Sketching:
-                    UIActionsInterface.SetWorldControlMode(ControlMode.Orbit);
+                    UIActionsInterface.SetWorldControlMode(ControlMode.Interact);
 					    break;
 		    }
 	    }

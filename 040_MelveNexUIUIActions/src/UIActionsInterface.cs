@@ -100,6 +100,14 @@ namespace MelveNex.UI.UIActions
         {
             DevToolsAPI.ToggleConsole();
         }
+        /// <summary>
+        /// Puts the world input in the given control mode, e.g. to switch sketching on and off.
+        /// </summary>
+        internal static void SetWorldControlMode(InputControls.ControlMode controlMode)
+        {
+            InputControls.ControlModes.SetControlMode(controlMode);
+        }
+
         #region Space Manipulation
 
         public static void UnloadSelectedSpace()

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using MelveNex.API.App.Routines;
-using MelveNex.API.App.Routines.Authorization;
 using MelveNex.API.App.Routines.Settings;
 using MelveNex.API.Content.Server;
 using MelveNex.API.Content.Server.ImagesManager;
@@ -17,23 +16,18 @@ using MelveNex.Core.Data.CustomExceptions;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.GUI;
 using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
-using MelveNex.Core.Data.GUI.Workspace.Projects;
 using MelveNex.Core.Data.State;
-using MelveNex.Core.MelveNexRoutines.Extensions;
 using MelveNex.Core.MelveNexRoutines.Helpers;
 using MelveNex.Core.GlobalAppState;
 using MelveNex.Core.Helpers;
 using MelveNex.Core.PrimalAppState;
 using MelveNex.Core.PrimalRoutines;
-using MelveNex.Core.Routines.Conditions;
 using MelveNex.Modules.Guides;
 using MelveNex.Modules.WelveNixClient;
 using MelveNex.Modules.SpacesHelper;
 using MelveNex.Modules.UIToolkitMelveNex;
-using MelveNex.UI.MelveNexToolkit.UIDocumentMelveNex.Proxy.Containers.Popup;
 using MelveNex.UI.Settings;
 using WelveNia.Container.Advanced;
-using WelveNia.MelveNexExtensions;
 using WelveNia.InputControls.Buttons;
 using Humanizer;
 using Plugins.leDeepLinking.AppState;
@@ -42,6 +36,8 @@ using UnityEngine.UIElements;
 using Application = UnityEngine.Application;
 using MelveNex.API.App.Routines.Mods;
 using MelveNex.Core.Data.Settings;
+using GlobalAppState = MelveNex.Core.GlobalAppState;
+using DeepLinkActivation = Plugins.leDeepLinking.AppState.DeepLinkActivation;
 
 namespace MelveNex.UI.UIActions
 {
@@ -279,9 +275,10 @@ namespace MelveNex.UI.UIActions
             UIToolkitElements.UserPanelAccountEditButton.style.display = DisplayStyle.Flex;
             UIToolkitElements.UserPanelDeleteAccountButton.style.display = DisplayStyle.Flex;
 
-            string licenseExpirationDate = SignedUserData.LicenseExpiration == DateTime.MinValue
+            // LicenseExpiration is in seconds since 0001-01-01; 0 is unknown and long.MaxValue never.
+            string licenseExpirationDate = SignedUserData.LicenseExpiration <= 0 || SignedUserData.LicenseExpiration >= DateTime.MaxValue.Ticks / TimeSpan.TicksPerSecond
                 ? "Aliens Take Over"
-                : SignedUserData.LicenseExpiration.Humanize();
+                : new DateTime(SignedUserData.LicenseExpiration * TimeSpan.TicksPerSecond).Humanize();
 
             UIToolkitElements.AboutLicenseLabel.text =
                 $"License: {SignedUserData.License} licensed to {SignedUserData.Email} until {licenseExpirationDate}.";

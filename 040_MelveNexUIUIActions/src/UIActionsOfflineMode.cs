@@ -16,6 +16,8 @@ using MelveNex.Modules.WelveNixClient;
 using UnityEngine.UIElements;
 using GlobalAppState = MelveNex.Core.GlobalAppState;
 using PrimalAppState = MelveNex.Core.PrimalAppState;
+using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
+using Cache = MelveNex.API.App.Routines.Cache;
 
 namespace MelveNex.UI.UIActions
 {

@@ -10,6 +10,7 @@ using MelveNex.Core.Data.GUI;
 using MelveNex.UI.InputControls.ControllerBehaviours;
 using UnityEngine;
 using GlobalAppState = MelveNex.Core.GlobalAppState;
+using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 
 namespace MelveNex.UI.UIActions
 {

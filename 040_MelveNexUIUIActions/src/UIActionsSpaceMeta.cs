@@ -7,6 +7,7 @@ using MelveNex.Core.Data.GUI;
 using MelveNex.AppState;
 using UnityEngine;
 using GlobalAppState = MelveNex.Core.GlobalAppState;
+using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 
 namespace MelveNex.UI.UIActions
 {

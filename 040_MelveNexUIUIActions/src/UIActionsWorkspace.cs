@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using MelveNex.API.App.Routines;
 using MelveNex.API.Content.Allocation;
 using MelveNex.API.Content.Server;
-using MelveNex.API.Routines.Mods;
+using MelveNex.API.App.Routines.Mods;
 using MelveNex.API.Selection;
 using MelveNex.API.User;
 using MelveNex.AppState;
@@ -15,14 +15,8 @@ using MelveNex.Core.Data.MelveNexContent.GeologicalData;
 using MelveNex.Core.Data.RemoteContent;
 using MelveNex.Core.GlobalAppState;
 using MelveNex.Core.PrimalAppState;
-using MelveNex.Core.PrimalRoutines.LoadContent;
 using MelveNex.Modules.SpacesHelper;
-using MelveNex.UI.InputControls.Guides.Controls;
 using MelveNex.UI.UIActions.Dynamic.Explorer;
-using MelveNex.UI.UIActions.Dynamic.MelveNexActionLog;
-using MelveNex.UI.UIActions.Guides;
-using MelveNex.UI.UIActions.Initialization;
-using MelveNex.UI.VisualElements.Content.MelveNexSpacesPanel;
 using WelveNia.Container.Advanced;
 using UnityEngine;
 using Platform = MelveNex.Core.Data.Platform;
@@ -35,7 +29,7 @@ namespace MelveNex.UI.UIActions
         {
             // The array is read once up front, so spaces unloaded during the loop do not change
             // what is iterated.
-            MelveNexSpace[] childSpaces = MelveNexHierarchy.UserSpace.DownTreeSpaces;
+            MelveNexSpace[] childSpaces = MelveNexHierarchy.UserSpace.DownTreeSpaces.ToArray();
             
             foreach (MelveNexSpace childSpace in childSpaces)
             {

@@ -1,4 +1,4 @@
-using MelveNex.Core.Data.GUI;
+using UIToolkitElementsQueries = MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 using UnityEngine.UIElements;
 
 namespace Plugins.DissonanceVoice
@@ -7,13 +7,13 @@ namespace Plugins.DissonanceVoice
     {
         public static void Register()
         {
-            UIToolkitElementsQueries.UIToolkitElements.MuteMicrophone.value = !VoiceInterface.MuteMicrophone;
-            UIToolkitElementsQueries.UIToolkitElements.MuteSpeaker.value = !VoiceInterface.MuteSpeaker;
+            UIToolkitElementsQueries.UIToolkitElements.MicrophoneEnabled.Toggle.value = !VoiceInterface.MuteMicrophone;
+            UIToolkitElementsQueries.UIToolkitElements.SpeakerEnabled.Toggle.value = !VoiceInterface.MuteSpeaker;
             // Toggles mean "on", so values are inverted both ways: a checked toggle unmutes.
             // Initial values are set before callbacks register, so setting them doesn't write back
             // to VoiceInterface.
-            UIToolkitElementsQueries.UIToolkitElements.MuteMicrophone.RegisterValueChangedCallback(evt => { VoiceInterface.MuteMicrophone = !evt.newValue; });
-            UIToolkitElementsQueries.UIToolkitElements.MuteSpeaker.RegisterValueChangedCallback(evt => { VoiceInterface.MuteSpeaker = !evt.newValue; });
+            UIToolkitElementsQueries.UIToolkitElements.MicrophoneEnabled.Toggle.RegisterValueChangedCallback(evt => { VoiceInterface.MuteMicrophone = !evt.newValue; });
+            UIToolkitElementsQueries.UIToolkitElements.SpeakerEnabled.Toggle.RegisterValueChangedCallback(evt => { VoiceInterface.MuteSpeaker = !evt.newValue; });
         }
     }
 }

@@ -21,6 +21,24 @@ namespace Plugins.DissonanceVoice
             }
         }
         /// <summary>
+        /// Whether the local microphone is muted; false when there is no comms object.
+        /// </summary>
+        public static bool MuteMicrophone
+        {
+            get => comms != null && comms.IsMuted;
+            set => SetMicrophoneEnabled(!value);
+        }
+
+        /// <summary>
+        /// Whether the local client is deafened; false when there is no comms object.
+        /// </summary>
+        public static bool MuteSpeaker
+        {
+            get => comms != null && comms.IsDeafened;
+            set => SetSpeakerEnabled(!value);
+        }
+
+        /// <summary>
         /// true unmutes the local microphone; false mutes it.
         /// </summary>
         public static void SetMicrophoneEnabled(bool value)

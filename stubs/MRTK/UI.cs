@@ -58,5 +58,7 @@ namespace Microsoft.MixedReality.Toolkit.UI
 
     public class ButtonConfigHelper : MonoBehaviour
     {
+        /// <summary>Raised when the button is pressed.</summary>
+        public UnityEvent OnClick { get; } = new UnityEvent();
     }
 }

@@ -36,8 +36,16 @@ namespace Unity.Netcode
         public bool IsHost => IsServer && IsClient;
         public bool IsListening { get; private set; }
 
+        /// <summary>True while this process is a started client (a host is its own connected client).</summary>
+        public bool IsConnectedClient => IsClient && IsListening;
+
         public ulong LocalClientId { get; private set; }
         public NetworkClient LocalClient { get; private set; }
+
+        readonly Dictionary<ulong, NetworkClient> _connectedClients = new Dictionary<ulong, NetworkClient>();
+
+        /// <summary>The clients connected to this server, by id: a host holds itself.</summary>
+        public IReadOnlyDictionary<ulong, NetworkClient> ConnectedClients => _connectedClients;
 
         public event Action OnTransportFailure;
         public event Action<ulong> OnClientConnectedCallback;
@@ -83,6 +91,8 @@ namespace Unity.Netcode
             IsListening = true;
             LocalClientId = clientId;
             LocalClient = new NetworkClient { ClientId = clientId };
+            if (IsServer)
+                _connectedClients[clientId] = LocalClient;
             OnClientConnectedCallback?.Invoke(clientId);
             return true;
         }
@@ -97,6 +107,7 @@ namespace Unity.Netcode
             IsClient = false;
             IsListening = false;
             LocalClient = null;
+            _connectedClients.Clear();
             if (wasClient)
                 OnClientDisconnectCallback?.Invoke(clientId);
         }

@@ -6,6 +6,7 @@ namespace Shapes
 {
     public class Torus : MonoBehaviour
     {
+        public float Radius { get; set; } = 1f;
     }
 
     public class Line : MonoBehaviour

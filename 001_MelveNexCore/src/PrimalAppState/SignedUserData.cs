@@ -10,6 +10,10 @@ namespace MelveNex.Core.PrimalAppState
     {
         private static readonly UserDetails UserDetails = new UserDetails();
         public static bool LoggedIn = false;
+        /// <summary>
+        /// True while a logout is under way, so the token refresh does not save a new token.
+        /// </summary>
+        public static bool LoggingOut = false;
 
         [Obsolete]
         public static string UserId => UserDetails.UserId;

@@ -119,7 +119,7 @@ namespace MelveNex.API.AppStateChangeCallbacks
             // The summon popup appears on each apply while ToBeSummoned stays set.
             if (viewBlock.ToBeSummoned)
                 _ = new PopupFloatingWindow($"Summoned to view", $"You have been summoned to view {viewBlock.Name}. Do you want to join?",
-                    yesLabel: "Join", noLabel: "Cancel",
+                    acceptLabel: "Join", cancelLabel: "Cancel",
                     () => AnnotationsBlocksActionsAPI.ZoomTo(viewBlock));
         }
 

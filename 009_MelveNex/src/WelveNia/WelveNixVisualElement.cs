@@ -292,6 +292,7 @@ namespace WelveNia
                 TabDirection.Right => "tab-v-right-selected",
                 TabDirection.Bottom => "tab-h-bottom-selected",
                 TabDirection.Left => "tab-v-left-selected",
+                TabDirection.Forward => "tab-forward-selected",
                 _ => throw new ArgumentOutOfRangeException(nameof(tabDirection), tabDirection, null)
             };
 
@@ -804,14 +805,17 @@ namespace WelveNia
             Right,
             Top,
             Bottom,
-            None
+            None,
+            Before = Left
         }
 
         public enum TabDirection
         {
             Left,
             Right,
-            Bottom
+            Bottom,
+            DownAndUp = Bottom,
+            Forward
         }
 
         public bool IsActiveTab;

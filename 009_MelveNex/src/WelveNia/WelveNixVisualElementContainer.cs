@@ -39,7 +39,7 @@ namespace WelveNia
         private List<Action> _onClosePanelActions = new List<Action>();
 
         /// <summary>
-        /// Each call adds the panel to the Inspector list again, so a panel registered twice gets
+        /// Each call adds the panel to its location's list again, so a panel registered twice gets
         /// closed twice by CloseAllAttachedPanelsIn.
         /// </summary>
         public void RegisterOnClosePanelAction(Action action, PanelLocation panelLocation)
@@ -51,9 +51,18 @@ namespace WelveNia
                 case PanelLocation.Inspector:
                     _panelsInInspector.Add(this);
                     break;
+                case PanelLocation.Background:
+                    _panelsInBackground.Add(this);
+                    break;
+                case PanelLocation.Bottom:
+                    _panelsAtBottom.Add(this);
+                    break;
+                case PanelLocation.Up:
+                    _panelsUp.Add(this);
+                    break;
                 default:
-                    // Only Inspector is handled; any other location throws before anything is
-                    // stored, though the action is already added above.
+                    // An unknown location throws before anything is stored, though the action is
+                    // already added above.
                     throw new ArgumentOutOfRangeException(nameof(panelLocation), panelLocation, null);
             }
         }
@@ -72,6 +81,9 @@ namespace WelveNia
         }
 
         private static List<WelveNixVisualElementContainer> _panelsInInspector = new List<WelveNixVisualElementContainer>();
+        private static List<WelveNixVisualElementContainer> _panelsInBackground = new List<WelveNixVisualElementContainer>();
+        private static List<WelveNixVisualElementContainer> _panelsAtBottom = new List<WelveNixVisualElementContainer>();
+        private static List<WelveNixVisualElementContainer> _panelsUp = new List<WelveNixVisualElementContainer>();
 
         public static void CloseAllAttachedPanelsIn(PanelLocation panelLocation)
         {
@@ -81,6 +93,15 @@ namespace WelveNia
             {
                 case PanelLocation.Inspector:
                     actions = _panelsInInspector;
+                    break;
+                case PanelLocation.Background:
+                    actions = _panelsInBackground;
+                    break;
+                case PanelLocation.Bottom:
+                    actions = _panelsAtBottom;
+                    break;
+                case PanelLocation.Up:
+                    actions = _panelsUp;
                     break;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(panelLocation), panelLocation, null);
@@ -99,6 +120,9 @@ namespace WelveNia
         public enum PanelLocation
         {
             Inspector,
+            Background,
+            Bottom,
+            Up,
         }
     }
 }

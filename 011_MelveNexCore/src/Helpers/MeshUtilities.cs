@@ -9,7 +9,7 @@ namespace MelveNex.Core.Helpers
         /// Builds a flat grid in the XY plane that spans 0 to 1 on both axes at z = 0. Zero
         /// segments divide by zero. For example, 2 by 1 segments give 6 vertices and 12 indices.
         /// </summary>
-        public static Mesh CreateUnitMesh(int horizontalSegments, int verticalSegments)
+        public static Mesh CreateUnitMesh(int horizontalSegments, int verticalSegments = 1)
         {
             Mesh mesh = new Mesh();
 

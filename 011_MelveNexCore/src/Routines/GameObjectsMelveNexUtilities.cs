@@ -83,7 +83,7 @@ namespace MelveNex.Core.Routines
         /// A space that is not loaded always counts as not containing the point, whatever its
         /// bounds say.
         /// </summary>
-        public static bool PointIsInside(MelveNexSpace melveNexSpace, Vector3 pointInWorldSpace)
+        public static bool PointIsInside(this MelveNexSpace melveNexSpace, Vector3 pointInWorldSpace)
         {
             if (!LoadedSpaces.IsLoaded(melveNexSpace)) return false;
 

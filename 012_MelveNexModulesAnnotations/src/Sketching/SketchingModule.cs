@@ -41,7 +41,7 @@ namespace MelveNex.Modules.Annotations.Sketching
             
             // The pen colour is the opposite of the theme: a white theme gives a white pen,
             // otherwise black.
-            sketch.PenColor = ColorTheme == Core.Data.Settings.ColorTheme.White? Color.white : Color.black;
+            sketch.PenColor = ColorTheme == Core.Data.Settings.ColorTheme.Light? Color.white : Color.black;
             
             Debug.Log("Spawned sketch " + sketch.Name + "as child of content " + sketch.Annotation.AnnotatedContent.Name);
         }

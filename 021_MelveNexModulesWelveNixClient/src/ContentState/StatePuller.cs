@@ -9,7 +9,7 @@ using UnityEngine;
 namespace MelveNex.Modules.WelveNixClient.ContentState
 {
     /// <summary>
-    /// These methods have empty bodies and do nothing.
+    /// The PullAndSetMelveNexData methods have empty bodies and do nothing.
     /// </summary>
     [System.Obsolete("Use MelveNexContentBase.SetState method")]
     public static class StatePuller
@@ -28,6 +28,21 @@ namespace MelveNex.Modules.WelveNixClient.ContentState
         [System.Obsolete]
         public static async Task PullAndSetMelveNexData(MelveNexProbe melveNexData)
         {
+        }
+
+        [System.Obsolete]
+        public static async Task PullAndSetMelveNexData(MelveNexAnnotation melveNexData)
+        {
+        }
+
+        /// <summary>
+        /// Makes the state read from the server the mesh's state. A null state (none saved yet)
+        /// leaves the mesh's own state in place.
+        /// </summary>
+        public static void ProcessIncomingStates(MelveNexStaticMeshData melveNexData, StaticMeshState state)
+        {
+            if (state == null) return;
+            melveNexData.SetState(state);
         }
     }
 

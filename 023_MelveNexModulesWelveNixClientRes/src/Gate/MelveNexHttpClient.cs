@@ -11,6 +11,7 @@ using MelveNex.Core.Data;
 using MelveNex.Core.Data.CustomExceptions;
 using MelveNex.Core.Data.Settings;
 using MelveNex.Core.GlobalAppState;
+using GlobalAppState = MelveNex.Core.GlobalAppState;
 using MelveNex.Core.PrimalAppState;
 using UnityEngine;
 

@@ -10,6 +10,7 @@ using Azure.Storage.Blobs.Models;
 using Azure.Storage.Blobs.Specialized;
 using MelveNex.Core.Data;
 using MelveNex.Core.GlobalAppState;
+using GlobalAppState = MelveNex.Core.GlobalAppState;
 using MelveNex.Core.PrimalAppState;
 using UnityEngine;
 

@@ -10,7 +10,7 @@ namespace MelveNex.Modules.WelveNixClient.Rest.Importer
 {
     public static class DXFImporter
     {
-        public static async Task UploadDXFFile(string localPath, ImportingParametersSchema.ImportDXFParams importDXFArgs)
+        public static async Task UploadDXFFile(string localPath, Core.Data.ImportingParametersSchema.ImportDXFParams importDXFArgs)
         {
             var message = new HttpRequestMessage(HttpMethod.Post, $"data-flows-le/v2/upload_file/import_dxf");
             string mydata = JsonConvert.SerializeObject(importDXFArgs);

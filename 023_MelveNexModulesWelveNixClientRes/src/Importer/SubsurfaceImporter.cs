@@ -4,6 +4,7 @@ using System.Text;
 using System.Threading.Tasks;
 using MelveNex.Core.MelveNexRoutines.Helpers;
 using MelveNex.Core.GlobalAppState;
+using GlobalAppState = MelveNex.Core.GlobalAppState;
 using Newtonsoft.Json;
 using MelveNex.Core.Data.UploadingSchemas;
 using MelveNex.Modules.WelveNixClient.Rest.Gate;

@@ -1,4 +1,3 @@
-using MelveNex.Core.Data.Generic;
 using MelveNex.Modules.WelveNixClient.Rest.Gate;
 
 namespace MelveNex.Modules.WelveNixClient.Rest.Importer

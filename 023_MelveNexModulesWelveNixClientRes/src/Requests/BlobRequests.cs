@@ -4,6 +4,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using MelveNex.Core.Data.CustomExceptions;
 using MelveNex.Core.GlobalAppState;
+using GlobalAppState = MelveNex.Core.GlobalAppState;
 using MelveNex.Modules.WelveNixClient.Rest.Gate;
 using UnityEngine;
 

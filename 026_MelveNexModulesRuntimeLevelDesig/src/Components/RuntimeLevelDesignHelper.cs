@@ -6,6 +6,7 @@ using MelveNex.Core.Data;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.MelveNexRoutines.Helpers;
 using MelveNex.Core.GlobalAppState;
+using GlobalAppState = MelveNex.Core.GlobalAppState;
 using MelveNex.Core.PrimalAppState;
 using MelveNex.Core.PrimalRoutines;
 using MelveNex.Core.Routines;

@@ -180,7 +180,7 @@ namespace MelveNex.Modules.UIToolkitMelveNex.Liquidpedia
             var linkIsOnline = link.Contains("http://") || link.Contains("https://");
             var label = new Label();
             var innerText = linkIsOnline
-                ? new HyperLink(label, text, () => { Application.OpenURL(link); }).ToString()
+                ? new Core.PrimalRoutines.HyperLink(label, text, () => { Application.OpenURL(link); }).ToString()
                 : $"<color=#1D7CEAFF>{text}</color>";
 
             label.text = innerText;

@@ -25,7 +25,7 @@ namespace MelveNex.Modules.UIToolkitMelveNex.Tooltips
         private readonly LiquidpediaEntry _liquidpediaEntry;
         public static bool tooltipsEnabled => GlobalSettingsState.AppliedInstance.GUIContent.ShowTooltips.Value;
 
-        public TooltipManipulatorPro([CanBeNull] LiquidpediaEntry liquidpediaEntry)
+        public TooltipManipulatorPro([CanBeNull] LiquidpediaEntry liquidpediaEntry = null)
         {
             _liquidpediaEntry = liquidpediaEntry;
         }

@@ -7,6 +7,7 @@ using System.IO;
 using System.Numerics;
 using System.Threading.Tasks;
 using UnityEngine;
+using Vector4 = System.Numerics.Vector4;
 
 namespace MelveNex.Testing.Helpers
 {

@@ -26,7 +26,7 @@ namespace MelveNex.Testing.Helpers
         /// Activate a visual element, e.g press a button or check a toggle.
         /// <para> Virtual clicks are synthesized by sending pointer events to the visual element. </para>
         /// </summary>
-        public static async Task Activate(VisualElement element, int maxFramesToWaitAfterActivation = 1000)
+        public static async Task Activate(VisualElement element, int delay = 1000)
         {
             if (element == null)
             {
@@ -40,7 +40,7 @@ namespace MelveNex.Testing.Helpers
             Debug.Log($"Activating element " + element.name);
             
             // Wait until other operations are done before activating something.
-            await AsyncAppState.WaitUntilNoAsyncChangeInProgressForNConsecutiveFrames(5, 10, maxFramesToWaitAfterActivation);   
+            await AsyncAppState.WaitUntilNoAsyncChangeInProgressForNConsecutiveFrames(5, 10, delay);   
 
             // Waiting here is what stops the tap from landing on an overlay, or on a panel that is
             // still closed.
@@ -53,7 +53,7 @@ namespace MelveNex.Testing.Helpers
             element.SendEvent(PointerEventBase<PointerUpEvent>.GetPooled(NewTouch(TouchPhase.Ended, element)));
             await Task.Yield();
 
-            await AsyncAppState.WaitUntilNoAsyncChangeInProgressForNConsecutiveFrames(5, 10, maxFramesToWaitAfterActivation);   
+            await AsyncAppState.WaitUntilNoAsyncChangeInProgressForNConsecutiveFrames(5, 10, delay);   
             // Runs after the settle wait, so special cases start from a quiet app state.
             await InputSimulationSpecialCases.HandleSpecialCases(element);
         }

@@ -9,11 +9,8 @@ using MelveNex.Core.Data;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.GUI;
 using MelveNex.Core.Data.RemoteContent;
-using MelveNex.Core.MelveNexContent.Helpers;
 using MelveNex.Core.MelveNexRoutines.Helpers;
-using MelveNex.Core.MelveNexRoutines.Loaders;
 using MelveNex.Core.GlobalAppState;
-using MelveNex.Core.GlobalAppState.Internal;
 using WelveNia.Container;
 using MelveNex.Core.PrimalAppState;
 using MelveNex.Modules.UIToolkitMelveNex;
@@ -40,7 +37,7 @@ namespace MelveNex.Testing.TestActions
             // The quick bar button may not exist yet, so this waits up to 360 frames for it before
             // it is clicked.
             await Async.WaitUntilTrue(() => UIToolkitInterface.QuickBarButton(quickBarPanel) != null,
-                timeoutInFrames: 360);
+                maxFramesToWait: 360);
 
             await InputSimulation.Activate(UIToolkitInterface.QuickBarButton(quickBarPanel),
                 delay: ActionDelay);
@@ -59,7 +56,7 @@ namespace MelveNex.Testing.TestActions
             
             // The login button's 2400 ms delay is followed by up to 60 frames of waiting for the
             // signed-in flag.
-            await Async.WaitUntilTrue(() => SignedUserData.LoggedIn, timeoutInFrames: 60);
+            await Async.WaitUntilTrue(() => SignedUserData.LoggedIn, maxFramesToWait: 60);
             
             await Async.WaitForFrames(10);
         }
@@ -153,7 +150,7 @@ namespace MelveNex.Testing.TestActions
             await Async.WaitUntilTrue(() =>
             {
                 return !AvailableProjects.List.Contains(availableSpace);
-            }, timeoutInFrames: 360);
+            }, maxFramesToWait: 360);
         }
 
         public static async Task TA_SelectAvailableSpace(WelveNixTestSpace testSpace)
@@ -182,10 +179,10 @@ namespace MelveNex.Testing.TestActions
                     // The frames spent waiting for the refresh are subtracted from the second
                     // wait, so both together stay within 360 frames.
                     var by = await Async.WaitUntilTrue(() => !SyncingState.RefreshingMetaData,
-                        timeoutInFrames: 360);
+                        maxFramesToWait: 360);
 
                     await Async.WaitUntilTrue(() => GlobalSelector.SelectedSpaceMeta.SpaceId == item.SpaceId,
-                        timeoutInFrames: 360 - by);
+                        maxFramesToWait: 360 - by);
                     
                     return;
                 }
@@ -245,7 +242,7 @@ namespace MelveNex.Testing.TestActions
                 // The space must also be last selected and no load may be in progress, so a
                 // half-finished load is not returned.
                 return space != null && LoadedSpaces.IsLoaded(space) && GlobalSelector.LastSelectedSpace == space && !LoadedSpaces.CurrentlyLoadingAnySpace;
-            }, timeoutInFrames: 4800);
+            }, maxFramesToWait: 4800);
 
             // Reached when the 4800-frame wait ends without any space under the user space.
             if (space == null) throw new NullReferenceException("Failed to load test space " + spaceId);
@@ -259,7 +256,7 @@ namespace MelveNex.Testing.TestActions
             
             // The flag passed to FocusSelection is true only on the mobile platform.
             await CameraActions.FocusSelection(AppConfig.Platform == Platform.Mobile);
-            await Async.WaitUntilTrue(() => !CameraActions.CameraIsRefocusing, timeoutInFrames: 360);
+            await Async.WaitUntilTrue(() => !CameraActions.CameraIsRefocusing, maxFramesToWait: 360);
         }
 
         public static async Task TA_SelectMesh(int meshIndex)

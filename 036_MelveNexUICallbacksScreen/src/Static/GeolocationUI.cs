@@ -3,7 +3,6 @@ using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 using MelveNex.Modules.UIToolkitMelveNex;
 using WelveNia.Container;
 using WelveNia.InputControls;
-using WelveNia.InputControls.PartControls;
 using UnityEngine;
 using UnityEngine.UIElements;
 

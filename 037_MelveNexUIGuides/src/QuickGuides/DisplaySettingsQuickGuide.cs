@@ -30,7 +30,7 @@ namespace MelveNex.UI.Guides.QuickGuides
                     return Task.CompletedTask;
                 },
                 () =>  GuestViewerInterface.HelpUIDisplaySizeQuickControl,
-                () => [GuestViewerInterface.HelpQuickControlsAcceptButton],
+                () => new[] { GuestViewerInterface.HelpQuickControlsAcceptButton },
                 null, () => GuestViewerInterface.HelpQuickControlsDropdownPanel.IsClosed,
                 () => GuestViewerInterface.HelpQuickControlsDropdownPanel, null,
                 "Adjust UI display size until text is readable and buttons are clickable.", null, "Click Accept to keep changes."));

@@ -29,7 +29,7 @@ namespace MelveNex.UI.Guides.QuickGuides
                     }
                 },
                 () => { return UIToolkitElements.AutomaticCollabToggle.Toggle; },
-                () => [UIToolkitElements.MicrophoneEnabled.Toggle, UIToolkitElements.SpeakerEnabled.Toggle], null,
+                () => new[] { UIToolkitElements.MicrophoneEnabled.Toggle, UIToolkitElements.SpeakerEnabled.Toggle }, null,
                 () => UIToolkitElements.CollabDropdownPanel.IsClosed, () => UIToolkitElements.CollabDropdownPanel, null,
                 "Ensure live session, microphone, and speaker are enabled."));
         }

@@ -20,14 +20,15 @@ using MelveNex.Core.PrimalRoutines;
 using MelveNex.UI.Settings;
 using WelveNia.Container.Advanced;
 using WelveNia.Container.Blocks;
-using WelveNia.Content;
-using WelveNia.Input;
 using Plugins.leDeepLinking.API;
 using Plugins.leDeepLinking.AppState;
 using UnityEngine;
 
 
 using UIToolkitInterface = MelveNex.Modules.UIToolkitMelveNex.UIToolkitInterface;
+using GlobalAppState = MelveNex.Core.GlobalAppState;
+using DeepLinkActivation = Plugins.leDeepLinking.AppState.DeepLinkActivation;
+using PrimalAppState = MelveNex.Core.PrimalAppState;
 
 namespace MelveNex.UI.UIActions.DeepLinkingUI
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using MelveNex.Core.Data.MelveNexContent.Annotations;
+using MelveNex.Core.Data.MelveNexContent.Blocks;
 using MelveNex.Core.Data.RemoteContent;
 using Plugins.leDeepLinking.Module;
 

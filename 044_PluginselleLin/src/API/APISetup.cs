@@ -27,6 +27,14 @@ namespace Plugins.elleLin.API {
         public static void RegisterActionOnObjectManipulationEnded(Action<MelveNexWorldInteractableData> action) {
             MelveNexWorldInteractableActions.MixedRealityManipulationEndedActions.Add(action);
         }
+
+        /// <summary>
+        /// The mixed-reality counterpart of the desktop gizmo's post-drag event: the action runs
+        /// when a manipulation of the XR transform gizmo ends.
+        /// </summary>
+        public static void RegisterActionOnManipulationEndedEvent(Action action) {
+            RegisterActionOnXRTransformGizmoManipulationEnded(action);
+        }
     }
 
     public static class ApplyMRTKSettings {

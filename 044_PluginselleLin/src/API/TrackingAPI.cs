@@ -7,6 +7,8 @@ using Microsoft.MixedReality.Toolkit;
 using Microsoft.MixedReality.Toolkit.Input;
 using UnityEngine;
 using Input = UnityEngine.Input;
+using GlobalAppState = MelveNex.Core.GlobalAppState;
+using MelveNexContent = MelveNex.Core.Data.MelveNexContent;
 
 namespace Plugins.elleLin.API
 {

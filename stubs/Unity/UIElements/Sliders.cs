@@ -175,7 +175,10 @@ namespace UnityEngine.UIElements
             progress = new VisualElement { name = "unity-progress-bar__progress" };
             background.Add(progress);
             background.Add(_title);
-            hierarchy.Add(background);
+            // As in Unity: container > background > progress.
+            var container = new VisualElement { name = "unity-progress-bar__container" };
+            container.Add(background);
+            hierarchy.Add(container);
         }
 
         internal VisualElement progress { get; }

@@ -123,5 +123,10 @@ namespace MelveNex.API.App.Routines
         {
             RuntimeLevelDesignModule.SetOrbitingActive(active);
         }
+
+        /// <summary>
+        /// Turns orbiting on or off; the same as SetOrbitModeActive.
+        /// </summary>
+        public static void ToggleOrbitMode(bool orbit) => SetOrbitModeActive(orbit);
     }
 }

@@ -4,12 +4,14 @@ using System.Linq;
 using System.Threading.Tasks;
 using MelveNex.Core.Data;
 using MelveNex.Core.Data.MelveNexContent;
+using MelveNex.Core.Data.MelveNexContent.GeologicalData;
 using MelveNex.Core.Data.Modifiers;
 using MelveNex.Core.Data.RemoteContent;
 using MelveNex.Core.Data.State;
 using MelveNex.Modules.WelveNixClient;
 using MelveNex.Modules.WelveNixClient.ContentState;
 using MelveNex.Modules.TexturedMesh;
+using MelveNex.Modules.Objects3D;
 using UnityEngine;
 
 namespace MelveNex.API.Content.Allocation
@@ -119,6 +121,45 @@ namespace MelveNex.API.Content.Allocation
                     metaData.loadingToken.completionUnits +=  (metaData.StaticMeshesDataAddresses.Count * 0.3f) / (melveNexMeshes.Count);
                     })
             );
+        }
+
+        /// <summary>
+        /// Spawns the space's 3D objects, listed as "object_3d/kind/id" data addresses, and sets
+        /// their saved states. With a list of data ids ("kind/id"), only those are loaded; null
+        /// loads them all. An object that fails to load is logged and skipped.
+        /// </summary>
+        internal static async Task LoadObjects3D(SpaceMetaData metaData, List<string> onlyTheseDataIds)
+        {
+            MelveNexSpace space = metaData.Space;
+
+            foreach (string dataAddress in metaData.Object3DAddresses)
+            {
+                string dataId = dataAddress.Split('.')[0];
+                if (onlyTheseDataIds != null && !onlyTheseDataIds.Contains(dataId)) continue;
+
+                try
+                {
+                    // The kind is the first part of the id, e.g. "page" in "page/42".
+                    string[] parts = dataId.Split('/');
+                    if (parts.Length < 2 || !Enum.TryParse(parts[0], true, out Object3DType object3DType))
+                    {
+                        Debug.LogWarning($"Unknown 3D object address {dataAddress} in space {metaData.SpaceId}.");
+                        continue;
+                    }
+
+                    MelveNexObject3D object3D =
+                        Objects3DInterface.NewObject3D(space, object3DType, string.Join("/", parts.Skip(1)));
+                    space.Contents.Add(object3D);
+
+                    object3D.SetState(
+                        await WelveNixClientInterface.ReadContentState<Object3DState>(object3D.MelveNexContentId,
+                            object3D.SpaceId));
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
         }
         #endregion
 

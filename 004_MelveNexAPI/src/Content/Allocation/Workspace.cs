@@ -22,6 +22,7 @@ using MelveNex.Modules.SpacesHelper;
 using MelveNex.Modules.StateVersioning;
 using RLD;
 using UnityEngine;
+using UIToolkitElementsQueries = MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 
 namespace MelveNex.API.Content.Allocation
 {
@@ -78,7 +79,7 @@ namespace MelveNex.API.Content.Allocation
             
             SpaceMetaData metaOfSpaceToClone = GlobalSelector.SelectedSpaceMeta;
             
-            var loadingToken = new LoadingToken($"Cloning space. This may take a while. Waiting up to {SecondsToWaitForClone} seconds for server confirmation.", deletedAfterDuration: true);
+            var loadingToken = new LoadingToken($"Cloning space. This may take a while. Waiting up to {SecondsToWaitForClone} seconds for server confirmation.", true);
             UserLog.AddMessage(loadingToken);
             int originalAvailableSpaceCount = AvailableProjects.List.Count;
 
@@ -159,7 +160,7 @@ namespace MelveNex.API.Content.Allocation
                 return;
             }
             
-            var loadingToken = new LoadingToken("Unloading Space " + space.MetaData.RemoteName, deletedAfterDuration: true);
+            var loadingToken = new LoadingToken("Unloading Space " + space.MetaData.RemoteName, true);
             UserLog.AddMessage(loadingToken);
 
             try

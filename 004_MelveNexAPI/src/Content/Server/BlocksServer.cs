@@ -8,7 +8,9 @@ using MelveNex.AppState;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.MelveNexContent.Annotations;
 using MelveNex.Core.Data.MelveNexContent.Blocks;
+using MelveNex.Core.GlobalAppState;
 using MelveNex.Modules.WelveNixClient;
+using UnityEngine;
 
 namespace MelveNex.API.Content.Server
 {
@@ -22,6 +24,37 @@ namespace MelveNex.API.Content.Server
             
             return PushBlockClassToServer(annotation.Blocks);
         }
+
+        /// <summary>
+        /// After a point or label of a callout has been moved, stores the callout's transforms,
+        /// which queues its update and pushes it. Looks in the selected block's annotation and in
+        /// the selected content's annotation; anything that is not part of a callout is ignored.
+        /// </summary>
+        public static void UpdateManipulatedCallout(GameObject manipulatedObject)
+        {
+            if (manipulatedObject == null)
+                return;
+
+            var annotations = new[]
+            {
+                (GlobalSelector.SelectedBlock as AnnotationBaseBlock)?.Annotation,
+                GlobalSelector.SelectedContent as MelveNexAnnotation,
+                GlobalSelector.SelectedContent?.LinkedAnnotation
+            };
+
+            AnnotationCalloutBlock callout = annotations
+                .Where(annotation => annotation != null)
+                .SelectMany(annotation => annotation.Blocks.OfType<AnnotationCalloutBlock>())
+                .FirstOrDefault(block => IsPartOfCallout(block, manipulatedObject));
+
+            callout?.UnityTransformsToSerializableObject();
+        }
+
+        private static bool IsPartOfCallout(AnnotationCalloutBlock callout, GameObject gameObject) =>
+            gameObject == callout.Point || gameObject == callout.Label ||
+            gameObject == callout.PointPosition || gameObject == callout.LabelPosition ||
+            (callout.PointWorldInteractable != null && gameObject == callout.PointWorldInteractable.manipulatorTarget) ||
+            (callout.LabelWorldInteractable != null && gameObject == callout.LabelWorldInteractable.manipulatorTarget);
 
         static async Task PushBlockClassToServer(IEnumerable<BaseBlock> listOfBlocks)
         {

@@ -14,6 +14,7 @@ using MelveNex.Core.PrimalRoutines;
 using JetBrains.Annotations;
 using UnityEngine;
 using GlobalAppState = MelveNex.Core.GlobalAppState;
+using PrimalAppState = MelveNex.Core.PrimalAppState;
 
 namespace MelveNex.API.Content.Server
 {

@@ -22,7 +22,7 @@ namespace MelveNex.Core.MelveNexRoutines.Helpers
             return tex;
         }
 
-        public static Texture3D DecodePNGIntoPixelColors(byte[] encodedPNG)
+        public static Texture3D DecodePNGIntoPixelColors(this byte[] encodedPNG)
         {
             var loadedTexture = new Texture2D(2, 2);
             loadedTexture.LoadImage(encodedPNG);

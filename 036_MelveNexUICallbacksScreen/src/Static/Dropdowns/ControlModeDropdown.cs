@@ -7,6 +7,7 @@ using MelveNex.UI.InputControls.Components;
 using WelveNia;
 using UnityEngine;
 using UnityEngine.UIElements;
+using PrimalAppState = MelveNex.Core.PrimalAppState;
 
 namespace MelveNex.UI.Callbacks.Screen.Static.Dropdowns
 {
@@ -35,6 +36,11 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Dropdowns
 
         internal static DropdownMenu PrimaryDropdown => BtnMenu;
 
+        /// <summary>
+        /// The open menu, or null while it is closed.
+        /// </summary>
+        internal static VisualElement MenuElement => Dropdown.Layer;
+
         internal static void Setup()
         {
             var platform = AppConfig.Platform;
@@ -44,15 +50,15 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Dropdowns
             if (hiddenForPlatform)
             {
                 // Set before hiding so the button's mod requirement no longer restricts it.
-                UIToolkitElements.ControlModeIconButton.WelveNixMods = WelveNixMods.ANY;
-                UIToolkitElements.ControlModeIconButton.HideControl();
+                UIToolkitElements.CameraModeIconButton.WelveNixMods = WelveNixMods.ANY;
+                UIToolkitElements.CameraModeIconButton.HideControl();
                 return; 
             }
             
-            UIToolkitElements.ControlModeIconButton.Button.clicked += ()
-                => Dropdown.Open(BtnMenu, UIToolkitElements.ControlModeIconButton.worldBound);
+            UIToolkitElements.CameraModeIconButton.Button.clicked += ()
+                => Dropdown.Open(BtnMenu, UIToolkitElements.CameraModeIconButton.worldBound);
             
-            UIToolkitElements.ControlModeIconButton.Icon.style.unityBackgroundImageTintColor =
+            UIToolkitElements.CameraModeIconButton.Icon.style.unityBackgroundImageTintColor =
                 PrimalAppState.WelveNixColors.Yellow;
 
             {
@@ -64,7 +70,7 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Dropdowns
                         // Order matters: the camera switches first, then the icon and the
                         // selection that drives the checkmark.
                         CameraActions.ToggleOrbitMode(false);
-                        UIToolkitElements.ControlModeIconButton.SetImage(iconsCustomIconsCameraFreePNG);
+                        UIToolkitElements.CameraModeIconButton.SetImage(iconsCustomIconsCameraFreePNG);
                         _selectedItem = SelectedItem.FreeCamera;
                     },
                     actionStatusCallback: GetOptionStatus,
@@ -83,7 +89,7 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Dropdowns
                     handler: _ =>
                     {
                         CameraActions.ToggleOrbitMode(true);
-                        UIToolkitElements.ControlModeIconButton.SetImage(iconsCustomIconsCameraOrbitPNG);
+                        UIToolkitElements.CameraModeIconButton.SetImage(iconsCustomIconsCameraOrbitPNG);
                         _selectedItem = SelectedItem.Orbiting;
                     },
                     actionStatusCallback: GetOptionStatus,

@@ -14,5 +14,23 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Dropdowns {
         internal CustomDropdownItemData(List<Texture2D> icons) {
             Icons = icons;
         }
+
+        internal CustomDropdownItemData() : this(new List<Texture2D>()) {
+        }
+
+        /// <summary>
+        /// The leaf item's icon, the first of Icons; null when there is none.
+        /// </summary>
+        public Texture2D Icon {
+            get => Icons.Count > 0 ? Icons[0] : null;
+            set {
+                if (Icons.Count > 0) {
+                    Icons[0] = value;
+                }
+                else {
+                    Icons.Add(value);
+                }
+            }
+        }
     }
 }

@@ -35,7 +35,7 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Dropdowns
 
         internal static void Setup()
         {
-            UIToolkitElements.SettingsMoreButton.clicked += ()
+            UIToolkitElements.SettingsMoreButton.Button.clicked += ()
                 => Dropdown.Open(BtnMenu, UIToolkitElements.SettingsMoreButton.worldBound);
             
             // Only the first mod is compared; with no mods FirstOrDefault gives the enum default,
@@ -82,7 +82,7 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Dropdowns
             // Always disabled, so the handler is never reached from this menu.
             BtnMenu.AppendAction(
                 actionName: "Developer/Actions/Activate link from clipboard",
-                handler: _ => DeepLinkingUIActions.DoActionsForDeepLinkFromClipboard(),
+                handler: _ => DeepLinkingUIActions.ProcessDeepLinkFromClipboard(),
                 actionStatusCallback: DropdownMenuAction.AlwaysDisabled);
         }
 

@@ -1,4 +1,3 @@
-using MelveNex.API.ContentCreation;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 using UnityEngine.UIElements;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using MelveNex.API.AppStateChangeCallbacks;
-using MelveNex.API.Content.Server.Edition;
-using MelveNex.API.Content.Server.InterestPoints;
 using MelveNex.API.User;
 using MelveNex.Modules.UIToolkitMelveNex;
 using MelveNex.AppState;

@@ -6,7 +6,7 @@ using MelveNex.API.Content.Allocation;
 using MelveNex.API.App.Routines;
 using MelveNex.Core.Data;
 using MelveNex.UI.Callbacks.Screen.Static.Inspector;
-using MelveNex.UI.Coroutines;
+using MelveNexContent = MelveNex.Core.Data.MelveNexContent;
 using Plugins.elleLin.API;
 using MelveNex.API.Selection;
 using System;

@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using MelveNex.API.Content.Modification.Annotations;
 using MelveNex.Core.Data.MelveNexContent.Blocks;
 using MelveNex.Core.Data.MelveNexContent;
-using MelveNex.Core.Data.GUI.NameFetching;
 using MelveNex.Core.GlobalAppState;
 using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 using MelveNex.API.Selection;

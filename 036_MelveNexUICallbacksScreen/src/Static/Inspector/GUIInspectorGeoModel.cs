@@ -7,7 +7,6 @@ using MelveNex.Core.GlobalAppState;
 using MelveNex.AppState;
 using MelveNex.API.Content.Allocation;
 using MelveNex.Core.PrimalAppState;
-using MelveNex.AppState.LateBinding;
 using UnityEngine;
 using UnityEngine.UIElements;
 
@@ -31,7 +30,7 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
             UIToolkitElements.DeleteInputPoint.Button.clicked += GeoModelingAPI.DeleteSelectedInputPoint;
             // The switch is bound to a static property read through the lambda, not to a copied
             // value.
-            UIToolkitElements.AutoComputeSwitch.BindToStaticProperty<bool>(() => InspectorControls.SelectedGeoModelAutoComputeModel);
+            UIToolkitElements.AutoComputeSwitch.BindToStaticProperty(() => InspectorControls.SelectedGeoModelAutoComputeModel);
         }
 
         static void BindStructuralDataList()

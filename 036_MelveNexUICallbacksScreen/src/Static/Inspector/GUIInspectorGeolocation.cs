@@ -2,7 +2,6 @@ using MelveNex.UI.UIActions;
 using UnityEngine.UIElements;
 using static MelveNex.Core.Data.GUI.UIToolkitElementsQueries.UIToolkitElements;
 using MelveNex.AppState;
-using MelveNex.AppState.LateBinding;
 using MelveNex.Core.Data.GUI;
 using MelveNex.Core.Data;
 using MelveNex.Core.Data.GUI.Dropdown;

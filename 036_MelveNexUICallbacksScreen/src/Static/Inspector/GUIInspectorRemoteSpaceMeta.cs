@@ -7,14 +7,10 @@ using System.Threading.Tasks;
 using MelveNex.API.Content;
 using MelveNex.API.Content.Allocation;
 using MelveNex.API.Content.Server;
-using MelveNex.API.Routines.LERoutines.String;
-using MelveNex.API.Routines.String;
 using MelveNex.API.Selection;
-using MelveNex.API.Selection.SelectionHandles;
 using MelveNex.API.User;
 using MelveNex.AppState;
 using MelveNex.Core.Data;
-using MelveNex.Core.Data.ControlsActions;
 using MelveNex.Core.Data.CustomExceptions;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.GUI;
@@ -25,16 +21,13 @@ using MelveNex.Core.MelveNexRoutines.UIToolkitControlsExtensions;
 using MelveNex.Core.Helpers;
 using MelveNex.Core.PrimalRoutines;
 using MelveNex.Core.PrimalAppState;
-using MelveNex.UI.Callbacks.Screen.Static.Inspector.GUIExploreInspectorUtils;
 using MelveNex.UI.UIActions;
 using MelveNex.UI.UIActions.Dynamic.Explorer;
 using WelveNia;
 using WelveNia.Container.Advanced;
-using WelveNia.Helpers;
 using WelveNia.InputControls;
 using WelveNia.InputControls.Buttons;
 using WelveNia.InputControls.TextFields;
-using WelveNia.VisualExtensions;
 using UnityEngine;
 using UnityEngine.UIElements;
 using AvailableProjectItem = MelveNex.Core.Data.RemoteContent.AvailableProjectItem;
@@ -342,7 +335,7 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
             UIToolkitElements.ProjectMetadata.RemoveFromClassList("tn-input-fields-inactive");
             GUIUtilFunctions.FindAllTextFieldsAndButtonsAndSetPickingMode(UIToolkitElements.ProjectMetadata,
                 PickingMode.Position);
-            WelveNixVisualElement.OpenWithoutTransition(UIToolkitElements.ProjectsMetaButtonsEdit, animate: true);
+            WelveNixVisualElement.OpenWithoutTransition(UIToolkitElements.ProjectsMetaButtonsEdit);
             ControlsState.OnEditMode = true;
 
             // the space might have shared permissions - so rebuild list
@@ -356,7 +349,7 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
 
         private static void CancelSpaceEditingMode()
         {
-            WelveNixVisualElement.OpenWithoutTransition(UIToolkitElements.ProjectsMetaButtonsDefault, animate: true);
+            WelveNixVisualElement.OpenWithoutTransition(UIToolkitElements.ProjectsMetaButtonsDefault);
         }
 
         /// <summary>
@@ -368,7 +361,7 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
             UIToolkitElements.ProjectMetadata.AddToClassList("tn-input-fields-inactive");
             GUIUtilFunctions.FindAllTextFieldsAndButtonsAndSetPickingMode(UIToolkitElements.ProjectMetadata,
                 PickingMode.Ignore);
-            WelveNixVisualElement.OpenWithoutTransition(UIToolkitElements.ProjectsMetaButtonsDefault, animate: true);
+            WelveNixVisualElement.OpenWithoutTransition(UIToolkitElements.ProjectsMetaButtonsDefault);
 
             UIToolkitElements.UsersWithAccessList.Rebuild();
             ControlsState.OnEditMode = false;

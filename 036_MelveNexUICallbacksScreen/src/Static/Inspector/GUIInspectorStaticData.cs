@@ -2,20 +2,18 @@ using System.Collections.Generic;
 using System.Linq.Expressions;
 using MelveNex.API.App.Routines;
 using MelveNex.API.Content.Modification;
-using MelveNex.API.Explorer.Routines;
 using MelveNex.AppState;
 using MelveNex.Core.Data;
 using MelveNex.Core.Data.MelveNexContent.GeologicalData;
 using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 using MelveNex.Core.GlobalAppState;
-using MelveNex.MelveNexContent.Static;
-using MelveNex.Modules.GuestViewer.API.OutputSync.StateModifier.Hidden.Transform;
 using MelveNex.Modules.UIToolkitMelveNex;
 using WelveNia.Advanced;
 using WelveNia.Container;
 using Plugins.elleLin.API;
 using UnityEngine;
 using UnityEngine.UIElements;
+using TransformGizmoAPI = MelveNex.API.App.Routines.TransformGizmoAPI;
 
 namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
 {

@@ -3,6 +3,7 @@ using MelveNex.UI;
 using MelveNex.UI.UIActions;
 using MelveNex.Core.GlobalAppState;
 using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
+using MelveNex.Core.PrimalRoutines;
 using UnityEngine.UIElements;
 
 namespace MelveNex.UI.Callbacks.Screen.Static.Inspector

@@ -19,6 +19,28 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
     internal static class GUIInspectorStaticVolume
     {
         /// <summary>
+        ///     Registers the volume inspector's callbacks, then keeps the time slider, the
+        ///     cross-section toggle and the gradient previews in step with the selected volume every
+        ///     150 ms.
+        /// </summary>
+        internal static void RegisterVolumeCallbacks()
+        {
+            RegisterCallbackChange3DTexture(UIToolkitElements.VolumeTimeSlider);
+            RegisterCallbackCrossSectionPlaneIsActive(UIToolkitElements.VolumeCrossSectionIsActive);
+            RegisterCallbackSetRaymarchingSteps();
+            RegisterCallbackVolumeThreshold(UIToolkitElements.VolumeThreshold.RangeSlider);
+            RegisterCallbackParticlesEffects();
+            UIToolkitElements.GradientPickerButton.ForEach(button => RegisterCallbackGradientPicker(button.Button));
+
+            UIToolkitElements.VolumeInspector.schedule.Execute(() =>
+            {
+                UpdateValueAndHighValueVolumeTimeSlider(UIToolkitElements.VolumeTimeSlider);
+                UpdateVolumeCrossSectionIsActive(UIToolkitElements.VolumeCrossSectionIsActive);
+                UIToolkitElements.GradientPickerButton.ForEach(button => UpdateGradientFieldFromGo(button.Button));
+            }).Every(150);
+        }
+
+        /// <summary>
         ///     Updates the gradient field from the game object.
         /// </summary>
         /// <param name="button">The Button for the gradient field.</param>

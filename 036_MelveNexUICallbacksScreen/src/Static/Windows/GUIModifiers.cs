@@ -1,15 +1,12 @@
 using MelveNex.API.Content.Server;
 using MelveNex.Core.Data.MelveNexContent;
-using MelveNex.Core.Data.GeoReferencing.CoordinateReferenceSystem;
+using static MelveNex.Core.Data.GeoReferencing.CoordinateReferenceSystem;
 using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 using MelveNex.Core.Data.Modifiers;
 using MelveNex.Core.MelveNexRoutines.UIToolkitControlsExtensions;
 using MelveNex.Core.GlobalAppState;
 using MelveNex.Core.Routines;
 using MelveNex.Modules.UIToolkitMelveNex;
-using WelveNia.Extras;
-using WelveNia.EventClasses;
-using WelveNia.InputControls.Basics;
 using System;
 using UnityEngine;
 using UnityEngine.UIElements;

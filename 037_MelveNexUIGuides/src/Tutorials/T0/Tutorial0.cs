@@ -34,7 +34,7 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                     await TutorialsCommon.OnEnd();
                     ServerSyncingAppState.TutorialWithSharedSpaceIsActive = false;
                 },
-                onCompleted: ShowCompletedPopup);
+                onComplete: ShowCompletedPopup);
 
             Guide.AddRange(new List<GuideSection>
             {
@@ -66,12 +66,12 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                 contentWithExtraSpaceText,
                 contentHasExtraSpace,
                 toggleText,
-                onToggle: null,
-                isCancellable: AppConfig.Platform != Platform.Mobile,
-                cancelButtonText: "End Tutorials",
+                onCheckboxValueChanged: null,
+                showCancel: AppConfig.Platform != Platform.Mobile,
+                cancelLabel: "End Tutorials",
                 onCancel: null,
                 primaryButtonText,
-                onPrimaryButtonClicked: () =>
+                onAccept: () =>
                 {
                     // Matches the label chosen above: on mobile the primary button does nothing
                     // beyond closing.
@@ -82,7 +82,7 @@ namespace MelveNex.UI.Guides.Tutorials.T0
 
                     GuidesInterface.Begin(Tutorial1.Guide);
                 },
-                addedKnowledgeBaseLinks: TutorialsCommon.AddKnowledgeBaseLinks);
+                onCreate: TutorialsCommon.AddKnowledgeBaseLinks);
             
             // Nothing is awaited; this keeps the method usable as the async completion callback.
             await Task.CompletedTask;

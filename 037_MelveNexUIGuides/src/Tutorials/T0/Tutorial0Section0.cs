@@ -65,9 +65,9 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                 null,
                 null,
                 () => GuidesInterface.GuideBarElement,
-                title: "Your First Steps in WelveNix",
-                infoText: "Welcome to our interactive introduction to WelveNix. Let's start by exploring the user interface (UI).",
-                additionalInfoText: $"Throughout the tutorial, you will be guided through the key UI elements, how to load datasets, and how to navigate and interact with 3D data. Follow the <b>prompts for actions</b>, or click the <B>'Next' button</b> to progress through each step. You can also {DocsHyperLink} in your browser."));
+                floatingPanelHeader: "Your First Steps in WelveNix",
+                floatingPanelText: "Welcome to our interactive introduction to WelveNix. Let's start by exploring the user interface (UI).",
+                floatingPanelMoreText: $"Throughout the tutorial, you will be guided through the key UI elements, how to load datasets, and how to navigate and interact with 3D data. Follow the <b>prompts for actions</b>, or click the <B>'Next' button</b> to progress through each step. You can also {DocsHyperLink} in your browser."));
 
             // The element is passed in the fifth slot, the one the following steps use for the
             // primary highlighted element.
@@ -80,9 +80,9 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                 null,
                 null,
                 null,
-                title: "The Guide Bar",
-                infoText: "This bar serves to navigate tutorials and workflows.",
-                additionalInfoText: "It only appears when such a process is active. The progress bar at the top lets you skip between sections and the red 'X' allows you to exit the tutorial or workflow at any time."));
+                floatingPanelHeader: "The Guide Bar",
+                floatingPanelText: "This bar serves to navigate tutorials and workflows.",
+                floatingPanelMoreText: "It only appears when such a process is active. The progress bar at the top lets you skip between sections and the red 'X' allows you to exit the tutorial or workflow at any time."));
 
             // The identifier string is empty here, unlike the other steps, while the title is
             // still given by name.
@@ -95,8 +95,8 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                 null,
                 null,
                 null,
-                title: "The Help Dropdown",
-                infoText: "Find tutorials (including this one), other guides and resources here."));
+                floatingPanelHeader: "The Help Dropdown",
+                floatingPanelText: "Find tutorials (including this one), other guides and resources here."));
 
             // The sixth slot takes an array, so several elements are marked at once: both
             // quickbars and the top bar.
@@ -109,9 +109,9 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                 null,
                 null,
                 () => GuidesInterface.GuideBarElement,
-                title: "Maximizing Visual Space",
-                infoText: "The WelveNix UI is designed for consistency across devices and maximization of visual 3D space.",
-                additionalInfoText: "The majority of elements are collapsed by default, promoting an uncluttered user experience. After logging in, you will have a view of your <b>3D workspace</b>. UI elements that are always present are the <b>top bar</b>, as well as the so-called <b>quickbars</b> on the left and right."));
+                floatingPanelHeader: "Maximizing Visual Space",
+                floatingPanelText: "The WelveNix UI is designed for consistency across devices and maximization of visual 3D space.",
+                floatingPanelMoreText: "The majority of elements are collapsed by default, promoting an uncluttered user experience. After logging in, you will have a view of your <b>3D workspace</b>. UI elements that are always present are the <b>top bar</b>, as well as the so-called <b>quickbars</b> on the left and right."));
 
             Section.Add(new GuideStep("The Top Bar",
                 null,
@@ -122,9 +122,9 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                 null,
                 null,
                 null,
-                title: "The Top Bar",
-                infoText: "This element offers easy access to important insights and several controls.",
-                additionalInfoText: "It features your user and network connectivity status, a breadcrumb trail for easy content navigation, and an activity feed that records key processes. Additionally, you can choose your camera mode, adjust real-time collaboration settings, access the external WelveNix documentation, and more. Some of these functions will be further explained with suitable context as you progress through the tutorial."));
+                floatingPanelHeader: "The Top Bar",
+                floatingPanelText: "This element offers easy access to important insights and several controls.",
+                floatingPanelMoreText: "It features your user and network connectivity status, a breadcrumb trail for easy content navigation, and an activity feed that records key processes. Additionally, you can choose your camera mode, adjust real-time collaboration settings, access the external WelveNix documentation, and more. Some of these functions will be further explained with suitable context as you progress through the tutorial."));
 
             // The left quickbar is the primary element and the right one goes in the array slot,
             // so both bars are shown together.
@@ -137,9 +137,9 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                 null,
                 null,
                 null,
-                title: "The Quickbars",
-                infoText: "These represent collapsed versions of the <b>explorer</b> and <b>inspector</b>.",
-                additionalInfoText: "They offer rapid access to essential functionalities without the need to fully open the panels, preserving your view of the 3D workspace. The <b>arrow buttons</b> at the top of each bar control the opening and collapse of the explorer and inspector respectively."));
+                floatingPanelHeader: "The Quickbars",
+                floatingPanelText: "These represent collapsed versions of the <b>explorer</b> and <b>inspector</b>.",
+                floatingPanelMoreText: "They offer rapid access to essential functionalities without the need to fully open the panels, preserving your view of the 3D workspace. The <b>arrow buttons</b> at the top of each bar control the opening and collapse of the explorer and inspector respectively."));
 
             Section.Add(new GuideStep("The Explorer",
                 null,
@@ -150,9 +150,9 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                 null,
                 null,
                 null,
-                title: "The Explorer",
-                infoText: "The explorer serves to manage content and is divided into two sections for remotely stored and locally loaded data respectively.",
-                additionalInfoText: "Note that you can directly access either section via the respective buttons in the explorer quickbar."));
+                floatingPanelHeader: "The Explorer",
+                floatingPanelText: "The explorer serves to manage content and is divided into two sections for remotely stored and locally loaded data respectively.",
+                floatingPanelMoreText: "Note that you can directly access either section via the respective buttons in the explorer quickbar."));
 
             Section.Add(new GuideStep("The Inspector",
                 null,
@@ -163,9 +163,9 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                 null,
                 null,
                 null,
-                title: "The Inspector",
-                infoText: "The inspector provides information and features contextual to your selected content.",
-                additionalInfoText: "The most important functionalities of the inspector are also made available in its quickbar for easy access. As we progress through the tutorial, keep an eye on the inspector to see how it adapts according to the selected content."));
+                floatingPanelHeader: "The Inspector",
+                floatingPanelText: "The inspector provides information and features contextual to your selected content.",
+                floatingPanelMoreText: "The most important functionalities of the inspector are also made available in its quickbar for easy access. As we progress through the tutorial, keep an eye on the inspector to see how it adapts according to the selected content."));
 
             // The eighth slot is the completion condition. The step advances only once the
             // explorer panel is open and only the space metadata is selected, which the next step
@@ -179,10 +179,10 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                 null,
                 () => !UIToolkitElements.ExplorerPanel.IsClosed && Tutorial0Common.OnlySpaceMetaIsSelected,
                 null,
-                title: "Let's Load a Space",
-                infoText: "Your 3D workspace is currently empty. Let's load a space containing data.",
-                additionalInfoText: "Every user account comes with sample datasets in so-called spaces (explained next). These <b>spaces are stored remotely</b> and can be accessed through the <b>remote explorer</b>. To open the remote explorer, click the cloud icon in the explorer quickbar. Alternatively, you can also access the remote explorer using the arrow button.",
-                hint: "Open the remote explorer to continue."));
+                floatingPanelHeader: "Let's Load a Space",
+                floatingPanelText: "Your 3D workspace is currently empty. Let's load a space containing data.",
+                floatingPanelMoreText: "Every user account comes with sample datasets in so-called spaces (explained next). These <b>spaces are stored remotely</b> and can be accessed through the <b>remote explorer</b>. To open the remote explorer, click the cloud icon in the explorer quickbar. Alternatively, you can also access the remote explorer using the arrow button.",
+                floatingPanelNextActionText: "Open the remote explorer to continue."));
 
             Section.Add(new GuideStep("The Remote Explorer",
                 null,
@@ -193,9 +193,9 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                 null,
                 null,
                 null,
-                title: "The Remote Explorer",
-                infoText: "This is the section of the explorer that helps you <b>manage and load remote spaces and data</b> into your local workspace. The example space we aim to load is at the top of the list and is therefore already selected.",
-                additionalInfoText: "A so-called 'space' in WelveNix serves as a <b>container for organizing your projects, datasets, 3D models, annotations, and more</b>. In the remote explorer, you'll see a list of spaces you have access to remotely or have made available offline, along with basic information for each space. If you're using a paid license, you can also create new spaces by clicking a respective button that will be shown at the bottom of the remote explorer."));
+                floatingPanelHeader: "The Remote Explorer",
+                floatingPanelText: "This is the section of the explorer that helps you <b>manage and load remote spaces and data</b> into your local workspace. The example space we aim to load is at the top of the list and is therefore already selected.",
+                floatingPanelMoreText: "A so-called 'space' in WelveNix serves as a <b>container for organizing your projects, datasets, 3D models, annotations, and more</b>. In the remote explorer, you'll see a list of spaces you have access to remotely or have made available offline, along with basic information for each space. If you're using a paid license, you can also create new spaces by clicking a respective button that will be shown at the bottom of the remote explorer."));
 
             // Completes when the load button becomes visible, which is the precondition for the
             // next step's click target.
@@ -208,10 +208,10 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                 null,
                 () => UIToolkitElements.LoadSpaceButton.IsVisible(),
                 null,
-                title: "Using the Quickbar to Load a Space",
-                infoText: "The inspector quickbar offers rapid access to functions related to the selected content. For our current selection, it allows us to quickly load the remote space.",
-                additionalInfoText: null,
-                hint: "Expand the quickbar section to continue."));
+                floatingPanelHeader: "Using the Quickbar to Load a Space",
+                floatingPanelText: "The inspector quickbar offers rapid access to functions related to the selected content. For our current selection, it allows us to quickly load the remote space.",
+                floatingPanelMoreText: null,
+                floatingPanelNextActionText: "Expand the quickbar section to continue."));
 
             // No title or info text is given; only a hint is shown. The condition waits until the
             // space has actually loaded, not just until the button is clicked.
@@ -224,7 +224,7 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                 null,
                 () => Tutorial0Common.SpaceIsLoaded,
                 null,
-                hint: "Load the space to continue."));
+                floatingPanelNextActionText: "Load the space to continue."));
 
             // The fourth slot runs a silent zoom to the first view before this step, so the newly
             // loaded space is framed while the feed is highlighted.
@@ -237,9 +237,9 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                 null,
                 null,
                 null,
-                title: "The Activity Feed",
-                infoText: "The activity feed in the top bar notifies you about the successful loading of space.",
-                additionalInfoText: "Note that this feed logs different types of important processes as well as changes made by users. It can be expanded to view the chronological order of such activities."));
+                floatingPanelHeader: "The Activity Feed",
+                floatingPanelText: "The activity feed in the top bar notifies you about the successful loading of space.",
+                floatingPanelMoreText: "Note that this feed logs different types of important processes as well as changes made by users. It can be expanded to view the chronological order of such activities."));
 
             #endregion
         }

@@ -59,7 +59,7 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                     // Registered after the reload; the state check watches that the space stays
                     // loaded for the whole section. Registering it earlier would see an unloaded
                     // space.
-                    GuidesInterface.SetStateCheck(GuideAppStateCheck.Generic, () => Tutorial0Common.SpaceIsLoaded);
+                    GuidesInterface.SetStateCheck(GuideAppStateCheck.SpaceLoaded, () => Tutorial0Common.SpaceIsLoaded);
                 });
 
             #region Selecting Within A Space Section
@@ -70,14 +70,14 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                 null,
                 null,
                 null,
-                () => UIToolkitElementsQueries.UIToolkitElements.ExplorerPanel,
+                () => UIToolkitElements.ExplorerPanel,
                 null,
                 null,
                 null,
                 null,
-                title: "The Local Explorer",
-                infoText: "The local explorer shows all the spaces and data you've <b>loaded into your local workspace.</b> It's organized hierarchically and groups data by type.",
-                additionalInfoText: "A space can hold <b>various data types</b> such as meshes, boreholes, or even other spaces as subspaces, all listed under the root space. You can have multiple spaces loaded locally, side-by-side or on the same hierarchical level. \n\nThe local explorer offers several features, like hiding individual data items or groups.  If you have a paid license, you have access to the data import button at the bottom of the explorer."));
+                floatingPanelHeader: "The Local Explorer",
+                floatingPanelText: "The local explorer shows all the spaces and data you've <b>loaded into your local workspace.</b> It's organized hierarchically and groups data by type.",
+                floatingPanelMoreText: "A space can hold <b>various data types</b> such as meshes, boreholes, or even other spaces as subspaces, all listed under the root space. You can have multiple spaces loaded locally, side-by-side or on the same hierarchical level. \n\nThe local explorer offers several features, like hiding individual data items or groups.  If you have a paid license, you have access to the data import button at the bottom of the explorer."));
 
             // The step completes when the expansion toggle's value is true, meaning the group has
             // been expanded.
@@ -90,9 +90,9 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                 null,
                 () => ExplorerGroup.ExpansionPanelToggle.value,
                 () => ExplorerGroup,
-                title: "Expanding Explorer Items",
-                infoText: "Let's take a look at the contents of our example space.",
-                hint: "Expand the space contents to continue."));
+                floatingPanelHeader: "Expanding Explorer Items",
+                floatingPanelText: "Let's take a look at the contents of our example space.",
+                floatingPanelNextActionText: "Expand the space contents to continue."));
 
             // The null check comes first because the Surfaces list may not exist until the parent
             // group is expanded.
@@ -105,9 +105,9 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                 null,
                 () => SurfacesExplorerList != null && SurfacesExplorerList.expansionPanelToggle.value,
                 () => SurfacesExplorerList,
-                title: "Grouped Data Types",
-                infoText: "Data types are sorted by groups that can be further expanded.",
-                hint: "Expand the surfaces group to continue."));
+                floatingPanelHeader: "Grouped Data Types",
+                floatingPanelText: "Data types are sorted by groups that can be further expanded.",
+                floatingPanelNextActionText: "Expand the surfaces group to continue."));
 
             // The target is the inspector button on the mesh's explorer item; completion checks
             // the global selection rather than the click itself.
@@ -120,9 +120,9 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                 null,
                 () => GlobalSelector.IsSelected(MeshToSelect),
                 () => MeshToSelect?.ExplorerItem,
-                title: "Select Individual Data Entries",
-                infoText: "Clicking the <b>'i' button</b> selects an entry and expands the inspector.",
-                hint: "Select this entry to continue."));
+                floatingPanelHeader: "Select Individual Data Entries",
+                floatingPanelText: "Clicking the <b>'i' button</b> selects an entry and expands the inspector.",
+                floatingPanelNextActionText: "Select this entry to continue."));
 
             Section.Add(new GuideStep("The Breadcrumb Trail",
                 null,
@@ -133,9 +133,9 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                 null,
                 null,
                 null,
-                title: "The Breadcrumb Trail",
-                infoText: "This trail is a navigational aid that displays <b>your current location within the hierarchical structure</b> of the locally loaded content.",
-                additionalInfoText: "It shows your current selection and the path leading to it, allowing you to <b>easily navigate and select</b> parent items, such as the root space, or other related data entries along the hierarchy. The breadcrumb trail provides a <b>quick and effective way</b> to understand your position within the data structure."));
+                floatingPanelHeader: "The Breadcrumb Trail",
+                floatingPanelText: "This trail is a navigational aid that displays <b>your current location within the hierarchical structure</b> of the locally loaded content.",
+                floatingPanelMoreText: "It shows your current selection and the path leading to it, allowing you to <b>easily navigate and select</b> parent items, such as the root space, or other related data entries along the hierarchy. The breadcrumb trail provides a <b>quick and effective way</b> to understand your position within the data structure."));
 
             // Completes once any space is selected, which the root breadcrumb click produces.
             Section.Add(new GuideStep("Selecting via the Breadcrumb Trail",
@@ -147,9 +147,9 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                 null,
                 () => Tutorial0Common.SpaceIsSelected,
                 null,
-                title: "Selecting via the Breadcrumb Trail",
-                infoText: "The container at the top of a content hierarchy is always a 'root space'.",
-                hint: "Select the root space to continue."));
+                floatingPanelHeader: "Selecting via the Breadcrumb Trail",
+                floatingPanelText: "The container at the top of a content hierarchy is always a 'root space'.",
+                floatingPanelNextActionText: "Select the root space to continue."));
 
             // Platform.None counts as an invalid configuration, and unknown values throw, so a new
             // platform enum member fails fast here rather than silently skipping steps. Web and
@@ -200,10 +200,10 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                 () => MeshToSelect.WorldInteractableData,
                 () => GlobalSelector.IsSelected(MeshToSelect),
                 () => GuidesInterface.GuideBarElement,
-                title: "Selecting in 3D",
-                infoText: "WelveNix is built for <b>intuitive 3D interactions</b>. Simply click on content within the 3D view to select it.",
-                additionalInfoText: "Spaces are represented by <b>bounding boxes</b>, which you can click to select. Note that these bounding boxes can be deactivated in the inspector. Other content, like meshes, can typically be clicked directly. Whether content can be selected within a space depends on <b>bounding box settings</b>, which can be locked to prevent selection of interior content. By default, you can click on content within a space, but you can also <b>lock the space</b> via the inspector if you want to avoid unintentional selections.",
-                hint: "Select the highlighted mesh in the 3D view to continue."));
+                floatingPanelHeader: "Selecting in 3D",
+                floatingPanelText: "WelveNix is built for <b>intuitive 3D interactions</b>. Simply click on content within the 3D view to select it.",
+                floatingPanelMoreText: "Spaces are represented by <b>bounding boxes</b>, which you can click to select. Note that these bounding boxes can be deactivated in the inspector. Other content, like meshes, can typically be clicked directly. Whether content can be selected within a space depends on <b>bounding box settings</b>, which can be locked to prevent selection of interior content. By default, you can click on content within a space, but you can also <b>lock the space</b> via the inspector if you want to avoid unintentional selections.",
+                floatingPanelNextActionText: "Select the highlighted mesh in the 3D view to continue."));
         }
 
         /// <summary>
@@ -252,10 +252,10 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                 null, null, null,
                 () => GlobalSelector.SelectedContent == null,
                 () => GuidesInterface.GuideBarElement,
-                title: "Deselecting",
-                infoText: $"Press the <b>{deselectKey} {keyOrButton}</b> to deselect content and move to its next parent up in the hierarchy.",
-                additionalInfoText: "When nothing is selected, the breadcrumb trail will be empty. Remember that even if you can't locate content in the visual 3D workspace, you can always find and select loaded content in the <b>local explorer</b>.",
-                hint: $"Press {deselectKey} {keyOrButton} multiple times to deselect all and continue."));
+                floatingPanelHeader: "Deselecting",
+                floatingPanelText: $"Press the <b>{deselectKey} {keyOrButton}</b> to deselect content and move to its next parent up in the hierarchy.",
+                floatingPanelMoreText: "When nothing is selected, the breadcrumb trail will be empty. Remember that even if you can't locate content in the visual 3D workspace, you can always find and select loaded content in the <b>local explorer</b>.",
+                floatingPanelNextActionText: $"Press {deselectKey} {keyOrButton} multiple times to deselect all and continue."));
         }
     }
 }

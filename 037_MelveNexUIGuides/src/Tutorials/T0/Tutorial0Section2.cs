@@ -44,23 +44,23 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                 await SelectionAPI.ResetSelection();
 
                 // Steps are gated until the reloaded space reports loaded.
-                GuidesInterface.SetStateCheck(GuideAppStateCheck.IsAppReady, () => Tutorial0Common.SpaceIsLoaded);
+                GuidesInterface.SetStateCheck(GuideAppStateCheck.SpaceLoaded, () => Tutorial0Common.SpaceIsLoaded);
             });
 
             Section.Add(new GuideStep(
-                titleBarText: "The Visual 3D Workspace",
-                onCompletion: async () => await UIToolkitInterface.CollapseGUI(),
-                getHighlightElement: () => GuidesInterface.GuideBarElement,
-                windowTitle: "The Visual 3D Workspace",
-                instructionsText:
+                name: "The Visual 3D Workspace",
+                onActivate: async () => await UIToolkitInterface.CollapseGUI(),
+                elementToHighlight: () => GuidesInterface.GuideBarElement,
+                floatingPanelHeader: "The Visual 3D Workspace",
+                floatingPanelText:
                 $"The visual 3D workspace is the environment in which you view and interact with your loaded data."
             ));
 
             Section.Add(new GuideStep(
-                titleBarText: "Moving Your Camera",
-                getHighlightElement: () => GuidesInterface.GuideBarElement,
-                windowTitle: "Moving Your Camera",
-                instructionsText: $"Your point of view in the 3D workspace is referred to as your camera."
+                name: "Moving Your Camera",
+                elementToHighlight: () => GuidesInterface.GuideBarElement,
+                floatingPanelHeader: "Moving Your Camera",
+                floatingPanelText: $"Your point of view in the 3D workspace is referred to as your camera."
             ));
 
             switch (AppConfig.Platform)
@@ -90,10 +90,10 @@ namespace MelveNex.UI.Guides.Tutorials.T0
             }
 
             Section.Add(new GuideStep(
-                titleBarText: "Go To Selection",
-                getRequiredClick: () => GoToSelectedContentButton,
-                waitFor: () => GuidesInterface.RequiredButtonClicked,
-                onCompletion: async () =>
+                name: "Go To Selection",
+                elementToHighlight: () => GoToSelectedContentButton,
+                done: () => GuidesInterface.RequiredButtonClicked,
+                onActivate: async () =>
                 {
                     await UIToolkitInterface.CollapseGUI();
                     // The space and camera are moved far apart first so the Go To jump is visible
@@ -106,60 +106,60 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                     // the setup above.
                     GuidesInterface.RequireClick(GoToSelectedContentButton);
                 },
-                windowTitle: "Go To Selection",
-                instructionsText: "The 'Go To' function will bring the selected element into the focus of your view.", 
-                overview: $"Using the 'Go To Selection' button when you have nothing selected will bring you back to the origin in the 3D workspace.",
-                tips: "Use the 'Go To' button."
+                floatingPanelHeader: "Go To Selection",
+                floatingPanelText: "The 'Go To' function will bring the selected element into the focus of your view.", 
+                floatingPanelMoreText: $"Using the 'Go To Selection' button when you have nothing selected will bring you back to the origin in the 3D workspace.",
+                floatingPanelNextActionText: "Use the 'Go To' button."
             ));
 
             Section.Add(new GuideStep(
-                titleBarText: "Go To Selection",
-                getHighlightElement: () => GoToSelectedContentButton,
-                windowTitle: "Go To Selection",
-                instructionsText: "If you lose track of content in the 3D workspace, you can always select it via the Explore then and use `Go To`"
+                name: "Go To Selection",
+                elementToHighlight: () => GoToSelectedContentButton,
+                floatingPanelHeader: "Go To Selection",
+                floatingPanelText: "If you lose track of content in the 3D workspace, you can always select it via the Explore then and use `Go To`"
             ));
         }
 
         private static void AddDesktopCameraMovementSections()
         {
             Section.Add(new GuideStep(
-                titleBarText: "Mouse-Based Movement",
-                getHighlightElement: () => GuidesInterface.GuideBarElement,
-                windowTitle: "Mouse-Based Movement",
-                instructionsText: $"On desktop, the mouse serves as a primary tool for moving the user camera. "
+                name: "Mouse-Based Movement",
+                elementToHighlight: () => GuidesInterface.GuideBarElement,
+                floatingPanelHeader: "Mouse-Based Movement",
+                floatingPanelText: $"On desktop, the mouse serves as a primary tool for moving the user camera. "
             ));
 
             Section.Add(new GuideStep(
-                titleBarText: "Keyboard-Based Movement",
-                getHighlightElement: () => GuidesInterface.GuideBarElement,
-                windowTitle: "Keyboard-Based Movement (WASD + QE)",
-                instructionsText: $"You can also move the camera using keyboard inputs (WASD + QE).  Holding SHIFT accelerates keyboard-based navigation.",
-                overview: "Note that you can use the mouse and keyboard independently. However, free camera movement can be most effective when using both in combination."
+                name: "Keyboard-Based Movement",
+                elementToHighlight: () => GuidesInterface.GuideBarElement,
+                floatingPanelHeader: "Keyboard-Based Movement (WASD + QE)",
+                floatingPanelText: $"You can also move the camera using keyboard inputs (WASD + QE).  Holding SHIFT accelerates keyboard-based navigation.",
+                floatingPanelMoreText: "Note that you can use the mouse and keyboard independently. However, free camera movement can be most effective when using both in combination."
             ));
 
             Section.Add(new GuideStep(
-                titleBarText: "Free Rotation",
-                onCompletion: async () =>
+                name: "Free Rotation",
+                onActivate: async () =>
                 {
                     // This sets the baseline that the next step's movement check measures from.
                     ResetCameraThresholdComparisonValues();
                     await Task.CompletedTask;
                 },
-                waitFor: () => CameraRotationExceeds(CameraRotateThresholdDegrees),
-                getHighlightElement: () => GuidesInterface.GuideBarElement,
-                windowTitle: "Free Rotation (RMB + MOVE)",
-                instructionsText: $"Hold the right mouse button (RMB) and move the mouse to rotate in any direction and essentially 'look around'.",
-                tips: $"Rotate the camera to continue."
+                done: () => CameraRotationExceeds(CameraRotateThresholdDegrees),
+                elementToHighlight: () => GuidesInterface.GuideBarElement,
+                floatingPanelHeader: "Free Rotation (RMB + MOVE)",
+                floatingPanelText: $"Hold the right mouse button (RMB) and move the mouse to rotate in any direction and essentially 'look around'.",
+                floatingPanelNextActionText: $"Rotate the camera to continue."
             ));
 
             Section.Add(new GuideStep(
-                titleBarText: "Moving In & Out (Mouse Wheel/Keys: WS)",
-                onCompletion: async () =>
+                name: "Moving In & Out (Mouse Wheel/Keys: WS)",
+                onActivate: async () =>
                 {
                     ResetCameraThresholdComparisonValues();
                     await Task.CompletedTask;
                 },
-                waitFor: () =>
+                done: () =>
                 {
                     // A missing camera simply keeps the step waiting. It also keeps the helpers
                     // below from throwing on a null camera.
@@ -183,20 +183,20 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                     var product = Vector3.Dot(position - _cameraThresholdComparisonPosition, _cameraThresholdComparisonForward);
                     return Mathf.Abs(product) > CameraMoveThresholdMeters;
                 },
-                getHighlightElement: () => GuidesInterface.GuideBarElement,
-                windowTitle: "Moving In & Out (Mouse Wheel/Keys: WS)",
-                instructionsText: $"Use the mouse wheel or the W and S keys to move the camera forward and backward. ",
-                tips: $"Move the camera in or out to continue."
+                elementToHighlight: () => GuidesInterface.GuideBarElement,
+                floatingPanelHeader: "Moving In & Out (Mouse Wheel/Keys: WS)",
+                floatingPanelText: $"Use the mouse wheel or the W and S keys to move the camera forward and backward. ",
+                floatingPanelNextActionText: $"Move the camera in or out to continue."
             ));
 
             Section.Add(new GuideStep(
-                titleBarText: "Shifting Sideways, Up, & Down (MMB + MOVE/Keys: ADQE)",
-                onCompletion: async () =>
+                name: "Shifting Sideways, Up, & Down (MMB + MOVE/Keys: ADQE)",
+                onActivate: async () =>
                 { 
                     ResetCameraThresholdComparisonValues();
                     await Task.CompletedTask;
                 },
-                waitFor: () =>
+                done: () =>
                 {
                     if (MelveNexScene.MainCamera == null)
                     {
@@ -220,16 +220,16 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                     var distance = relativity.magnitude / _cameraThresholdComparisonForward.magnitude;
                     return distance > CameraStrafeThresholdMeters;
                 },
-                getHighlightElement: () => GuidesInterface.GuideBarElement,
-                windowTitle: "Shifting Sideways, Up, & Down (MMB + MOVE/Keys: ADQE)",
-                instructionsText: $"Hold the middle mouse button (MMB) and move the mouse to shift the camera sideways, up, or down. Alternatively, use ADQE on the keyboard.",
-                overview: "If you are using a trackpad, you might be missing a middle mouse button in which case you can still use the keyboard.",
-                tips: "Shift the camera to continue."
+                elementToHighlight: () => GuidesInterface.GuideBarElement,
+                floatingPanelHeader: "Shifting Sideways, Up, & Down (MMB + MOVE/Keys: ADQE)",
+                floatingPanelText: $"Hold the middle mouse button (MMB) and move the mouse to shift the camera sideways, up, or down. Alternatively, use ADQE on the keyboard.",
+                floatingPanelMoreText: "If you are using a trackpad, you might be missing a middle mouse button in which case you can still use the keyboard.",
+                floatingPanelNextActionText: "Shift the camera to continue."
             ));
 
             Section.Add(new GuideStep(
-                titleBarText: "Camera Modes",
-                getRequiredClick: () =>
+                name: "Camera Modes",
+                elementToHighlight: () =>
                 {
                     // The dropdown is only targeted when it exists and is visible; otherwise the
                     // icon button that opens it is highlighted instead.
@@ -238,55 +238,55 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                         ? visualElement.IsVisible() ? visualElement : UIToolkitElements.CameraModeIconButton
                         : UIToolkitElements.CameraModeIconButton;
                 },
-                windowTitle: "Camera Modes",
-                instructionsText: $"You can switch between different camera movement modes via the top bar.",
-                overview: $"The default mode is the 'free camera' mode, which you have already used. The second mode is the 'orbiting' mode, which orbits the camera around selected content. You can also use orbiting temporarily by holding LALT on your keyboard whilst rotating the camera (RMB + MOVE). In the 'orbiting' mode, you can still use other movements to move freely, such as shifting sideways. However, when you rotate, you will orbit and focus on the selected content."
+                floatingPanelHeader: "Camera Modes",
+                floatingPanelText: $"You can switch between different camera movement modes via the top bar.",
+                floatingPanelMoreText: $"The default mode is the 'free camera' mode, which you have already used. The second mode is the 'orbiting' mode, which orbits the camera around selected content. You can also use orbiting temporarily by holding LALT on your keyboard whilst rotating the camera (RMB + MOVE). In the 'orbiting' mode, you can still use other movements to move freely, such as shifting sideways. However, when you rotate, you will orbit and focus on the selected content."
             ));
         }
 
         private static void AddMobileCameraMovementSections()
         {
             Section.Add(new GuideStep(
-                titleBarText: "AR-Based Movement",
-                getHighlightElement: () => GuidesInterface.GuideBarElement,
-                windowTitle: "AR-Based Movement",
-                instructionsText: $"With augmented reality (AR) on your mobile device, the primary way to move the camera is by moving the device itself."
+                name: "AR-Based Movement",
+                elementToHighlight: () => GuidesInterface.GuideBarElement,
+                floatingPanelHeader: "AR-Based Movement",
+                floatingPanelText: $"With augmented reality (AR) on your mobile device, the primary way to move the camera is by moving the device itself."
             ));
 
             Section.Add(new GuideStep(
-                titleBarText: "AR-Based Movement 2",
-                onCompletion: async () =>
+                name: "AR-Based Movement 2",
+                onActivate: async () =>
                 {
                     // This sets the baseline for any check that runs after this step.
                     ResetCameraThresholdComparisonValues();
                     await Task.CompletedTask;
                 },
-                waitFor: () => CameraRotationExceeds(CameraRotateThresholdDegrees),
-                getHighlightElement: () => GuidesInterface.GuideBarElement,
-                windowTitle: "AR-Based Movement",
-                instructionsText: $"Notice how the content stays in place as you move your device.",
-                tips: $"Look around by moving your device to continue."
+                done: () => CameraRotationExceeds(CameraRotateThresholdDegrees),
+                elementToHighlight: () => GuidesInterface.GuideBarElement,
+                floatingPanelHeader: "AR-Based Movement",
+                floatingPanelText: $"Notice how the content stays in place as you move your device.",
+                floatingPanelNextActionText: $"Look around by moving your device to continue."
             ));
         }
 
         private static void AddXRCameraMovementSections()
         {
             Section.Add(new GuideStep(
-                titleBarText: "XR-Based Movement",
-                getHighlightElement: () => GuidesInterface.GuideBarElement,
-                windowTitle: "XR-Based Movement",
-                instructionsText: $"With your mixed reality headset, the primary way to move the camera is by moving yourself."
+                name: "XR-Based Movement",
+                elementToHighlight: () => GuidesInterface.GuideBarElement,
+                floatingPanelHeader: "XR-Based Movement",
+                floatingPanelText: $"With your mixed reality headset, the primary way to move the camera is by moving yourself."
             ));
 
             Section.Add(new GuideStep(
-                titleBarText: "XR-Based Movement 2",
-                onCompletion: async () =>
+                name: "XR-Based Movement 2",
+                onActivate: async () =>
                 {
                     // Same baseline capture as the other movement steps.
                     ResetCameraThresholdComparisonValues();
                     await Task.CompletedTask;
                 },
-                waitFor: () =>
+                done: () =>
                 {
                     if (MelveNexScene.MainCamera == null)
                     {
@@ -306,10 +306,10 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                     var product = Vector3.Dot(position - _cameraThresholdComparisonPosition, _cameraThresholdComparisonForward);
                     return Mathf.Abs(product) > CameraMoveThresholdMeters;
                 },
-                getHighlightElement: () => GuidesInterface.GuideBarElement,
-                windowTitle: "XR-Based Movement",
-                instructionsText: $"Notice how the content stays in place as you move.",
-                tips: $"Move around to continue."
+                elementToHighlight: () => GuidesInterface.GuideBarElement,
+                floatingPanelHeader: "XR-Based Movement",
+                floatingPanelText: $"Notice how the content stays in place as you move.",
+                floatingPanelNextActionText: $"Move around to continue."
             ));
         }
 

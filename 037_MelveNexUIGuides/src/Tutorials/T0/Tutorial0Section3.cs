@@ -42,7 +42,7 @@ namespace MelveNex.UI.Guides.Tutorials.T0
             Section = new GuideSection("Using Tool Blocks", "", async () =>
             {
                 await Tutorial0Common.ReloadSpace();
-                GuidesInterface.SetStateCheck(GuideAppStateCheck.ActiveSpace, () => Tutorial0Common.SpaceIsLoaded);
+                GuidesInterface.SetStateCheck(GuideAppStateCheck.SpaceLoaded, () => Tutorial0Common.SpaceIsLoaded);
             });
 
             {
@@ -232,7 +232,7 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                         // The ActiveSpace check is removed before the unload step, so unloading
                         // the space, which this step asks for, does not trip the state check set
                         // at section entry.
-                        GuidesInterface.RemoveStateCheck(GuideAppStateCheck.ActiveSpace);
+                        GuidesInterface.RemoveStateCheck(GuideAppStateCheck.SpaceLoaded);
                         await Task.CompletedTask;
                     },
                     () => UIToolkitElements.UnloadSpace,

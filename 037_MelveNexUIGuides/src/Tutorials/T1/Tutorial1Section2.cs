@@ -9,7 +9,6 @@ using MelveNex.Core.GlobalAppState;
 using MelveNex.Core.PrimalRoutines;
 using MelveNex.Modules.Guides;
 using MelveNex.Modules.UIToolkitMelveNex;
-using MelveNex.UI.Guides.UI;
 using MelveNex.UI.Settings;
 using WelveNia.Container.Advanced;
 using WelveNia.InputControls;
@@ -67,10 +66,10 @@ namespace MelveNex.UI.Guides.Tutorials.T1
 
             Section.Add(
                 new GuideStep(
-                    GuideParagraphText: "",
-                    PanelHeader: "Sharing a Space",
-                    BeforeArrowHighlightTarget: () => GuidesInterface.GuideBarElement,
-                    GuideParagraphAdditional1Text: "WelveNix is designed to make it easy to share your spaces, i.e. projects and data, with other users for viewing and collaboration."
+                    name: "",
+                    floatingPanelHeader: "Sharing a Space",
+                    floatingPanelTarget: () => GuidesInterface.GuideBarElement,
+                    floatingPanelText: "WelveNix is designed to make it easy to share your spaces, i.e. projects and data, with other users for viewing and collaboration."
                 )
             );
 
@@ -80,199 +79,199 @@ namespace MelveNex.UI.Guides.Tutorials.T1
             // highlighted control.
             Section.Add(
                 new GuideStep(
-                    GuideParagraphText: "",
-                    RequiredButtonToEnableProceed:
+                    name: "",
+                    onActivate:
                     () =>
                     {
                         GuidesInterface.RequireClick(UIToolkitElements.ProjectsTabButton);
 
                         return Task.CompletedTask;
                     },
-                    Target: () => UIToolkitElements.ProjectsTabButton,
+                    elementToHighlight: () => UIToolkitElements.ProjectsTabButton,
 
-                    requirementCompleted: () => GuidesInterface.RequiredButtonClicked,
-                    PanelHeader: "Sharing a Space",
-                    GuideParagraphAdditional1Text: "To share a space, you need to use the remote explorer.",
-                    NextButtonText: "Switch to the remote explorer to continue."
+                    done: () => GuidesInterface.RequiredButtonClicked,
+                    floatingPanelHeader: "Sharing a Space",
+                    floatingPanelText: "To share a space, you need to use the remote explorer.",
+                    floatingPanelNextActionText: "Switch to the remote explorer to continue."
                 )
             );
 
 
             Section.Add(
                 new GuideStep(
-                    GuideParagraphText: "",
-                    Target: () => Tutorial1Common.AvailableSpace?.Element,
+                    name: "",
+                    elementToHighlight: () => Tutorial1Common.AvailableSpace?.Element,
 
-                    requirementCompleted: () => Tutorial1Common.OnlySpaceMetaIsSelected,
-                    PanelHeader: "Sharing a Space",
-                    GuideParagraphAdditional1Text: "In the remote explorer list, select the space you want to share.",
-                    NextButtonText: "Select your new tutorial space."
+                    done: () => Tutorial1Common.OnlySpaceMetaIsSelected,
+                    floatingPanelHeader: "Sharing a Space",
+                    floatingPanelText: "In the remote explorer list, select the space you want to share.",
+                    floatingPanelNextActionText: "Select your new tutorial space."
                 )
             );
 
 
             Section.Add(
                 new GuideStep(
-                    GuideParagraphText: "",
-                    Target: () => UIToolkitElements.OpenInspectorButton,
+                    name: "",
+                    elementToHighlight: () => UIToolkitElements.OpenInspectorButton,
 
-                    requirementCompleted: () => UIToolkitElements.InspectorPanel.IsVisible(),
-                    PanelHeader: "Sharing a Space",
-                    NextButtonText: "Expand the Inspector."
+                    done: () => UIToolkitElements.InspectorPanel.IsVisible(),
+                    floatingPanelHeader: "Sharing a Space",
+                    floatingPanelNextActionText: "Expand the Inspector."
                 )
             );
 
 
             Section.Add(
                 new GuideStep(
-                    GuideParagraphText: "",
-                    Target: () => UIToolkitElements.InspectorContent,
+                    name: "",
+                    elementToHighlight: () => UIToolkitElements.InspectorContent,
 
-                    requirementCompleted: null,
-                    BeforeArrowHighlightTarget: null,
-                    PanelHeader: "Sharing a Space",
-                    GuideParagraphAdditional1Text: "The inspector now displays the space's metadata, as well as several space management functions including sharing at the bottom.",
-                    GuideParagraphAdditional2Text: "Note that by having selected the space in the remote explorer, it is now no longer selected locally (see the empty breadcrumb trail)."
+                    done: null,
+                    floatingPanelTarget: null,
+                    floatingPanelHeader: "Sharing a Space",
+                    floatingPanelText: "The inspector now displays the space's metadata, as well as several space management functions including sharing at the bottom.",
+                    floatingPanelMoreText: "Note that by having selected the space in the remote explorer, it is now no longer selected locally (see the empty breadcrumb trail)."
                 )
             );
 
 
             Section.Add(
                 new GuideStep(
-                    GuideParagraphText: "",
-                    Target: () => UIToolkitElements.ProjectThumbnail,
+                    name: "",
+                    elementToHighlight: () => UIToolkitElements.ProjectThumbnail,
 
-                    requirementCompleted: () => UIToolkitElements.AddThumbnailButton.IsVisible(),
-                    PanelHeader: "Capturing a Space Thumbnail",
-                    GuideParagraphAdditional1Text: "Now that you have populated your space with data, it is a good idea to capture an image thumbnail for better content representation before sharing.",
-                    NextButtonText: "Move your cursor over the current thumbnail."
+                    done: () => UIToolkitElements.AddThumbnailButton.IsVisible(),
+                    floatingPanelHeader: "Capturing a Space Thumbnail",
+                    floatingPanelText: "Now that you have populated your space with data, it is a good idea to capture an image thumbnail for better content representation before sharing.",
+                    floatingPanelNextActionText: "Move your cursor over the current thumbnail."
                 )
             );
             Section.Add(
                 new GuideStep(
-                    GuideParagraphText: "",
-                    RequiredButtonToEnableProceed:
+                    name: "",
+                    onActivate:
                     () =>
                     {
                         GuidesInterface.RequireClick(UIToolkitElements.AddThumbnailButton);
 
                         return Task.CompletedTask;
                     },
-                    Target: () => UIToolkitElements.AddThumbnailButton,
+                    elementToHighlight: () => UIToolkitElements.AddThumbnailButton,
 
-                    requirementCompleted: () => GuidesInterface.RequiredButtonClicked,
-                    BeforeArrowHighlightTarget: () => UIToolkitElements.ProjectThumbnail,
-                    PanelHeader: "Capturing a Space Thumbnail",
-                    GuideParagraphAdditional1Text: "Use the button in the top right of the thumbnail window to capture a screenshot of your current view of the loaded space.",
-                    GuideParagraphAdditional2Text: "It makes sense to adjust your camera position and view of the space before capturing a thumbnail.",
-                    NextButtonText: "Capture a thumbnail to continue."
+                    done: () => GuidesInterface.RequiredButtonClicked,
+                    floatingPanelTarget: () => UIToolkitElements.ProjectThumbnail,
+                    floatingPanelHeader: "Capturing a Space Thumbnail",
+                    floatingPanelText: "Use the button in the top right of the thumbnail window to capture a screenshot of your current view of the loaded space.",
+                    floatingPanelMoreText: "It makes sense to adjust your camera position and view of the space before capturing a thumbnail.",
+                    floatingPanelNextActionText: "Capture a thumbnail to continue."
                 )
             );
 
 
             Section.Add(
                 new GuideStep(
-                    GuideParagraphText: "",
-                    RequiredButtonToEnableProceed:
+                    name: "",
+                    onActivate:
                     () =>
                     {
                         GuidesInterface.RequireClick(UIToolkitElements.OpenSharingButton);
 
                         return Task.CompletedTask;
                     },
-                    Target: () => UIToolkitElements.OpenSharingButton,
+                    elementToHighlight: () => UIToolkitElements.OpenSharingButton,
 
-                    requirementCompleted: () => GuidesInterface.RequiredButtonClicked,
-                    PanelHeader: "Sharing a Space",
-                    GuideParagraphAdditional1Text: "Now that the space has a thumbnail, let's take a look at the sharing options.",
-                    NextButtonText: "Open the sharing panel to continue."
+                    done: () => GuidesInterface.RequiredButtonClicked,
+                    floatingPanelHeader: "Sharing a Space",
+                    floatingPanelText: "Now that the space has a thumbnail, let's take a look at the sharing options.",
+                    floatingPanelNextActionText: "Open the sharing panel to continue."
                 )
             );
 
 
             Section.Add(
                 new GuideStep(
-                    GuideParagraphText: "",
-                    Target: () => UIToolkitElements.ShareSpaceTextField,
+                    name: "",
+                    elementToHighlight: () => UIToolkitElements.ShareSpaceTextField,
 
-                    requirementCompleted: null,
-                    BeforeArrowHighlightTarget: null,
-                    PanelHeader: "Sharing Directly with WelveNix Users",
-                    GuideParagraphAdditional1Text: "A space can be shared directly with another user using the email address associated with their WelveNix account."
+                    done: null,
+                    floatingPanelTarget: null,
+                    floatingPanelHeader: "Sharing Directly with WelveNix Users",
+                    floatingPanelText: "A space can be shared directly with another user using the email address associated with their WelveNix account."
                 )
             );
 
             Section.Add(
                 new GuideStep(
-                    GuideParagraphText: "",
+                    name: "",
 
-                    RequiredButtonToEnableProceed:
+                    onActivate:
                     () =>
                     {
                         UIToolkitElements.ShareSpaceTextField.value = "leia@test.example";
                         return Task.CompletedTask;
                     },
-                    Target: () => UIToolkitElements.ShareSpaceTextField,
+                    elementToHighlight: () => UIToolkitElements.ShareSpaceTextField,
 
-                    requirementCompleted: null,
-                    BeforeArrowHighlightTarget: null,
-                    PanelHeader: "Sharing Directly with WelveNix Users",
-                    GuideParagraphAdditional1Text: "For this tutorial, we have pre-filled the email address of one of our test accounts named 'Leia' for you to share with."
+                    done: null,
+                    floatingPanelTarget: null,
+                    floatingPanelHeader: "Sharing Directly with WelveNix Users",
+                    floatingPanelText: "For this tutorial, we have pre-filled the email address of one of our test accounts named 'Leia' for you to share with."
                 )
             );
 
 
             Section.Add(
                 new GuideStep(
-                    GuideParagraphText: "",
+                    name: "",
 
-                    RequiredButtonToEnableProceed:
+                    onActivate:
                     () =>
                     {
                         GuidesInterface.RequireClick(UIToolkitElements.ShareSpaceButton);
                         return Task.CompletedTask;
                     },
-                    Target: () => UIToolkitElements.ShareSpaceButton,
+                    elementToHighlight: () => UIToolkitElements.ShareSpaceButton,
 
-                    requirementCompleted: () => GuidesInterface.RequiredButtonClicked,
-                    PanelHeader: "Sharing Directly with WelveNix Users",
-                    GuideParagraphAdditional1Text: "Let's share this space with Leia.",
-                    NextButtonText: "Press the sharing button to continue."
+                    done: () => GuidesInterface.RequiredButtonClicked,
+                    floatingPanelHeader: "Sharing Directly with WelveNix Users",
+                    floatingPanelText: "Let's share this space with Leia.",
+                    floatingPanelNextActionText: "Press the sharing button to continue."
                 )
             );
 
             Section.Add(
                 new GuideStep(
-                    GuideParagraphText: "",
+                    name: "",
 
-                    RequiredButtonToEnableProceed: async () =>
+                    onActivate: async () =>
                     {
                         //Displays the share settings for the tutorial space.
                         await SelectionAPI.SelectSpaceMeta(Tutorial1Common.Space.MetaData);
                         await UIToolkitInterface.OpenRemoteExplorer();
                         UIToolkitInterface.OpenInspector();
                     },
-                    Target: () => UIToolkitElements.UsersWithAccessList.parent,
+                    elementToHighlight: () => UIToolkitElements.UsersWithAccessList.parent,
 
-                    requirementCompleted: null,
-                    BeforeArrowHighlightTarget: null,
+                    done: null,
+                    floatingPanelTarget: null,
 
-                    PanelHeader: "Users with Access to the Space",
-                    GuideParagraphAdditional1Text: "This list shows all users who have access to the selected space. After sharing with Leia, this user should appear here."
+                    floatingPanelHeader: "Users with Access to the Space",
+                    floatingPanelText: "This list shows all users who have access to the selected space. After sharing with Leia, this user should appear here."
                 )
             );
 
 
             Section.Add(
                 new GuideStep(
-                    GuideParagraphText: "",
-                    Target: () => UIToolkitElements.UsersWithAccessList,
+                    name: "",
+                    elementToHighlight: () => UIToolkitElements.UsersWithAccessList,
 
-                    requirementCompleted: null,
-                    BeforeArrowHighlightTarget: null,
-                    PanelHeader: "Managing Roles (Permissions)",
-                    GuideParagraphAdditional1Text: "Each user with access to a space has a role with certain permissions. As the owner of a space, you can manage the role of any user who has access to it.",
-                    GuideParagraphAdditional2Text: "See that the role of a user is displayed as part of their list entry. The default role when initially sharing is 'Guest', which limits a user to viewing-only permissions."
+                    done: null,
+                    floatingPanelTarget: null,
+                    floatingPanelHeader: "Managing Roles (Permissions)",
+                    floatingPanelText: "Each user with access to a space has a role with certain permissions. As the owner of a space, you can manage the role of any user who has access to it.",
+                    floatingPanelMoreText: "See that the role of a user is displayed as part of their list entry. The default role when initially sharing is 'Guest', which limits a user to viewing-only permissions."
                 )
             );
 
@@ -281,27 +280,27 @@ namespace MelveNex.UI.Guides.Tutorials.T1
             // dropdown is captured.
             Section.Add(
                 new GuideStep(
-                    GuideParagraphText: "",
-                    RequiredButtonToEnableProceed:
+                    name: "",
+                    onActivate:
                     () =>
                     {
                         GuidesInterface.RequireClick(UIToolkitElements.EditProjectData);
                         return Task.CompletedTask;
                     },
-                    Target: () => UIToolkitElements.EditProjectData,
+                    elementToHighlight: () => UIToolkitElements.EditProjectData,
 
-                    requirementCompleted: () => GuidesInterface.RequiredButtonClicked,
-                    PanelHeader: "Managing Roles (Permissions)",
-                    GuideParagraphAdditional1Text: "To modify user roles, you need to enter the metadata editing mode.",
-                    NextButtonText: "Activate 'Edit Data' to continue."
+                    done: () => GuidesInterface.RequiredButtonClicked,
+                    floatingPanelHeader: "Managing Roles (Permissions)",
+                    floatingPanelText: "To modify user roles, you need to enter the metadata editing mode.",
+                    floatingPanelNextActionText: "Activate 'Edit Data' to continue."
                 )
             );
 
 
             Section.Add(
                 new GuideStep(
-                    GuideParagraphText: "",
-                    RequiredButtonToEnableProceed:
+                    name: "",
+                    onActivate:
                     () =>
                     {
                         // The first dropdown in the users list is captured once, on entering the
@@ -312,9 +311,9 @@ namespace MelveNex.UI.Guides.Tutorials.T1
 
                         return Task.CompletedTask;
                     },
-                    Target: () => _dropdownSelectorControl,
+                    elementToHighlight: () => _dropdownSelectorControl,
 
-                    requirementCompleted: () =>
+                    done: () =>
                     {
                         // The meta is read fresh on every poll, so a selection made after entry is
                         // picked up.
@@ -333,10 +332,10 @@ namespace MelveNex.UI.Guides.Tutorials.T1
 
                         return spacePermissions[0].Permissions == Core.Data.RemoteContent.SpacePermissionsClass.PermissionsEnum.Commentator;
                     },
-                    BeforeArrowHighlightTarget: () => UIToolkitElements.UsersWithAccessList,
-                    PanelHeader: "Managing Roles (Permissions)",
-                    GuideParagraphAdditional1Text: "In this edit mode, we can change the role of a user by selecting from a dropdown menu.",
-                    NextButtonText: "Promote Leia to 'Commentator' to continue."
+                    floatingPanelTarget: () => UIToolkitElements.UsersWithAccessList,
+                    floatingPanelHeader: "Managing Roles (Permissions)",
+                    floatingPanelText: "In this edit mode, we can change the role of a user by selecting from a dropdown menu.",
+                    floatingPanelNextActionText: "Promote Leia to 'Commentator' to continue."
                 )
             );
 
@@ -345,32 +344,32 @@ namespace MelveNex.UI.Guides.Tutorials.T1
             // separate click step that follows it.
             Section.Add(
                 new GuideStep(
-                    GuideParagraphText: "",
-                    RequiredButtonToEnableProceed:
+                    name: "",
+                    onActivate:
                     () =>
                     {
                         GuidesInterface.RequireClick(UIToolkitElements.ProjectAcceptChanges);
                         return Task.CompletedTask;
                     },
-                    Target: () => UIToolkitElements.ProjectAcceptChanges,
+                    elementToHighlight: () => UIToolkitElements.ProjectAcceptChanges,
 
-                    requirementCompleted: () => GuidesInterface.RequiredButtonClicked,
-                    BeforeArrowHighlightTarget: () => UIToolkitElements.ProjectAcceptChanges,
-                    PanelHeader: "Managing Roles (Permissions)",
-                    GuideParagraphAdditional1Text: "For the role changes to come into effect you need to save them.",
-                    NextButtonText: "Press 'Save Changes' to continue."
+                    done: () => GuidesInterface.RequiredButtonClicked,
+                    floatingPanelTarget: () => UIToolkitElements.ProjectAcceptChanges,
+                    floatingPanelHeader: "Managing Roles (Permissions)",
+                    floatingPanelText: "For the role changes to come into effect you need to save them.",
+                    floatingPanelNextActionText: "Press 'Save Changes' to continue."
                 )
             );
 
             Section.Add(
                 new GuideStep(
-                    GuideParagraphText: "",
-                    Target: () => _dropdownSelectorControl,
+                    name: "",
+                    elementToHighlight: () => _dropdownSelectorControl,
 
-                    requirementCompleted: null,
-                    BeforeArrowHighlightTarget: () => UIToolkitElements.UsersWithAccessList,
-                    PanelHeader: "Managing Roles (Permissions)",
-                    GuideParagraphAdditional1Text: "Leia is now a 'Commentator'. This means that this user has permissions to add simple notes and callouts but cannot modify imported content such as surface meshes."
+                    done: null,
+                    floatingPanelTarget: () => UIToolkitElements.UsersWithAccessList,
+                    floatingPanelHeader: "Managing Roles (Permissions)",
+                    floatingPanelText: "Leia is now a 'Commentator'. This means that this user has permissions to add simple notes and callouts but cannot modify imported content such as surface meshes."
                 )
             );
 
@@ -379,14 +378,14 @@ namespace MelveNex.UI.Guides.Tutorials.T1
             // points at the sharing button the next step asks for.
             Section.Add(
                 new GuideStep(
-                    GuideParagraphText: "",
-                    RequiredButtonToEnableProceed: null,
+                    name: "",
+                    onActivate: null,
 
-                    requirementCompleted: null,
-                    BeforeArrowHighlightTarget: () => UIToolkitElements.OpenSharingButton,
-                    PanelHeader: "Using Public Sharing Links",
-                    GuideParagraphAdditional1Text: "In addition to direct sharing with a WelveNix user, you can create temporary public sharing links. These links can be shared with anyone, whether through private messaging or by posting on a website or social media.",
-                    GuideParagraphAdditional2Text: "Clicking on a public sharing link directs users to the WelveNix app, prompting installation if necessary. Upon launching, the link leads directly to the specified space. Users without a WelveNix account will access the space in 'Guest Viewer' mode."
+                    done: null,
+                    floatingPanelTarget: () => UIToolkitElements.OpenSharingButton,
+                    floatingPanelHeader: "Using Public Sharing Links",
+                    floatingPanelText: "In addition to direct sharing with a WelveNix user, you can create temporary public sharing links. These links can be shared with anyone, whether through private messaging or by posting on a website or social media.",
+                    floatingPanelMoreText: "Clicking on a public sharing link directs users to the WelveNix app, prompting installation if necessary. Upon launching, the link leads directly to the specified space. Users without a WelveNix account will access the space in 'Guest Viewer' mode."
                 )
             );
 
@@ -395,28 +394,28 @@ namespace MelveNex.UI.Guides.Tutorials.T1
             // moved away from it.
             Section.Add(
                 new GuideStep(
-                    GuideParagraphText: "",
-                    RequiredButtonToEnableProceed:
+                    name: "",
+                    onActivate:
                     () =>
                     {
                         GuidesInterface.RequireClick(UIToolkitElements.OpenSharingButton);
                         return Task.CompletedTask;
                     },
-                    Target: () => UIToolkitElements.OpenSharingButton,
+                    elementToHighlight: () => UIToolkitElements.OpenSharingButton,
 
-                    requirementCompleted: () => GuidesInterface.RequiredButtonClicked,
+                    done: () => GuidesInterface.RequiredButtonClicked,
 
-                    PanelHeader: "Using Public Sharing Links",
+                    floatingPanelHeader: "Using Public Sharing Links",
 
-                    NextButtonText: "Open the sharing panel again to continue."
+                    floatingPanelNextActionText: "Open the sharing panel again to continue."
                 )
             );
 
 
             Section.Add(
                 new GuideStep(
-                    GuideParagraphText: "",
-                    RequiredButtonToEnableProceed:
+                    name: "",
+                    onActivate:
                     () =>
                     {
                         // Popups for public links are forced on here because the completion check
@@ -432,9 +431,9 @@ namespace MelveNex.UI.Guides.Tutorials.T1
 
                         return Task.CompletedTask;
                     },
-                    Target: () => UIToolkitElements.CopyPublicLinkToSpaceButton,
+                    elementToHighlight: () => UIToolkitElements.CopyPublicLinkToSpaceButton,
 
-                    requirementCompleted: () =>
+                    done: () =>
                     {
                         if (!GuidesInterface.RequiredButtonClicked)
                             return false;
@@ -454,17 +453,17 @@ namespace MelveNex.UI.Guides.Tutorials.T1
                         // does.
                         return currentPopupCount > _popupCountJustBeforeCreatingLink;
                     },
-                    PanelHeader: "Using Public Sharing Links",
-                    GuideParagraphAdditional1Text: "Let's create a public sharing link. Note that this step will not yet share the space with anyone.",
-                    NextButtonText: "Create a sharing link to continue."
+                    floatingPanelHeader: "Using Public Sharing Links",
+                    floatingPanelText: "Let's create a public sharing link. Note that this step will not yet share the space with anyone.",
+                    floatingPanelNextActionText: "Create a sharing link to continue."
                 )
             );
 
 
             Section.Add(
                 new GuideStep(
-                    GuideParagraphText: "",
-                    RequiredButtonToEnableProceed:
+                    name: "",
+                    onActivate:
                     () =>
                     {
                         // The popup is taken as the most recent instance. This relies on the
@@ -475,45 +474,45 @@ namespace MelveNex.UI.Guides.Tutorials.T1
 
                         return Task.CompletedTask;
                     },
-                    Target: () => _popup?.AcceptButton,
+                    elementToHighlight: () => _popup?.AcceptButton,
 
-                    requirementCompleted: () => GuidesInterface.RequiredButtonClicked,
-                    BeforeArrowHighlightTarget: () => _popup?.ElementInTree,
-                    PanelHeader: "Using Public Sharing Links",
-                    GuideParagraphAdditional1Text: "After creation, sharing links are copied to your clipboard which allows you to paste them anywhere.",
-                    GuideParagraphAdditional2Text: "By default, sharing links expire a week after creation. This duration can be adjusted in the app settings.",
-                    NextButtonText: "Press 'Okay' to continue."
+                    done: () => GuidesInterface.RequiredButtonClicked,
+                    floatingPanelTarget: () => _popup?.ElementInTree,
+                    floatingPanelHeader: "Using Public Sharing Links",
+                    floatingPanelText: "After creation, sharing links are copied to your clipboard which allows you to paste them anywhere.",
+                    floatingPanelMoreText: "By default, sharing links expire a week after creation. This duration can be adjusted in the app settings.",
+                    floatingPanelNextActionText: "Press 'Okay' to continue."
                 )
             );
 
 
             Section.Add(
                 new GuideStep(
-                    GuideParagraphText: "",
-                    RequiredButtonToEnableProceed: async () =>
+                    name: "",
+                    onActivate: async () =>
                     {
                         await SelectionAPI.SelectSpaceMeta(Tutorial1Common.Space.MetaData);
                         await UIToolkitInterface.OpenRemoteExplorer();
                         UIToolkitInterface.OpenInspector();
                     },
-                    Target: () => UIToolkitElements.UsersWithAccessList,
+                    elementToHighlight: () => UIToolkitElements.UsersWithAccessList,
 
-                    requirementCompleted: null,
-                    BeforeArrowHighlightTarget: null,
-                    PanelHeader: "Revoking User Accesses",
-                    GuideParagraphAdditional1Text: "Using public sharing links can grant access to external users, so we recommend using them with caution. Space owners maintain ultimate control and can revoke any user's access through the users list. Note that by default, invited users receive 'Guest' permissions, offering limited access unless upgraded by a space owner or an 'Admin'."
+                    done: null,
+                    floatingPanelTarget: null,
+                    floatingPanelHeader: "Revoking User Accesses",
+                    floatingPanelText: "Using public sharing links can grant access to external users, so we recommend using them with caution. Space owners maintain ultimate control and can revoke any user's access through the users list. Note that by default, invited users receive 'Guest' permissions, offering limited access unless upgraded by a space owner or an 'Admin'."
                 )
             );
 
 
             Section.Add(
                 new GuideStep(
-                    GuideParagraphText: "",
+                    name: "",
 
-                    requirementCompleted: null,
-                    BeforeArrowHighlightTarget: () => GuidesInterface.GuideBarElement,
-                    PanelHeader: "Sharing a Space",
-                    GuideParagraphAdditional1Text:
+                    done: null,
+                    floatingPanelTarget: () => GuidesInterface.GuideBarElement,
+                    floatingPanelHeader: "Sharing a Space",
+                    floatingPanelText:
                     $"Follow these links to learn more about {SharingLinkDocHyperLink} or about {GeneralSharingDocHyperLink}."
                 )
             );

@@ -36,7 +36,7 @@ namespace MelveNex.UI.Guides.Tutorials.T1
             // Before any step, the tutorial space is reloaded with fresh data and the common state
             // checks for later sections are installed, so this section does not depend on what
             // earlier sections left behind.
-            Section = new GuideSection("Collaborative Live Sessions", instructionText: "", onBegin: async () =>
+            Section = new GuideSection("Collaborative Live Sessions", description: "", onBegin: async () =>
             {
                 await Tutorial1Common.ReloadSpace(forceReloadData: true);
                 Tutorial1Common.SetCommonStateChecksForSectionsAfterFirst();
@@ -49,30 +49,30 @@ namespace MelveNex.UI.Guides.Tutorials.T1
 
             // 0 - Title card
             Section.Add(new GuideStep(
-                stepTitle: "",
-                getFullScreenCardDescriptionText: () => { return GuidesInterface.GuideBarElement; },
-                cardTitle: "Collaborative Live Sessions",
-                cardDescriptionText:
+                name: "",
+                floatingPanelTarget: () => { return GuidesInterface.GuideBarElement; },
+                floatingPanelHeader: "Collaborative Live Sessions",
+                floatingPanelText:
                 "WelveNix facilitates real-time communication and collaboration through online live sessions. Let's briefly explore these features next."
             ));
 
             // 1 - Explain live sessions
             Section.Add(new GuideStep(
-                stepTitle: "",
-                getFullScreenCardDescriptionText: () => { return GuidesInterface.GuideBarElement; },
-                cardTitle: "Collaborative Live Sessions",
-                cardDescriptionText:
+                name: "",
+                floatingPanelTarget: () => { return GuidesInterface.GuideBarElement; },
+                floatingPanelHeader: "Collaborative Live Sessions",
+                floatingPanelText:
                 "Sharing a space enables collaboration by design, with live sessions starting automatically once a space is loaded. " +
                 "\n\nThese sessions allow users to see each other's avatars moving and interacting with data in real-time, which is further enhanced by integrated voice chat communication.",
-                cardFooterInstructionText:
+                floatingPanelMoreText:
                 $"Live sessions are active by default. Should this feature be deactivated, users will still see each other's modifications when working concurrently " +
                 $"in the same space, albeit with a slight delay and without the representation of avatars or the ability to voice chat."
             ));
 
             // 2 - Open live session panel
             Section.Add(new GuideStep(
-                stepTitle: "",
-                getCTA: () =>
+                name: "",
+                onActivate: () =>
                 {
                     // The step only advances after this exact button is clicked, because the
                     // interaction check below reads the flag this call arms.
@@ -81,20 +81,20 @@ namespace MelveNex.UI.Guides.Tutorials.T1
                     // call-to-action signature.
                     return Task.CompletedTask;
                 },
-                getInformationElementTarget: () => UIToolkitElements.CollabMenuButton,
-                getInteractionTargetCheck: () => GuidesInterface.RequiredButtonClicked,
-                cardTitle: "Live Session Panel",
-                cardDescriptionText: $"Let's have a look at the live session controls.",
-                actionInstructionText: "Open the live session panel to continue."
+                elementToHighlight: () => UIToolkitElements.CollabMenuButton,
+                done: () => GuidesInterface.RequiredButtonClicked,
+                floatingPanelHeader: "Live Session Panel",
+                floatingPanelText: $"Let's have a look at the live session controls.",
+                floatingPanelNextActionText: "Open the live session panel to continue."
             ));
 
             // 3 - Live session auto join
             Section.Add(new GuideStep(
-                stepTitle: "",
-                getInformationElementTarget: () => UIToolkitElements.AutomaticCollabToggle,
-                cardTitle: "Live Session Toggle",
-                cardDescriptionText: "Live sessions are enabled by default, but can be deactivated if preferred. For now, ensure this feature is active.",
-                cardFooterInstructionText: "WelveNix was designed with live sessions in mind, so we recommend keeping this feature on. Remember that " +
+                name: "",
+                elementToHighlight: () => UIToolkitElements.AutomaticCollabToggle,
+                floatingPanelHeader: "Live Session Toggle",
+                floatingPanelText: "Live sessions are enabled by default, but can be deactivated if preferred. For now, ensure this feature is active.",
+                floatingPanelMoreText: "WelveNix was designed with live sessions in mind, so we recommend keeping this feature on. Remember that " +
                                            "if live sessions are deactivated, users will still see each other's updates when working in the same space at the same time, albeit with a slight delay " +
                                            "and without avatars or voice chat."
             ));
@@ -102,124 +102,124 @@ namespace MelveNex.UI.Guides.Tutorials.T1
             // Same toggle as the previous card, but this time the step waits until the toggle is
             // on; the earlier card only explains it.
             Section.Add(new GuideStep(
-                stepTitle: "",
-                getInformationElementTarget: () => UIToolkitElements.AutomaticCollabToggle,
-                getInteractionTargetCheck: () => UIToolkitElements.AutomaticCollabToggle.Toggle.value,
-                cardTitle: "Live Session Toggle",
-                cardDescriptionText: "Live sessions are enabled by default, but can be deactivated if preferred. For now, ensure this feature is active.",
-                actionInstructionText: $"Activate auto-joining live sessions."
+                name: "",
+                elementToHighlight: () => UIToolkitElements.AutomaticCollabToggle,
+                done: () => UIToolkitElements.AutomaticCollabToggle.Toggle.value,
+                floatingPanelHeader: "Live Session Toggle",
+                floatingPanelText: "Live sessions are enabled by default, but can be deactivated if preferred. For now, ensure this feature is active.",
+                floatingPanelNextActionText: $"Activate auto-joining live sessions."
             ));
             
             // 4 - Session status
             Section.Add(new GuideStep(
-                stepTitle: "",
-                getInformationElementTarget: () => UIToolkitElements.CollabStatusText,
-                cardTitle: "Live Session Status",
-                cardDescriptionText: "This indicator shows your live session connectivity status and shows whether the session is peer-to-peer or hosted by a dedicated remote server.",
-                cardFooterInstructionText: null
+                name: "",
+                elementToHighlight: () => UIToolkitElements.CollabStatusText,
+                floatingPanelHeader: "Live Session Status",
+                floatingPanelText: "This indicator shows your live session connectivity status and shows whether the session is peer-to-peer or hosted by a dedicated remote server.",
+                floatingPanelMoreText: null
             ));
             
             // Repeats the status card but blocks until the multiplayer connection reports Active,
             // so the later connected-users step has something to show. If the session never
             // connects, the tutorial stays on this step.
             Section.Add(new GuideStep(
-                stepTitle: "",
-                getInformationElementTarget: () => UIToolkitElements.CollabStatusText,
-                cardTitle: "Live Session Status",
-                cardDescriptionText: "This indicator shows your live session connectivity status and shows whether the session is peer-to-peer or hosted by a dedicated remote server.",
-                actionInstructionText: $"Wait for the live session to start.",
-                getInteractionTargetCheck: () => MultiplayerAPI.ConnectionStatus == MultiplayerConnectionStatus.Active,
-                cardFooterInstructionText: null
+                name: "",
+                elementToHighlight: () => UIToolkitElements.CollabStatusText,
+                floatingPanelHeader: "Live Session Status",
+                floatingPanelText: "This indicator shows your live session connectivity status and shows whether the session is peer-to-peer or hosted by a dedicated remote server.",
+                floatingPanelNextActionText: $"Wait for the live session to start.",
+                done: () => MultiplayerAPI.ConnectionStatus == MultiplayerConnectionStatus.Active,
+                floatingPanelMoreText: null
             ));
             
             // 5 - Connected users list
             Section.Add(new GuideStep(
-                stepTitle: "",
-                getInformationElementTarget: () => UIToolkitElements.ConnectedUsersPanel,
-                cardTitle: "Connected Users",
-                cardDescriptionText: 
+                name: "",
+                elementToHighlight: () => UIToolkitElements.ConnectedUsersPanel,
+                floatingPanelHeader: "Connected Users",
+                floatingPanelText: 
                 "This section lists all participants in the live session, including you. Additionally, you will see the avatars of other users within the 3D workspace.",
-                cardFooterInstructionText:
+                floatingPanelMoreText:
                 $"Avatars are uniquely represented to indicate each user's device type. Furthermore, avatars are color-coded to align with the corresponding names in the participant list."
             ));
             
             // 6 - Audio Input/Output
             Section.Add(new GuideStep(
-                stepTitle: "",
-                getInformationElementTarget: () => UIToolkitElements.MicrophoneEnabled,
-                cardTitle: "Voice Chat",
-                cardDescriptionText: 
+                name: "",
+                elementToHighlight: () => UIToolkitElements.MicrophoneEnabled,
+                floatingPanelHeader: "Voice Chat",
+                floatingPanelText: 
                 "Voice chat enhances live sessions, but your microphone starts off disabled. Activate it so others can hear you.",
-                cardFooterInstructionText:
+                floatingPanelMoreText:
                 $"WelveNix defaults to your system's primary audio input and output devices. Remember to grant microphone access as required by your device or platform."
             ));
             
             // 7 - Audio Output
             Section.Add(new GuideStep(
-                stepTitle: "",
-                getInformationElementTarget: () => UIToolkitElements.SpeakerEnabled,
-                cardTitle: "Voice Chat",
-                cardDescriptionText: 
+                name: "",
+                elementToHighlight: () => UIToolkitElements.SpeakerEnabled,
+                floatingPanelHeader: "Voice Chat",
+                floatingPanelText: 
                 "Audio output in live sessions is active by default but can be turned off whenever necessary.",
-                cardFooterInstructionText: null
+                floatingPanelMoreText: null
             ));
             
             
             // 8 - All done card
             Section.Add(new GuideStep(
-                stepTitle: "",
-                getFullScreenCardDescriptionText: () => { return GuidesInterface.GuideBarElement; },
-                cardTitle: "Live Sessions",
-                cardDescriptionText: "You have now learned the essentials about live session in WelveNix. " +
+                name: "",
+                floatingPanelTarget: () => { return GuidesInterface.GuideBarElement; },
+                floatingPanelHeader: "Live Sessions",
+                floatingPanelText: "You have now learned the essentials about live session in WelveNix. " +
                                      "If you want to properly test this feature, we suggest sharing your tutorial space with another use and meet them here. Remember, public " + 
                                      "sharing links enable you to even invite guests without a WelveNix user account." +$"\n\nFollow {LiveSessionDocHyperLink} to learn more about live sessions."
             ));
             
             // 9 - Deleting a space intro
             Section.Add(new GuideStep(
-                stepTitle: "",
-                getFullScreenCardDescriptionText: () => { return GuidesInterface.GuideBarElement; },
-                cardTitle: "Deleting a Space",
-                cardDescriptionText: "Don't want to keep your tutorial space? Let's briefly have a look at how to delete spaces."
+                name: "",
+                floatingPanelTarget: () => { return GuidesInterface.GuideBarElement; },
+                floatingPanelHeader: "Deleting a Space",
+                floatingPanelText: "Don't want to keep your tutorial space? Let's briefly have a look at how to delete spaces."
             ));
             
             
             // 10
             Section.Add(new GuideStep(
-                stepTitle: "",
-                getCTA: async () =>
+                name: "",
+                onActivate: async () =>
                 {
                     // The explorer is opened for the user, so the target element below exists when
                     // the highlight is resolved.
                     await UIToolkitInterface.OpenRemoteExplorer();
                 },
-                getInformationElementTarget: () =>
+                elementToHighlight: () =>
                 {
                     // The null-conditional yields no target when the tutorial space is not in the
                     // list, instead of throwing.
                     return Tutorial1Common.AvailableSpace?.Element;
                 },
-                getInteractionTargetCheck: () => Tutorial1Common.OnlySpaceMetaIsSelected,
-                cardTitle: "Deleting a Space",
-                cardDescriptionText: "In the remote explorer list, select the space you want to delete.",
-                actionInstructionText: "Select your new tutorial space.",
-                cardFooterInstructionText: null
+                done: () => Tutorial1Common.OnlySpaceMetaIsSelected,
+                floatingPanelHeader: "Deleting a Space",
+                floatingPanelText: "In the remote explorer list, select the space you want to delete.",
+                floatingPanelNextActionText: "Select your new tutorial space.",
+                floatingPanelMoreText: null
             ));
             
             // 11 - Deleting
             Section.Add(new GuideStep(
                 "Deleting a Space",
-                getInformationElementTarget: () =>
+                elementToHighlight: () =>
                 {
                     // Informational only: there is no interaction check, so deleting is optional
                     // and the tutorial can end without it.
                     return UIToolkitElements.DeleteExplorerButton;
                 },
-                cardTitle: "Deleting a Space",
-                cardDescriptionText: 
+                floatingPanelHeader: "Deleting a Space",
+                floatingPanelText: 
                 "With a space selected, deletion is straightforward using the respective button within the remote explorer. If you're not the space owner, deleting will revoke your access to the space instead.\n\n" +
                 "Note: You can continue and finish this tutorial without deleting your tutorial space.",
-                cardFooterInstructionText: "Specific data files within a space can be removed through the 'Available Data' section found in the space's metadata panel."
+                floatingPanelMoreText: "Specific data files within a space can be removed through the 'Available Data' section found in the space's metadata panel."
             ));
         }
     }

@@ -41,7 +41,7 @@ namespace MelveNex.UI.InputControls.Components
                 // RLD gizmo update.
                 ControlModes.SetControlMode(
                     RuntimeLevelDesignModule.UsingRld && UIToolkitInterface.PickedElement != null &&
-                    HasAncestorOfType<GizmoQuickBarControl>(UIToolkitInterface.PickedElement)
+                    UIToolkitInterface.PickedElement.HasAncestorOfType<GizmoQuickBarControl>()
                         ? ControlMode.BlockedByGUIButUpdateRldTransformGizmo
                         : ControlMode.BlockedByGUI);
                 return;

@@ -274,7 +274,7 @@ namespace MelveNex.UI.InputControls.ControllerBehaviours
                             // Ratio of finger spreads on screen. For example, a spread going from
                             // 200 px to 220 px scales by 1.1 around the space origin.
                             var scaleFactor = _touchSpan.magnitude / _touchSpanLastFrame.magnitude;
-                            spaceTransform.ScaleAround(ref spacePosition, ref scaleFactor);
+                            spaceTransform.ScaleAround(in spacePosition, in scaleFactor);
                         }
                     }
                 }

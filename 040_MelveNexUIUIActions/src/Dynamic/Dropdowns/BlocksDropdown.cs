@@ -10,6 +10,7 @@ using WelveNia.Container.ExpansionPanel;
 using Plugins.leDeepLinking.AppState;
 using UnityEngine;
 using UnityEngine.UIElements;
+using MelveNex.Core.Helpers;
 
 namespace MelveNex.UI.UIActions.Dynamic.Dropdowns
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using WelveNia.Advanced;
 using WelveNia.Container;
-using WelveNia.InputControls.Dropdowns;
 using MelveNex.Core.Data;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.MelveNexContent.Annotations;

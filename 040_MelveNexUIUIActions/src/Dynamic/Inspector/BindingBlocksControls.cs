@@ -1,7 +1,7 @@
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using MelveNex.API.Content.Modification.Annotations;
-using MelveNex.API.Routines.Mods;
+using MelveNex.API.App.Routines.Mods;
 using MelveNex.API.Selection;
 using MelveNex.AppState;
 using MelveNex.Core.Data.MelveNexContent;

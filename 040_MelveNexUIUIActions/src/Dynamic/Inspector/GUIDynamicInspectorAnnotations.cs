@@ -17,6 +17,8 @@ using MelveNex.UI.InputControls;
 using MelveNex.UI.Settings;
 using MelveNex.UI.UIActions.DeepLinkingUI;
 using UnityEngine.UIElements;
+using MelveNex.Core.Data.MelveNexContent.Blocks;
+using Modification = MelveNex.API.Content.Modification;
 
 namespace MelveNex.UI.UIActions.Dynamic.Inspector
 {
@@ -61,6 +63,31 @@ namespace MelveNex.UI.UIActions.Dynamic.Inspector
                     Debug.LogError("Unexpected AnnotationBlockType found while binding UI elements");
                     break;
             }
+        }
+
+        /// <summary>
+        /// Binds the view's name, zoom and capture buttons and its sharing link buttons; shared links
+        /// last 7 days, as the copy-link button of a space.
+        /// </summary>
+        private static void RegisterView(AnnotationBaseBlock block, AnnotationViewBlock view)
+        {
+            var control = (ViewBlockControl)view.VisualElement;
+
+            RegisterNameCallbackV2(control.BlockName.TextFieldElement, block, block.Name);
+
+            control.ZoomButton.Button.clicked += async () => await Modification.Annotations.AnnotationsBlocksActionsAPI.ZoomTo(view);
+            control.CaptureButton.Button.clicked += () => Modification.Annotations.AnnotationsBlocksActionsAPI.Capture(view);
+            control.ShareButton.Button.clicked += async () => await DeepLinkingUIActions.RefreshSharingLink(view, 7);
+            control.RefreshLinkButton.Button.clicked += async () => await DeepLinkingUIActions.RefreshSharingLink(view, 7);
+            control.CopyLinkButton.Button.clicked += () => DeepLinkingUIActions.CopySharingLinkToClipboard(view.SharingLink);
+            control.ShowCodeButton.Button.clicked += async () =>
+            {
+                if (view.SharingLink.Code == null)
+                {
+                    await DeepLinkingUIActions.ViewCreateQRCodeScreenShot(view);
+                }
+                DeepLinkingUIActions.ShowQRCodePopup(view.SharingLink);
+            };
         }
 
         private static void RegisterSketch(AnnotationSketchBlock sketchBlock)
@@ -108,7 +135,7 @@ namespace MelveNex.UI.UIActions.Dynamic.Inspector
             selectToggle.schedule.Execute(() =>
             {
                 if (ControlModes.ControlMode != ControlMode.Sketching && 
-                    ControlModes.ControlMode != ControlMode.Block) 
+                    ControlModes.ControlMode != ControlMode.BlockedByGUI) 
                 {
                     selectToggle.value = false;
                 }

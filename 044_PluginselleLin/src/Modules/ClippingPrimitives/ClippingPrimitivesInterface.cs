@@ -74,7 +74,7 @@ namespace Plugins.elleLin.Modules.ClippingPrimitives {
                 {
                     // Sizes the plane to the scaled space bounds, then to one tenth of that.
                     Vector3 newScale = space.ScalingParam.Scale * space.Bounds.size;
-                    GameObjectsUtilities.SetLocalScaleFromGlobal(ref t2, ref newScale);
+                    GameObjectsUtilities.SetLocalScaleFromGlobal(ref t2, in newScale);
                     t2.localPosition = newTransformPosition + translate;
                     t2.localRotation = newTransformRotation;
                     t2.localScale *= 0.1f;

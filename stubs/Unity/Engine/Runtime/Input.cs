@@ -22,6 +22,8 @@ namespace UnityEngine
         public static string inputString { get; internal set; } = string.Empty;
         public static int touchCount => TouchList.Count;
         public static Touch[] touches => TouchList.ToArray();
+        public static LocationService location { get; } = new LocationService();
+        public static Compass compass { get; } = new Compass();
 
         public static Touch GetTouch(int index) => TouchList[index];
         public static bool GetKey(KeyCode key) => Held.Contains(key);

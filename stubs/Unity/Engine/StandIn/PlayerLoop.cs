@@ -56,7 +56,7 @@ namespace UnityEngine.StandIn
             {
                 if (mb.m_Started || !mb.isActiveAndEnabled) continue;
                 mb.m_Started = true;
-                Lifecycle.Invoke(mb, "Start", null);
+                if (Lifecycle.Invoke(mb, "Start", null) is System.Collections.IEnumerator routine) mb.StartCoroutine(routine);
             }
             foreach (MonoBehaviour mb in scripts)
                 if (mb.m_Started && mb.isActiveAndEnabled) Lifecycle.Invoke(mb, "Update", null);

@@ -84,7 +84,7 @@ namespace MelveNex.API.Content.Allocation.Annotations
                     annotation = InstantiateAnnotationWithContentAndSave(annotatedContent, annotationMeta);
                     // The annotation is registered before its state is pulled, so the pull runs
                     // against content that is already in the space.
-                    space.Contents.Add(annotation, true);
+                    space.Contents.Add(annotation);
                     await StatePuller.PullAndSetMelveNexData(annotation);
                 }
                 else

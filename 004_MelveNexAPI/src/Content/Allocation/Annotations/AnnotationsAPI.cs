@@ -99,7 +99,7 @@ namespace MelveNex.API.Content.Allocation.Annotations
             return AddBlock(baseBlockArgs, annotation).Result;
         }
 
-        static async Task<AnnotationBaseBlock> AddBlock(BaseBlockArgs baseBlockArgs,
+        internal static async Task<AnnotationBaseBlock> AddBlock(BaseBlockArgs baseBlockArgs,
             MelveNexAnnotation annotation, bool syncWithServer = false)
         {
             try

@@ -142,7 +142,7 @@ namespace MelveNex.API.Content.Modification.Annotations
         
         private static async Task FocusCameraOnViewBlock(AnnotationViewBlock block)
         {
-            await Modules.RuntimeLevelDesign.RuntimeLevelDesignModuleFocus.MoveCameraTo(Camera.main, block.PositionTransform.position, block.RotationTransform.rotation);
+            await Modules.RuntimeLevelDesign.RuntimeLevelDesignModuleFocus.MoveCameraTo(Camera.main, block.PositionTransform.position, block.RotationTransform.rotation, true);
         }
         
         /// <summary>
@@ -202,7 +202,7 @@ namespace MelveNex.API.Content.Modification.Annotations
             ChangeImageBlockPath(block, syncWithServer);
         }
 
-        public static async void ChangeImageBlockPath(AnnotationImageBlock block, bool syncWithServer)
+        public static async void ChangeImageBlockPath(AnnotationImageBlock block, bool syncWithServer = false)
         {   
             // Uploaded images keep their blob file name as the path, so it cannot be reloaded as a
             // local or web path.

@@ -52,7 +52,7 @@ namespace MelveNex.API.Content.Server.State
                     RuntimeLevelDesignModule.RegisterActionOnGizmoPostDragEndEvent(UpdateAction);
                     break;
                 case Platform.HoloLens2:
-                    APISetup.RegisterActionOnManipulationEndedEvent(UpdateAction);
+                    Plugins.elleLin.API.APISetup.RegisterActionOnManipulationEndedEvent(UpdateAction);
                     break;
             }
         }

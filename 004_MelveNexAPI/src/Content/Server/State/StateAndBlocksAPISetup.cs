@@ -36,8 +36,8 @@ namespace MelveNex.API.Content.Server.State
 				RuntimeLevelDesignModule.RegisterActionOnGizmoPostDragEndEvent(GizmoSerializeTransform);
 			}
 #endif
-			APISetup.RegisterActionOnXRTransformGizmoManipulationEnded(GizmoSerializeTransform);
-			APISetup.RegisterActionOnObjectManipulationEnded(ManipulatorSerializeTransform);
+			Plugins.elleLin.API.APISetup.RegisterActionOnXRTransformGizmoManipulationEnded(GizmoSerializeTransform);
+			Plugins.elleLin.API.APISetup.RegisterActionOnObjectManipulationEnded(ManipulatorSerializeTransform);
 		}
 
 		static void GizmoSerializeTransform()

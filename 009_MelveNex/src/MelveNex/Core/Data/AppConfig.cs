@@ -59,7 +59,7 @@ namespace MelveNex.Core.Data
         }
 
         [Obsolete("(jdoe) Use permissions system from ServerSyncingAppState")]
-        public static bool GlobalPushToServer_ = true;
+        public static bool GlobalPushToServer = true;
 
         public static readonly bool KeepSyncWithServer = true;
         public static readonly float ScreenDiagonalInches = 0.0f;

@@ -11,6 +11,8 @@ namespace MelveNex.Core.Data
         Default = AutoCache,
         Permanet = AlwaysCache,
         NoCache = NeverCache,
+        Always = AlwaysCache,
+        Smart = AutoCache,
         Memory,
         DirtyIfStaleOrMissing,
     }

@@ -12,7 +12,6 @@ namespace MelveNex.Core.Data
         StandaloneServer,
         Windows,
         MacOS,
-        Linux,
         WebGL,
         Web,
         PCWeb,
@@ -54,5 +53,9 @@ namespace MelveNex.Core.Data
         Server,
         Unassigned,
         Unknown,
+        /// <summary>
+        /// A desktop player on Linux, such as the stand-in player.
+        /// </summary>
+        Linux = Desktop,
     }
 }

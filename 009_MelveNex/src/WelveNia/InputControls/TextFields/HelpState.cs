@@ -7,6 +7,13 @@ namespace WelveNia.InputControls.TextFields
     {
         None,
         Success,
-        Error
+        Error,
+
+        /// <summary>
+        /// A message in progress, shown without success or error styling.
+        /// </summary>
+        WELVENIX,
+        SUCCESS = Success,
+        ERROR = Error
     }
 }

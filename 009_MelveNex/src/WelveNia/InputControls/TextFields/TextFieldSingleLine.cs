@@ -182,6 +182,7 @@ public class TextFieldSingleLine : WelveNixVisualElementInput {
         TextFieldElement.AddToClassList("text-field-error");
         break;
       case HelpState.None:
+      case HelpState.WELVENIX:
         break;
       default:
         Debug.LogError($"Help state {state} not implemented.");

@@ -1,5 +1,6 @@
 using System.Linq;
 using MelveNex.Core.Data.GUI;
+using UIToolkitElementsQueries = MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 using UnityEngine;
 using UnityEngine.UIElements;
 

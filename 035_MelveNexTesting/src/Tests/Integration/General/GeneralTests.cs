@@ -8,7 +8,6 @@ using MelveNex.Core.MelveNexRoutines;
 using MelveNex.Core.MelveNexRoutines.UIToolkitControlsExtensions;
 using MelveNex.API.App.Routines;
 using MelveNex.API.Content.Modification;
-using MelveNex.Core.GUI.MelveNexOutliner;
 using MelveNex.UI.UIActions;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.RemoteContent;
@@ -89,7 +88,8 @@ namespace MelveNex.Testing.Tests.Integration.General
             const int index = 0;
             UIToolkitElements.ExplorerAvailableProjectsList.SetSelection(index);
 
-            return await UIActionsInterface.LoadSpace(null, null, load: true, acceptDisclaimerIfMembership: true);
+            // The list selection above makes that project the selected space meta.
+            return await UIActionsInterface.LoadSpace(Core.GlobalAppState.GlobalSelector.SelectedSpaceMeta);
         }
 
         static async Task Login()

@@ -2,7 +2,6 @@ using MelveNex.Core.Data;
 using MelveNex.Core.Data.Updates;
 using MelveNex.Core.PrimalRoutines;
 using MelveNex.Core.Routines;
-using MelveNex.Core.Routines.Updates;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;

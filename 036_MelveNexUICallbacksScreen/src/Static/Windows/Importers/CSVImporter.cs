@@ -1,9 +1,4 @@
 using MelveNex.Core.Data.MelveNexContent;
-using MelveNex.Core.Data.LocalPaths;
-using MelveNex.Core.Data.Serialization;
-using MelveNex.Core.Data.Services;
-using MelveNex.Core.Data.Services.Interfaces;
-using MelveNex.Core.Data.Web.ErrorHandling;
 using MTAssets.DragAndDropAssets;
 using ProtoBuf;
 using UnityEngine;

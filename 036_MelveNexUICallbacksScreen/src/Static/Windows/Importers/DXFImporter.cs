@@ -7,7 +7,7 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Windows.Importers
     {
         public static void RegisterSpawnDXF()
         {
-            UIToolkitElements.ImportDXFButton.Button.clicked += async () =>
+            UIToolkitElements.ImportDataButton.Button.clicked += async () =>
             {
                 // The path field may hold several files separated by ';', so each part is
                 // uploaded; an empty field still yields one empty entry.

@@ -1,11 +1,6 @@
 using System.Threading.Tasks;
 using MelveNex.API.Content.Allocation.ImportData;
 using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
-using MelveNex.Core.Data.LocalPaths;
-using MelveNex.Core.Data.Serialization;
-using MelveNex.Core.Data.Services;
-using MelveNex.Core.Data.Services.Interfaces;
-using MelveNex.Core.Data.Web.ErrorHandling;
 using MTAssets.DragAndDropAssets;
 using Object = UnityEngine.Object;
 

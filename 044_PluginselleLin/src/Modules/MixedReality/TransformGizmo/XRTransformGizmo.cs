@@ -104,7 +104,7 @@ namespace Plugins.elleLin.Modules.MixedReality.TransformGizmo {
 
             // The handle follows the combined centre of all target meshes rather than the target's
             // pivot.
-            Vector3 targetPosition = GameObjectsUtilities.WorldCenterOfAllMeshes(ref _targetMeshFilters);
+            Vector3 targetPosition = GameObjectsUtilities.WorldCenterOfAllMeshes(in _targetMeshFilters);
 
             Vector3 anchorPosition;
             switch (anchorMode) {

@@ -261,7 +261,7 @@ namespace MelveNex.UI.MixedReality
                 if (panel.PanelAnchor == userAnchor)
                 {
                     var panelTransform = panel.transform;
-                    GameObjectsUtilities.CopyLocalTransform(ref panelTransform, panel.UserAnchorLocal.transform);
+                    GameObjectsUtilities.CopyLocalTransform(in panelTransform, panel.UserAnchorLocal.transform);
                 }
                 else
                 {

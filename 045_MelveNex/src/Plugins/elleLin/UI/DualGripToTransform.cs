@@ -8,6 +8,7 @@ using MelveNex.AppState;
 using MelveNex.Core.Data;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.GlobalAppState;
+using GlobalAppState = MelveNex.Core.GlobalAppState;
 using MelveNex.Core.PrimalRoutines;
 using MelveNex.Core.Routines;
 
@@ -235,7 +236,7 @@ namespace Plugins.elleLin.UI {
 						if (melveNexSpace.ProjectScaleMode != ProjectScaleMode.Normal) {
 							// Scales by the ratio of controller spacing, e.g. 0.5 m growing to 0.6
 							// m scales by 1.2. A zero spacing last frame would divide by zero.
-							melveNexSpace.Transform.ScaleAround(ref _pivotPosition, _distanceBetweenControllers / _distanceBetweenControllersLastFrame);
+							melveNexSpace.Transform.ScaleAround(in _pivotPosition, _distanceBetweenControllers / _distanceBetweenControllersLastFrame);
 						}
 						// Turns only around the vertical axis, by the signed yaw change of the
 						// left-to-right vector.

@@ -12,6 +12,9 @@ namespace MelveNex.Core.Data.GUI
         Analysis,
         Local,
         Nothing,
-        RecentWorlds
+        RecentWorlds,
+        Space = Projects,
+        Annotation = Annotations,
+        Probe = Analysis
     }
 }

@@ -23,6 +23,11 @@ namespace MelveNex.Core.Data.MelveNexContent
         public GameObject GameObject;
         public MelveNexWorldInteractableData WorldInteractable;
 
+        /// <summary>
+        /// The block's panel in the inspector, made by the UI when the block is shown.
+        /// </summary>
+        public UnityEngine.UIElements.VisualElement VisualElement { get; set; }
+
         [JsonProperty("block_type")]
         public string BlockTypeStore
         {

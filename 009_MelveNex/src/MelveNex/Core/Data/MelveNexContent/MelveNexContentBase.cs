@@ -34,6 +34,10 @@ namespace MelveNex.Core.Data.MelveNexContent
         public MelveNexWorldInteractableData WorldInteractableData;
         public MelveNexAnnotation LinkedAnnotation;
         public ListView ExplorerListView;
+        /// <summary>
+        /// The explorer row that currently shows this content; rows are recycled, so it changes.
+        /// </summary>
+        public WelveNia.Advanced.ExplorerItem ExplorerItem;
         public bool IsNew;
         public bool HasBeenRemoved;
 
@@ -185,6 +189,23 @@ namespace MelveNex.Core.Data.MelveNexContent
                             gameObject.AddComponent<MelveNexContentComponent>();
             component.Content = this;
             WorldInteractableData ??= gameObject.GetComponent<MelveNexWorldInteractableData>();
+        }
+
+        /// <summary>
+        /// Actions run every frame by the content's MelveNexContentComponent, e.g. preview lines.
+        /// </summary>
+        private readonly System.Collections.Generic.List<Action> _updateActions = new();
+
+        public void AddActionToUpdateList(Action action) => _updateActions.Add(action);
+
+        public void RemoveActionFromUpdateList(Action action) => _updateActions.Remove(action);
+
+        public void RunUpdateActions()
+        {
+            foreach (var action in _updateActions.ToArray())
+            {
+                action();
+            }
         }
 
         /// <summary>

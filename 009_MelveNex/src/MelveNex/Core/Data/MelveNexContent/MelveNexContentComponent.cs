@@ -9,5 +9,10 @@ namespace MelveNex.Core.Data.MelveNexContent
     public class MelveNexContentComponent : MonoBehaviour
     {
         public MelveNexContentBase Content;
+
+        private void Update()
+        {
+            Content?.RunUpdateActions();
+        }
     }
 }

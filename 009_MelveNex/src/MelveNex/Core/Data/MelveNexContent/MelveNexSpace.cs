@@ -90,6 +90,11 @@ namespace MelveNex.Core.Data.MelveNexContent
         public ProjectScaleMode ProjectScaleMode = ProjectScaleMode.ModelScale;
 
         /// <summary>
+        /// True while the space's id is among the loaded spaces.
+        /// </summary>
+        public bool Loaded => global::MelveNex.Core.GlobalAppState.LoadedSpaces.IsLoaded(this);
+
+        /// <summary>
         /// Halfway point between the two box corner objects in world space; needs BoundsMin and
         /// BoundsMax set, which user spaces never do.
         /// </summary>

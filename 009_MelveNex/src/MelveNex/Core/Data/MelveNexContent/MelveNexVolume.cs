@@ -97,6 +97,22 @@ namespace MelveNex.Core.Data.MelveNexContent
         public Vector3[] AxisYCoord = Array.Empty<Vector3>();
         public Vector3[] AxisZCoord = Array.Empty<Vector3>();
 
+        public int NumberTimeSlices => WelveNixVolume?.Header?.NTimeSlices ?? 1;
+
+        /// <summary>
+        /// The (min, max) range the volume's material shows; the full range (0, 1) until one is set.
+        /// </summary>
+        public Vector2 VolumeThreshold
+        {
+            get
+            {
+                var material = GameObject == null ? null : GameObject.GetComponentInChildren<MeshRenderer>(true)?.sharedMaterial;
+                return material != null && material.HasProperty("_MaxVal")
+                    ? new Vector2(material.GetFloat("_MinVal"), material.GetFloat("_MaxVal"))
+                    : Vector2.up;
+            }
+        }
+
         public void UpdateAxisCoordinates()
         {
             var renderer = GameObject.GetComponentInChildren<Renderer>();

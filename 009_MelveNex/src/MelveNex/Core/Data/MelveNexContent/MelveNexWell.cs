@@ -43,7 +43,7 @@ namespace MelveNex.Core.Data.MelveNexContent
         /// One colour per trajectory point from the active attribute's colour bar; white where the
         /// well has no attribute to show.
         /// </summary>
-        public Color[] PointColors
+        public Color32[] PointColors
         {
             get
             {
@@ -53,11 +53,11 @@ namespace MelveNex.Core.Data.MelveNexContent
                     || !VizParamCollection.Parameters.TryGetValue(attributeName, out var vizParam)
                     || !TubeMesh.VertexAttributes.TryGetValue(attributeName, out var values))
                 {
-                    return Enumerable.Repeat(Color.white, count).ToArray();
+                    return Enumerable.Repeat((Color32)Color.white, count).ToArray();
                 }
 
                 return Enumerable.Range(0, count)
-                    .Select(i => i < values.Length ? vizParam.EvaluateColor(values[i]) : Color.white)
+                    .Select(i => (Color32)(i < values.Length ? vizParam.EvaluateColor(values[i]) : Color.white))
                     .ToArray();
             }
         }

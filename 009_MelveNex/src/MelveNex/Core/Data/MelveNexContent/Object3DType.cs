@@ -6,10 +6,14 @@ namespace MelveNex.Core.Data.MelveNexContent
     public enum Object3DType
     {
         None = 0,
+        MelveNexObject3D = 1,
         StructuralElement = 2,
         SurfacePoint = 3,
         Orientation = 4,
         Generic = 5,
-        Sphere = 6
+        Sphere = 6,
+        Page = 7,
+        Surface = 8,
+        Capsule = Sphere
     }
 }

@@ -1,7 +1,7 @@
 namespace MelveNex.Core.Data.Settings
 {
     /// <summary>
-    /// Floor style; None is the default.
+    /// Floor style; None is the zero value, Default the settings' generic default.
     /// </summary>
     public enum Floor
     {
@@ -11,5 +11,6 @@ namespace MelveNex.Core.Data.Settings
         GridLinesTransparent,
         NoFloor = None,
         Checkered = GridCheckers,
+        Default = GridLinesTransparent,
     }
 }

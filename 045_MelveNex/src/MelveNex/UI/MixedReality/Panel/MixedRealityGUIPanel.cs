@@ -174,7 +174,7 @@ namespace MelveNex.UI.MixedReality.Panel
             if (targetAnchor == Anchor.World && PanelAnchor == userAnchor)
             {
                 var localTransform = transform;
-                GameObjectsUtilities.CopyLocalTransform(ref localTransform, UserAnchorLocal.transform);
+                GameObjectsUtilities.CopyLocalTransform(in localTransform, UserAnchorLocal.transform);
             }
 
             Transform anchorTransform;
@@ -215,7 +215,7 @@ namespace MelveNex.UI.MixedReality.Panel
             if (targetAnchor == userAnchor && PanelAnchor == Anchor.World)
             {
                 var localTransform = UserAnchorLocal.transform;
-                GameObjectsUtilities.CopyLocalTransform(ref localTransform, transform);
+                GameObjectsUtilities.CopyLocalTransform(in localTransform, transform);
             }
 
             _panelAnchor = targetAnchor;
@@ -479,13 +479,13 @@ namespace MelveNex.UI.MixedReality.Panel
             // panel and a 0.032 m grip, yFactor is 0.08.
             float xFactor = 1, yFactor = gripColliderHeight / CommonGUIMesh.bounds.size.y;
             float zFactor = 1;
-            GripColliderMeshVertices = MeshUtilities.Stretch(ref commonVertices, ref xFactor, ref yFactor, ref zFactor);
+            GripColliderMeshVertices = MeshUtilities.Stretch(in commonVertices, in xFactor, in yFactor, in zFactor);
 
             var colliderVertices = GripColliderMeshVertices;
             // This shift places the top edge of the grip collider on the bottom edge of the GUI
             // mesh, so the grip sits directly underneath.
             Vector3 gripColliderTargetCenter = new Vector3(0, MeshUtilities.YMin(CommonGUIMeshVertices) - MeshUtilities.YMax(GripColliderMeshVertices), 0);
-            GripColliderMeshVertices = MeshUtilities.Shift(ref colliderVertices, ref gripColliderTargetCenter);
+            GripColliderMeshVertices = MeshUtilities.Shift(in colliderVertices, in gripColliderTargetCenter);
 
             GripColliderMesh.RecalculateNormals();
             GripColliderMesh.RecalculateBounds();
@@ -506,12 +506,12 @@ namespace MelveNex.UI.MixedReality.Panel
                     zFactor = 1;
                     // The renderer is stretched from the flat vertices so that it can be bent on
                     // its own and then re-centred on the collider.
-                    GripRendererMeshVertices = MeshUtilities.Stretch(ref _commonGUIMeshFlatVertices, ref xFactor, ref yFactor, ref zFactor);
+                    GripRendererMeshVertices = MeshUtilities.Stretch(in _commonGUIMeshFlatVertices, in xFactor, in yFactor, in zFactor);
 
                     var rendererVertices = GripRendererMeshVertices;
                     Vector3 gripRendererTargetCenter = new Vector3(MeshUtilities.XCenter(_commonGUIMeshFlatVertices) - MeshUtilities.XCenter(GripRendererMeshVertices),
                         MeshUtilities.YCenter(GripColliderMeshVertices) - MeshUtilities.YCenter(GripRendererMeshVertices), 0);
-                    GripRendererMeshVertices = MeshUtilities.Shift(ref rendererVertices, ref gripRendererTargetCenter);
+                    GripRendererMeshVertices = MeshUtilities.Shift(in rendererVertices, in gripRendererTargetCenter);
 
                     // For a flat target the method returns early. The renderer's normals, bounds
                     // and bottom-left marker are then not refreshed on this path.
@@ -523,7 +523,7 @@ namespace MelveNex.UI.MixedReality.Panel
                     subdividedVertices = GripRendererMeshVertices;
                     gripRendererTargetCenter = new Vector3(MeshUtilities.XCenter(GripColliderMeshVertices) - MeshUtilities.XCenter(GripRendererMeshVertices),
                         MeshUtilities.YCenter(GripColliderMeshVertices) - MeshUtilities.YCenter(GripRendererMeshVertices), 0);
-                    GripRendererMeshVertices = MeshUtilities.Shift(ref subdividedVertices, ref gripRendererTargetCenter);
+                    GripRendererMeshVertices = MeshUtilities.Shift(in subdividedVertices, in gripRendererTargetCenter);
 
                     break;
             }
@@ -582,9 +582,9 @@ namespace MelveNex.UI.MixedReality.Panel
             float xFactor = _guiMeshBounds.Width,
                 yFactor = _guiMeshBounds.Height,
                 zFactor = 1;
-            var vertices = MeshUtilities.Stretch(ref _unitMeshVertices, ref xFactor, ref yFactor, ref zFactor);
+            var vertices = MeshUtilities.Stretch(in _unitMeshVertices, in xFactor, in yFactor, in zFactor);
             Vector3 center = new Vector3(_guiMeshBounds.XMin, _guiMeshBounds.YMin, 0);
-            vertices = MeshUtilities.Shift(ref vertices, ref center);
+            vertices = MeshUtilities.Shift(in vertices, in center);
             CommonGUIMeshVertices = vertices;
             // UVs are measured against the full texture rather than the trimmed rectangle, so the
             // trimmed mesh shows only its own part of the render texture, unstretched.

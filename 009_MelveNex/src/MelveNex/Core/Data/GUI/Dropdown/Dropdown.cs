@@ -31,6 +31,11 @@ namespace MelveNex.Core.Data.GUI.Dropdown
         /// </summary>
         VisualElement _layer;
 
+        /// <summary>
+        /// The layer holding the open columns, or null while the menu is closed.
+        /// </summary>
+        public VisualElement Layer => _layer;
+
         /// <param name="visualElement">Element the menu is shown in.</param>
         /// <param name="itemFunc">Makes one row; by default a label.</param>
         /// <param name="bindFunc">Fills a row from the item, its path and the row's level in it;

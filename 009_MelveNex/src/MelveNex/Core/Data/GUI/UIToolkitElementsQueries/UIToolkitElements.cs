@@ -387,6 +387,10 @@ namespace MelveNex.Core.Data.GUI.UIToolkitElementsQueries
         public static readonly ScrollView AnnotationInspectorBlocksScrollView =
             UIToolkitQueries.QueryFirst<ScrollView>("annotation-inspector-blocks-new-scroll");
 
+        // Probe Inspector
+        public static readonly VisualElement ProbeInspectorBlocks =
+            UIToolkitQueries.QueryFirst<VisualElement>("probe-inspector-blocks-new");
+
 
         // Annotation Blocks quickbar
         public static readonly SimplePanel BlocksInspector =

@@ -39,6 +39,19 @@ namespace MelveNex.Core.Data.MelveNexContent.Annotations
 
         public CalloutBlockControl Control => (CalloutBlockControl)VisualElement;
 
+        /// <summary>
+        /// The point's position in the space's own coordinates.
+        /// </summary>
+        public Vector3 ProjectRelativePointPosition => ProjectRelative(PointPosition);
+
+        /// <summary>
+        /// The label's position in the space's own coordinates.
+        /// </summary>
+        public Vector3 ProjectRelativeLabelPosition => ProjectRelative(LabelPosition);
+
+        private Vector3 ProjectRelative(GameObject anchor)
+            => anchor == null ? Vector3.zero : Annotation.Space.GameObject.transform.InverseTransformPoint(anchor.transform.position);
+
         public AnnotationCalloutBlock(BaseBlockArgs baseBlockArgs, MelveNexAnnotation annotation) : base(baseBlockArgs, annotation)
         {
         }

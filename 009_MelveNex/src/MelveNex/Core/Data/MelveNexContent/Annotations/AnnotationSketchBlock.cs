@@ -20,6 +20,12 @@ namespace MelveNex.Core.Data.MelveNexContent.Annotations
         /// </summary>
         public static float PenDistance = 0.1f;
 
+        /// <summary>
+        /// Whether strokes are cast onto the meshes under the cursor instead of drawn at the pen
+        /// distance, shared by all sketches.
+        /// </summary>
+        public static bool CastToMesh { get; set; }
+
         public static Action<AnnotationSketchBlock> OnValuesChanged;
 
         public PenMode ActivePenMode = PenMode.FreeHand;

@@ -12,6 +12,7 @@ namespace MelveNex.Core.Data.MelveNexContent.Annotations
     {
         Sphere,
         Cube,
-        Pyramid
+        Pyramid,
+        Arrow = Pyramid
     }
 }

@@ -23,5 +23,6 @@ namespace MelveNex.Core.Data.MelveNexContent.Annotations
         Move,
         View,
         ViewMode = View,
+        ManipulatePlane = Move,
     }
 }

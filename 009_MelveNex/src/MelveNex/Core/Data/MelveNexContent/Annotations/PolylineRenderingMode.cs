@@ -9,6 +9,9 @@ namespace MelveNex.Core.Data.MelveNexContent.Annotations
         None,
         RibbonMesh,
         TubeMesh,
-        TubeVFX
+        TubeVFX,
+        LineRenderer,
+        Mesh,
+        OptimizedMesh
     }
 }

@@ -1,4 +1,4 @@
-using System.Collections.Generic;
+using MelveNex.Core.CustomCollections;
 using UnityEngine;
 
 namespace MelveNex.Core.Data.MelveNexContent.Annotations
@@ -12,7 +12,7 @@ namespace MelveNex.Core.Data.MelveNexContent.Annotations
         public int Id;
         public float Thickness;
         public Color Color;
-        public List<Vector3> ControlPoints = new();
+        public ObservableList<Vector3> ControlPoints = new();
 
         public AnnotationSketchBlock Sketch;
         public GameObject GameObject;
@@ -22,9 +22,9 @@ namespace MelveNex.Core.Data.MelveNexContent.Annotations
         public MelveNexWorldInteractableData WorldInteractableData;
 
         /// <summary>
-        /// True once the stroke has a scene object.
+        /// True from when the stroke's scene object is made until it is erased.
         /// </summary>
-        public bool IsSpawned => GameObject != null;
+        public bool IsSpawned;
 
         public SketchPolyline(int id, float thickness, Color color)
         {

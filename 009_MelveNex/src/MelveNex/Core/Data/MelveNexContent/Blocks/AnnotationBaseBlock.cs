@@ -22,7 +22,6 @@ namespace MelveNex.Core.Data.MelveNexContent.Blocks
         private string _name;
 
         private WelveNia.WelveNixVisualElement _tempVisualElementForBindingBecauseOOPIsEvil;
-        private WelveNia.WelveNixVisualElement _visualElement;
         public string Address;
         public string DataContainerId;
         public bool IsNew;
@@ -51,16 +50,16 @@ namespace MelveNex.Core.Data.MelveNexContent.Blocks
             }
         }
 
-        public WelveNia.WelveNixVisualElement VisualElement
+        public new WelveNia.WelveNixVisualElement VisualElement
         {
             get
             {
                 // While a temporary element is swapped in for binding, it shadows the block's own
                 // element for every caller.
                 if (_tempVisualElementForBindingBecauseOOPIsEvil != null) return _tempVisualElementForBindingBecauseOOPIsEvil;
-                return _visualElement;
+                return (WelveNia.WelveNixVisualElement) base.VisualElement;
             }
-            private set => _visualElement = value;
+            set => base.VisualElement = value;
         }
 
         public string MelveNexContentId => Address;

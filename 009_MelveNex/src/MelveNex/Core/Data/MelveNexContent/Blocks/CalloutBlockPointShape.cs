@@ -7,6 +7,8 @@ namespace MelveNex.Core.Data.MelveNexContent.Blocks
     {
         Sphere,
         Cube,
-        Pyramid
+        Pyramid,
+        Square = Cube,
+        Arrow = Pyramid
     }
 }

@@ -16,11 +16,6 @@ namespace MelveNex.Core.Data.MelveNexContent.Probes
         public bool IsNew;
         public MelveNexProbe Probe;
 
-        /// <summary>
-        /// The block's panel in the inspector, made by the UI when the block is shown.
-        /// </summary>
-        public VisualElement VisualElement;
-
         [JsonProperty("project")] public string SpaceId => Probe?.SpaceId;
 
         protected ProbeBaseBlock(BaseBlockArgs baseBlockArgs, MelveNexProbe probe) : base(baseBlockArgs)

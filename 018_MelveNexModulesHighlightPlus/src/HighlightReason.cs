@@ -1,0 +1,10 @@
+namespace MelveNex.Modules.HighlightPlus
+{
+    /// <summary>
+    /// Why something is outlined.
+    /// </summary>
+    public enum HighlightReason
+    {
+        Selection
+    }
+}

@@ -1,0 +1,137 @@
+// The Player's console: starts MelveNex in the stand-in Unity player and plays the user's mouse and keyboard
+// from typed lines. Arguments: --data <folder> (Application.persistentDataPath), --host <url> (the stand-in
+// REST gateway), --assets <folder> (default: the repository's Assets/), --frames <n> (frames run at the start).
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using MelveNex.Core.GlobalAppState;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UIElements.StandIn;
+
+namespace MelveNex.Player
+{
+    public static class Program
+    {
+        private const string Help = "commands: click <element-name> | type <element-name> <text> | show <element-name> | frames <n> | quit";
+
+        public static int Main(string[] args)
+        {
+            var options = ParseArguments(args);
+            string assets = options.TryGetValue("assets", out var a) ? a : FindAssets();
+            Application.PersistentDataPathOverride = options.TryGetValue("data", out var data)
+                ? Path.GetFullPath(data)
+                : Path.Combine(Path.GetTempPath(), "melvenex-data");
+            Directory.CreateDirectory(Application.persistentDataPath);
+
+            Start(assets);
+            if (options.TryGetValue("host", out var host)) NetworkData.Host = host;
+            RunFrames(options.TryGetValue("frames", out var f) ? int.Parse(f) : 3);
+            Console.WriteLine("MelveNex is running. " + Help);
+
+            // Lines are read on their own thread; the main thread runs frames while it waits, as the player does.
+            var lines = new BlockingCollection<string>();
+            new Thread(() =>
+            {
+                string line;
+                while ((line = Console.ReadLine()) != null) lines.Add(line);
+                lines.CompleteAdding();
+            }) { IsBackground = true }.Start();
+
+            while (!lines.IsCompleted)
+            {
+                if (!lines.TryTake(out string line, 16))
+                {
+                    RunFrames(1);
+                    continue;
+                }
+                if (!Execute(line.Trim())) break;
+            }
+            return 0;
+        }
+
+        /// <summary>Installs the player loop and the asset folder, and builds the scene: the program starts.</summary>
+        public static GameObject Start(string assets)
+        {
+            PlayerLoop.Install();
+            AssetFolder.Install(assets);
+            return PlayerScene.Build(assets);
+        }
+
+        /// <summary>One player frame: scripts, coroutines, awaits, then the UI's scheduled actions.</summary>
+        public static void RunFrames(int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                PlayerLoop.RunFrame();
+                UIToolkitLoop.Tick(Time.deltaTime * 1000f);
+            }
+        }
+
+        /// <summary>Runs one typed line; false on quit.</summary>
+        public static bool Execute(string line)
+        {
+            if (line.Length == 0) return true;
+            string[] parts = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            string command = parts[0];
+            if (command == "quit") return false;
+            if (command == "frames")
+            {
+                RunFrames(parts.Length > 1 && int.TryParse(parts[1], out int n) ? n : 1);
+                return true;
+            }
+            if (parts.Length < 2 || (command != "click" && command != "type" && command != "show"))
+            {
+                Console.WriteLine(Help);
+                return true;
+            }
+
+            var element = Screen.Find(parts[1]);
+            if (element == null)
+            {
+                Console.WriteLine($"no element named {parts[1]}");
+                return true;
+            }
+            switch (command)
+            {
+                case "click":
+                    UIInput.Click(element);
+                    break;
+                case "type":
+                    if (!UIInput.Type(element, parts.Length > 2 ? parts[2] : "")) Console.WriteLine($"{parts[1]} takes no typing");
+                    break;
+                case "show":
+                    Console.Write(Screen.Show(element));
+                    return true;
+            }
+            RunFrames(1);
+            return true;
+        }
+
+        private static Dictionary<string, string> ParseArguments(string[] args)
+        {
+            var options = new Dictionary<string, string>();
+            for (int i = 0; i + 1 < args.Length; i += 2)
+            {
+                if (!args[i].StartsWith("--")) throw new ArgumentException($"unknown argument {args[i]}");
+                options[args[i].Substring(2)] = args[i + 1];
+            }
+            return options;
+        }
+
+        /// <summary>The Assets folder of the repository: from the working folder or the program's folder upwards.</summary>
+        private static string FindAssets()
+        {
+            foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+            {
+                for (var d = new DirectoryInfo(start); d != null; d = d.Parent)
+                {
+                    if (File.Exists(Path.Combine(d.FullName, "MelveNex.csproj"))) return Path.Combine(d.FullName, "Assets");
+                }
+            }
+            throw new DirectoryNotFoundException("Assets/ not found; pass --assets <folder>");
+        }
+    }
+}

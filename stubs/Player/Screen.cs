@@ -1,0 +1,69 @@
+// Stand-in for the user's eyes on the Unity player's screen: finds UI Toolkit elements by name across the
+// program's UIDocuments and writes out the text of what is displayed.
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using MelveNex.Core.Data.GUI;
+using UnityEngine.UIElements;
+
+namespace MelveNex.Player
+{
+    public static class Screen
+    {
+        /// <summary>The roots of the program's UIDocuments (once its start has registered them).</summary>
+        public static IEnumerable<VisualElement> Roots => UIToolkitQueries.UIDocuments.Values.Select(d => d.rootVisualElement);
+
+        /// <summary>The element with this name, a displayed one first.</summary>
+        public static VisualElement Find(string name)
+        {
+            var all = Roots.SelectMany(r => r.Query<VisualElement>(name).ToList()).ToList();
+            return all.FirstOrDefault(IsDisplayed) ?? all.FirstOrDefault();
+        }
+
+        public static bool IsDisplayed(VisualElement element)
+        {
+            for (var e = element; e != null; e = e.parent)
+            {
+                if (e.resolvedStyle.display == DisplayStyle.None) return false;
+            }
+            return true;
+        }
+
+        /// <summary>The displayed text of the element and its displayed descendants, one named or texted element a line.</summary>
+        public static string Show(VisualElement element)
+        {
+            var text = new StringBuilder();
+            if (!IsDisplayed(element)) text.AppendLine($"({element.name} is not displayed)");
+            Write(element, 0, text);
+            return text.ToString();
+        }
+
+        /// <summary>Writes the element if it shows text, holds elements that do, or sits right under the shown one.</summary>
+        private static bool Write(VisualElement element, int depth, StringBuilder text, bool always = true)
+        {
+            string value = element switch
+            {
+                TextField f => f.isPasswordField ? new string('*', f.value?.Length ?? 0) : f.value,
+                BaseField<bool> b => b.value ? "[x]" : "[ ]",
+                BaseField<float> s => s.value.ToString("0.##"),
+                TextElement t => t.text,
+                _ => null
+            };
+            string label = !string.IsNullOrEmpty(element.name) ? element.name : element.GetType().Name;
+            var line = new string(' ', depth * 2) + label + (string.IsNullOrEmpty(value) ? "" : ": " + value);
+            var inner = new StringBuilder();
+            bool any = false;
+            if (!(element is TextField))
+            {
+                for (int i = 0; i < element.hierarchy.childCount; i++)
+                {
+                    var child = element.hierarchy[i];
+                    if (child.resolvedStyle.display != DisplayStyle.None) any |= Write(child, depth + 1, inner, depth == 0 && always);
+                }
+            }
+            bool shown = always || any || !string.IsNullOrEmpty(value);
+            if (shown) text.AppendLine(line).Append(inner);
+            return shown;
+        }
+    }
+}
