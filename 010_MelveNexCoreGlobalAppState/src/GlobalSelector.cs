@@ -118,6 +118,10 @@ namespace MelveNex.Core.GlobalAppState
                 {
                     LastSelectedProbe = melveNexProbe;
                 }
+                else if (value is MelveNexAnnotation melveNexAnnotation)
+                {
+                    LastSelectedAnnotation = melveNexAnnotation;
+                }
             }
         }
 
@@ -125,6 +129,11 @@ namespace MelveNex.Core.GlobalAppState
         /// The selected content, under the name older callers use; the same as SelectedContent.
         /// </summary>
         public static MelveNexContentBase LastSelectedMelveNexContent => SelectedContent;
+
+        /// <summary>
+        /// The selected space metadata, under the name older callers use; the same as SelectedSpaceMeta.
+        /// </summary>
+        public static SpaceMetaData SelectedSpaceMetaData => SelectedSpaceMeta;
 
         //* SELECTED BLOCK ====================================================================
         public static BaseBlock SelectedBlock 
@@ -192,6 +201,7 @@ namespace MelveNex.Core.GlobalAppState
         public static MelveNexVolume LastSelectedVolume;
         public static MelveNexStaticMeshData LastSelectedStaticMesh;
         public static MelveNexProbe LastSelectedProbe;
+        public static MelveNexAnnotation LastSelectedAnnotation;
         public static MelveNexGeoModel LastSelectedGeoModel;
         
         public static AnnotationSketchBlock LastSelectedSketchBlock;
@@ -230,6 +240,7 @@ namespace MelveNex.Core.GlobalAppState
             LastSelectedVolume = null;
             LastSelectedStaticMesh = null;
             LastSelectedProbe = null;
+            LastSelectedAnnotation = null;
             LastSelectedGeoModel = null;
             LastSelectedSketchBlock = null;
         }

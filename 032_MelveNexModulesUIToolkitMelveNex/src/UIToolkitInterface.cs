@@ -303,6 +303,18 @@ namespace MelveNex.Modules.UIToolkitMelveNex
         #endregion
 
         #region Inspector
+        public static VisualElement CreateBlockVisualElement(BaseBlock block) => UIToolkitBlocks.CreateBlockVisualElement(block);
+
+        public static void AddBlockVisualElementToInspector(BaseBlock block) => UIToolkitBlocks.AddBlockVisualElementToInspector(block);
+
+        public static void RemoveBlockVisualElementFromInspector(BaseBlock block) => UIToolkitBlocks.RemoveBlockVisualElementFromInspector(block);
+
+        /// <summary>
+        /// The inspector shows the blocks of the selected content's annotation, so they are rebuilt
+        /// in their current order.
+        /// </summary>
+        public static void RefreshAnnotationBlocksInInspector(MelveNexAnnotation annotation) => UIToolkitInspector.RefreshInspectorBlocks();
+
 
         public static void UpdateModifiersList(MelveNexContentBase content) =>
             UIToolkitInspector.UpdateModifiersList(content);

@@ -51,7 +51,7 @@ namespace MelveNex.UI.UIActions
             {
                 // Each opening replaces the shared picker reference, so only the most recent
                 // picker can be closed from here.
-                TempGUIControls.OpenedMeshColorPicker = new Core.GUI.WelveNia.ColorPicker()
+                TempGUIControls.OpenedMeshColorPicker = new global::WelveNia.ColorPicker()
                 {
                     pickingMode = PickingMode.Position,
                     style = { position = Position.Absolute },
@@ -68,7 +68,7 @@ namespace MelveNex.UI.UIActions
                 {
                     colorPickerButton.ToggleStateChecked = false;
                     colorPickerButton.SetActive(false, false);
-                });
+                }, global::WelveNia.WelveNixVisualElementContainer.PanelLocation.Inspector);
                     
                 TempGUIControls.OpenedMeshColorPicker.PreviousColorIconButton.Icon.style
                     .unityBackgroundImageTintColor = previousColor;

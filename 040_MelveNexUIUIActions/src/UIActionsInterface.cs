@@ -148,6 +148,12 @@ namespace MelveNex.UI.UIActions
         public static async Task<BaseBlock> AddNEWBlockToLastSelectedAnnotation(BlockType blockType)
             => await AnnotationsBlocksAPI.AddNewBlockToLastSelectedAnnotation(blockType);
 
+        public static void SetupAnnotationUI(MelveNexAnnotation annotation) => UIActionsAnnotationsProbes.SetupAnnotationUI(annotation);
+
+        public static void SetupProbeUI(MelveNexProbe probe) => UIActionsAnnotationsProbes.SetupProbeUI(probe);
+
+        public static void SetupUIToolkitForBlock(BaseBlock block) => UIActionsAnnotationsProbes.SetupUIToolkitForBlock(block);
+
         #endregion
         
         public static CacheMode GetProjectCacheControlMode()

@@ -221,10 +221,9 @@ namespace MelveNex.UI.UIActions.DeepLinkingUI
                                                 $"The link expires in {link.ExpirationDaysFromNow} days." +
                                                 $" {learnMoreLink}",
                                                 "Okay",
-                                                onPosAction: () => { SettingsAPI.SaveAppliedSettings(); },
-                                                checkBoxLabel: "Do not show this message again",
-                                                onCheckChange: newValue => { SettingsControlBindings.GUIBoundSettings.GUIContent.ShowPopUpPublicLink.Value = !newValue; },
-                                                customIconTexture: null);
+                                                onAccept: () => { SettingsAPI.SaveAppliedSettings(); },
+                                                checkboxLabel: "Do not show this message again",
+                                                onCheckboxValueChanged: newValue => { SettingsControlBindings.GUIBoundSettings.GUIContent.ShowPopUpPublicLink.Value = !newValue; });
 
             popup.SetIcon("icons-white/link.png");
 
@@ -243,8 +242,8 @@ namespace MelveNex.UI.UIActions.DeepLinkingUI
                                                 $"The code expires in {link.ExpirationDaysFromNow} days." +
                                                 $" {learnMoreLink}",
                                                 "Done",
-                                                customIconTexture: link.Code,
-                                                sizePercentage: 0.5f);
+                                                image: link.Code,
+                                                imageScale: 0.5f);
 
             popup.SetIcon("icons-white/link.png");
 

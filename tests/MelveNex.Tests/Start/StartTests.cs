@@ -36,7 +36,12 @@ namespace MelveNex.Tests.Start
                 .Select(f => f.Name)
                 .ToList();
 
-            Assert.Empty(missing);
+            var emptyLists = typeof(UIToolkitElements)
+                .GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+                .Where(f => f.GetValue(null) is System.Collections.IList list && list.Count == 0)
+                .Select(f => f.Name);
+
+            Assert.Empty(missing.Concat(emptyLists));
             Assert.Equal("name@domain.com", UIToolkitElements.LoginUser.value);
         }
     }

@@ -13,7 +13,7 @@ namespace MelveNex.UI.UIActions.Dynamic.Inspector
         {
             foreach (var block in annotation.Blocks)
             {
-                block.VisualElement = UIToolkitInterface.CreateBlockVisualElement(block);
+                block.VisualElement = (WelveNia.WelveNixVisualElement) UIToolkitInterface.CreateBlockVisualElement(block);
                 GUIDynamicInspectorAnnotations.BindAnnotationBlockActionsToVisualElements(block);
             }
         }

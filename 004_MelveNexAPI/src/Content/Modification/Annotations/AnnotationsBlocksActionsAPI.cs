@@ -83,6 +83,82 @@ namespace MelveNex.API.Content.Modification.Annotations
             await ServerActionsAPI.PutImageInBlobTask(ImageType.View, viewBlock.Thumbnail.EncodeToPNG(), viewBlock.ThumbnailId, viewBlock.SpaceId);
         }
         
+        /// <summary>
+        /// Captures the view from the given camera; with syncWithServer the thumbnail is uploaded
+        /// as in Capture(viewBlock).
+        /// </summary>
+        public static async void Capture(Transform cameraTransform, AnnotationViewBlock viewBlock, bool syncWithServer)
+        {
+            AnnotationsInterface.CaptureView(cameraTransform, viewBlock);
+            if (!syncWithServer)
+            {
+                return;
+            }
+            await ServerActionsAPI.PutImageInBlobTask(ImageType.View, viewBlock.Thumbnail.EncodeToPNG(), viewBlock.ThumbnailId, viewBlock.SpaceId);
+        }
+
+        /// <summary>
+        /// A view block is zoomed to as its own view; any other block brings the main camera
+        /// (the one the callers pass) onto the block's interactable.
+        /// </summary>
+        public static async Task ZoomTo(Transform cameraTransform, AnnotationBaseBlock block)
+        {
+            if (block is AnnotationViewBlock view)
+            {
+                await ZoomTo(view);
+                return;
+            }
+            await CameraActions.FocusWorldInteractable(block?.WorldInteractable, true);
+        }
+
+        /// <summary>
+        /// Renames the block (which queues the rename); with syncWithServer its annotation is pushed.
+        /// </summary>
+        public static void ChangeName(AnnotationBaseBlock block, string name, bool syncWithServer)
+        {
+            block.Name = name;
+            PushIf(syncWithServer, block);
+        }
+
+        public static void ChangeText(AnnotationNoteBlock block, string text, bool syncWithServer)
+        {
+            block.Text = text;
+            PushIf(syncWithServer, block);
+        }
+
+        /// <summary>
+        /// Sets the pen size used for the sketch's next strokes.
+        /// </summary>
+        public static void ChangeSketchBlockThickness(AnnotationSketchBlock block, float thickness, bool syncWithServer)
+        {
+            block.SelectedThickness = thickness;
+            PushIf(syncWithServer, block);
+        }
+
+        /// <summary>
+        /// Sets the shape drawn at the callout's point and applies it.
+        /// </summary>
+        public static void ChangeCalloutShapeAtTheBase(AnnotationCalloutBlock block, AnnotationsCalloutGeometry geometry,
+            bool syncWithServer)
+        {
+            block.BlockPointShape = geometry switch
+            {
+                AnnotationsCalloutGeometry.Sphere => CalloutBlockPointShape.Sphere,
+                AnnotationsCalloutGeometry.Cube => CalloutBlockPointShape.Cube,
+                _ => CalloutBlockPointShape.Pyramid
+            };
+            block.UnityTransformsToSerializableObject();
+            PushIf(syncWithServer, block);
+        }
+
+        private static void PushIf(bool syncWithServer, AnnotationBaseBlock block)
+        {
+            if (syncWithServer)
+            {
+                _ = BlocksServer.PushAnnotationToServerAndAllClients(block.Annotation);
+            }
+        }
+
         public static async Task ZoomTo(AnnotationViewBlock view, bool forceRotateInXR = false)
         {
             if (view == null)

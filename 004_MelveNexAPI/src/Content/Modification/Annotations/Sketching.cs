@@ -1,4 +1,6 @@
 using System.Threading.Tasks;
+using MelveNex.API.Content.Allocation.Annotations;
+using MelveNex.Core.Data;
 using MelveNex.Core.Data.MelveNexContent.Annotations;
 using MelveNex.Core.Data.WelveNix;
 using MelveNex.Core.Data.UploadingSchemas;
@@ -18,6 +20,53 @@ namespace MelveNex.API.Content.Modification.Annotations
         /// Gets game object responsible for drawing lines
         /// </summary>
         public static GameObject PenGameObject => SketchingModule.PenGameObject;
+
+        /// <summary>
+        /// The input the pen takes its points from; the inspector's switch starts on the cursor.
+        /// </summary>
+        public static SketchingPointSource PointSource { get; private set; } = SketchingPointSource.Cursor;
+
+        public static void SetPointSource(SketchingPointSource pointSource) => PointSource = pointSource;
+
+        public static void TogglePointSource() => SetPointSource(PointSource == SketchingPointSource.Cursor
+            ? SketchingPointSource.Controller
+            : SketchingPointSource.Cursor);
+
+        /// <summary>
+        /// Erases every stroke of the sketch, as the eraser does one stroke; the strokes stay in the
+        /// list without points. Then pushes the empty sketch and/or tells the other players.
+        /// </summary>
+        public static async Task ClearSketch(AnnotationSketchBlock sketch, bool serverSync, bool multiplayerSync)
+        {
+            if (sketch == null)
+            {
+                return;
+            }
+
+            foreach (SketchPolyline polyline in sketch.Polylines)
+            {
+                if (polyline.IsSpawned)
+                {
+                    SketchingModule.Erase(polyline);
+                }
+                else
+                {
+                    polyline.ControlPoints.Clear();
+                }
+            }
+            sketch.NotifyBlockValuesChanged();
+
+            if (multiplayerSync && sketch.GameObject != null &&
+                sketch.GameObject.GetComponent<SketchWatcherComponent>() is { } watcher)
+            {
+                watcher.TriggerClearSketchOnEveryone();
+            }
+
+            if (serverSync)
+            {
+                await PushPolylines(sketch);
+            }
+        }
 
         /// <summary>
         /// Use if there are multiple pointers (like in XR Simulator), this returns the position for the pen point source

@@ -45,6 +45,7 @@ namespace MelveNex.Core.Data
         public static readonly bool Oculus;
 
         public static WelveNixMods AppliedMods => Mods[0];
+        public static WelveNixMods InstanceMods => AppliedMods;
 
         public static List<WelveNixMods> Mods = new()
         {

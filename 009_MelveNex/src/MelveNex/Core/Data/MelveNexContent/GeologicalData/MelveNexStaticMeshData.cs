@@ -47,13 +47,18 @@ namespace MelveNex.Core.Data.MelveNexContent.GeologicalData
         }
 
         /// <summary>
+        /// Number of vertices of the shown mesh, or of the loaded mesh while none is shown.
+        /// </summary>
+        public int VertexCount => UnityMesh != null ? UnityMesh.vertexCount : FullWelveNixMesh?.Vertices.Length ?? 0;
+
+        /// <summary>
         /// Vertices per cell; a fine triangle mesh has about 0.5.
         /// </summary>
         public float VertexToCellRatio
         {
             get
             {
-                var vertexCount = UnityMesh != null ? UnityMesh.vertexCount : FullWelveNixMesh?.Vertices.Length ?? 0;
+                var vertexCount = VertexCount;
                 var cellCount = UnityMesh != null ? UnityMesh.triangles.Length / 3 : (FullWelveNixMesh?.Cells.Length ?? 0) / 3;
                 return cellCount == 0 ? 0f : (float)vertexCount / cellCount;
             }
