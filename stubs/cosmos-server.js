@@ -3,7 +3,7 @@
 // (x-ms-documentdb-partitionkey, as the .NET SDK sends with QueryRequestOptions.PartitionKey) to
 // that partition, as Cosmos DB does (the package alone accepts such a query only when its text
 // names the partition key path, and then searches every partition); answers the SDK's query-plan
-// request for queries across partitions.
+// request for queries across partitions; answers a read of a missing item with 404.
 //   node cosmos-server.js [port]
 "use strict";
 const { AsyncLocalStorage } = require("async_hooks");
@@ -56,6 +56,23 @@ Items.prototype.query = function scopedQuery(params, options) {
     return data && samePartition(this._getPartition(data), scope.value);
   }));
   return query.call(view, params, options);
+};
+
+// A read of an item that is not there is answered 404 NotFound, as Cosmos DB does (the package's
+// handler fails on the missing item when the collection has a partition key path).
+const readHandler = require("@vercel/cosmosdb-server/lib/handler/read-document");
+const partitionFromHeader = require("@vercel/cosmosdb-server/lib/utils/get-partition-from-header");
+const readDocument = readHandler.default;
+readHandler.default = (account, req, res, params) => {
+  const collection = account.database(params.dbId).collection(params.collId);
+  if (collection.read()) {
+    const partitionKey = partitionFromHeader.parsePartitionKey(partitionFromHeader.default(req), params.docId);
+    if (!collection.document(params.docId, partitionKey).read()) {
+      res.statusCode = 404;
+      return { code: "NotFound", message: "Entity with the specified id does not exist in the system.," };
+    }
+  }
+  return readDocument(account, req, res, params);
 };
 
 const { createHttpsServer } = require("@vercel/cosmosdb-server");

@@ -8,6 +8,7 @@
 #   stubs/servers.sh start <datadir>   start all three, wait until each answers, write the state file
 #   stubs/servers.sh stop              stop the ones the state file names
 #   stubs/servers.sh env               print the state file
+#   stubs/servers.sh test              install, start, run the test suite against them, stop (the README's test command)
 # State file (KEY=value lines, sourceable): $MELVENEX_SERVERS_STATE, default ${TMPDIR:-/tmp}/melvenex-servers.env
 set -euo pipefail
 STUBS="$(cd "$(dirname "$0")" && pwd)"
@@ -97,9 +98,25 @@ EOF
   grep -E '_(URL|ENDPOINT)=' "$STATE"
 }
 
+run_tests() {
+  [ -d "$STUBS/node_modules" ] || npm ci --prefix "$STUBS" --no-audit --no-fund --loglevel=error
+  STATE="$(mktemp -d)/servers.env"
+  export MELVENEX_SERVERS_STATE="$STATE"
+  trap stop EXIT
+  start "$(dirname "$STATE")/data"
+  local tests="$STUBS/../tests/MelveNex.Tests/MelveNex.Tests.csproj" area failed=0
+  dotnet build "$tests"
+  # One process per area: the program keeps its state in statics, so each area starts it afresh.
+  for area in Core UI Start Client Modules Collaboration XR UIJobs; do
+    dotnet test "$tests" --no-build --filter "FullyQualifiedName~MelveNex.Tests.$area." --blame-hang-timeout 5m || failed=1
+  done
+  return $failed
+}
+
 case "${1:-}" in
   start) start "${2:-}" ;;
+  test) run_tests ;;
   stop) stop ;;
   env) cat "$STATE" ;;
-  *) echo "usage: $0 start <datadir> | stop | env" >&2; exit 2 ;;
+  *) echo "usage: $0 start <datadir> | stop | env | test" >&2; exit 2 ;;
 esac

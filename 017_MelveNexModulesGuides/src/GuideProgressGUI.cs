@@ -156,6 +156,7 @@ namespace MelveNex.Modules.Guides
             (AppConfig.Platform switch
             {
                 Platform.Steam => UIToolkitElementsQueries.UIToolkitElements.StandardGuideSectionPanelParent,
+                Platform.Desktop => UIToolkitElementsQueries.UIToolkitElements.StandardGuideSectionPanelParent,
                 Platform.Quest => UIToolkitElementsQueries.UIToolkitElements.StandardGuideSectionPanelParent,
                 Platform.Xr => UIToolkitElementsQueries.UIToolkitElements.XRDropdownPanelParent,
                 _ => throw new System.ArgumentOutOfRangeException()

@@ -31,7 +31,7 @@ namespace MelveNex.Modules.HighlightPlus
         public static void HighlightContent(MelveNexContentBase content, HighlightReason reason)
         {
             HighlightedContents[reason] = content;
-            Retarget(reason);
+            Retarget();
         }
 
         /// <summary>
@@ -40,19 +40,29 @@ namespace MelveNex.Modules.HighlightPlus
         public static void HighlightBlock(BaseBlock block, HighlightReason reason)
         {
             HighlightedBlocks[reason] = block;
-            Retarget(reason);
+            Retarget();
         }
 
-        private static void Retarget(HighlightReason reason)
+        /// <summary>
+        /// Outlines the target of the first reason (in enum order) that has one, so clearing the
+        /// guide's target outlines the selection again.
+        /// </summary>
+        private static void Retarget()
         {
-            HighlightedBlocks.TryGetValue(reason, out var block);
-            HighlightedContents.TryGetValue(reason, out var content);
-
             List<Renderer> renderers = null;
-            if (block != null && block.WorldInteractable != null)
-                renderers = block.WorldInteractable.renderersToHighlight;
-            else if (content != null && content.WorldInteractableData != null)
-                renderers = HighlightPlusModule.OptimizeHighlightForLargeMesh(content.WorldInteractableData);
+            foreach (HighlightReason reason in System.Enum.GetValues(typeof(HighlightReason)))
+            {
+                HighlightedBlocks.TryGetValue(reason, out var block);
+                HighlightedContents.TryGetValue(reason, out var content);
+
+                if (block != null && block.WorldInteractable != null)
+                    renderers = block.WorldInteractable.renderersToHighlight;
+                else if (content != null && content.WorldInteractableData != null)
+                    renderers = HighlightPlusModule.OptimizeHighlightForLargeMesh(content.WorldInteractableData);
+
+                if (renderers != null)
+                    break;
+            }
 
             HighlightPlusModule.TargetRenderers(renderers);
         }

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using MelveNex.Core.Data.ImportingParametersSchema;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.MelveNexContent.GeologicalData;
+using MelveNex.Core.Data.Updates;
 using MelveNex.Core.Data.WelveNix;
 using MelveNex.Core.PrimalRoutines;
 using MelveNex.Modules.TexturedMesh.GameObjects;
@@ -38,10 +39,24 @@ namespace MelveNex.Modules.TexturedMesh
         private static GameObject _texturedMeshPrefab;
 
         public static List<MelveNexStaticMeshData> ObjFromDiskToMelveNexMesh(ImportObjParams importObjParams)
-            => ObjToMelveNex.ObjToMelveNex.ObjFromDiskToMelveNexMesh(importObjParams);
+            => WithFirstCommit(ObjToMelveNex.ObjToMelveNex.ObjFromDiskToMelveNexMesh(importObjParams));
 
         public static List<MelveNexStaticMeshData> GltfFromDiskToMelveNexMesh(ImportGltfParams importGltfParams)
-            => GltfToMelveNex.GltfToMelveNex.GltfFromDiskToMelveNexMesh(importGltfParams);
+            => WithFirstCommit(GltfToMelveNex.GltfToMelveNex.GltfFromDiskToMelveNexMesh(importGltfParams));
+
+        /// <summary>
+        /// A mesh read from disk is new content: its state carries a state-commit update, so the
+        /// first push of the state (when the mesh is spawned) records it in the space's updates.
+        /// </summary>
+        private static List<MelveNexStaticMeshData> WithFirstCommit(List<MelveNexStaticMeshData> meshes)
+        {
+            foreach (MelveNexStaticMeshData mesh in meshes ?? new List<MelveNexStaticMeshData>())
+            {
+                mesh.MeshState.TrySetUpdateBuffer(UpdatesFactory.CreateUpdateForStateCommit(mesh.MeshState));
+            }
+
+            return meshes;
+        }
 
         /// <summary>
         /// One MelveNex mesh per part of the surface, or per id when a part carries an "id" cell

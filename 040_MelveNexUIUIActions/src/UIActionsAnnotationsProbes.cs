@@ -90,7 +90,7 @@ namespace MelveNex.UI.UIActions
 	    }
 
 
-	    internal static void AddBlockToLastSelectedAnnotation(BlockType blockType)
+	    internal static async System.Threading.Tasks.Task AddBlockToLastSelectedAnnotation(BlockType blockType)
 	    {
 		    // Video player blocks are refused here and never reach the blocks API; probes have no
 		    // such check.
@@ -103,7 +103,7 @@ namespace MelveNex.UI.UIActions
 		    var annotation = GlobalSelector.LastSelectedAnnotation;
 		    // No null check on the selected annotation; the blocks API receives whatever the
 		    // selector holds.
-		    var block = AnnotationsBlocksAPI.AddBlock(new BaseBlockArgs(blockType, null, true), annotation, true);
+		    var block = await AnnotationsBlocksAPI.AddBlock(new BaseBlockArgs(blockType, null, true), annotation, true);
 		    SetupUIToolkitForBlock(block);
 
 	    }

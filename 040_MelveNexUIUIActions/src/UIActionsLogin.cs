@@ -204,7 +204,7 @@ namespace MelveNex.UI.UIActions
             else if (SettingsAppState.AppliedSettings.GUIContent.ShowPopUpWelcome.Value
                      && !AppConfig.AppliedMods.HasFlag(WelveNixMods.PM)
                      && !GlobalAppState.SessionData.WasAppOpenedViaUri)
-                ShowWelcomeWindow();
+                ShowWelcomeWindow?.Invoke();
 
             else if (
                 !GlobalAppState.SessionData.WasAppOpenedViaUri

@@ -1,7 +1,9 @@
 // Stand-in for MRTK2's Microsoft.MixedReality.Toolkit.CoreServices and MixedRealityPlayspace
 // (Microsoft.MixedReality.Toolkit): no devices. The input system is a plain object with no detected
-// controllers and a focus provider with no primary pointer; there is no spatial-awareness system.
+// controllers and a focus provider with no primary pointer; the spatial-awareness system is registered with its
+// mesh observer (see SpatialAwareness.cs).
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.MixedReality.Toolkit.Input;
 using Microsoft.MixedReality.Toolkit.SpatialAwareness;
 using UnityEngine;
@@ -16,12 +18,14 @@ namespace Microsoft.MixedReality.Toolkit
 
         public static IMixedRealityFocusProvider FocusProvider => Input.FocusProvider;
 
-        /// <summary>No spatial-awareness device: null, as MRTK gives when the system is not registered.</summary>
-        public static IMixedRealitySpatialAwarenessSystem SpatialAwarenessSystem => null;
+        static readonly MixedRealitySpatialAwarenessSystem SpatialAwarenessService = new MixedRealitySpatialAwarenessSystem();
 
+        public static IMixedRealitySpatialAwarenessSystem SpatialAwarenessSystem => SpatialAwarenessService;
+
+        /// <summary>The system's first observer of the given kind; default when it has none.</summary>
         public static T GetSpatialAwarenessSystemDataProvider<T>() where T : IMixedRealitySpatialAwarenessObserver
         {
-            return default;
+            return SpatialAwarenessService.Observers.OfType<T>().FirstOrDefault();
         }
     }
 

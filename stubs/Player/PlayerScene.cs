@@ -38,32 +38,49 @@ namespace MelveNex.Player
             var camera = new GameObject("Main Camera") { tag = "MainCamera" };
             camera.AddComponent<Camera>();
             camera.transform.position = new Vector3(0, 1, -10);
+            var centerDocument = uiDocuments.transform.Find("Whole/Center").GetComponent<UIDocument>();
 
-            Scripts(new GameObject("MelveNex.UI.InputControls"), "MelveNex.UI.InputControls.Components.GetPointerGeoLocatedCoordsComponent");
-            Scripts(new GameObject("ImageZoomExplorer"), "MelveNex.Modules.Annotations.Images.ImageZoomExplorer");
-            var highlight = new GameObject("MelveNex.Modules.HighlightPlus");
-            Scripts(highlight, "HighlightPlus.HighlightEffect", "MelveNex.Modules.HighlightPlus.HighlightPlusHelper");
-            Scripts(new GameObject("GlobalXRInput"), "Microsoft.MixedReality.Toolkit.Input.InputActionHandler");
-            Scripts(new GameObject("RLDApp"), "RLD.RLDApp");
-            Scripts(new GameObject("RTObjectSelectionGizmos"), "RLD.RTObjectSelectionGizmos");
-            Scripts(new GameObject("RTObjectSelection"), "RLD.RTObjectSelection");
-            Scripts(new GameObject("RTFocusCamera"), "RLD.RTFocusCamera");
-            Scripts(new GameObject("NetworkLogic") { tag = "NetworkLogic" }, "Unity.Netcode.NetworkManager", "Unity.Netcode.Transports.UTP.UnityTransport");
-            Scripts(new GameObject("VoiceManager") { tag = "VoiceManager" }, "Dissonance.DissonanceComms");
+            Scripts(SceneObject("MelveNex.UI.InputControls"),
+                "MelveNex.UI.InputControls.Components.GetPointerGeoLocatedCoordsComponent",
+                "MelveNex.UI.InputControls.GlobalInputActions.GlobalInputActionManager",
+                "MelveNex.UI.InputControls.CustomShortcutsComponent",
+                "MelveNex.UI.InputControls.Components.ControlModesHelper");
+            Scripts(SceneObject("ImageZoomExplorer"), "MelveNex.Modules.Annotations.Images.ImageZoomExplorer");
+            Scripts(SceneObject("MelveNex.Modules.HighlightPlus"), "HighlightPlus.HighlightEffect", "MelveNex.Modules.HighlightPlus.HighlightPlusHelper");
+            Scripts(SceneObject("GlobalXRInput"), "Microsoft.MixedReality.Toolkit.Input.InputActionHandler");
+            // The RLD objects sit under "RLDApp", whose helper looks its focus camera up among its children.
+            var rldApp = SceneObject("RLDApp");
+            Scripts(SceneObject("RTObjectSelectionGizmos", rldApp), "RLD.RTObjectSelectionGizmos");
+            Scripts(SceneObject("RTObjectSelection", rldApp), "RLD.RTObjectSelection");
+            Scripts(SceneObject("RTFocusCamera", rldApp), "RLD.RTFocusCamera");
+            Scripts(rldApp, "RLD.RLDApp", "RLD.RTScene", "RLD.RTSceneGrid", "RLD.RTInputDevice", "RLD.RTUndoRedo", "RLD.RTGizmosEngine",
+                "MelveNex.Modules.RuntimeLevelDesign.Components.RuntimeLevelDesignHelper");
+            Scripts(SceneObject("NetworkLogic", tag: "NetworkLogic"), "Unity.Netcode.NetworkManager", "Unity.Netcode.Transports.UTP.UnityTransport",
+                "MelveNex.Modules.Multiplayer.LobbyFunctions.LobbyManagerComponent");
+            Scripts(SceneObject("VoiceManager", tag: "VoiceManager"), "Dissonance.DissonanceComms");
 
-            var melveNex = new GameObject("MelveNex");
-            Scripts(melveNex,
+            // Scripts that turn their own object off (off XR, while no sketch is selected) each sit on one of their own.
+            Scripts(SceneObject("MixedRealityGUI"), "MelveNex.UI.MixedReality.MixedRealityGUI");
+            var loadingCursor = SceneObject("LoadingCursor");
+            var cursorImage = Child(loadingCursor, "LoadingCursorImage").AddComponent<UnityEngine.UI.Image>();
+            cursorImage.enabled = false;
+            Scripts(loadingCursor, new UnityEngine.Object[] { cursorImage, cursorImage.transform }, "MelveNex.UI.UGUI.LoadingCursorComponent");
+            var sketchPen = SceneObject("SketchPen");
+            var marker = Child(sketchPen, "Marker").AddComponent<MeshRenderer>();
+            Scripts(sketchPen, new UnityEngine.Object[] { marker }, "MelveNex.Modules.Annotations.Sketching.GameObjects.SketchPenHelper");
+
+            var melveNex = SceneObject("MelveNex");
+            Scripts(melveNex, new UnityEngine.Object[] { centerDocument },
                 "MelveNex.Modules.DevTools.DevToolsHelper",
                 "MelveNex.Modules.UIToolkitMelveNex.Components.GUIHelper",
-                "MelveNex.UI.UGUI.LoadingCursorComponent",
-                "MelveNex.UI.MixedReality.MixedRealityGUI",
-                "MelveNex.Modules.RuntimeLevelDesign.Components.RuntimeLevelDesignHelper",
                 "MelveNex.API.Content.Server.ServerSyncerComponent",
                 "MelveNex.UI.InputControls.ControllerBehaviours.SketchAtPointer",
-                "MelveNex.Modules.Annotations.Sketching.GameObjects.SketchPenHelper",
                 "MelveNex.UI.InputControls.ControllerBehaviours.TouchToTransform",
-                "MelveNex.Testing.MelveNexTestingManager");
-            melveNex.AddComponent<UIToolkitManager>();
+                "MelveNex.UI.Hotkeys.CustomShortcutsComponent",
+                "MelveNex.UI.UIActions.Components.SyncAnnotationInspectorComponent",
+                "MelveNex.Testing.MelveNexTestingManager",
+                // The start comes last, so that its Awake finds the whole scene.
+                typeof(UIToolkitManager).FullName);
             return melveNex;
         }
 
@@ -74,22 +91,38 @@ namespace MelveNex.Player
             return child;
         }
 
+        /// <summary>A scene object, inactive until its scripts are added and their references set.</summary>
+        private static GameObject SceneObject(string name, GameObject parent = null, string tag = null)
+        {
+            var gameObject = new GameObject(name);
+            gameObject.SetActive(false);
+            if (tag != null) gameObject.tag = tag;
+            if (parent != null) gameObject.transform.SetParent(parent.transform, false);
+            return gameObject;
+        }
+
+        private static void Scripts(GameObject gameObject, params string[] typeNames) =>
+            Scripts(gameObject, new UnityEngine.Object[0], typeNames);
+
         /// <summary>
-        /// Adds the named scripts whose classes are in the build (parts still out of it add none), and points
-        /// each script's fields of another added script's type at it, as the scene's references do.
+        /// Adds the named scripts to the inactive object and points each script's public fields of another added
+        /// script's type, or of a given scene object's type, at it, as the scene's references do; then activates the
+        /// object, so that their Awake and OnEnable run with the references set, as when Unity loads the scene.
         /// </summary>
-        private static void Scripts(GameObject gameObject, params string[] typeNames)
+        private static void Scripts(GameObject gameObject, UnityEngine.Object[] references, params string[] typeNames)
         {
             var types = typeNames.Select(FindType).Where(t => t != null).ToList();
             var added = types.Select(gameObject.AddComponent).ToList();
+            var targets = added.Cast<UnityEngine.Object>().Concat(references).ToList();
             foreach (Component component in added)
             {
                 foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
                 {
-                    Component target = added.FirstOrDefault(a => field.FieldType.IsInstanceOfType(a) && a != component);
+                    UnityEngine.Object target = targets.FirstOrDefault(a => field.FieldType.IsInstanceOfType(a) && a != component);
                     if (target != null && field.GetValue(component) == null) field.SetValue(component, target);
                 }
             }
+            gameObject.SetActive(true);
         }
 
         private static Type FindType(string name) =>

@@ -1,12 +1,14 @@
 // The Player's console: starts MelveNex in the stand-in Unity player and plays the user's mouse and keyboard
 // from typed lines. Arguments: --data <folder> (Application.persistentDataPath), --host <url> (the stand-in
-// REST gateway), --assets <folder> (default: the repository's Assets/), --frames <n> (frames run at the start).
+// REST gateway), --servers <state file> (the KEY=value file stubs/servers.sh writes: the gateway, Cosmos endpoint
+// and key), --assets <folder> (default: the repository's Assets/), --frames <n> (frames run at the start).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using MelveNex.Core.GlobalAppState;
+using MelveNex.Modules.WelveNixClient.Cosmos;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UIElements.StandIn;
@@ -15,7 +17,7 @@ namespace MelveNex.Player
 {
     public static class Program
     {
-        private const string Help = "commands: click <element-name> | type <element-name> <text> | show <element-name> | frames <n> | quit";
+        private const string Help = "commands: click <element name> | type <element-name> <text> | show <element-name> | frames <n> | quit";
 
         public static int Main(string[] args)
         {
@@ -26,8 +28,8 @@ namespace MelveNex.Player
                 : Path.Combine(Path.GetTempPath(), "melvenex-data");
             Directory.CreateDirectory(Application.persistentDataPath);
 
-            Start(assets);
-            if (options.TryGetValue("host", out var host)) NetworkData.Host = host;
+            Start(assets, options.TryGetValue("servers", out var servers) ? servers : null,
+                options.TryGetValue("host", out var host) ? host : null);
             RunFrames(options.TryGetValue("frames", out var f) ? int.Parse(f) : 3);
             Console.WriteLine("MelveNex is running. " + Help);
 
@@ -52,11 +54,16 @@ namespace MelveNex.Player
             return 0;
         }
 
-        /// <summary>Installs the player loop and the asset folder, and builds the scene: the program starts.</summary>
-        public static GameObject Start(string assets)
+        /// <summary>
+        /// Installs the player loop and the asset folder, points the program at the servers (before the start's
+        /// Awake, which sets the clients up with them), and builds the scene: the program starts.
+        /// </summary>
+        public static GameObject Start(string assets, string serversStateFile = null, string host = null)
         {
             PlayerLoop.Install();
             AssetFolder.Install(assets);
+            if (serversStateFile != null) UseServers(serversStateFile);
+            if (host != null) NetworkData.Host = host;
             return PlayerScene.Build(assets);
         }
 
@@ -88,6 +95,8 @@ namespace MelveNex.Player
                 return true;
             }
 
+            // click and show take the rest of the line as the name (menu rows are named by paths with spaces).
+            if (command != "type") parts = new[] { command, line.Substring(command.Length).Trim() };
             var element = Screen.Find(parts[1]);
             if (element == null)
             {
@@ -108,6 +117,20 @@ namespace MelveNex.Player
             }
             RunFrames(1);
             return true;
+        }
+
+        /// <summary>Points the program at the stand-in servers named in the state file of stubs/servers.sh.</summary>
+        public static void UseServers(string stateFile)
+        {
+            var values = new Dictionary<string, string>();
+            foreach (string line in File.ReadAllLines(stateFile))
+            {
+                int equals = line.IndexOf('=');
+                if (equals > 0) values[line.Substring(0, equals)] = line.Substring(equals + 1);
+            }
+            NetworkData.Host = values["GATEWAY_URL"];
+            CosmosInterface.Endpoint = values["COSMOS_ENDPOINT"];
+            CosmosInterface.Key = values["COSMOS_KEY"];
         }
 
         private static Dictionary<string, string> ParseArguments(string[] args)

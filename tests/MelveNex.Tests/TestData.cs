@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using MelveNex.Core.Data;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -14,16 +15,11 @@ namespace MelveNex.Tests
     {
         public static readonly string RepositoryRoot = FindRepositoryRoot();
 
-        private static string FindRepositoryRoot()
-        {
-            var directory = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(directory.FullName, "MelveNex.csproj")))
-            {
-                directory = directory.Parent;
-            }
-
-            return directory.FullName;
-        }
+        /// <summary>
+        /// Two folders above this file, wherever the test binaries are built.
+        /// </summary>
+        private static string FindRepositoryRoot([CallerFilePath] string thisFile = "") =>
+            Path.GetFullPath(Path.Combine(Path.GetDirectoryName(thisFile), "..", ".."));
 
         public static readonly string Folder = Init();
 

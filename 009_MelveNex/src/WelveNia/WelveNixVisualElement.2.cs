@@ -1,15 +1,20 @@
 namespace WelveNia
 {
-    public partial class WelveNixVisualElement
+    /// <summary>
+    /// Instance-style calls of WelveNixVisualElement's static Open and CloseWithoutTransition. As
+    /// extensions, a null element reaches them and is skipped there, as the static ones skip it.
+    /// </summary>
+    public static class WelveNixVisualElementCalls
     {
         /// <summary>
-        /// Opens this element with its transition, as the static Open does.
+        /// Opens the element with its transition, as the static Open does.
         /// </summary>
-        public void Open() => Open(this);
+        public static void Open(this WelveNixVisualElement element) => WelveNixVisualElement.Open(element);
 
         /// <summary>
-        /// Closes this element at once, as the static CloseWithoutTransition does.
+        /// Closes the element at once, as the static CloseWithoutTransition does.
         /// </summary>
-        public void CloseWithoutTransition() => CloseWithoutTransition(this);
+        public static void CloseWithoutTransition(this WelveNixVisualElement element) =>
+            WelveNixVisualElement.CloseWithoutTransition(element);
     }
 }

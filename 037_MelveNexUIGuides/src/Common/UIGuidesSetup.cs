@@ -1,4 +1,5 @@
 using MelveNex.Modules.Guides;
+using MelveNex.Modules.HighlightPlus;
 using MelveNex.UI.Guides.QuickGuides;
 
 namespace MelveNex.UI.Guides
@@ -12,6 +13,12 @@ namespace MelveNex.UI.Guides
         public static void Setup()
         {
             GuidesInterface.Setup();
+            // The world object a guide step points at is outlined, over the selection's outline.
+            GuidesInterface.HighlightGuideTargetAction = worldInteractable =>
+            {
+                HighlightPlusInterface.HighlightBlock(worldInteractable?.BlockToSelect, HighlightReason.Guide);
+                HighlightPlusInterface.HighlightContent(worldInteractable?.BlockToSelect == null ? worldInteractable?.ContentToSelect : null, HighlightReason.Guide);
+            };
             QuickGuidesGuestViewerBindings.Setup();
         }
     }

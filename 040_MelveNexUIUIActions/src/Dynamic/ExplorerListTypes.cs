@@ -14,7 +14,11 @@ namespace MelveNex.UI.UIActions.Dynamic
         /// </summary>
         ItemWithButtons,
         ItemWithoutButtons,
-        Space
+        Space,
+        /// <summary>
+        /// The breadcrumb sidebar lists siblings as plain rows.
+        /// </summary>
+        Sidebar = ItemWithoutButtons
     }
 
 

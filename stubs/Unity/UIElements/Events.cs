@@ -47,6 +47,13 @@ namespace UnityEngine.UIElements
         /// <summary>Sends the event along the path root..target: trickle-down, at target, bubble-up, default actions.</summary>
         internal static void Dispatch(EventBase evt, IEventHandler sentTo)
         {
+            // A pointer event without a target goes, as Unity's pointer dispatching picks it, to the deepest
+            // pickable element at its position (when that lies inside the element it was sent to).
+            if (evt.target == null && evt is IPointerEvent pointer && sentTo is VisualElement sentElement && sentElement.panel != null)
+            {
+                var picked = sentElement.panel.Pick(pointer.position);
+                if (picked != null && sentElement.Contains(picked)) evt.target = picked;
+            }
             if (evt.target == null)
             {
                 evt.target = sentTo;

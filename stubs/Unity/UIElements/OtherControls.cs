@@ -99,7 +99,8 @@ namespace UnityEngine.UIElements
         {
             if (visualInput is TextElement t)
             {
-                t.text = value == null ? string.Empty : formatSelectedValueCallback?.Invoke(value) ?? value.ToString();
+                // The shown text follows the value without a ChangeEvent of its own, which would bubble to the field.
+                t.SetValueWithoutNotify(value == null ? string.Empty : formatSelectedValueCallback?.Invoke(value) ?? value.ToString());
             }
         }
     }

@@ -143,7 +143,7 @@ namespace UnityEngine.UIElements
             bool row = IsRow;
             float main = 0, cross = 0;
             bool any = false;
-            foreach (var c in _children)
+            foreach (var c in _children.ToArray())
             {
                 if (c.IsHidden || c.IsAbsolute) continue;
                 any = true;
@@ -176,7 +176,7 @@ namespace UnityEngine.UIElements
             bool row = IsRow;
             var flow = new List<(VisualElement e, Vector2 size)>();
             float used = 0, grow = 0;
-            foreach (var c in _children)
+            foreach (var c in _children.ToArray())
             {
                 if (c.IsHidden)
                 {

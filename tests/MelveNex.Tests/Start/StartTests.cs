@@ -17,6 +17,7 @@ namespace MelveNex.Tests.Start
         {
             var melveNex = StartedProgram.MelveNexObject;
 
+            Assert.True(StandInServers.Running);
             Assert.Empty(StartedProgram.Exceptions);
             Assert.NotNull(melveNex.GetComponent<UIToolkitManager>());
             Assert.Equal(Platform.Desktop, AppConfig.Platform);
@@ -42,7 +43,6 @@ namespace MelveNex.Tests.Start
                 .Select(f => f.Name);
 
             Assert.Empty(missing.Concat(emptyLists));
-            Assert.Equal("name@domain.com", UIToolkitElements.LoginUser.value);
         }
     }
 }

@@ -56,6 +56,7 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Explorer
                 case Platform.Windows:
                 case Platform.MetaQuest3:
                 case Platform.Android:
+                case Platform.Desktop:
                     SetAvailableProjectSorting(false);
                     break;
                 default:

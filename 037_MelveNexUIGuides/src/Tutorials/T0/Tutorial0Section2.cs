@@ -7,6 +7,7 @@ using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.PrimalAppState;
 using MelveNex.API.Selection;
+using MelveNex.UI.Callbacks.Screen.Static.Dropdowns;
 using MelveNex.UI.InputControls;
 using MelveNex.Modules.Guides;
 using MelveNex.Modules.UIToolkitMelveNex;

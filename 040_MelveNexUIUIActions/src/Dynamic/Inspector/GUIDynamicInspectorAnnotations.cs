@@ -96,12 +96,12 @@ namespace MelveNex.UI.UIActions.Dynamic.Inspector
             // other control type throws InvalidCastException here.
             var view = (SketchBlockControl)sketchBlock.VisualElement;
 
-            var selectToggle = view.selectBlockToggle;
-            var clearButton = view.clear;
-            var pointSourceToggle = view.pointSourceToggle;
-            var visibleToggle = view.VisibleToggle;
-            var colorButton = view.color;
-            var sketchThickness = view.thickness;
+            var selectToggle = view.SelectButton.Toggle;
+            var clearButton = view.ClearButton.Button;
+            var pointSourceToggle = view.PointSourceToggle.Toggle;
+            var visibleToggle = view.ShowToggle.Toggle;
+            var colorButton = view.ColorPickerButton.Button;
+            var sketchThickness = view.PenSizeSlider.BasicSlider;
 
             // Name
             RegisterNameCallbackV2(view.BlockName.TextFieldElement, sketchBlock, sketchBlock.Name);
@@ -118,14 +118,14 @@ namespace MelveNex.UI.UIActions.Dynamic.Inspector
                     GlobalSelector.LastSelectedSketchBlock = sketchBlock;
                     ControlModes.SetControlMode(ControlMode.Sketching);
                     
-                    view.selectIconButtonWithLabel
+                    view.SelectButton
                         .SetActive(true, false, WelveNia.WelveNixVisualElement.TabDirection.Forward);
                 }
                 else
                 {
                     ControlModes.SetControlMode(ControlMode.View);
 
-                    view.selectIconButtonWithLabel
+                    view.SelectButton
                         .SetActive(false, false, WelveNia.WelveNixVisualElement.TabDirection.Forward);
                 }
             });
@@ -170,12 +170,10 @@ namespace MelveNex.UI.UIActions.Dynamic.Inspector
 
             // Color Picker
             colorButton.clicked += () => { };
-            // The icon is looked up by the name "icon" inside the colour button; if no such child
-            // exists, Q returns null and the polled update below throws.
-            sketchBlock.Icon = colorButton.Q<VisualElement>("icon");
+            var icon = view.ColorPickerButton.Icon;
             // Polls every 200 ms instead of reacting to an event, so a colour set through
             // SetSelectedSketchColor shows on the icon within 200 ms.
-            colorButton.schedule.Execute(() => { sketchBlock.Icon.style.backgroundColor = sketchBlock.SelectedColor; })
+            colorButton.schedule.Execute(() => { icon.style.backgroundColor = sketchBlock.SelectedColor; })
                 .Every(200);
 
             // Thickness
@@ -242,8 +240,8 @@ namespace MelveNex.UI.UIActions.Dynamic.Inspector
         {
             var view = (NoteBlockControl)noteBlock.VisualElement;
 
-            var noteText = view.NoteText;
-            var noteName = view.NoteName;
+            var noteText = view.TextFieldNoteContent;
+            var noteName = view.TextFieldNoteName;
             
             // Notes are not seeded with the block's name or text here, unlike sketches and
             // callouts.
@@ -260,15 +258,15 @@ namespace MelveNex.UI.UIActions.Dynamic.Inspector
 
         private static void RegisterCallout(AnnotationCalloutBlock calloutBlock)
         {
-            var view = (TagBlockControl)(calloutBlock.VisualElement);
+            var view = calloutBlock.Control;
             
 
-            var renderToggle = view.renderToggle;
-            var calloutLabelSizeSlider = view.labelSizeSlider;
-            var calloutPointSizeSlider = view.pointSizeSlider;
-            var sphereCallout = view.sphereCallout;
-            var squareCallout = view.squareCallout;
-            var arrowCallout = view.arrowCallout;
+            var renderToggle = view.renderToggle.Toggle;
+            var calloutLabelSizeSlider = view.labelSizeSlider.BasicSlider;
+            var calloutPointSizeSlider = view.pointSizeSlider.BasicSlider;
+            var sphereCallout = view.sphereCallout.Button;
+            var squareCallout = view.squareCallout.Button;
+            var arrowCallout = view.arrowCallout.Button;
 
             // Focusing the name field moves the gizmo onto the callout's label.
             RegisterNameCallbackV2(view.BlockName.TextFieldElement, calloutBlock, calloutBlock.Name)

@@ -4,7 +4,10 @@ using System.Globalization;
 
 namespace UnityEngine
 {
+    // Written to JSON as its x, y and z only, as the player's JSON setup writes it (not its computed
+    // members such as normalized, which would loop).
     [Serializable]
+    [Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)]
     public struct Vector3 : IEquatable<Vector3>
     {
         public const float kEpsilon = 1e-5f;

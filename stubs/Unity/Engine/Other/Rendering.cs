@@ -1,6 +1,9 @@
 // Stand-in for Unity's UnityEngine.Rendering / UnityEngine.Rendering.Universal (UnityEngine.CoreModule, URP):
-// pipeline assets and settings kept; nothing renders.
+// pipeline assets and settings kept; nothing renders. The project's graphics settings name its URP asset, whose
+// renderer's features are described in <Assets>/Settings/UniversalRenderPipelineAsset.json ({"rendererFeatures": [names]}).
 using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json.Linq;
 
 namespace UnityEngine.Rendering
 {
@@ -10,7 +13,14 @@ namespace UnityEngine.Rendering
 
     public static class GraphicsSettings
     {
-        public static RenderPipelineAsset renderPipelineAsset { get; set; }
+        static RenderPipelineAsset s_Asset;
+
+        /// <summary>Unless set, the project's URP asset (null when the Assets folder has none).</summary>
+        public static RenderPipelineAsset renderPipelineAsset
+        {
+            get => s_Asset ??= Universal.UniversalRenderPipelineAsset.FromProjectSettings();
+            set => s_Asset = value;
+        }
         public static RenderPipelineAsset defaultRenderPipeline { get => renderPipelineAsset; set => renderPipelineAsset = value; }
     }
 
@@ -53,6 +63,11 @@ namespace UnityEngine.Rendering.Universal
         public void SetActive(bool active) => isActive = active;
     }
 
+    /// <summary>The renderer feature that draws chosen layers with overrides; the project names each one.</summary>
+    public class RenderObjects : ScriptableRendererFeature
+    {
+    }
+
     /// <summary>Renderer settings; the opaque layer mask sits in a private field, as URP keeps it.</summary>
     public class ScriptableRendererData : ScriptableObject
     {
@@ -82,5 +97,21 @@ namespace UnityEngine.Rendering.Universal
         public float shadowDistance { get; set; } = 50f;
         public ScriptableRenderer scriptableRenderer => m_Renderer ??= new ScriptableRenderer(m_RendererData);
         internal ScriptableRendererData scriptableRendererData => m_RendererData;
+
+        internal static UniversalRenderPipelineAsset FromProjectSettings()
+        {
+            string root = StandIn.AssetFolder.Root;
+            string path = root == null ? null : Path.Combine(root, "Settings", "UniversalRenderPipelineAsset.json");
+            if (path == null || !File.Exists(path)) return null;
+            var asset = CreateInstance<UniversalRenderPipelineAsset>();
+            asset.name = "UniversalRenderPipelineAsset";
+            foreach (JToken feature in JObject.Parse(File.ReadAllText(path))["rendererFeatures"] ?? new JArray())
+            {
+                var renderObjects = CreateInstance<RenderObjects>();
+                renderObjects.name = (string)feature;
+                asset.m_RendererData.rendererFeatures.Add(renderObjects);
+            }
+            return asset;
+        }
     }
 }

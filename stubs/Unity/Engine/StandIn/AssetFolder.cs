@@ -2,7 +2,8 @@
 // files (the repository's Assets/), so the program finds its assets by the keys it uses.
 // - Resources.Load(path): <root>/Resources/<path>.asset.json for a ScriptableObject, <path>.txt/.json/.bytes
 //   for a TextAsset, <path>.png for a Texture2D.
-// - Addressables key: the file <root>/Addressables/<key> (a leading "Assets/" of the key is dropped), read by its
+// - Addressables key: the file <root>/Addressables/<key> (a leading "Assets/" of the key is dropped; a key without
+//   extension asked for as a VisualTreeAsset or StyleSheet names <key>.uxml or <key>.uss), read by its
 //   extension: .uxml -> VisualTreeAsset, .uss -> StyleSheet, .png -> Texture2D (a .png key without a file gets the
 //   one blank placeholder <root>/placeholder.png: art is not written), .mat -> Material from JSON
 //   {"name","shader","color":[r,g,b,a]}, .prefab -> GameObject from a JSON description (see LoadPrefab),
@@ -71,6 +72,9 @@ namespace UnityEngine.StandIn
         {
             if (string.IsNullOrEmpty(key) || Root == null) return null;
             string path = AddressablePath(key);
+            // A key without an extension names its view or style sheet file by the type asked for.
+            if (!File.Exists(path) && type == typeof(VisualTreeAsset)) path += ".uxml";
+            if (!File.Exists(path) && type == typeof(StyleSheet)) path = AddressablePath(key) + ".uss";
             if (!File.Exists(path))
             {
                 if (!key.EndsWith(".png", StringComparison.OrdinalIgnoreCase)) return null;

@@ -40,7 +40,24 @@ namespace UnityEngine.StandIn
             for (int i = 0; i < count; i++) RunFrame();
         }
 
+        /// <summary>
+        /// One frame, run under the main-thread context as Unity's player loop is, whatever context the caller is in.
+        /// </summary>
         public static void RunFrame()
+        {
+            System.Threading.SynchronizationContext previous = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(MainThreadContext.Instance);
+            try
+            {
+                RunFrameBody();
+            }
+            finally
+            {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(previous);
+            }
+        }
+
+        private static void RunFrameBody()
         {
             double now = s_Clock.Elapsed.TotalSeconds;
             float dt = FrameDeltaTime > 0f ? FrameDeltaTime : (float)(now - s_LastReal);

@@ -13,7 +13,8 @@ namespace MelveNex.Core.Data
         NoCache = NeverCache,
         Always = AlwaysCache,
         Smart = AutoCache,
-        Memory,
-        DirtyIfStaleOrMissing,
+        // Own values: an implicit value would follow Smart (0) and alias AlwaysCache and NeverCache.
+        Memory = 3,
+        DirtyIfStaleOrMissing = 4,
     }
 }

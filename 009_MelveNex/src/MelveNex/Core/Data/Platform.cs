@@ -21,12 +21,6 @@ namespace MelveNex.Core.Data
         Handheld,
         Smartphone,
         MobileAccessibility,
-        HMD,
-        Xr,
-        MixedReality,
-        Mr,
-        MR,
-        VirtualReality,
         OpenXR,
         OpenXr,
         OculusXR,
@@ -47,15 +41,30 @@ namespace MelveNex.Core.Data
         CAVE,
         Taction,
         Steam,
-        Standalone,
         ComputerEditor,
         ComputerStandalone,
         Server,
         Unassigned,
         Unknown,
         /// <summary>
+        /// A handheld mixed-reality player: mobile layout with touch transform.
+        /// </summary>
+        MR,
+        /// <summary>
         /// A desktop player on Linux, such as the stand-in player.
         /// </summary>
         Linux = Desktop,
+        /// <summary>
+        /// A desktop player (Unity's "standalone" build), as the OBJ importer names it.
+        /// </summary>
+        Standalone = Desktop,
+        /// <summary>
+        /// Other names the code uses for a headset (XR/MR) player.
+        /// </summary>
+        HMD = XR,
+        Xr = XR,
+        MixedReality = XR,
+        Mr = XR,
+        VirtualReality = XR,
     }
 }

@@ -31,6 +31,9 @@ namespace WelveNia.Container.Blocks
         public readonly IconButtonWithLabel ColorPickerButton;
         public readonly SliderStandard PenSizeSlider;
         public readonly TextFieldSingleLine BlockName;
+        public readonly IconButtonWithLabel SelectButton;
+        public readonly IconButtonWithLabel ClearButton;
+        public readonly SwitchControl PointSourceToggle;
 
         public SketchBlockControl()
         {
@@ -54,6 +57,9 @@ namespace WelveNia.Container.Blocks
             PenDistanceSlider = this.Q<SliderStandard>("pen-distance-slider");
             ColorPickerButton = this.Q<IconButtonWithLabel>("pen-color-picker-button");
             PenSizeSlider = this.Q<SliderStandard>("pen-size-slider");
+            SelectButton = this.Q<IconButtonWithLabel>("select-button");
+            ClearButton = this.Q<IconButtonWithLabel>("clear-button");
+            PointSourceToggle = this.Q<SwitchControl>("point-source-toggle");
             
             // Read-only at start. The toggle below is "edit-block-name", not the "edit-block" used
             // by the other panels.

@@ -64,6 +64,21 @@ namespace MelveNex.Core.Data.MelveNexContent.Annotations
         }
 
         /// <summary>
+        /// Shows the sketch's strokes; the change is queued and applied like any other.
+        /// </summary>
+        public void Show()
+        {
+            IsActive = true;
+            NotifyBlockValuesChanged();
+        }
+
+        public void Hide()
+        {
+            IsActive = false;
+            NotifyBlockValuesChanged();
+        }
+
+        /// <summary>
         /// Queues a change of the strokes for syncing and tells the listeners.
         /// </summary>
         public void NotifyBlockValuesChanged()
