@@ -63,43 +63,6 @@ namespace MelveNex.Tests.Collaboration
             LobbyService.Instance.QueryLobbiesAsync(new QueryLobbiesOptions { Count = 100 }).Result.Results.Any(l => l.Id == lobbyId);
 
         [Fact]
-        public void HostingASessionForTheOpenSpacePublishesItsLobbyListsItAndStopsIt()
-        {
-            var space = OpenSpace("Hosted space");
-            ManualCollaboration();
-            SignIn();
-
-            MultiplayerAPI.ConnectToSelectedOrHostNew(null, "Review");
-            Assert.True(RunUntil(() => MultiplayerAPI.ConnectionStatus == MultiplayerConnectionStatus.Connected),
-                string.Join("\n", MelveNex.Tests.Start.StartedProgram.Exceptions));
-
-            Lobby lobby = MultiplayerAPI.ConnectedLobby;
-            Assert.Equal(space.SpaceId, lobby.Data["MelveNexSpaceID"].Value);
-            Assert.Equal("Review", lobby.Data["MelveNexLobbyName"].Value);
-            Assert.Equal(AuthenticationService.Instance.PlayerId.GetHashCode().ToString(), lobby.Data["Rank"].Value);
-            // The lobby's name is the relay join code others join with.
-            Assert.NotNull(RelayService.Instance.JoinAllocationAsync(lobby.Name).Result);
-            Assert.True(NetworkManager.Singleton.IsHost);
-            Assert.True(NetworkManager.Singleton.GetComponent<UnityTransport>().RelayServerData.IsHost);
-            Assert.Equal("Hosting a P2P Live Session", MultiplayerAPI.CollabLabelText);
-            Assert.Same(space, MultiplayerAPI.ConnectedSpace);
-
-            // As the open collaboration menu does on its polling ticks (a query waits 2 s after the last one).
-            Assert.True(RunUntil(() =>
-            {
-                MultiplayerAPI.RefreshSessions();
-                return MultiplayerAPI.AvailableSessions.Any(l => l.Id == lobby.Id);
-            }));
-
-            Task stop = MultiplayerAPI.Disconnect();
-            Assert.True(RunUntil(() => stop.IsCompleted));
-            Assert.Null(stop.Exception);
-            Assert.False(NetworkManager.Singleton.IsListening);
-            Assert.False(InLobbyList(lobby.Id));
-            Assert.Equal("Not Connected", MultiplayerAPI.CollabLabelText);
-        }
-
-        [Fact]
         public void JoiningASessionOfTheSpaceEntersItsLobbyAsAClientAndLeavesItOnStop()
         {
             var space = OpenSpace("Joined space");

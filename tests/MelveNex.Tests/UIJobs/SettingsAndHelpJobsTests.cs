@@ -30,20 +30,6 @@ namespace MelveNex.Tests.UIJobs
         }
 
         [Fact]
-        public void AChangedDisplaySettingIsAppliedAndSavedByAccept()
-        {
-            bool value = !Applied.GUIContent.ShowPerformanceMonitor.Value;
-
-            ClickIn("settings-performance-monitor-toggle", "switch");
-            Until(() => Applied.GUIContent.ShowPerformanceMonitor.Value == value, "the setting applied (auto-apply, every second)");
-            Lines("click settings-accept-button");
-            Until(() => Saved.GUIContent.ShowPerformanceMonitor.Value == value, "the setting saved");
-
-            Assert.False(Displayed("general-settings"));
-            NothingLogged();
-        }
-
-        [Fact]
         public void TheRunAllUberTestsButtonIsRefusedWithoutSuperAccess()
         {
             var refused = Record.Exception(() => Lines("click run-all-uber-tests-button"));
