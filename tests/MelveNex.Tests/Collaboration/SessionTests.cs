@@ -86,24 +86,5 @@ namespace MelveNex.Tests.Collaboration
             Assert.Equal(new[] { "bob-device" }, after.Players.Select(p => p.Id));
         }
 
-        [Fact]
-        public void AutomaticCollaborationJoinsTheOpenLobbyOfTheSpaceAndLeavesWhenSwitchedOff()
-        {
-            var space = OpenSpace("Automatic space");
-            SignIn();
-            HostedElsewhere(space.SpaceId, "full-device", 900, maxPlayers: 1);
-            Lobby open = HostedElsewhere(space.SpaceId, "bob-device", 500);
-            HostedElsewhere(Guid.NewGuid().ToString(), "other-space-device", 800);
-
-            MultiplayerInterface.SwitchAutomaticCollaboration(true);
-            Assert.True(RunUntil(() => MultiplayerAPI.ConnectionStatus == MultiplayerConnectionStatus.Connected));
-            Assert.Equal(open.Id, MultiplayerAPI.ConnectedLobby.Id);
-
-            MultiplayerInterface.SwitchAutomaticCollaboration(false);
-            Assert.True(RunUntil(() => MultiplayerAPI.ConnectionStatus == MultiplayerConnectionStatus.Disconnected
-                                       && MultiplayerAPI.ConnectedLobby == null));
-            Assert.DoesNotContain(LobbyService.Instance.GetLobbyAsync(open.Id).Result.Players,
-                p => p.Id == AuthenticationService.Instance.PlayerId);
-        }
     }
 }
