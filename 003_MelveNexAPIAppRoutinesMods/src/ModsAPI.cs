@@ -157,6 +157,7 @@ namespace MelveNex.API.App.Routines.Mods
                 default:
                     throw new NotImplementedException();
 
+                case Platform.XR:
                 case Platform.MacOS:
                     if (PrimalOfflineModeState.Enabled)
                     {

@@ -100,6 +100,7 @@ namespace MelveNex.Modules.WelveNixClient
 
                 switch (update.TypeOfUpdate)
                 {
+                    case TypeOfUpdate.Normal: // a new update made here (UpdatesFactory) is added as one
                     case TypeOfUpdate.AddUpdate:
 
                         // Page patch and counter increment run concurrently; only an add grows the

@@ -23,12 +23,16 @@ namespace MelveNex.Modules.UIToolkitMelveNex
     /// </summary>
     public class UIToolkitManager : MonoBehaviour
     {
+        /// <summary>The platform this player is built for, a build setting of the scene (desktop unless set).</summary>
+        [SerializeField]
+        private Platform platform = Platform.Desktop;
+
         private bool _firstFrameDone;
 
         private void Awake()
         {
-            // The start is the only place that sets the platform: this player is a desktop build.
-            AppConfig.Platform = Platform.Desktop;
+            // The start is the only place that sets the platform: the one the scene was built for.
+            AppConfig.Platform = platform;
             // Opening and closing of elements waits while the views are built and looked up.
             MelveNexInitState.InitPhase = InitPhase.WaitingForUIToBeInitialized;
 

@@ -5,7 +5,11 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using MelveNex.Core.Data;
 using MelveNex.Modules.UIToolkitMelveNex;
+using MelveNex.UI.MixedReality;
+using MelveNex.UI.MixedReality.Panel;
+using Microsoft.MixedReality.Toolkit.UI;
 using UnityEngine;
 using UnityEngine.UIElements;
 
@@ -16,8 +20,17 @@ namespace MelveNex.Player
         /// <summary>The UIDocuments under "Whole" and "MixedReality": GameObject name and view file.</summary>
         public static readonly string[] Documents = { "Center" };
 
-        /// <summary>Builds the scene and starts the program (its Awake runs here); returns the "MelveNex" object.</summary>
-        public static GameObject Build(string assetsRoot)
+        /// <summary>
+        /// The UIDocuments under "MixedReality" alone, each a world panel of MixedRealityGUI, listed before Center so that
+        /// the code's lookups of their elements find them there.
+        /// </summary>
+        public static readonly string[] MixedRealityDocuments = { "XRDropdownPanel", "XRTooltipsPanel", "XRGuideFloatingPanel" };
+
+        /// <summary>
+        /// Builds the scene for the platform the player is built for (UIToolkitManager's serialized field) and starts
+        /// the program (its Awake runs here); returns the "MelveNex" object.
+        /// </summary>
+        public static GameObject Build(string assetsRoot, Platform platform = Platform.Desktop)
         {
             var panelSettings = ScriptableObject.CreateInstance<PanelSettings>();
             panelSettings.name = "PanelSettings";
@@ -27,10 +40,11 @@ namespace MelveNex.Player
             foreach (string set in new[] { "Whole", "MixedReality" })
             {
                 var parent = Child(uiDocuments, set);
-                foreach (string document in Documents)
+                foreach (string document in (set == "Whole" ? Documents : MixedRealityDocuments.Concat(Documents)))
                 {
                     var uiDocument = Child(parent, document).AddComponent<UIDocument>();
-                    uiDocument.panelSettings = panelSettings;
+                    // A MixedReality document is a world panel's: it draws into its own texture, which the panel's mesh shows.
+                    uiDocument.panelSettings = set == "Whole" ? panelSettings : WorldPanelSettings(document);
                     uiDocument.visualTreeAsset = VisualTreeAsset.FromFile(Path.Combine(assetsRoot, "UIDocuments", document + ".uxml"));
                 }
             }
@@ -60,7 +74,10 @@ namespace MelveNex.Player
             Scripts(SceneObject("VoiceManager", tag: "VoiceManager"), "Dissonance.DissonanceComms");
 
             // Scripts that turn their own object off (off XR, while no sketch is selected) each sit on one of their own.
-            Scripts(SceneObject("MixedRealityGUI"), "MelveNex.UI.MixedReality.MixedRealityGUI");
+            var mixedRealityGUI = SceneObject("MixedRealityGUI");
+            AddScripts(mixedRealityGUI, new UnityEngine.Object[0], "MelveNex.UI.MixedReality.MixedRealityGUI");
+            if (platform == Platform.XR) MixedRealityPanels(mixedRealityGUI.GetComponent<MixedRealityGUI>(), camera, uiDocuments.transform.Find("MixedReality"));
+            mixedRealityGUI.SetActive(true);
             var loadingCursor = SceneObject("LoadingCursor");
             var cursorImage = Child(loadingCursor, "LoadingCursorImage").AddComponent<UnityEngine.UI.Image>();
             cursorImage.enabled = false;
@@ -70,7 +87,7 @@ namespace MelveNex.Player
             Scripts(sketchPen, new UnityEngine.Object[] { marker }, "MelveNex.Modules.Annotations.Sketching.GameObjects.SketchPenHelper");
 
             var melveNex = SceneObject("MelveNex");
-            Scripts(melveNex, new UnityEngine.Object[] { centerDocument },
+            AddScripts(melveNex, new UnityEngine.Object[] { centerDocument },
                 "MelveNex.Modules.DevTools.DevToolsHelper",
                 "MelveNex.Modules.UIToolkitMelveNex.Components.GUIHelper",
                 "MelveNex.API.Content.Server.ServerSyncerComponent",
@@ -81,7 +98,61 @@ namespace MelveNex.Player
                 "MelveNex.Testing.MelveNexTestingManager",
                 // The start comes last, so that its Awake finds the whole scene.
                 typeof(UIToolkitManager).FullName);
+            typeof(UIToolkitManager).GetField("platform", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(melveNex.GetComponent<UIToolkitManager>(), platform);
+            melveNex.SetActive(true);
             return melveNex;
+        }
+
+        private static PanelSettings WorldPanelSettings(string document)
+        {
+            var settings = ScriptableObject.CreateInstance<PanelSettings>();
+            settings.name = document + " PanelSettings";
+            settings.targetTexture = new RenderTexture(1024, 1024, 0);
+            return settings;
+        }
+
+        /// <summary>
+        /// MixedRealityGUI's anchors (the camera's near and far, the hands, the world) and a world panel for each
+        /// MixedReality UIDocument: its mesh (the WorldUIToolkit that the pointers hit) and its grip, as the prefab holds them.
+        /// </summary>
+        private static void MixedRealityPanels(MixedRealityGUI gui, GameObject camera, Transform documents)
+        {
+            var mixedRealityGUI = gui.gameObject;
+            gui.cameraNearAnchor = Child(camera, "CameraNearAnchor").transform;
+            gui.cameraFarAnchor = Child(camera, "CameraFarAnchor").transform;
+            gui.leftHandAnchor = Child(mixedRealityGUI, "LeftHandAnchor").transform;
+            gui.rightHandAnchor = Child(mixedRealityGUI, "RightHandAnchor").transform;
+            gui.worldAnchor = Child(mixedRealityGUI, "WorldAnchor").transform;
+            gui.anchorToCameraAtStart = new System.Collections.Generic.List<Transform>();
+            var templates = new MixedRealityGUIPanelTemplates { commonGUIMaterialTemplate = new Material(Shader.Find("MelveNex/CommonGUI")) };
+            foreach (Transform document in documents)
+            {
+                var panel = Child(mixedRealityGUI, document.name + " panel").AddComponent<MixedRealityGUIPanel>();
+                panel.uiDocument = document.GetComponent<UIDocument>();
+                panel.templates = templates;
+                panel.content = Child(panel.gameObject, "Content");
+                panel.commonGUIPanel = Child(panel.content, "CommonGUIPanel").transform;
+                panel.worldUIToolkit = panel.commonGUIPanel.gameObject.AddComponent<WorldUIToolkit>();
+                panel.worldUIToolkit.mixedRealityGUIPanel = panel;
+                panel.worldUIToolkit.interactable = panel.worldUIToolkit.gameObject.AddComponent<Interactable>();
+                MeshObject(panel.commonGUIPanel.gameObject);
+                panel.grip = Child(panel.content, "Grip").transform;
+                panel.gripMeshRenderer = MeshObject(Child(panel.grip.gameObject, "GripRenderer")).GetComponent<MeshRenderer>();
+                panel.gripMeshCollider = MeshObject(Child(panel.grip.gameObject, "GripCollider")).GetComponent<MeshCollider>();
+                panel.gripRendererMeshBottomLeft = Child(panel.grip.gameObject, "GripRendererBottomLeft").transform;
+                if (document.name == "XRDropdownPanel") gui.dropdownPanel = panel;
+                if (document.name == "XRTooltipsPanel") gui.tooltipsPanel = panel;
+                if (document.name == "XRGuideFloatingPanel") gui.guideFloatingPanel = panel;
+            }
+        }
+
+        private static GameObject MeshObject(GameObject gameObject)
+        {
+            gameObject.AddComponent<MeshFilter>();
+            gameObject.AddComponent<MeshRenderer>();
+            gameObject.AddComponent<MeshCollider>();
+            return gameObject;
         }
 
         private static GameObject Child(GameObject parent, string name)
@@ -111,6 +182,13 @@ namespace MelveNex.Player
         /// </summary>
         private static void Scripts(GameObject gameObject, UnityEngine.Object[] references, params string[] typeNames)
         {
+            AddScripts(gameObject, references, typeNames);
+            gameObject.SetActive(true);
+        }
+
+        /// <summary>Adds the scripts and sets their references as <see cref="Scripts(GameObject, UnityEngine.Object[], string[])"/>, leaving the object inactive.</summary>
+        private static void AddScripts(GameObject gameObject, UnityEngine.Object[] references, params string[] typeNames)
+        {
             var types = typeNames.Select(FindType).Where(t => t != null).ToList();
             var added = types.Select(gameObject.AddComponent).ToList();
             var targets = added.Cast<UnityEngine.Object>().Concat(references).ToList();
@@ -122,7 +200,6 @@ namespace MelveNex.Player
                     if (target != null && field.GetValue(component) == null) field.SetValue(component, target);
                 }
             }
-            gameObject.SetActive(true);
         }
 
         private static Type FindType(string name) =>

@@ -1,12 +1,14 @@
 // The Player's console: starts MelveNex in the stand-in Unity player and plays the user's mouse and keyboard
 // from typed lines. Arguments: --data <folder> (Application.persistentDataPath), --host <url> (the stand-in
 // REST gateway), --servers <state file> (the KEY=value file stubs/servers.sh writes: the gateway, Cosmos endpoint
-// and key), --assets <folder> (default: the repository's Assets/), --frames <n> (frames run at the start).
+// and key), --assets <folder> (default: the repository's Assets/), --frames <n> (frames run at the start),
+// --platform <name> (the platform the player is built for, a name of MelveNex's Platform, e.g. XR; default Desktop).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
+using MelveNex.Core.Data;
 using MelveNex.Core.GlobalAppState;
 using MelveNex.Modules.WelveNixClient.Cosmos;
 using UnityEngine;
@@ -29,7 +31,8 @@ namespace MelveNex.Player
             Directory.CreateDirectory(Application.persistentDataPath);
 
             Start(assets, options.TryGetValue("servers", out var servers) ? servers : null,
-                options.TryGetValue("host", out var host) ? host : null);
+                options.TryGetValue("host", out var host) ? host : null,
+                options.TryGetValue("platform", out var platform) ? Enum.Parse<Platform>(platform, true) : Platform.Desktop);
             RunFrames(options.TryGetValue("frames", out var f) ? int.Parse(f) : 3);
             Console.WriteLine("MelveNex is running. " + Help);
 
@@ -58,13 +61,13 @@ namespace MelveNex.Player
         /// Installs the player loop and the asset folder, points the program at the servers (before the start's
         /// Awake, which sets the clients up with them), and builds the scene: the program starts.
         /// </summary>
-        public static GameObject Start(string assets, string serversStateFile = null, string host = null)
+        public static GameObject Start(string assets, string serversStateFile = null, string host = null, Platform platform = Platform.Desktop)
         {
             PlayerLoop.Install();
             AssetFolder.Install(assets);
             if (serversStateFile != null) UseServers(serversStateFile);
             if (host != null) NetworkData.Host = host;
-            return PlayerScene.Build(assets);
+            return PlayerScene.Build(assets, platform);
         }
 
         /// <summary>One player frame: scripts, coroutines, awaits, then the UI's scheduled actions.</summary>

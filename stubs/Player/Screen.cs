@@ -13,10 +13,11 @@ namespace MelveNex.Player
         /// <summary>The roots of the program's UIDocuments (once its start has registered them).</summary>
         public static IEnumerable<VisualElement> Roots => UIToolkitQueries.UIDocuments.Values.Select(d => d.rootVisualElement);
 
-        /// <summary>The element with this name, a displayed one first.</summary>
+        /// <summary>The element with this name, a displayed one first; else the text element showing this text (a list row's label).</summary>
         public static VisualElement Find(string name)
         {
             var all = Roots.SelectMany(r => r.Query<VisualElement>(name).ToList()).ToList();
+            if (all.Count == 0) all = Roots.SelectMany(r => r.Query<TextElement>().ToList()).Where(t => t.text == name).Cast<VisualElement>().ToList();
             return all.FirstOrDefault(IsDisplayed) ?? all.FirstOrDefault();
         }
 

@@ -117,6 +117,8 @@ namespace UnityEngine.UIElements
             this.maxLength = maxLength;
             this.maskChar = maskChar;
             AddToClassList("unity-base-text-field");
+            visualInput.AddToClassList("unity-text-input");
+            visualInput.AddToClassList("unity-base-text-field__input");
         }
 
         public int maxLength { get; set; }

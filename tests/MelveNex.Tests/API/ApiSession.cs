@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using MelveNex.API.App.Routines;
@@ -14,6 +15,8 @@ using MelveNex.Core.Data.WelveNix;
 using MelveNex.Core.PrimalAppState;
 using MelveNex.Modules.WelveNixClient;
 using MelveNex.Player;
+using MelveNex.UI.UIActions;
+using MelveNex.AppState;
 using MelveNex.Tests.Start;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -24,7 +27,7 @@ namespace MelveNex.Tests.API
 {
     /// <summary>
     /// The started program against the stand-in servers, alice signed in through the program's sign-in
-    /// (then marked signed in and mods applied, as the login's OnLogin does), awaits run on player frames,
+    /// (then its login init run, marked signed in and mods applied, as the login's OnLogin does), awaits run on player frames,
     /// and a space of alice's seeded as her earlier session left it: list and space_meta through UserAPI,
     /// a mesh and a well through the upload_le SAS link, the space's content meta and state in Cosmos.
     /// </summary>
@@ -33,34 +36,50 @@ namespace MelveNex.Tests.API
         public const string SeededSpaceName = "Seeded basin";
         public const string SeededPivotName = "Seeded pivot";
         public const string SeededStateName = "Basin as left";
+        public const float SeededExaggeration = 2;
 
         public static void SignInAlice()
         {
             Assert.True(StandInServers.Running);
+            // The start installs the program's main-thread context too; xunit's must stay on this thread.
+            SynchronizationContext previous = SynchronizationContext.Current;
             _ = StartedProgram.MelveNexObject;
+            SynchronizationContext.SetSynchronizationContext(previous);
             // A fresh session signs in online, whatever an earlier test left.
-            if (PrimalOfflineModeState.Enabled) OfflineModeAPI.EnterOnlineMode();
+            if (PrimalOfflineModeState.Enabled) Call(OfflineModeAPI.EnterOnlineMode);
             Run(async () =>
             {
                 Assert.True(await AuthorizationAPI.ManualLogin("alice@melvenex.test", "alice-test-1", false));
+                AuthorizationAPI.OnSuccessfulLoginInit();
                 SignedUserData.LoggedIn = true;
                 ModsAPI.ApplyMods();
             });
         }
 
-        /// <summary>Runs player frames until the task ends (60 s at most), then returns its result.</summary>
+        /// <summary>Runs player frames until the task ends (30 s at most), then returns its result.</summary>
         public static T Run<T>(Func<Task<T>> start)
         {
+            // The install leaves the program's main-thread context on this thread: put xunit's back after,
+            // or xunit's own continuations wait on frames nobody runs (the test host hangs).
+            SynchronizationContext previous = SynchronizationContext.Current;
             PlayerLoop.Install();
-            Task<T> task = start();
-            for (int i = 0; i < 6000 && !task.IsCompleted; i++)
+            try
             {
-                Program.RunFrames(1);
-                Thread.Sleep(10);
-            }
+                Task<T> task = start();
+                var clock = System.Diagnostics.Stopwatch.StartNew();
+                while (!task.IsCompleted && clock.Elapsed.TotalSeconds < 30)
+                {
+                    Program.RunFrames(1);
+                    Thread.Sleep(10);
+                }
 
-            Assert.True(task.IsCompleted, "the task did not end within 60 s");
-            return task.GetAwaiter().GetResult();
+                Assert.True(task.IsCompleted, "the task did not end within 30 s");
+                return task.GetAwaiter().GetResult();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
         }
 
         public static void Run(Func<Task> start) => Run(async () =>
@@ -70,10 +89,39 @@ namespace MelveNex.Tests.API
         });
 
         /// <summary>
-        /// A space of alice's with one static mesh ("rock") and one well file ("field"), its meta, content
-        /// meta and state stored. Creating a space needs Basic mods: set for this call only.
+        /// Calls into the program on its main thread. A program call that starts an async void (ApplyMods starts
+        /// the automatic-collaboration loop, which runs for the app's life) must not start under xunit's
+        /// AsyncTestSyncContext: xunit waits for every async void started in a test to end, and the test host hangs.
         /// </summary>
-        public static SpaceMetaData SeedSpace() => Run(async () =>
+        public static void Call(Action action) => Run(async () => action());
+
+        /// <summary>Runs player frames until the condition holds (30 s at most).</summary>
+        public static void Until(Func<bool> condition) => Run(async () =>
+        {
+            while (!condition()) await Task.Yield();
+        });
+
+        /// <summary>Runs the call with the given mods applied (for this call only; a licence the stand-ins never grant).</summary>
+        public static void RunWithMods(WelveNixMods mods, Func<Task> start)
+        {
+            WelveNixMods saved = AppConfig.Mods[0];
+            AppConfig.Mods[0] = mods;
+            try
+            {
+                Run(start);
+            }
+            finally
+            {
+                AppConfig.Mods[0] = saved;
+            }
+        }
+
+        /// <summary>
+        /// A space of alice's with one static mesh ("rock") and one well file ("field"), its meta, content
+        /// meta and state stored (the well left out on request: wells are not versioned). Creating a space
+        /// needs Basic mods: set for this call only.
+        /// </summary>
+        public static SpaceMetaData SeedSpace(bool withWell = true) => Run(async () =>
         {
             WelveNixMods saved = AppConfig.Mods[0];
             AppConfig.Mods[0] = WelveNixMods.BasicLicense;
@@ -83,7 +131,7 @@ namespace MelveNex.Tests.API
                 await UserAPI.TempNewSpace();
                 SpaceMetaData meta = UserAPI.TempNewSpaceMetaData;
                 meta.AvailableProjectItem.Name = SeededSpaceName;
-                meta.Addresses.DataAddresses.AddRange(new[] { "static_mesh/rock", "wells/field" });
+                meta.Addresses.DataAddresses.AddRange(withWell ? new[] { "static_mesh/rock", "wells/field" } : new[] { "static_mesh/rock" });
                 await UserAPI.PushAvailableSpacesListAndSpaceMetaToServer(meta);
 
                 await Upload(meta.SpaceId, "static_mesh/rock", Mesh(new[] { new Vector3(0, 0, 0), new Vector3(4, 0, 0), new Vector3(0, 3, 0) }, new[] { 0, 1, 2 }));
@@ -96,7 +144,7 @@ namespace MelveNex.Tests.API
                 };
                 await WelveNixClientInterface.Push(contentMeta);
                 await WelveNixClientInterface.Push(JsonConvert.DeserializeObject<SpaceState>(
-                    $"{{\"id\":\"{meta.SpaceId}\",\"content_id\":\"{meta.SpaceId}\",\"project\":\"{meta.SpaceId}\",\"name\":\"{SeededStateName}\",\"version_id\":0}}"));
+                    $"{{\"id\":\"{meta.SpaceId}\",\"content_id\":\"{meta.SpaceId}\",\"project\":\"{meta.SpaceId}\",\"name\":\"{SeededStateName}\",\"version_id\":0,\"vertical_exaggeration\":{SeededExaggeration}}}"));
                 return await UserAPI.GETProjectMetaData(meta.SpaceId);
             }
             finally
@@ -104,6 +152,19 @@ namespace MelveNex.Tests.API
                 AppConfig.Mods[0] = saved;
             }
         });
+
+        /// <summary>
+        /// Alice signed in, the loaded spaces unloaded (one root space at a time), and the seeded space opened
+        /// as the load-project button opens it (UIActionsInterface.LoadSpace: loaded, selected, focused).
+        /// </summary>
+        public static MelveNexSpace OpenSeededSpace(bool withWell = true)
+        {
+            SignInAlice();
+            foreach (MelveNexSpace loaded in MelveNexHierarchy.UserSpace.Contents.Spaces.ToArray())
+                Run(() => UIActionsInterface.UnloadSpace(loaded));
+            SpaceMetaData meta = SeedSpace(withWell);
+            return Run(() => UIActionsInterface.LoadSpace(meta));
+        }
 
         private static WelveNixUnstructRawData Mesh(Vector3[] vertices, int[] cells) =>
             new WelveNixUnstructRawData(new WelveNixMeshHeader(), new WelveNixMesh(vertices, cells));

@@ -45,5 +45,23 @@ namespace MelveNex.Tests.Client
             Assert.Null(NetworkData.Client.DefaultRequestHeaders.Authorization);
         }
 
+        [Fact]
+        public void AfterSignInTheLicenceCheckLeavesTheFreeLicencesMods()
+        {
+            Session.SignInAlice();
+            AppConfig.Mods[0] = WelveNixMods.BasicLicense;
+
+            // As OnLogin goes on, on the main thread (a change of mods starts automatic collaboration, an endless async
+            // void loop that xunit would wait for on its own context): the licence check, then the mods of the licence
+            // the gateway's token carries (none: refused, so the free one) on the Player's Linux desktop.
+            Session.Await(async () =>
+            {
+                Assert.True(await AuthorizationAPI.CheckIfLicenseAndTokenMatch());
+                ModsAPI.ApplyMods();
+            });
+
+            Assert.Equal("", SignedUserData.License);
+            Assert.Equal(WelveNixMods.FreeLicense | WelveNixMods.LinuxRestrictions, AppConfig.AppliedMods);
+        }
     }
 }

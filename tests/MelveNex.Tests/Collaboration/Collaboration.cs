@@ -22,9 +22,15 @@ namespace MelveNex.Tests.Collaboration
     /// </summary>
     public static class Collaboration
     {
-        /// <summary>The started program, its NetworkLogic object ready, a new space opened and selected.</summary>
+        private static SynchronizationContext _previous;
+
+        /// <summary>
+        /// The started program, its NetworkLogic object ready, a new space opened and selected; the test's thread
+        /// is the program's main thread until Close puts its own context back.
+        /// </summary>
         public static MelveNexSpace OpenSpace(string name)
         {
+            _previous = SynchronizationContext.Current;
             _ = StartedProgram.MelveNexObject;
             PlayerLoop.Install();
             // Seconds of game time per frame: the lobby queries wait 1.5-2 s of game time between calls.
@@ -43,6 +49,7 @@ namespace MelveNex.Tests.Collaboration
         public static void Close()
         {
             PlayerLoop.FrameDeltaTime = 1f / 60f;
+            SynchronizationContext.SetSynchronizationContext(_previous);
         }
 
         /// <summary>Runs frames until the condition holds (at most ten seconds).</summary>

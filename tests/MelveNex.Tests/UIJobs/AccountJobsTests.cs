@@ -17,6 +17,18 @@ namespace MelveNex.Tests.UIJobs
         }
 
         [Fact]
+        public void SigningInFromTheLoginPanelShowsTheUserWithTheFreeLicence()
+        {
+            Lines($"type login-user {Alice}", $"type login-password {AlicePassword}", "click login-button");
+            Until(() => SignedUserData.LoggedIn && !LoginPanelDisplayed, "signed in from the login panel");
+
+            Assert.Contains("Alice Tester", Show("user-name-label"));
+            Assert.True(AppConfig.AppliedMods.HasFlag(WelveNixMods.FreeLicense));
+            Assert.False(AppConfig.AppliedMods.HasFlag(WelveNixMods.BasicAccess));
+            NothingLogged();
+        }
+
+        [Fact]
         public void AnEmptyPasswordIsRefusedAndTheLoginPanelShowsWhy()
         {
             Lines($"type login-user {Alice}", "type login-password ", "click login-button");
@@ -26,6 +38,18 @@ namespace MelveNex.Tests.UIJobs
             Assert.True(LoginPanelDisplayed);
             Assert.Contains(NetworkData.LoginResponseMessage, Show("login-failure-message"));
             Assert.False(string.IsNullOrEmpty(NetworkData.LoginResponseMessage));
+        }
+
+        [Fact]
+        public void LoggingOutFromTheUserPanelReturnsToTheLoginPanel()
+        {
+            SignInAlice();
+
+            Lines("click network-button", "click user-log-out-button");
+            Until(() => !SignedUserData.LoggedIn && !SignedUserData.LoggingOut && LoginPanelDisplayed, "logged out");
+
+            Assert.True(string.IsNullOrEmpty(NetworkData.RefreshToken));
+            NothingLogged();
         }
 
         [Fact]

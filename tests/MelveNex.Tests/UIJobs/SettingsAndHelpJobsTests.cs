@@ -30,6 +30,44 @@ namespace MelveNex.Tests.UIJobs
         }
 
         [Fact]
+        public void AChangedDisplaySettingIsAppliedAndSavedByAccept()
+        {
+            bool value = !Applied.GUIContent.ShowPerformanceMonitor.Value;
+
+            ClickIn("settings-performance-monitor-toggle", "switch");
+            Until(() => Applied.GUIContent.ShowPerformanceMonitor.Value == value, "the setting applied (auto-apply, every second)");
+            Lines("click settings-accept-button");
+            Until(() => Saved.GUIContent.ShowPerformanceMonitor.Value == value, "the setting saved");
+
+            Assert.False(Displayed("general-settings"));
+            NothingLogged();
+        }
+
+        [Fact]
+        public void CancelPutsBackTheSavedValueOfAChangedSetting()
+        {
+            bool saved = Saved.GUIContent.ShowPerformanceMonitor.Value;
+
+            ClickIn("settings-performance-monitor-toggle", "switch");
+            Until(() => Applied.GUIContent.ShowPerformanceMonitor.Value != saved, "the setting applied");
+            Lines("click settings-cancel-button");
+
+            Until(() => Applied.GUIContent.ShowPerformanceMonitor.Value == saved, "the saved value back");
+            Assert.False(Displayed("general-settings"));
+        }
+
+        [Fact]
+        public void RestoreDefaultsPutsBackTheDefaultOfAChangedSetting()
+        {
+            if (!Applied.GUIContent.ShowPerformanceMonitor.Value) ClickIn("settings-performance-monitor-toggle", "switch");
+            Until(() => Applied.GUIContent.ShowPerformanceMonitor.Value, "the setting changed from its default");
+
+            Lines("click restore-default-settings-button");
+
+            Until(() => !Applied.GUIContent.ShowPerformanceMonitor.Value, "the default back");
+        }
+
+        [Fact]
         public void TheRunAllUberTestsButtonIsRefusedWithoutSuperAccess()
         {
             var refused = Record.Exception(() => Lines("click run-all-uber-tests-button"));

@@ -9,6 +9,10 @@ using MelveNex.Core.PrimalAppState;
 using MelveNex.Player;
 using Screen = MelveNex.Player.Screen;
 using MelveNex.Tests.Start;
+using MelveNex.API.User;
+using MelveNex.Core.Data;
+using MelveNex.Core.Data.RemoteContent;
+using MelveNex.Tests.API;
 using UnityEngine;
 using UnityEngine.UIElements;
 using Xunit;
@@ -137,6 +141,27 @@ namespace MelveNex.Tests.UIJobs
             if (!SignedUserData.LoggedIn && LoginPanelDisplayed) return;
             Lines("click network-button", SignedUserData.LoggedIn ? "click user-log-out-button" : "click user-panel-login-button");
             Until(() => !SignedUserData.LoggedIn && !SignedUserData.LoggingOut && LoginPanelDisplayed, "back at the login panel");
+        }
+
+        public const string OtherSpaceName = "Other space";
+
+        /// <summary>
+        /// Alice's spaces as an earlier session left them: the API area's seeded space (a mesh, a well, its content
+        /// meta and state) and, listed first, another one. Creating spaces needs Basic mods: set for this call only.
+        /// </summary>
+        public static SpaceMetaData SeedSpaces()
+        {
+            SpaceMetaData seeded = ApiSession.SeedSpace();
+            WelveNixMods saved = AppConfig.Mods[0];
+            AppConfig.Mods[0] = WelveNixMods.BasicLicense;
+            ApiSession.Run(async () =>
+            {
+                await UserAPI.TempNewSpace();
+                UserAPI.TempNewSpaceMetaData.AvailableProjectItem.Name = OtherSpaceName;
+                await UserAPI.PushAvailableSpacesListAndSpaceMetaToServer(UserAPI.TempNewSpaceMetaData);
+            });
+            AppConfig.Mods[0] = saved;
+            return seeded;
         }
 
         /// <summary>Clicks the named element as the Player's "click" does, for names with spaces (menu rows).</summary>

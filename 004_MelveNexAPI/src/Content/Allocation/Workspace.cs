@@ -240,6 +240,8 @@ namespace MelveNex.API.Content.Allocation
                     var errorMessage = $"Space {spaceMetaData.SpaceId} is already loaded. Skipping.";
                     Debug.LogWarning(errorMessage);
                     UserLog.AddMessage(errorMessage);
+                    // The space already in the hierarchy is the one loaded (a reload while its first load runs).
+                    loadedSpace = GetLoadedSpace(spaceMetaData);
                 }
                 else
                 {

@@ -55,6 +55,7 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Explorer
             {
                 case Platform.Windows:
                 case Platform.MetaQuest3:
+                case Platform.XR:
                 case Platform.Android:
                 case Platform.Desktop:
                     SetAvailableProjectSorting(false);

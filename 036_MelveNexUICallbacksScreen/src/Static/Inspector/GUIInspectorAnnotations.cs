@@ -34,10 +34,9 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
                 
             };
 
-            // Button names and block types do not match one to one: the note button creates a
-            // Callout block and the callout button creates a Note block.
+            // Each button creates the block type it names.
             UIToolkitElements.AnnotationInspectorAddNoteBlockButton.Button.clicked += async () =>
-            {     await AddNoteToAnnotationInspector(BlockType.Callout);
+            {     await AddNoteToAnnotationInspector(BlockType.Note);
             };
 
             UIToolkitElements.AnnotationInspectorAddViewBlockButton.Button.clicked += async () =>
@@ -51,7 +50,7 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
             };
             UIToolkitElements.AnnotationInspectorAddCalloutBlockButton.Button.clicked += async () =>
             {
-                await AddNoteToAnnotationInspector(BlockType.Note);
+                await AddNoteToAnnotationInspector(BlockType.Callout);
             }; 
             UIToolkitElements.AnnotationInspectorAddSketchButton.Button.clicked += async () =>
             {

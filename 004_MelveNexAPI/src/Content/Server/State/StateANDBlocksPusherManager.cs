@@ -76,6 +76,8 @@ namespace MelveNex.API.Content.Server.State
             {
                 return;
             }
+            // A state set with no change to push (on load, or a commit's clone): nothing to queue.
+            else if (!state.HasPendingUpdate) return;
             else
             {
                 // Push permission depends on the kind of update in the buffer; when that

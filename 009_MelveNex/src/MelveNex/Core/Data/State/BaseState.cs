@@ -86,6 +86,8 @@ namespace MelveNex.Core.Data.State
             return _updateBuffer.SubjectContentType;
         }
 
+        public bool HasPendingUpdate => _updateBuffer != null;
+
         #endregion
 
 
