@@ -28,6 +28,7 @@ namespace MelveNex.Tests.UIJobs
         {
             Lines("click " + OtherSpaceName);
             Until(() => GlobalSelector.SelectedSpaceMeta?.RemoteName == OtherSpaceName, "the other space selected");
+            Lines("frames 5"); // the selection's scene steps run a frame each; a click meanwhile is ignored
             Lines("click " + _seeded.RemoteName);
             Until(() => GlobalSelector.SelectedSpaceMeta?.SpaceId == _seeded.SpaceId, "the seeded space selected");
         }
@@ -39,6 +40,19 @@ namespace MelveNex.Tests.UIJobs
 
             Assert.True(Displayed("copy-deep-link-button"));
             Assert.Contains(_seeded.RemoteName, Show("projects-list"));
+        }
+
+        [Fact]
+        public void TheLoadButtonOpensTheSelectedSpaceAndTheUnloadButtonClosesIt()
+        {
+            SelectSeeded();
+
+            Lines("click load-project-button");
+            Until(() => LoadedSpaces.IsLoaded(_seeded) && Displayed("meta-unload-space-button"), "the space loaded", 40);
+            Lines("click meta-unload-space-button");
+
+            Until(() => !LoadedSpaces.AnySpaceIsLoaded && Displayed("load-project-button"), "the space unloaded");
+            NothingLogged();
         }
 
         [Fact]

@@ -69,7 +69,17 @@ namespace MelveNex.Tests.UIJobs
             }
         }
 
-        /// <summary>Runs one typed line as the Player does and returns what it wrote.</summary>
+        /// <summary>Runs the action on the program's main-thread context, as the Player's main thread, then puts xunit's back.</summary>
+        public static void OnTheMainThread(Action action) => KeepingTheTestContext(() =>
+        {
+            UnityEngine.StandIn.PlayerLoop.Install();
+            action();
+        });
+
+        /// <summary>
+        /// Runs one typed line as the Player does, on the program's main-thread context as the Player's main thread
+        /// (a handler's async void must not start under xunit's context: xunit waits for each to end), and returns what it wrote.
+        /// </summary>
         public static string Line(string line)
         {
             var written = new StringWriter();
@@ -77,7 +87,7 @@ namespace MelveNex.Tests.UIJobs
             Console.SetOut(written);
             try
             {
-                Assert.True(Program.Execute(line));
+                OnTheMainThread(() => Assert.True(Program.Execute(line)));
             }
             finally
             {
@@ -169,7 +179,7 @@ namespace MelveNex.Tests.UIJobs
         {
             var element = Screen.Find(name);
             Assert.True(element != null, $"no element named {name}");
-            UnityEngine.UIElements.StandIn.UIInput.Click(element);
+            OnTheMainThread(() => UnityEngine.UIElements.StandIn.UIInput.Click(element));
             Line("frames 1");
         }
 
@@ -180,7 +190,7 @@ namespace MelveNex.Tests.UIJobs
             Assert.NotNull(outer);
             var target = outer.Q(inner);
             Assert.NotNull(target);
-            UnityEngine.UIElements.StandIn.UIInput.Click(target);
+            OnTheMainThread(() => UnityEngine.UIElements.StandIn.UIInput.Click(target));
             Line("frames 1");
         }
     }
