@@ -41,10 +41,7 @@ namespace MelveNex.Tests.API
         public static void SignInAlice()
         {
             Assert.True(StandInServers.Running);
-            // The start installs the program's main-thread context too; xunit's must stay on this thread.
-            SynchronizationContext previous = SynchronizationContext.Current;
             _ = StartedProgram.MelveNexObject;
-            SynchronizationContext.SetSynchronizationContext(previous);
             // A fresh session signs in online, whatever an earlier test left.
             if (PrimalOfflineModeState.Enabled) Call(OfflineModeAPI.EnterOnlineMode);
             Run(async () =>
@@ -56,37 +53,10 @@ namespace MelveNex.Tests.API
             });
         }
 
-        /// <summary>Runs player frames until the task ends (30 s at most), then returns its result.</summary>
-        public static T Run<T>(Func<Task<T>> start)
-        {
-            // The install leaves the program's main-thread context on this thread: put xunit's back after,
-            // or xunit's own continuations wait on frames nobody runs (the test host hangs).
-            SynchronizationContext previous = SynchronizationContext.Current;
-            PlayerLoop.Install();
-            try
-            {
-                Task<T> task = start();
-                var clock = System.Diagnostics.Stopwatch.StartNew();
-                while (!task.IsCompleted && clock.Elapsed.TotalSeconds < 30)
-                {
-                    Program.RunFrames(1);
-                    Thread.Sleep(10);
-                }
+        /// <summary>The call run on the program's frames until it ends (StartedProgram.Run).</summary>
+        public static T Run<T>(Func<Task<T>> start) => StartedProgram.Run(start);
 
-                Assert.True(task.IsCompleted, "the task did not end within 30 s");
-                return task.GetAwaiter().GetResult();
-            }
-            finally
-            {
-                SynchronizationContext.SetSynchronizationContext(previous);
-            }
-        }
-
-        public static void Run(Func<Task> start) => Run(async () =>
-        {
-            await start();
-            return true;
-        });
+        public static void Run(Func<Task> start) => StartedProgram.Run(start);
 
         /// <summary>
         /// Calls into the program on its main thread. A program call that starts an async void (ApplyMods starts

@@ -16,10 +16,7 @@ namespace MelveNex.Tests.Collaboration
         [Fact]
         public void TheMicrophoneAndSpeakerSwitchesMuteAndUnmuteTheVoiceComms()
         {
-            // The start installs the program's main-thread context; xunit's own awaits must not land there.
-            var previous = System.Threading.SynchronizationContext.Current;
             _ = StartedProgram.MelveNexObject;
-            System.Threading.SynchronizationContext.SetSynchronizationContext(previous);
             var comms = GameObject.FindWithTag("VoiceManager").GetComponent<DissonanceComms>();
             RegisterDissonanceVoiceFunctions.Register();
             var microphone = UIToolkitElements.MicrophoneEnabled.Toggle;

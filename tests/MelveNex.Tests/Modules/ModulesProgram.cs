@@ -35,19 +35,11 @@ namespace MelveNex.Tests.Modules
             }
         }
 
-        /// <summary>Runs player frames until the task ends (60 s at most), then returns its result.</summary>
+        /// <summary>Runs player frames until the task ends (StartedProgram.Run), then returns its result.</summary>
         public static T Run<T>(Func<Task<T>> start)
         {
             StartProgram();
-            Task<T> task = start();
-            for (int i = 0; i < 6000 && !task.IsCompleted; i++)
-            {
-                Program.RunFrames(1);
-                Thread.Sleep(10);
-            }
-
-            Xunit.Assert.True(task.IsCompleted, "the task did not end within 60 s");
-            return task.GetAwaiter().GetResult();
+            return StartedProgram.Run(start);
         }
 
         /// <summary>Runs the given number of player frames.</summary>
