@@ -34,7 +34,6 @@ namespace MelveNex.Core.Data
         HoloLens,
         HoloLens2,
         WSA,
-        UWP,
         Vision,
         AppleVisionOS,
         LeiaXR,
@@ -58,6 +57,10 @@ namespace MelveNex.Core.Data
         /// A desktop player (Unity's "standalone" build), as the OBJ importer names it.
         /// </summary>
         Standalone = Desktop,
+        /// <summary>
+        /// A Windows desktop player, as the first tutorial names it (keyboard, ESC deselects).
+        /// </summary>
+        UWP = Desktop,
         /// <summary>
         /// Other names the code uses for a headset (XR/MR) player.
         /// </summary>
