@@ -48,7 +48,7 @@ namespace MelveNex.Tests.UIJobs
             SelectSeeded();
 
             Lines("click load-project-button");
-            Until(() => LoadedSpaces.IsLoaded(_seeded) && Displayed("meta-unload-space-button"), "the space loaded", 40);
+            Until(() => LoadedSpaces.IsLoaded(_seeded) && !LoadedSpaces.CurrentlyLoadingAnySpace && Displayed("meta-unload-space-button"), "the space loaded", 40);
             Lines("click meta-unload-space-button");
 
             Until(() => !LoadedSpaces.AnySpaceIsLoaded && Displayed("load-project-button"), "the space unloaded");
