@@ -70,7 +70,8 @@ namespace MelveNex.API.AppStateChangeCallbacks
             var space = (MelveNexSpace)state.ThisContent;
 
             GameObjectManipulation.SetVerticalExaggeration(space);
-            GameObjectManipulation.SetProjectInteractionEnabled(space); 
+            // The user space has no box nor interaction (MelveNexSpace's SetupSpaceInteraction): its box stays off.
+            if (!space.IsUserSpace) GameObjectManipulation.SetProjectInteractionEnabled(space); 
         }
         
 

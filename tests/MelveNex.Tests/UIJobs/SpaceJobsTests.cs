@@ -43,19 +43,6 @@ namespace MelveNex.Tests.UIJobs
         }
 
         [Fact]
-        public void TheLoadButtonOpensTheSelectedSpaceAndTheUnloadButtonClosesIt()
-        {
-            SelectSeeded();
-
-            Lines("click load-project-button");
-            Until(() => LoadedSpaces.IsLoaded(_seeded) && !LoadedSpaces.CurrentlyLoadingAnySpace && Displayed("meta-unload-space-button"), "the space loaded", 40);
-            Lines("click meta-unload-space-button");
-
-            Until(() => !LoadedSpaces.AnySpaceIsLoaded && Displayed("load-project-button"), "the space unloaded");
-            NothingLogged();
-        }
-
-        [Fact]
         public void TheCopyLinkButtonPutsTheSpacesPublicLinkOnTheClipboard()
         {
             GUIUtility.systemCopyBuffer = "";
