@@ -37,6 +37,8 @@ namespace MelveNex.Tests.Client
             AppConfig.Mods[0] = WelveNixMods.FreeLicense;
             var first = AvailableProjectItem.AvailableProjectItemForNewSpace("First");
             var second = AvailableProjectItem.AvailableProjectItemForNewSpace("Second");
+            Session.Await(() => UserAPI.SyncAvailableProjects());
+            var saved = AvailableProjects.List.ToList();
             Session.Await(() => UserAPI.PostAvailableProjects(new() { second, first }));
             AvailableProjects.List.Clear();
 
@@ -44,6 +46,8 @@ namespace MelveNex.Tests.Client
 
             Assert.Equal(new[] { second.SpaceId, first.SpaceId }, AvailableProjects.List.Select(i => i.SpaceId));
             Assert.Equal("Second", AvailableProjects.List[0].Name);
+            // Alice's list as it was: the two have no space meta, which later sessions would fail to read.
+            Session.Await(() => UserAPI.PostAvailableProjects(saved));
         }
 
         [Fact]
