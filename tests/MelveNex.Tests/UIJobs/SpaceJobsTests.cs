@@ -1,8 +1,12 @@
+using System;
 using System.Linq;
+using MelveNex.Core.Data;
+using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.AppState;
 using MelveNex.Core.Data.RemoteContent;
 using MelveNex.Core.GlobalAppState;
 using UnityEngine;
+using UnityEngine.UIElements;
 using Xunit;
 using static MelveNex.Tests.UIJobs.TypedInput;
 
@@ -26,11 +30,16 @@ namespace MelveNex.Tests.UIJobs
 
         private static void SelectSeeded()
         {
-            Lines("click " + OtherSpaceName);
+            if (!Displayed("projects-list")) Lines("click qb-button-projects"); // the button toggles the panel an earlier job left open
+            Lines("frames 5", "click " + OtherSpaceName);
             Until(() => GlobalSelector.SelectedSpaceMeta?.RemoteName == OtherSpaceName, "the other space selected");
             Lines("frames 5"); // the selection's scene steps run a frame each; a click meanwhile is ignored
-            Lines("click " + _seeded.RemoteName);
+            // Earlier runs on the same servers leave spaces of the same name: the row at the seeded one's place among them.
+            int place = AvailableProjects.List.Where(p => p.Name == _seeded.RemoteName).ToList().FindIndex(p => p.SpaceId == _seeded.SpaceId);
+            var row = MelveNex.Player.Screen.Find("projects-list").Query<TextElement>().Where(t => t.text == _seeded.RemoteName).AtIndex(place);
+            OnTheMainThread(() => UnityEngine.UIElements.StandIn.UIInput.Click(row));
             Until(() => GlobalSelector.SelectedSpaceMeta?.SpaceId == _seeded.SpaceId, "the seeded space selected");
+            Lines("frames 5"); // the selection applies the licence's mods after its scene steps
         }
 
         [Fact]
@@ -53,5 +62,53 @@ namespace MelveNex.Tests.UIJobs
 
             Assert.StartsWith("https://", GUIUtility.systemCopyBuffer);
         }
+
+        /// <summary>Opens the seeded space with the load button, runs the job in it, and closes it with the unload button.</summary>
+        private static void InTheLoadedSeededSpace(Action<MelveNexSpace> job)
+        {
+            SelectSeeded();
+            WithBasicMods(() =>
+            {
+                Lines("click load-project-button");
+                Until(() => LoadedSpaces.IsLoaded(_seeded) && !LoadedSpaces.CurrentlyLoadingAnySpace, "the space loaded");
+                AppConfig.Mods[0] = BasicWithoutLiveSession; // again: the load's selection applied the licence's mods
+                MelveNexSpace space = LoadedSpaces.LoadedSpace;
+                try
+                {
+                    job(space);
+                }
+                finally
+                {
+                    Lines("click meta-unload-space-button");
+                    // The loaded list drops it first; the selection's reset and the hierarchy's removal follow.
+                    Until(() => !LoadedSpaces.AnySpaceIsLoaded && !MelveNexHierarchy.UserSpace.Contents.Spaces.Contains(space), "the space unloaded");
+                }
+            });
+            NothingLogged();
+        }
+
+        [Fact]
+        public void TheLoadButtonOpensTheSelectedSpaceAndTheUnloadButtonClosesIt()
+        {
+            InTheLoadedSeededSpace(space => Assert.Same(space, GlobalSelector.SelectedContent));
+
+            Assert.False(LoadedSpaces.IsLoaded(_seeded));
+        }
+
+        [Fact]
+        public void TypingAPositionInTheInspectorMovesTheSelectedSpace() => InTheLoadedSeededSpace(space =>
+        {
+            Vector3 before = space.Transform.localPosition;
+            Lines("type position 7");
+            Assert.NotEqual(before, space.Transform.localPosition);
+        });
+
+        [Fact]
+        public void TheAddNoteBlockButtonAddsABlockToTheSpacesAnnotation() => InTheLoadedSeededSpace(space =>
+        {
+            int blocks = space.LinkedAnnotation?.Blocks.Count ?? 0;
+            Lines("click annotation-inspector-add-block", "click annotation-inspector-add-note-block");
+            Until(() => space.LinkedAnnotation?.Blocks.Count == blocks + 1, "a block added to the space's annotation");
+        });
     }
 }

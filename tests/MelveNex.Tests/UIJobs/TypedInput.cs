@@ -174,6 +174,30 @@ namespace MelveNex.Tests.UIJobs
             return seeded;
         }
 
+        public const WelveNixMods BasicWithoutLiveSession = WelveNixMods.BasicLicense & ~WelveNixMods.LiveSession;
+
+        /// <summary>
+        /// Runs the rest of a job that writes (load, edit) with Basic mods applied, for this call only: the free licence
+        /// has no PushingStates. Set after the space's selection (it applies the licence's mods); re-applied after.
+        /// Without LiveSession: a load would push the user's workspace state, which every later sign-in on the free licence applies and refuses.
+        /// What the free licence logged before (the sign-in's refused state) is cleared: the job is checked alone.
+        /// </summary>
+        public static void WithBasicMods(Action job)
+        {
+            Logged.Clear();
+            WelveNixMods saved = AppConfig.Mods[0];
+            AppConfig.Mods[0] = BasicWithoutLiveSession;
+            try
+            {
+                job();
+            }
+            finally
+            {
+                AppConfig.Mods[0] = saved;
+                OnTheMainThread(() => MelveNex.API.App.Routines.Mods.ModsAPI.ApplyMods());
+            }
+        }
+
         /// <summary>Clicks the named element as the Player's "click" does, for names with spaces (menu rows).</summary>
         public static void Click(string name)
         {
