@@ -19,7 +19,7 @@ namespace MelveNex.Player
 {
     public static class Program
     {
-        private const string Help = "commands: click <element name> | type <element-name> <text> | show <element-name> | frames <n> | quit";
+        private const string Help = "commands: click <element name> | type <element-name> <text> | show <element-name> | open <link> | frames <n> | quit";
 
         public static int Main(string[] args)
         {
@@ -90,6 +90,13 @@ namespace MelveNex.Player
             if (command == "frames")
             {
                 RunFrames(parts.Length > 1 && int.TryParse(parts[1], out int n) ? n : 1);
+                return true;
+            }
+            if (command == "open" && parts.Length > 1)
+            {
+                // A link opened elsewhere (a browser, a message) reaches the running app, as the OS hands it to Unity.
+                Application.ActivateDeepLink(parts[1]);
+                RunFrames(1);
                 return true;
             }
             if (parts.Length < 2 || (command != "click" && command != "type" && command != "show"))

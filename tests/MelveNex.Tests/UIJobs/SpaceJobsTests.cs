@@ -18,7 +18,7 @@ namespace MelveNex.Tests.UIJobs
     /// </summary>
     public class SpaceJobsTests
     {
-        private static SpaceMetaData _seeded;
+        internal static SpaceMetaData _seeded;
 
         public SpaceJobsTests()
         {
@@ -28,7 +28,7 @@ namespace MelveNex.Tests.UIJobs
             Until(() => AvailableProjects.List.Any(p => p.SpaceId == _seeded.SpaceId), "alice's spaces listed");
         }
 
-        private static void SelectSeeded()
+        internal static void SelectSeeded()
         {
             if (!Displayed("projects-list")) Lines("click qb-button-projects"); // the button toggles the panel an earlier job left open
             Lines("frames 5", "click " + OtherSpaceName);
@@ -63,13 +63,13 @@ namespace MelveNex.Tests.UIJobs
             Assert.StartsWith("https://", GUIUtility.systemCopyBuffer);
         }
 
-        /// <summary>Opens the seeded space with the load button, runs the job in it, and closes it with the unload button.</summary>
-        private static void InTheLoadedSeededSpace(Action<MelveNexSpace> job)
+        /// <summary>Opens the seeded space with the load button (or the given line), runs the job in it, and closes it with the unload button.</summary>
+        internal static void InTheLoadedSeededSpace(Action<MelveNexSpace> job, string open = "click load-project-button", bool nothingLogged = true)
         {
             SelectSeeded();
             WithBasicMods(() =>
             {
-                Lines("click load-project-button");
+                Lines(open);
                 Until(() => LoadedSpaces.IsLoaded(_seeded) && !LoadedSpaces.CurrentlyLoadingAnySpace, "the space loaded");
                 AppConfig.Mods[0] = BasicWithoutLiveSession; // again: the load's selection applied the licence's mods
                 MelveNexSpace space = LoadedSpaces.LoadedSpace;
@@ -84,7 +84,7 @@ namespace MelveNex.Tests.UIJobs
                     Until(() => !LoadedSpaces.AnySpaceIsLoaded && !MelveNexHierarchy.UserSpace.Contents.Spaces.Contains(space), "the space unloaded");
                 }
             });
-            NothingLogged();
+            if (nothingLogged) NothingLogged();
         }
 
         [Fact]
