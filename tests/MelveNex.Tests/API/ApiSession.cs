@@ -58,12 +58,8 @@ namespace MelveNex.Tests.API
 
         public static void Run(Func<Task> start) => StartedProgram.Run(start);
 
-        /// <summary>
-        /// Calls into the program on its main thread. A program call that starts an async void (ApplyMods starts
-        /// the automatic-collaboration loop, which runs for the app's life) must not start under xunit's
-        /// AsyncTestSyncContext: xunit waits for every async void started in a test to end, and the test host hangs.
-        /// </summary>
-        public static void Call(Action action) => Run(async () => action());
+        /// <summary>The call run on the program's main thread (StartedProgram.Call).</summary>
+        public static void Call(Action action) => StartedProgram.Call(action);
 
         /// <summary>Runs player frames until the condition holds (30 s at most).</summary>
         public static void Until(Func<bool> condition) => Run(async () =>

@@ -76,5 +76,16 @@ namespace MelveNex.Tests.Start
             await start();
             return true;
         });
+
+        /// <summary>
+        /// Calls into the program on its main thread. A program call that starts an async void (a button's handler;
+        /// ApplyMods starts the automatic-collaboration loop, which runs for the app's life) must not start under
+        /// xunit's AsyncTestSyncContext: xunit waits for every async void started in a test to end, and the host hangs.
+        /// </summary>
+        public static void Call(Action action) => Run(() =>
+        {
+            action();
+            return Task.CompletedTask;
+        });
     }
 }

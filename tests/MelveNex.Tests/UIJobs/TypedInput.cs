@@ -47,34 +47,13 @@ namespace MelveNex.Tests.UIJobs
         public static void Start()
         {
             Assert.True(StandInServers.Running);
-            KeepingTheTestContext(() => _ = StartedProgram.MelveNexObject);
+            _ = StartedProgram.MelveNexObject;
             Logged.Clear();
             AllLogged.Clear();
         }
 
-        /// <summary>
-        /// Runs the action and puts back xunit's context on the thread: the player loop's install (the program's
-        /// start, ApiSession.Run) leaves its own, where xunit's continuations after a constructor would wait forever.
-        /// </summary>
-        public static void KeepingTheTestContext(Action action)
-        {
-            SynchronizationContext context = SynchronizationContext.Current;
-            try
-            {
-                action();
-            }
-            finally
-            {
-                SynchronizationContext.SetSynchronizationContext(context);
-            }
-        }
-
-        /// <summary>Runs the action on the program's main-thread context, as the Player's main thread, then puts xunit's back.</summary>
-        public static void OnTheMainThread(Action action) => KeepingTheTestContext(() =>
-        {
-            UnityEngine.StandIn.PlayerLoop.Install();
-            action();
-        });
+        /// <summary>Runs the action on the program's main thread, as the Player's main thread (StartedProgram.Call).</summary>
+        public static void OnTheMainThread(Action action) => StartedProgram.Call(action);
 
         /// <summary>
         /// Runs one typed line as the Player does, on the program's main-thread context as the Player's main thread
