@@ -51,17 +51,28 @@ namespace UnityEngine
 
     public sealed class WaitForSecondsRealtime : CustomYieldInstruction
     {
-        private readonly float m_Until;
+        private float m_Until = -1f;
 
         public WaitForSecondsRealtime(float time)
         {
             waitTime = time;
-            m_Until = Time.realtimeSinceStartup + time;
         }
 
         public float waitTime { get; set; }
 
-        public override bool keepWaiting => Time.realtimeSinceStartup < m_Until;
+        /// <summary>The wait starts when first polled and ends after waitTime; then it is reset, to be yielded again.</summary>
+        public override bool keepWaiting
+        {
+            get
+            {
+                if (m_Until < 0f) m_Until = Time.realtimeSinceStartup + waitTime;
+                bool wait = Time.realtimeSinceStartup < m_Until;
+                if (!wait) Reset();
+                return wait;
+            }
+        }
+
+        public override void Reset() { m_Until = -1f; }
     }
 
     public sealed class WaitUntil : CustomYieldInstruction
