@@ -13,12 +13,22 @@ namespace MelveNex.Player
         /// <summary>The roots of the program's UIDocuments (once its start has registered them).</summary>
         public static IEnumerable<VisualElement> Roots => UIToolkitQueries.UIDocuments.Values.Select(d => d.rootVisualElement);
 
-        /// <summary>The element with this name, a displayed one first; else the text element showing this text (a list row's label).</summary>
+        /// <summary>
+        /// The element with this name, a displayed one first, and of those one that nothing covers (e.g. a choice of an
+        /// open dropdown); else the text element showing this text (a list row's label, a dropdown's choice).
+        /// </summary>
         public static VisualElement Find(string name)
         {
             var all = Roots.SelectMany(r => r.Query<VisualElement>(name).ToList()).ToList();
             if (all.Count == 0) all = Roots.SelectMany(r => r.Query<TextElement>().ToList()).Where(t => t.text == name).Cast<VisualElement>().ToList();
-            return all.FirstOrDefault(IsDisplayed) ?? all.FirstOrDefault();
+            return all.FirstOrDefault(e => IsDisplayed(e) && OnTop(e)) ?? all.FirstOrDefault(IsDisplayed) ?? all.FirstOrDefault();
+        }
+
+        /// <summary>Whether a pointer at the element's centre reaches it or an element inside it.</summary>
+        private static bool OnTop(VisualElement element)
+        {
+            var picked = element.panel?.Pick(element.worldBound.center);
+            return picked != null && element.Contains(picked);
         }
 
         public static bool IsDisplayed(VisualElement element)

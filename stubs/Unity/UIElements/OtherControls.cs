@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.UIElements.Image, Box, GroupBox, IMGUIContainer, DropdownField
-// (PopupField<string>) and ColorField (UIElementsModule): plain elements that keep their values.
+// (PopupField<string>) and ColorField (UIElementsModule): plain elements that keep their values; a pointer
+// on a popup field shows its choices (GenericDropdownMenu), and a pointer on a choice picks it.
 using System;
 using System.Collections.Generic;
 
@@ -65,6 +66,47 @@ namespace UnityEngine.UIElements
         public PopupField(string label) : base(label, new TextElement { name = "unity-base-popup-field__text", pickingMode = PickingMode.Ignore })
         {
             AddToClassList("unity-popup-field");
+            RegisterCallback<PointerDownEvent>(e =>
+            {
+                if (e.button == 0 && enabledInHierarchy) ShowMenu();
+            });
+        }
+
+        /// <summary>
+        /// Shows the choices under the field, over the whole document (as Unity's GenericDropdownMenu): a pointer
+        /// released on a choice sets the value and closes the menu; a pointer pressed beside the choices closes it.
+        /// </summary>
+        private void ShowMenu()
+        {
+            VisualElement root = this;
+            while (root.parent != null && root.parent != panel?.visualTree) root = root.parent;
+            var menu = new VisualElement { name = "unity-base-dropdown" };
+            menu.AddToClassList("unity-base-dropdown");
+            menu.style.position = Position.Absolute;
+            menu.style.width = Length.Percent(100);
+            menu.style.height = Length.Percent(100);
+            menu.RegisterCallback<PointerDownEvent>(e =>
+            {
+                if (e.target == menu) menu.RemoveFromHierarchy();
+            });
+            var items = new VisualElement();
+            items.AddToClassList("unity-base-dropdown__container-inner");
+            items.style.position = Position.Absolute;
+            items.style.left = worldBound.x;
+            items.style.top = worldBound.yMax;
+            foreach (T choice in _choices)
+            {
+                var item = new Label(formatListItemCallback?.Invoke(choice) ?? choice?.ToString());
+                item.AddToClassList("unity-base-dropdown__item");
+                item.RegisterCallback<PointerUpEvent>(e =>
+                {
+                    menu.RemoveFromHierarchy();
+                    value = choice;
+                });
+                items.Add(item);
+            }
+            menu.Add(items);
+            root.Add(menu);
         }
 
         public PopupField(string label, List<T> choices, int defaultIndex) : this(label)
