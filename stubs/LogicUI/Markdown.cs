@@ -1,8 +1,10 @@
 // Stand-in for LogicUI's FancyTextRendering (LogicUI.FancyTextRendering.Markdown,
 // MarkdownRenderingSettings): turns markdown into Unity rich text, parsing it with the NuGet
-// package Markdig. Headings become bold sized text, emphasis <b>/<i>, code a monospace <mark>,
-// links <link="url"><u>text</u></link> (their urls gathered in order), list items bullets or numbers.
+// package Markdig. Headings become bold text sized in em and raised 0.7em (as the program's Liquidpedia
+// reads them), emphasis <b>/<i>, code a monospace <mark>, links <link="url"><u>text</u></link> (their
+// urls gathered in order), list items bullets or numbers.
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using Markdig;
@@ -62,9 +64,9 @@ namespace LogicUI.FancyTextRendering
                 {
                     case HeadingBlock heading:
                         float size = _settings.HeaderSizes[System.Math.Clamp(heading.Level, 1, 6) - 1];
-                        _out.Append("<size=").Append((int)(size * 100)).Append("%><b>");
+                        _out.Append("<voffset=0.7em><b><size=").Append(size.ToString(CultureInfo.InvariantCulture)).Append("em>");
                         Inlines(heading.Inline);
-                        _out.Append("</b></size>\n");
+                        _out.Append("</size></b></voffset>\n");
                         break;
                     case ParagraphBlock paragraph:
                         Inlines(paragraph.Inline);

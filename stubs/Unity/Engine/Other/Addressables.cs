@@ -84,8 +84,10 @@ namespace UnityEngine.AddressableAssets
     {
         public InvalidKeyException(object key) : this(key, typeof(object)) { }
 
-        public InvalidKeyException(object key, Type type)
-            : base($"Exception of type 'UnityEngine.AddressableAssets.InvalidKeyException' was thrown. No Asset found with for Key={key}. Key exists as Type={type}, which is not assignable from the requested Type={type}")
+        /// <summary>existingType: the type of the asset the key does name, when it names one of another type.</summary>
+        public InvalidKeyException(object key, Type type, Type existingType = null)
+            : base($"Exception of type 'UnityEngine.AddressableAssets.InvalidKeyException' was thrown. No Asset found for Key={key}, Type={type}" +
+                   (existingType == null ? "" : $". Key exists as Type={existingType}, which is not assignable from the requested Type={type}"))
         {
             Key = key;
             Type = type;
@@ -105,9 +107,9 @@ namespace UnityEngine.AddressableAssets
 
         public static ResourceManager ResourceManager { get; } = new ResourceManager();
 
-        private static AsyncOperationHandle<T> Fail<T>(object key)
+        private static AsyncOperationHandle<T> Fail<T>(object key, object found = null)
         {
-            var error = new InvalidKeyException(key, typeof(T));
+            var error = new InvalidKeyException(key, typeof(T), found?.GetType());
             var handle = new AsyncOperationHandle<T>(default, AsyncOperationStatus.Failed, error);
             ResourceManager.ExceptionHandler?.Invoke(handle, error);
             return handle;
@@ -117,7 +119,7 @@ namespace UnityEngine.AddressableAssets
         {
             object asset = Loader?.Invoke(key?.ToString(), typeof(TObject));
             if (asset is TObject t) return new AsyncOperationHandle<TObject>(t, AsyncOperationStatus.Succeeded, null);
-            return Fail<TObject>(key);
+            return Fail<TObject>(key, asset);
         }
 
         public static AsyncOperationHandle<IList<TObject>> LoadAssetsAsync<TObject>(object key, Action<TObject> callback)
