@@ -3,9 +3,11 @@ using MelveNex.Core.Data;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.MelveNexContent.Annotations;
 using MelveNex.Core.Data.MelveNexContent.Blocks;
+using MelveNex.Core.Data.MelveNexContent.Probes;
 using MelveNex.Core.PrimalRoutines;
 using MelveNex.Modules.Annotations.GameObjects;
 using MelveNex.Modules.Annotations.Sketching;
+using Plugins.elleLin.API;
 using UnityEngine;
 
 namespace MelveNex.Modules.Annotations
@@ -40,7 +42,7 @@ namespace MelveNex.Modules.Annotations
         }
 
         /// <summary>
-        /// Creates the block for the given type and, for callouts, views and sketches, spawns its
+        /// Creates the block for the given type and, for callouts, views, clips and sketches, spawns its
         /// scene objects straight away. Returns null for any type without a case here.
         /// </summary>
         public static AnnotationBaseBlock SpawnBlock(BaseBlockArgs baseBlockArgs,
@@ -71,6 +73,13 @@ namespace MelveNex.Modules.Annotations
                 case BlockType.Sketch:
                     block = new AnnotationSketchBlock(baseBlockArgs, annotation);
                     SketchingModule.SpawnSketch(block as AnnotationSketchBlock);
+                    break;
+                case BlockType.Clip:
+                    block = new AnnotationClipBlock(baseBlockArgs, annotation);
+                    ClippingPrimitivesAPI.CreatePlaneForCurrentProject(block as AnnotationClipBlock);
+                    break;
+                case BlockType.Sensor:
+                    block = new AnnotationSensorBlock(baseBlockArgs, annotation);
                     break;
                 default:
                     Debug.LogError("Unexpected annotation block type");
