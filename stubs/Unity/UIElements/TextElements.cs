@@ -1,6 +1,10 @@
 // Stand-in for Unity's UnityEngine.UIElements.BindableElement, TextElement, Label and Button
-// (UIElementsModule): text is kept; a Button's Clickable fires clicked.
+// (UIElementsModule): text is kept; a pointer pressed or released on a <link> tag of the text sends the link
+// tag event; a Button's Clickable fires clicked.
 using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using UnityEngine.UIElements.Experimental;
 
 namespace UnityEngine.UIElements
 {
@@ -16,6 +20,48 @@ namespace UnityEngine.UIElements
         public TextElement()
         {
             AddToClassList("unity-text-element");
+            RegisterCallback<PointerDownEvent>(e => SendLinkEvent(PointerDownLinkTagEvent.GetPooled(e), e));
+            RegisterCallback<PointerUpEvent>(e => SendLinkEvent(PointerUpLinkTagEvent.GetPooled(e), e));
+        }
+
+        /// <summary>Sends the link tag event when the pointer is on a link of this element's own text.</summary>
+        private void SendLinkEvent<T>(PointerLinkTagEventBase<T> linkEvent, IPointerEvent pointer) where T : PointerLinkTagEventBase<T>, new()
+        {
+            using (linkEvent)
+            {
+                var link = enableRichText && ((EventBase)pointer).target == this ? LinkAt(WorldToLocal(pointer.position)) : null;
+                if (link == null) return;
+                (linkEvent.linkID, linkEvent.linkText) = link.Value;
+                linkEvent.target = this;
+                SendEvent(linkEvent);
+            }
+        }
+
+        /// <summary>
+        /// The id and shown text of the link at a point: with no glyph layout, the shown characters (the text
+        /// without its tags) are spread over the element's width, one after another.
+        /// </summary>
+        private (string id, string text)? LinkAt(Vector2 local)
+        {
+            var links = new List<(string id, string text)>();
+            var at = new List<int>();
+            int current = -1;
+            foreach (Match m in Regex.Matches(_text, "<link=\"?([^\">]*)\"?[^>]*>|</link>|<[^>]*>|[^<]+|<"))
+            {
+                if (m.Value.StartsWith("<link="))
+                {
+                    links.Add((m.Groups[1].Value, ""));
+                    current = links.Count - 1;
+                }
+                else if (m.Value == "</link>") current = -1;
+                else if (m.Value == "<" || !m.Value.StartsWith("<"))
+                {
+                    for (int i = 0; i < m.Length; i++) at.Add(current);
+                    if (current >= 0) links[current] = (links[current].id, links[current].text + m.Value);
+                }
+            }
+            int link = at.Count == 0 || layout.width <= 0 ? -1 : at[Math.Clamp((int)(local.x / layout.width * at.Count), 0, at.Count - 1)];
+            return link < 0 ? ((string, string)?)null : links[link];
         }
 
         public virtual string text
