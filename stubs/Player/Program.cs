@@ -19,7 +19,7 @@ namespace MelveNex.Player
 {
     public static class Program
     {
-        private const string Help = "commands: click <element name> | type <element-name> <text> | show <element-name> | open <link> | frames <n> | quit";
+        private const string Help = "commands: click <element name> | type <element-name> <text> | show <element-name> | open <link> | pick <path> | drag <list row> <place> | frames <n> | quit";
 
         public static int Main(string[] args)
         {
@@ -96,6 +96,26 @@ namespace MelveNex.Player
             {
                 // A link opened elsewhere (a browser, a message) reaches the running app, as the OS hands it to Unity.
                 Application.ActivateDeepLink(parts[1]);
+                RunFrames(1);
+                return true;
+            }
+            if (command == "pick" && parts.Length > 1)
+            {
+                // The file the user picks in the next file dialog: the picker of the program's operating system answers with it.
+                string path = Path.GetFullPath(line.Substring(command.Length).Trim());
+                if (AppConfig.AppOperatingSystem == AppOperatingSystem.Android || AppConfig.AppOperatingSystem == AppOperatingSystem.iOS) NativeFilePicker.EnqueueSelection(path);
+                else Crosstales.FB.FileBrowser.EnqueueSelection(path);
+                return true;
+            }
+            if (command == "drag" && parts.Length > 2)
+            {
+                // The list row holding the element (a name or a shown text) pressed, dragged to the given place of its list (1 = first) and released there.
+                int cut = line.LastIndexOf(' ');
+                var row = Screen.Find(line.Substring(command.Length, cut - command.Length).Trim());
+                var list = row?.GetFirstAncestorOfType<UnityEngine.UIElements.ListView>();
+                var place = int.TryParse(line.Substring(cut + 1), out int n) ? list?.GetRootElementForIndex(n - 1) : null;
+                if (place == null) Console.WriteLine("drag takes a row of a list and its new place in the list");
+                else UIInput.Drag(row, place);
                 RunFrames(1);
                 return true;
             }

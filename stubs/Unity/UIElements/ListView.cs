@@ -1,7 +1,8 @@
 // Stand-in for Unity's UnityEngine.UIElements.ListView (BaseListView, BaseVerticalCollectionView;
 // UIElementsModule): one element per item of itemsSource, made by makeItem and filled by bindItem, in a
 // ScrollView; a pointer press on an item selects it (selectionChanged), a double press chooses it
-// (itemsChosen). No virtualisation: every item has its element.
+// (itemsChosen); on a reorderable list, a press on one item released on another moves the first to the
+// other's place in itemsSource (itemIndexChanged). No virtualisation: every item has its element.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -20,6 +21,7 @@ namespace UnityEngine.UIElements
         private Func<VisualElement> _makeItem;
         private Action<VisualElement, int> _bindItem;
         private float _fixedItemHeight = 22f;
+        private int _pressed = -1;
 
         public ListView()
         {
@@ -28,6 +30,7 @@ namespace UnityEngine.UIElements
             scrollView = new ScrollView { name = "unity-list-view__scroll-view" };
             hierarchy.Add(scrollView);
             RegisterCallback<PointerDownEvent>(OnPointerDown);
+            RegisterCallback<PointerUpEvent>(OnPointerUp);
             RegisterCallback<NavigationSubmitEvent>(_ => ChooseSelected());
         }
 
@@ -217,17 +220,38 @@ namespace UnityEngine.UIElements
 
         private void OnPointerDown(PointerDownEvent evt)
         {
-            if (!enabledInHierarchy) return;
-            for (var e = evt.target as VisualElement; e != null && e != this; e = e.hierarchy.parent)
+            int index = ItemAt(evt.target);
+            _pressed = enabledInHierarchy ? index : -1;
+            if (_pressed < 0) return;
+            if (selectionType == SelectionType.Multiple && _selected.Contains(index) && evt.clickCount < 2) RemoveFromSelection(index);
+            else if (selectionType == SelectionType.Multiple) AddToSelection(index);
+            else SetSelection(index);
+            if (evt.clickCount >= 2) ChooseSelected();
+        }
+
+        /// <summary>A press released on another item of a reorderable list drops the pressed item at that item's place.</summary>
+        private void OnPointerUp(PointerUpEvent evt)
+        {
+            int from = _pressed, to = ItemAt(evt.target);
+            _pressed = -1;
+            if (!reorderable || from < 0 || to < 0 || to == from) return;
+            object item = _itemsSource[from];
+            _itemsSource.RemoveAt(from);
+            _itemsSource.Insert(to, item);
+            SetSelectionWithoutNotify(new[] { to });
+            RefreshItems();
+            itemIndexChanged?.Invoke(from, to);
+        }
+
+        /// <summary>The index of the item element holding the event's target, or -1.</summary>
+        private int ItemAt(IEventHandler target)
+        {
+            for (var e = target as VisualElement; e != null && e != this; e = e.hierarchy.parent)
             {
-                var index = _items.IndexOf(e);
-                if (index < 0) continue;
-                if (selectionType == SelectionType.Multiple && _selected.Contains(index) && evt.clickCount < 2) RemoveFromSelection(index);
-                else if (selectionType == SelectionType.Multiple) AddToSelection(index);
-                else SetSelection(index);
-                if (evt.clickCount >= 2) ChooseSelected();
-                return;
+                int index = _items.IndexOf(e);
+                if (index >= 0) return index;
             }
+            return -1;
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in helper (no Unity counterpart): what the Player uses to play the user's mouse and keyboard on
 // UI Toolkit elements. A click goes to the deepest pickable element at the element's centre (when it lies
-// inside the element, else to the element itself) as pointer and mouse down, up and click events.
+// inside the element, else to the element itself) as pointer and mouse down, up and click events; a drag
+// presses on one element and moves to and releases on another.
 namespace UnityEngine.UIElements.StandIn
 {
     public static class UIInput
@@ -10,13 +11,27 @@ namespace UnityEngine.UIElements.StandIn
         {
             if (element == null) return;
             var center = element.worldBound.center;
-            var picked = element.panel?.Pick(center);
-            var target = picked != null && element.Contains(picked) ? picked : element;
+            var target = Target(element);
             Send(target, PointerDownEvent.GetPooled(center, button, clickCount));
             Send(target, MouseDownEvent.GetPooled(PointerDownEvent.GetPooled(center, button, clickCount)));
             Send(target, PointerUpEvent.GetPooled(center, button, clickCount));
             Send(target, MouseUpEvent.GetPooled(PointerUpEvent.GetPooled(center, button, clickCount)));
             Send(target, ClickEvent.GetPooled(center, button, clickCount));
+        }
+
+        /// <summary>Presses the pointer on one element's centre, moves it to another's and releases it there.</summary>
+        public static void Drag(VisualElement from, VisualElement to)
+        {
+            Send(Target(from), PointerDownEvent.GetPooled(from.worldBound.center));
+            Send(Target(to), PointerMoveEvent.GetPooled(to.worldBound.center));
+            Send(Target(to), PointerUpEvent.GetPooled(to.worldBound.center));
+        }
+
+        /// <summary>The deepest pickable element at the element's centre when it lies inside the element, else the element.</summary>
+        private static VisualElement Target(VisualElement element)
+        {
+            var picked = element.panel?.Pick(element.worldBound.center);
+            return picked != null && element.Contains(picked) ? picked : element;
         }
 
         /// <summary>Types text into a text field (the element or the first TextField inside it), as the user's edit.</summary>
