@@ -14,9 +14,10 @@ namespace MelveNex.Core.Data.Settings
         public static readonly string JsonFilePath = Application.persistentDataPath + "/Settings.json";
 
         /// <summary>
-        /// Guards against overlapping saves.
+        /// The last save started: the next one waits for it, so overlapping saves are written one
+        /// after the other.
         /// </summary>
-        private static bool _saving;
+        private static Task _saving = Task.CompletedTask;
 
         public static string ToJsonString(AllSettings settings, Formatting formatting = Formatting.Indented) =>
             JsonConvert.SerializeObject(settings, formatting);
@@ -31,16 +32,11 @@ namespace MelveNex.Core.Data.Settings
         public static AllSettings Copy(AllSettings settings) =>
             JsonConvert.DeserializeObject<AllSettings>(JsonConvert.SerializeObject(settings));
 
-        public static async Task Save(AllSettings settings)
-        {
-            // A second call while one is running logs an error and writes nothing.
-            if (_saving)
-            {
-                Debug.LogError("Settings are already being saved");
-                return;
-            }
+        public static Task Save(AllSettings settings) => _saving = SaveAfter(_saving, settings);
 
-            _saving = true;
+        private static async Task SaveAfter(Task previous, AllSettings settings)
+        {
+            await previous;
 
             string json = JsonConvert.SerializeObject(settings, Formatting.Indented);
             var file = new FileInfo(JsonFilePath);
@@ -54,8 +50,6 @@ namespace MelveNex.Core.Data.Settings
             // Creates the directory first, so a first run does not fail on a missing folder.
             file.Directory.Create();
             await File.WriteAllTextAsync(file.FullName, json);
-
-            _saving = false;
         }
 
         /// <summary>
