@@ -69,14 +69,14 @@ namespace MelveNex.Modules.Authorization
 
         /// <summary>
         /// Licence names as the token's claim carries them; no claim, or a name not listed, is the
-        /// free licence.
+        /// free licence. Only the top licence unlocks the developer and preview mode settings.
         /// </summary>
         private static WelveNixMods ModsOfLicense(string license)
         {
             switch (license?.Trim().ToLowerInvariant())
             {
                 case "super":
-                    return WelveNixMods.SuperLicense;
+                    return WelveNixMods.SuperLicense | WelveNixMods.UnlockFeatures | WelveNixMods.UnlockFeaturesFromPrimals;
                 case "basic":
                     return WelveNixMods.BasicLicense;
                 case "guest":
