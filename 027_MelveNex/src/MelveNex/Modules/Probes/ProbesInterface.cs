@@ -18,13 +18,13 @@ namespace MelveNex.Modules.Probes
     public static class ProbesInterface
     {
         /// <summary>
-        /// True when the content can NOT carry a probe (null, or not a static mesh, well or
-        /// volume); callers stop on true.
+        /// True when the content can NOT carry a probe (null, or not a static mesh, well, volume
+        /// or space: a tablet anchor is a probe on the space); callers stop on true.
         /// </summary>
         public static bool CheckIfProbedContentIsValidType(MelveNexContentBase probedContent)
         {
             bool valid = probedContent is MelveNexStaticMeshData || probedContent is MelveNexWell ||
-                         probedContent is MelveNexVolume;
+                         probedContent is MelveNexVolume || probedContent is MelveNexSpace;
             if (!valid)
             {
                 Debug.LogWarning($"A probe cannot be placed on {probedContent?.GetType().Name ?? "nothing"}.");
@@ -35,7 +35,8 @@ namespace MelveNex.Modules.Probes
 
         /// <summary>
         /// Builds the probe, spawns its object under the probed content and adds it to the
-        /// space's contents.
+        /// space's id table (the space's content lists hold no probes; Probes.RemoveProbe reads
+        /// them from that table).
         /// </summary>
         public static MelveNexProbe NewProbe(MelveNexContentBase probedContent, string dataId, string title, bool isNew)
         {
@@ -54,7 +55,7 @@ namespace MelveNex.Modules.Probes
             var snapper = gameObject.GetComponent<SnapperComponent>() ?? gameObject.AddComponent<SnapperComponent>();
             snapper.Probe = probe;
 
-            probedContent.Space?.Contents.Add(probe);
+            probedContent.Space?.Contents.Dictionary.TryAdd(probe.MelveNexContentId, probe);
             return probe;
         }
 
@@ -72,7 +73,9 @@ namespace MelveNex.Modules.Probes
         /// </summary>
         public static void RemoveProbe(MelveNexProbe probe)
         {
-            probe.RemoveThisContentFromSpace();
+            probe.Space?.Contents.Dictionary.Remove(probe.MelveNexContentId);
+            probe.HasBeenRemoved = true;
+            probe.Dispose();
         }
 
         /// <summary>
