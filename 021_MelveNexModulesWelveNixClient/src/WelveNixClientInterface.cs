@@ -408,7 +408,9 @@ namespace MelveNex.Modules.WelveNixClient
             if (container == null) return;
 
             var operations = new List<PatchOperation> { PatchOperation.Set("/updates", updatesPage.UpdatesList) };
-            if (update.TypeOfUpdate == TypeOfUpdate.AddUpdate)
+            // A new update made here is a Normal one (PatchUpdatesPage adds it as an AddUpdate): the page's counter
+            // keeps up with the space's, else the next update in the page is preceded by counter markers.
+            if (update.TypeOfUpdate == TypeOfUpdate.AddUpdate || update.TypeOfUpdate == TypeOfUpdate.Normal)
             {
                 operations.Add(PatchOperation.Increment("/counter", 1));
             }

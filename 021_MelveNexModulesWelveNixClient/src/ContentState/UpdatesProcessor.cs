@@ -36,6 +36,7 @@ namespace MelveNex.Modules.WelveNixClient.ContentState
             {
                 ////For General Content
                 case UpdatesContentType.Content:
+                case UpdatesContentType.State: // every state change is made as a State update (UpdatesFactory)
 
                     var hasherToContent =
                         new FireAndForgetDataHasher(update.SubjectWelveNixResourceId,
@@ -52,6 +53,7 @@ namespace MelveNex.Modules.WelveNixClient.ContentState
 
                 ////For Annotations
                 case UpdatesContentType.Annotation:
+                case UpdatesContentType.AnnotationBlock: // block updates (UpdatesFactory): add, delete, modify
 
                     var parentId = update.SubjectParentId;
                     var id = update.SubjectId;
@@ -68,6 +70,7 @@ namespace MelveNex.Modules.WelveNixClient.ContentState
                     switch (update.ActionType)
                     {
                         case ActionType.Load:
+                        case ActionType.Modify: // a modified block is loaded again from the server
 
                             // Throws if the block id is not in the annotation.
                             var block = annotation.DictionaryBlocks[id];

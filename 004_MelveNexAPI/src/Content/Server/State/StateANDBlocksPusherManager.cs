@@ -151,7 +151,9 @@ namespace MelveNex.API.Content.Server.State
                     }
                     // The buffered update is written to the page before the push, which leaves the
                     // page dirty for LookForLocalChangesAndPushUpdate.
-                    Update.SetNewUpdateInPage(block.Space.SpaceUpdatesManager, block.ConsumeUpdateBuffer());
+                    // A block can signal a change without buffering an update (a view block's rebuild): no entry then.
+                    Update update = block.ConsumeUpdateBuffer();
+                    if (update != null) Update.SetNewUpdateInPage(block.Space.SpaceUpdatesManager, update);
                     await BlocksServer.PushAnnotationToServerAndAllClients(block.Annotation);
                 }
             }
