@@ -36,13 +36,14 @@ namespace MelveNex.Modules.WelveNixClient.ContentState
         }
 
         /// <summary>
-        /// Makes the state read from the server the mesh's state. A null state (none saved yet)
-        /// leaves the mesh's own state in place.
+        /// Makes the state read from the server the mesh's state, and its root (stored under the
+        /// mesh's id, where its changes are written). A null state (none saved yet) leaves the
+        /// mesh's own state in place.
         /// </summary>
         public static void ProcessIncomingStates(MelveNexStaticMeshData melveNexData, StaticMeshState state)
         {
             if (state == null) return;
-            melveNexData.SetState(state);
+            melveNexData.SetState(state, true);
         }
     }
 
