@@ -22,6 +22,7 @@ namespace MelveNex.Core.Data.MelveNexContent.Space
         public readonly List<MelveNexWellTubes> WellTubes = new();
         public readonly List<MelveNexGeoModel> GeoModels = new();
         public readonly List<MelveNexObject3D> Objects3D = new();
+        public readonly List<MelveNexClippingPrimitive> ClippingPrimitives = new();
         public readonly Dictionary<string, MelveNexContentBase> Dictionary = new();
 
         public readonly Dictionary<string, MelveNexContentBase> DownTreeContentDictionary = new();
@@ -214,6 +215,10 @@ namespace MelveNex.Core.Data.MelveNexContent.Space
                 case MelveNexObject3D object3D:
                     contentList = Objects3D as List<TMelveNex>;
                     addressesList = object3D.Space.MetaData.Object3DAddresses;
+                    break;
+                case MelveNexClippingPrimitive clippingPrimitive:
+                    contentList = ClippingPrimitives as List<TMelveNex>;
+                    addressesList = clippingPrimitive.Space.MetaData.Addresses.ClippingPrimitivesAddressesStore;
                     break;
                 default:
                     // Any content type without a case here, such as annotations, throws.
