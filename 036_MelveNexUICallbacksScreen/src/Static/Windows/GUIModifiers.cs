@@ -102,7 +102,7 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Windows
 		        
 		        // The returned content replaces the local reference, so the list below shows the
 		        // server's state.
-		        content = await ContentMetaAPI.AddNewModifierToContent(new ModifierBase(modifier, processedPosition));
+		        content = await ContentMetaAPI.AddNewModifierToContent(new ModifierBase(modifier, processedPosition), content);
 		        UIToolkitInterface.UpdateModifiersList(content);
 		        
 		        UIToolkitElements.AddModifierWindow.style.display = DisplayStyle.None;
