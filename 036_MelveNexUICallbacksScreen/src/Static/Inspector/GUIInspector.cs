@@ -77,7 +77,11 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
             {
                 UnityEngine.Debug.LogError("Obsolete method no longer implemented.");
 });
-                e.Q<IconButtonWithLabel>("clipping-primitives-inspector-delete").Button.clicked += () => { ClippingPrimitivesAPI.DeletePlaneForCurrentProject(content); };
+                e.Q<IconButtonWithLabel>("clipping-primitives-inspector-delete").Button.clicked += () =>
+                {
+                    ClippingPrimitivesAPI.DeletePlaneForCurrentProject(content);
+                    UpdateClippingPrimitivesList(GlobalSelector.LastSelectedSpace);
+                };
             }
 
             clippingPrimitiveListView.itemsSource = GlobalUIToolKitList.ClippingPrimitivesPerProject;
@@ -86,6 +90,16 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
             // FirstOrDefault yields null on an empty selection, and the cast throws if the
             // selected item is not a clipping primitive.
             clippingPrimitiveListView.onSelectionChange += (evt) => { SelectionAPI.SelectContent((MelveNexContent.MelveNexClippingPrimitive)evt.FirstOrDefault()); };
+        }
+
+        /// <summary>
+        /// Fills the clipping list with the space's clipping planes and redraws it.
+        /// </summary>
+        internal static void UpdateClippingPrimitivesList(MelveNexContent.MelveNexSpace space)
+        {
+            GlobalUIToolKitList.ClippingPrimitivesPerProject.Clear();
+            GlobalUIToolKitList.ClippingPrimitivesPerProject.AddRange(space.Contents.ClippingPrimitives);
+            UIToolkitElements.ClippingPrimitivesList.Rebuild();
         }
 
         static void BindModifiersList()

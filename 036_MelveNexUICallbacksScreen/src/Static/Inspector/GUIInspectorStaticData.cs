@@ -44,6 +44,7 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
                 {
                     var meshData = GlobalSelector.LastSelectedStaticMesh;
                     ClippingPrimitivesAPI.AddClippingPlaneToMesh(meshData,MelveNexHierarchy.UserSpace);
+                    GUIInspector.UpdateClippingPrimitivesList(meshData.Space);
                     meshData.MeshState.IsTopoClipping = evt.newValue;
                 }
                 else
