@@ -16,8 +16,8 @@ namespace MelveNex.Core.Data.MelveNexContent.Annotations
         public Texture2D Texture;
 
         /// <summary>
-        /// Built without a block control (the UI gives the block its panel), then added to the
-        /// annotation like the other blocks.
+        /// Built with its image panel (the binding casts the block's element to it), then added to
+        /// the annotation like the other blocks.
         /// </summary>
         public AnnotationImageBlock(BaseBlockArgs baseBlockArgs, MelveNexAnnotation annotation)
         {
@@ -25,6 +25,7 @@ namespace MelveNex.Core.Data.MelveNexContent.Annotations
             IsNew = baseBlockArgs.IsNew;
             DataContainerId = baseBlockArgs.DataContainerId ?? $"{MelveNex.Core.PrimalRoutines.Random.SystemRandom.Next()}";
             Address = $"{BlockType}/{WelveNixResourceId}";
+            VisualElement = new WelveNia.Container.Blocks.ImageBlockControl();
             AllInstances.Add(this);
             Annotation = annotation;
             annotation.AddBlockToAnnotation(this);
