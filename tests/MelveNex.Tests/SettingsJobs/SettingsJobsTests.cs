@@ -48,7 +48,7 @@ namespace MelveNex.Tests.SettingsJobs
 
             Lines("click settings-button", "click Settings");
             bool monitor = !Applied.GUIContent.ShowPerformanceMonitor.Value;
-            ClickIn("settings-performance-monitor-toggle", "switch");
+            Lines("click settings-performance-monitor-toggle");
             Until(() => Applied.GUIContent.ShowPerformanceMonitor.Value == monitor, "the setting applied");
 
             // Accept and a gizmo button clicked within one frame: two saves at once.
@@ -93,12 +93,12 @@ namespace MelveNex.Tests.SettingsJobs
         private static bool SuperMenuInDeveloperMode()
         {
             Lines("click settings-button", "click Settings");
-            ClickIn("settings-dev-mode-toggle", "switch");
+            Lines("click settings-dev-mode-toggle");
             Until(() => Applied.GUIContent.DeveloperMode.Value, "developer mode applied");
             Lines("click settings-button");
             bool shown = Displayed("Super");
             Lines("click Settings");
-            ClickIn("settings-dev-mode-toggle", "switch");
+            Lines("click settings-dev-mode-toggle");
             Until(() => !Applied.GUIContent.DeveloperMode.Value && !AppConfig.AppliedMods.HasFlag(WelveNixMods.Developer), "developer mode off");
             return shown;
         }
