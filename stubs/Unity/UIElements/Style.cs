@@ -83,7 +83,13 @@ namespace UnityEngine.UIElements
 
         private T Get<T>([CallerMemberName] string property = null) where T : struct
         {
-            return _values.TryGetValue(property, out var v) ? (T)v : (T)Activator.CreateInstance(typeof(T), StyleKeyword.Null);
+            return _values.TryGetValue(property, out var v) ? (T)v : Unset<T>.Value;
+        }
+
+        /// <summary>A property's value while unset (keyword Null), made once per type.</summary>
+        private static class Unset<T> where T : struct
+        {
+            public static readonly T Value = (T)Activator.CreateInstance(typeof(T), StyleKeyword.Null);
         }
 
         private void Set<T>(T value, StyleKeyword keyword, [CallerMemberName] string property = null) where T : struct
