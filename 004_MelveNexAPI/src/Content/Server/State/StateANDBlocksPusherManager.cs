@@ -23,6 +23,10 @@ namespace MelveNex.API.Content.Server.State
             var hasPermissionToPush = ServerSyncingAppState.HasPermissionToPushBlock;
             var blockIsSyncedToServer = ServerSyncingAppState.BlockSyncingToServer(block);
             var blockInQueue = ServerSyncingAppState.BlockInQueue(block);
+
+            // A change signalled with no update buffered (a view or clip block's rebuild, on a load or a pull) has
+            // nothing to push: nothing to queue, whose page entry would be null, or to report.
+            if (!block.HasPendingUpdate) return;
             
             // Without permission, a block that is not already syncing has its buffered update
             // consumed and dropped, so it is never sent.
@@ -62,6 +66,9 @@ namespace MelveNex.API.Content.Server.State
             var stateIsSyncedToServer = ServerSyncingAppState.StateSyncingToServer(state);
             var stateInQueue = ServerSyncingAppState.StateInQueue(state);
 
+            // A state set with no change to push (on load, a pulled update, or a commit's clone): nothing to queue or report.
+            if (!state.HasPendingUpdate) return;
+
             if (!hasPermissionToPush && !stateIsSyncedToServer)
             {
                 state.ConsumeUpdateBuffer();
@@ -76,8 +83,6 @@ namespace MelveNex.API.Content.Server.State
             {
                 return;
             }
-            // A state set with no change to push (on load, or a commit's clone): nothing to queue.
-            else if (!state.HasPendingUpdate) return;
             else
             {
                 // Push permission depends on the kind of update in the buffer; when that
@@ -151,9 +156,7 @@ namespace MelveNex.API.Content.Server.State
                     }
                     // The buffered update is written to the page before the push, which leaves the
                     // page dirty for LookForLocalChangesAndPushUpdate.
-                    // A block can signal a change without buffering an update (a view block's rebuild): no entry then.
-                    Update update = block.ConsumeUpdateBuffer();
-                    if (update != null) Update.SetNewUpdateInPage(block.Space.SpaceUpdatesManager, update);
+                    Update.SetNewUpdateInPage(block.Space.SpaceUpdatesManager, block.ConsumeUpdateBuffer());
                     await BlocksServer.PushAnnotationToServerAndAllClients(block.Annotation);
                 }
             }

@@ -84,6 +84,8 @@ namespace MelveNex.Core.Data.MelveNexContent
             return update;
         }
 
+        public bool HasPendingUpdate => _updateBuffer != null;
+
         public void SetupCoreComponents(GameObject blockGameObject)
         {
             // A null object leaves both the component and the interactable unset.
