@@ -150,7 +150,7 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
 
                         if (selectedContentBase != null)
                         {
-                            expansionPanelTop.tooltip = modifier.GetTooltip(selectedContentBase.ScalingParam);
+                            expansionPanelTop.SetTooltip(modifier.GetTooltip(selectedContentBase.ScalingParam));
                             expansionPanelTop.AddManipulator(new TooltipManipulatorPro(null));
                         }
                         break;
