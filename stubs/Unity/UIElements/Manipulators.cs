@@ -115,6 +115,8 @@ namespace UnityEngine.UIElements
             _active = true;
             target.CapturePointer(evt.pointerId);
             target.AddToClassList("unity-button--pressed");
+            // As Unity's Clickable: the press is the button's, not its parents' (a list row holding it is not selected).
+            evt.StopPropagation();
         }
 
         private void OnPointerUp(PointerUpEvent evt)
