@@ -1,0 +1,143 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using MelveNex.AppState;
+using MelveNex.Core.Data;
+using MelveNex.Core.Data.MelveNexContent;
+using MelveNex.Core.Data.MelveNexContent.Blocks;
+using MelveNex.Core.Data.State;
+using MelveNex.Core.Data.Updates;
+using MelveNex.Modules.WelveNixClient;
+using MelveNex.Tests.API;
+using Newtonsoft.Json.Linq;
+using UnityEngine.UIElements;
+using Xunit;
+using static MelveNex.Tests.UIJobs.TypedInput;
+
+namespace MelveNex.Tests.SyncJobs
+{
+    /// <summary>
+    /// Jobs C.26-C.30, D.32 and H.48 typed at the running program in alice's space with two meshes: each edit's
+    /// result read back from Cosmos through the program's own reads.
+    /// </summary>
+    public class SyncJobsTests
+    {
+        private static T Stored<T>(Func<Task<T>> read) => ApiSession.Run(read);
+
+        /// <summary>Lets frames run (a sync every 5 s of frame time) until what Cosmos holds answers the condition.</summary>
+        private static void InCosmos(Func<bool> stored, string what) => Until(() =>
+        {
+            Line("frames 30");
+            return stored();
+        }, what, 60);
+
+        private static StaticMeshState StoredState(MelveNexContentBase mesh) =>
+            Stored(() => WelveNixClientInterface.ReadContentState<StaticMeshState>(mesh.MelveNexContentId, mesh.SpaceId));
+
+        [Fact]
+        public void AnExaggerationAlicePushesIsAppliedWhereItIsPulled() => SyncSpace.InTheOpenedSpace(space =>
+        {
+            SpaceUpdatesManager updates = space.SpaceUpdatesManager;
+            // Bob's program has the space open too: his updates as his load read them.
+            var bob = new SpaceUpdatesManager(updates.SpaceId, updates.OwnerId, space);
+            ApiSession.Run(async () =>
+            {
+                bob.RemoteUpdatesCount = await ServerActions.FetchedRemoteUpdatesCounter(bob);
+                await ServerActions.QueryAllUpdatesFromSpace(bob);
+            });
+            int count = bob.RemoteUpdatesCount;
+            float before = space.SpaceState.VerticalExaggeration;
+            SyncSpace.ClickIn("vertical-exaggeration", "slider");
+            float edited = space.SpaceState.VerticalExaggeration;
+            Assert.NotEqual(before, edited);
+            InCosmos(() => Stored(() => WelveNixClientInterface.ReadContentState<SpaceState>(space.MelveNexContentId, space.SpaceId))?.VerticalExaggeration == edited
+                           && Stored(() => WelveNixClientInterface.ReadSpaceUpdatesMeta(updates.SpaceId, updates.OwnerId))?.RemoteUpdatesCount == count + 1,
+                "the exaggeration and its update in Cosmos");
+
+            // Bob's space still shows the value before the edit, until his sync pulls the update.
+            JObject stale = JObject.FromObject(space.SpaceState);
+            stale["vertical_exaggeration"] = before;
+            OnTheMainThread(() => space.SetState(stale.ToObject<SpaceState>()));
+            Assert.Equal(before, space.SpaceState.VerticalExaggeration);
+            ApiSession.Run(() => ServerActions.LookForUpdatesAndPull(bob));
+            Assert.Equal(edited, space.SpaceState.VerticalExaggeration);
+        });
+
+        [Fact]
+        public void APositionTypedInTheInspectorReachesCosmos() => SyncSpace.InTheOpenedSpace(space =>
+        {
+            MelveNexContentBase rock = SyncSpace.Select(space, "rock");
+            Lines("type position 7");
+            float x = rock.Transform.localPosition.x;
+            InCosmos(() => StoredState(rock)?.GameObjectTransformStore?[0] is float stored && Math.Abs(stored - x) < 1e-4, "the typed position in Cosmos");
+        });
+
+        [Fact]
+        public void HidingAndAppearanceEditsReachCosmos() => SyncSpace.InTheOpenedSpace(space =>
+        {
+            MelveNexContentBase rock = SyncSpace.Select(space, "rock");
+            SyncSpace.ClickIn("inspector-show-selected-content-toggle", "toggle");
+            Assert.False(rock.BaseState.IsActive);
+            InCosmos(() => StoredState(rock)?.IsActive == false, "the hidden mesh in Cosmos");
+
+            Lines("click color-picker-button", "click toggle-translucent");
+            InCosmos(() => StoredState(rock)?.IsTranslucent == true, "the translucent mesh in Cosmos");
+        });
+
+        [Fact]
+        public void AModifierAcceptedReachesCosmosAndTheList() => SyncSpace.InTheOpenedSpace(space =>
+        {
+            MelveNexContentBase rock = SyncSpace.Select(space, "rock");
+            Lines("click add-modifier", "click capture-modifier-from-transform");
+            SyncSpace.TypeIn("add-modifier-window", "position", "5");
+            Lines("click accept-changes");
+            Until(() => !Displayed("add-modifier-window"), "the modifier window closed");
+            Assert.Contains(rock.ContentMeta.GameObjectsModifiers.Concat(rock.ContentMeta.DataModifiers).First().Name, Show("modifiers-list"));
+            ContentMeta stored = Stored(() => WelveNixClientInterface.ReadContentMeta(rock.MelveNexContentId, rock.SpaceId));
+            Assert.NotEmpty(stored.GameObjectsModifiers.Concat(stored.DataModifiers));
+        });
+
+        [Fact]
+        public void ATopographysClippingPlaneIsListedAndDeletedFromTheList() => SyncSpace.InTheOpenedSpace(space =>
+        {
+            SyncSpace.Select(space, "rock");
+            Lines("click toggle-is-topography");
+            Assert.Contains("Clipping plane: 0", Show("clipping-primitives-list"));
+            SyncSpace.ClickIn("clipping-primitives-list", "clipping-primitives-inspector-delete");
+            Assert.Empty(space.Contents.ClippingPrimitives);
+            Assert.DoesNotContain("Clipping plane", Show("clipping-primitives-list"));
+        });
+
+        [Fact]
+        public void ANotesTextEditedInASpaceWithAViewBlockReachesCosmos()
+        {
+            AnnotationNoteBlock note = null;
+            // The space as an earlier session left it: a view block and a note in its annotation.
+            SyncSpace.InTheOpenedSpace(space =>
+            {
+                // Each new block is selected, which applies the licence's mods: Basic again before the next click.
+                Lines("click annotation-inspector-add-block", "click annotation-inspector-add-view-block");
+                AppConfig.Mods[0] = BasicWithoutLiveSession;
+                Lines("click annotation-inspector-add-block", "click annotation-inspector-add-note-block");
+                AppConfig.Mods[0] = BasicWithoutLiveSession;
+                note = space.LinkedAnnotation.Blocks.OfType<AnnotationNoteBlock>().Last();
+                InCosmos(() => StoredBlock(note, space) != null && ServerSyncingAppState.StatesToPush.Count == 0, "the note in Cosmos");
+            });
+
+            // Opened again, the view block is rebuilt from Cosmos and signals its change with no update.
+            SyncSpace.InTheOpenedSpace(space =>
+            {
+                Until(() => space.LinkedAnnotation?.DictionaryBlocks.GetValueOrDefault(note.MelveNexContentId)?.VisualElement != null, "the note loaded");
+                VisualElement noteElement = space.LinkedAnnotation.DictionaryBlocks[note.MelveNexContentId].VisualElement;
+                SyncSpace.ClickIn(noteElement, "edit-block");
+                SyncSpace.TypeIn(noteElement, "text", "Faulted sandstone");
+                SyncSpace.ClickIn(noteElement, "edit-block");
+                InCosmos(() => StoredBlock(note, space)?.Text == "Faulted sandstone", "the note's text in Cosmos");
+            });
+        }
+
+        private static AnnotationNoteBlock StoredBlock(AnnotationNoteBlock note, MelveNexSpace space) =>
+            Stored(() => WelveNixClientInterface.GeneralQuery<AnnotationNoteBlock>($"SELECT * FROM c WHERE c.id = '{note.WelveNixResourceId}'", space.SpaceId)).SingleOrDefault();
+    }
+}
