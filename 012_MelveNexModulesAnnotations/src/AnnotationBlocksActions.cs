@@ -50,7 +50,9 @@ namespace MelveNex.Modules.Annotations
         /// </summary>
         public static void LoadTextureFromLocalFile(AnnotationImageBlock block)
         {
-            if (string.IsNullOrEmpty(block.ImagePath) || !File.Exists(block.ImagePath))
+            // A new block has no picture yet: nothing to load.
+            if (string.IsNullOrEmpty(block.ImagePath)) return;
+            if (!File.Exists(block.ImagePath))
             {
                 Debug.LogError($"Image block {block.Name}: no file at \"{block.ImagePath}\".");
                 return;

@@ -84,6 +84,7 @@ namespace MelveNex.Player
             Scripts(loadingCursor, new UnityEngine.Object[] { cursorImage, cursorImage.transform }, "MelveNex.UI.UGUI.LoadingCursorComponent");
             var sketchPen = SceneObject("SketchPen");
             var marker = Child(sketchPen, "Marker").AddComponent<MeshRenderer>();
+            marker.sharedMaterial = new Material(Shader.Find("Standard"));
             Scripts(sketchPen, new UnityEngine.Object[] { marker }, "MelveNex.Modules.Annotations.Sketching.GameObjects.SketchPenHelper");
 
             var melveNex = SceneObject("MelveNex");

@@ -26,10 +26,10 @@ namespace MelveNex.Core.Data.MelveNexContent.Annotations
         public MelveNexWorldInteractableData PointWorldInteractable;
         public MelveNexWorldInteractableData LabelWorldInteractable;
 
-        [JsonProperty("point_size")] public float PointSize = 1f;
-        [JsonProperty("label_size")] public float LabelSize = 1f;
+        [JsonProperty("point_size")] public float PointSize { get; set; } = 1f;
+        [JsonProperty("label_size")] public float LabelSize { get; set; } = 1f;
         [JsonProperty("point_shape")] public CalloutBlockPointShape BlockPointShape;
-        [JsonProperty("render")] public bool Render = true;
+        [JsonProperty("render")] public bool Render { get; set; } = true;
 
         /// <summary>
         /// Ten floats (position, rotation, scale) of the point, local to the annotated content.

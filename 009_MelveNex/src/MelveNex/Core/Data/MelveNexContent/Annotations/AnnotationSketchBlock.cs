@@ -18,7 +18,7 @@ namespace MelveNex.Core.Data.MelveNexContent.Annotations
         /// <summary>
         /// Distance of the pen tip from the controller, shared by all sketches.
         /// </summary>
-        public static float PenDistance = 0.1f;
+        public static float PenDistance { get; set; } = 0.1f;
 
         /// <summary>
         /// Whether strokes are cast onto the meshes under the cursor instead of drawn at the pen
@@ -30,10 +30,10 @@ namespace MelveNex.Core.Data.MelveNexContent.Annotations
 
         public PenMode ActivePenMode = PenMode.FreeHand;
         public Color PenColor = Color.white;
-        public float PenSize = 0.01f;
+        public float PenSize { get; set; } = 0.01f;
         public readonly List<SketchPolyline> Polylines = new();
 
-        [JsonProperty("is_active")] public bool IsActive = true;
+        [JsonProperty("is_active")] public bool IsActive { get; set; } = true;
 
         public Color SelectedColor
         {
