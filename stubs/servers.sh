@@ -87,6 +87,9 @@ EOF
 
   cat >>"$STATE" <<EOF
 GATEWAY_URL=http://$HOST:$gport/
+GEOMODEL_COMPUTE_URL=http://$HOST:$gport/gempy/compute
+UNITY_SERVICES_URL=http://$HOST:$gport/unity-services/
+MULTIPLAY_URL=http://$HOST:$gport/multiplay/
 COSMOS_ENDPOINT=https://$HOST:$cport/
 COSMOS_KEY=C2y6yDjf5/R+ob0N8A7Cgv30VRDJIWEHLM+4QDU5DE2nQ9nDuVTqobD4b8mGGyPMbIZnqyMsEcaGQy67XIw/Jw==
 BLOB_ENDPOINT=http://$HOST:$bport/devstoreaccount1
@@ -107,7 +110,7 @@ run_tests() {
   local tests="$STUBS/../tests/MelveNex.Tests/MelveNex.Tests.csproj" area failed=0
   dotnet build "$tests"
   # One process per area: the program keeps its state in statics, so each area starts it afresh.
-  for area in Core UI Start Client Modules Collaboration XR UIJobs API DeepLinks; do
+  for area in Core UI Start Client Modules Collaboration XR UIJobs API DeepLinks Scene; do
     dotnet test "$tests" --no-build --filter "FullyQualifiedName~MelveNex.Tests.$area." --blame-hang-timeout 5m || failed=1
   done
   return $failed

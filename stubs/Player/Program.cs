@@ -8,8 +8,10 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
+using MelveNex.API.Content.Allocation;
 using MelveNex.Core.Data;
 using MelveNex.Core.GlobalAppState;
+using MelveNex.Modules.Multiplayer.ServerAllocation;
 using MelveNex.Modules.WelveNixClient.Cosmos;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -141,6 +143,9 @@ namespace MelveNex.Player
             NetworkData.Host = values["GATEWAY_URL"];
             CosmosInterface.Endpoint = values["COSMOS_ENDPOINT"];
             CosmosInterface.Key = values["COSMOS_KEY"];
+            GeoModelingAPI.ComputeUrl = values["GEOMODEL_COMPUTE_URL"];
+            ServerAllocator.ServicesUrl = values["UNITY_SERVICES_URL"];
+            ServerAllocator.MultiplayUrl = values["MULTIPLAY_URL"];
         }
 
         private static Dictionary<string, string> ParseArguments(string[] args)

@@ -1,7 +1,8 @@
 // Stand-in for the app's REST gateway: a small ASP.NET Core program serving, at "/", the routes
 // the client sends (sign-in, licence, available projects, space_meta, sharing, cloning, SAS
 // hand-outs, container files, imports) on 127.0.0.1 only. Its data lives in a data folder; the
-// files of the spaces live in the Azurite blob service.
+// files of the spaces live in the Azurite blob service. It also stands in for two outside services the client
+// calls: the geomodel compute (GeomodelRoutes) and Unity's token exchange and Multiplay allocations (MultiplayRoutes).
 //
 //   dotnet MelveNex.StandIn.Server.dll [--port 5080 | --urls http://127.0.0.1:5080]
 //       [--data <folder>] [--blob http://127.0.0.1:10000/devstoreaccount1]
@@ -55,6 +56,8 @@ namespace MelveNex.StandIn.Server
             AuthRoutes.Map(app, accounts, tokens);
             DataRoutes.Map(app, accounts, tokens, spaces, blobs);
             BlobRoutes.Map(app, tokens, blobs);
+            GeomodelRoutes.Map(app);
+            MultiplayRoutes.Map(app);
 
             app.Start();
             string bound = string.Join(";", app.Services.GetRequiredService<IServer>()

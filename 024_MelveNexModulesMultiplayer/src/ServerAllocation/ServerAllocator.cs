@@ -22,6 +22,12 @@ namespace MelveNex.Modules.Multiplayer.ServerAllocation
         private static string environmentId = "<ENVIRONMENT_ID>";
         private static string fleetId = "<FLEET_ID>";
 
+        /// <summary>
+        /// The addresses of the token exchange and of the Multiplay allocations API, each ending in a slash.
+        /// </summary>
+        public static string ServicesUrl = "https://services.api.unity.com/";
+        public static string MultiplayUrl = "https://multiplay.services.api.unity.com/";
+
         
         [Serializable]
         public class QueueAllocationRequest
@@ -42,7 +48,7 @@ namespace MelveNex.Modules.Multiplayer.ServerAllocation
         {
             string bearerToken = null;
             
-            var request = new HttpRequestMessage(HttpMethod.Post, "https://services.api.unity.com/auth/v1/token-exchange?projectId="+projectId+"&environmentId="+environmentId);
+            var request = new HttpRequestMessage(HttpMethod.Post, ServicesUrl + "auth/v1/token-exchange?projectId="+projectId+"&environmentId="+environmentId);
             // The id and secret are joined as "id:secret" and Base64 encoded, as Basic
             // authentication requires.
             var authToken = Convert.ToBase64String(Encoding.ASCII.GetBytes($"{clientId}:{clientSecret}"));
@@ -70,7 +76,7 @@ namespace MelveNex.Modules.Multiplayer.ServerAllocation
         /// </summary>
         static async Task<string> AllocateGameServerAsync(string spaceId)
         {
-            string url = $"https://multiplay.services.api.unity.com/v1/allocations/projects/{projectId}/environments/{environmentId}/fleets/{fleetId}/allocations";
+            string url = $"{MultiplayUrl}v1/allocations/projects/{projectId}/environments/{environmentId}/fleets/{fleetId}/allocations";
             var requestMessage = new HttpRequestMessage(HttpMethod.Post, url);
             
             // A new token is requested for every allocation; a null token still sends the header

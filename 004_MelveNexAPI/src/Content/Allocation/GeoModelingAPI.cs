@@ -21,6 +21,11 @@ namespace MelveNex.API.Content.Allocation
 {
     public static class GeoModelingAPI
     {
+        /// <summary>
+        /// The address the geomodel input is posted to for computing.
+        /// </summary>
+        public static string ComputeUrl = "https://compute-api.example/gempy/compute";
+
         public static void FirstFrameSetup()
         {
             StructuralElement.OnWireframeSurfaceChanged += ChangeMaterialToGemPySurface;
@@ -82,7 +87,7 @@ namespace MelveNex.API.Content.Allocation
             (WelveNixUnstructRawData surface, WelveNixUnstructRawData octreeLevel) _renderedData;
             try
             {
-                modelData = await RestClient.GetBytes("https://compute-api.example/gempy/compute", jsonObject);
+                modelData = await RestClient.GetBytes(ComputeUrl, jsonObject);
             }
             catch (Exception)
             {
