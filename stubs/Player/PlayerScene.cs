@@ -86,8 +86,17 @@ namespace MelveNex.Player
             var marker = Child(sketchPen, "Marker").AddComponent<MeshRenderer>();
             Scripts(sketchPen, new UnityEngine.Object[] { marker }, "MelveNex.Modules.Annotations.Sketching.GameObjects.SketchPenHelper");
 
+            // The developer tools' objects that DevToolsHelper holds: the performance monitor (Graphy's), the screen
+            // console and the mixed reality console; the monitor and the mixed reality console start hidden.
+            var performanceMonitor = SceneObject("[Graphy]");
+            var screenConsole = SceneObject("Quantum Console");
+            Scripts(screenConsole, "QFSW.QC.QuantumConsole");
+            var mixedRealityConsole = SceneObject("MixedRealityConsole");
+            AddScripts(mixedRealityConsole, new UnityEngine.Object[0], "MelveNex.Modules.DevTools.MixedRealityConsole");
+
             var melveNex = SceneObject("MelveNex");
-            AddScripts(melveNex, new UnityEngine.Object[] { centerDocument },
+            AddScripts(melveNex, new UnityEngine.Object[] { centerDocument, performanceMonitor, screenConsole.GetComponent<QFSW.QC.QuantumConsole>(),
+                    mixedRealityConsole.GetComponent<MelveNex.Modules.DevTools.MixedRealityConsole>() },
                 "MelveNex.Modules.DevTools.DevToolsHelper",
                 "MelveNex.Modules.UIToolkitMelveNex.Components.GUIHelper",
                 "MelveNex.API.Content.Server.ServerSyncerComponent",
