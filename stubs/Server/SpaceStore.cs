@@ -1,5 +1,6 @@
 // Stand-in for the app's REST gateway (data part): each user's available-projects list and each
-// space's space_meta, kept as JSON files in the data folder. Unknown fields are kept as sent.
+// space's space_meta, kept as JSON files in the data folder (a new one gets the spaces of spaces.seed.json).
+// Unknown fields are kept as sent.
 using System;
 using System.IO;
 using System.Linq;
@@ -17,8 +18,33 @@ namespace MelveNex.StandIn.Server
 
         public SpaceStore(string dataDir)
         {
+            bool first = !Directory.Exists(Path.Combine(dataDir, "space_meta"));
             _projectsDir = Directory.CreateDirectory(Path.Combine(dataDir, "available_projects")).FullName;
             _metaDir = Directory.CreateDirectory(Path.Combine(dataDir, "space_meta")).FullName;
+            if (first)
+            {
+                Seed();
+            }
+        }
+
+        /// <summary>
+        /// On the first start: the spaces of spaces.seed.json, their space_meta and their items in the users' lists.
+        /// </summary>
+        private void Seed()
+        {
+            JsonNode seed = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "spaces.seed.json")));
+            foreach (JsonNode meta in seed["space_meta"].AsArray())
+            {
+                WriteMeta((string)meta["id"], meta.DeepClone());
+            }
+
+            foreach ((string userId, JsonNode spaceIds) in seed["available_projects"].AsObject())
+            {
+                foreach (JsonNode spaceId in spaceIds.AsArray())
+                {
+                    AddOrReplaceProject(userId, JsonNode.Parse(ReadMetaText((string)spaceId))["available_project_item"].DeepClone().AsObject());
+                }
+            }
         }
 
         /// <summary>True for an id that may name a file (no path separators, no "..").</summary>

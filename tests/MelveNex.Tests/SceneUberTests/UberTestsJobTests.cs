@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using MelveNex.Core.Data;
+using MelveNex.Core.PrimalAppState;
+using MelveNex.Modules.Authorization;
+using MelveNex.Tests.UIJobs;
+using Xunit;
+using static MelveNex.Tests.UIJobs.TypedInput;
+
+namespace MelveNex.Tests.SceneUberTests
+{
+    /// <summary>
+    /// Job 57: the in-app uber tests run from the settings button against the stand-ins. In an area of its own: the
+    /// runner can be neither awaited nor stopped, and goes on signing its test accounts in and out after the test.
+    /// </summary>
+    public class UberTestsJobTests
+    {
+        [Fact]
+        public void TheRunAllButtonRunsTheUberTestsOneAfterAnotherAgainstTheStandIns()
+        {
+            TypedInput.Start();
+            // The README's start runs from the repository root, where the test config's default data folder lies.
+            Directory.SetCurrentDirectory(TestData.RepositoryRoot);
+            // Super mods for this call only, given again when the tests' own sign-ins apply the licence's mods (as a
+            // try gives its mods line again).
+            Action super = () =>
+            {
+                if (!AppConfig.AppliedMods.HasFlag(WelveNixMods.Super)) FeaturesModsInterface.ApplyMods(WelveNixMods.SuperLicense);
+            };
+            var signedIn = new HashSet<string>();
+            AppConfig.ModsAppliedEvent += super;
+            try
+            {
+                OnTheMainThread(super);
+                Lines("click settings-button", "click Settings", "click run-all-uber-tests-button");
+                Until(() =>
+                {
+                    signedIn.Add(SignedUserData.Email);
+                    return AllLogged.Any(l => l.Contains("/UberTest1/"));
+                }, "UberTest0 ended and UberTest1 begun", 120);
+            }
+            finally
+            {
+                AppConfig.ModsAppliedEvent -= super;
+            }
+
+            Assert.Contains("tester.basic@accounts.example", signedIn);
+            Assert.Contains(Logged, l => l.Contains("UberTest0"));
+            Assert.DoesNotContain(Logged, l => l.Contains(nameof(TypeInitializationException)));
+        }
+    }
+}
