@@ -87,6 +87,9 @@ EOF
 
   cat >>"$STATE" <<EOF
 GATEWAY_URL=http://$HOST:$gport/
+GEOMODEL_COMPUTE_URL=http://$HOST:$gport/gempy/compute
+UNITY_SERVICES_URL=http://$HOST:$gport/unity-services/
+MULTIPLAY_URL=http://$HOST:$gport/multiplay/
 COSMOS_ENDPOINT=https://$HOST:$cport/
 COSMOS_KEY=C2y6yDjf5/R+ob0N8A7Cgv30VRDJIWEHLM+4QDU5DE2nQ9nDuVTqobD4b8mGGyPMbIZnqyMsEcaGQy67XIw/Jw==
 BLOB_ENDPOINT=http://$HOST:$bport/devstoreaccount1
