@@ -10,9 +10,15 @@ namespace MelveNex.Core.Data.GUI
         LocalData,
         Annotations,
         Analysis,
-        Local,
         Nothing,
-        RecentWorlds,
+        /// <summary>
+        /// The quick bar's local explorer button names the Local Data tab so.
+        /// </summary>
+        Local = LocalData,
+        /// <summary>
+        /// The tab the explorer starts on: the list of spaces.
+        /// </summary>
+        RecentWorlds = Projects,
         Space = Projects,
         Annotation = Annotations,
         Probe = Analysis
