@@ -110,12 +110,12 @@ namespace MelveNex.UI.UIActions.Dynamic
             // before the list view is touched.
             var contentList = contentType switch
             {
-                MelveNexContentType.Objects3D        => spaceContents.StaticMeshes        as IList,
+                MelveNexContentType.Objects3D        => spaceContents.Objects3D        as IList,
                 MelveNexContentType.Space2D      => spaceContents.Spaces          as IList,
                 MelveNexContentType.Volume      => spaceContents.Volumes         as IList,
                 MelveNexContentType.Well      => spaceContents.Well         as IList,
                 MelveNexContentType.GeoModel      => spaceContents.GeoModels         as IList,
-                MelveNexContentType.Surface     => spaceContents.Objects3D           as IList,
+                MelveNexContentType.Surface     => spaceContents.StaticMeshes           as IList,
                 _ => throw new ArgumentOutOfRangeException(nameof(contentType), contentType, "Not a valid content type for SetupExplorerLists")
             };
             
