@@ -14,6 +14,9 @@ namespace MelveNex.Core.Data.MelveNexContent
         Sphere = 6,
         Page = 7,
         Surface = 8,
-        Capsule = Sphere
+        /// <summary>
+        /// The explorer's sphere button drags this: a 3D object the spawner makes as a MelveNexObject3D.
+        /// </summary>
+        Capsule = MelveNexObject3D
     }
 }
