@@ -157,6 +157,7 @@ namespace MelveNex.Modules.Guides
             {
                 Platform.Steam => UIToolkitElementsQueries.UIToolkitElements.StandardGuideSectionPanelParent,
                 Platform.Desktop => UIToolkitElementsQueries.UIToolkitElements.StandardGuideSectionPanelParent,
+                Platform.Mobile => UIToolkitElementsQueries.UIToolkitElements.StandardGuideSectionPanelParent,
                 Platform.Quest => UIToolkitElementsQueries.UIToolkitElements.StandardGuideSectionPanelParent,
                 Platform.Xr => UIToolkitElementsQueries.UIToolkitElements.XRDropdownPanelParent,
                 _ => throw new System.ArgumentOutOfRangeException()

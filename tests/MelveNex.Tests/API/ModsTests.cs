@@ -9,13 +9,13 @@ using Xunit;
 
 namespace MelveNex.Tests.API
 {
-    /// <summary>ModsAPI.ApplyMods on the Player's platform (a Linux desktop) for alice's free licence.</summary>
+    /// <summary>ModsAPI.ApplyMods on the Player's platform (the desktop, the mods' Windows case) for alice's free licence.</summary>
     public class ModsTests
     {
-        private const WelveNixMods FreeOnLinux = WelveNixMods.FreeLicense | WelveNixMods.LinuxRestrictions;
+        private const WelveNixMods FreeOnDesktop = WelveNixMods.FreeLicense | WelveNixMods.PreventsMemberOnlyMenu;
 
         [Fact]
-        public void FreeLicenceGetsTheLinuxRestrictionsAndDeveloperModeNeedsAnUnlockingLicence()
+        public void FreeLicenceGetsTheDesktopRestrictionAndDeveloperModeNeedsAnUnlockingLicence()
         {
             ApiSession.SignInAlice();
             AppConfig.Mods[0] = WelveNixMods.BasicLicense;
@@ -29,7 +29,7 @@ namespace MelveNex.Tests.API
                 GlobalSettingsState.AppliedInstance.GUIContent.DeveloperMode.Value = false;
             }
 
-            Assert.Equal(FreeOnLinux, AppConfig.AppliedMods);
+            Assert.Equal(FreeOnDesktop, AppConfig.AppliedMods);
         }
 
         [Fact]
@@ -37,11 +37,11 @@ namespace MelveNex.Tests.API
         {
             ApiSession.SignInAlice();
             ApiSession.Call(OfflineModeAPI.EnterOfflineMode);
-            Assert.Equal(WelveNixMods.AvailableSpaces | WelveNixMods.LinuxRestrictions | WelveNixMods.PreventsLogin, AppConfig.AppliedMods);
+            Assert.Equal(WelveNixMods.AvailableSpaces | WelveNixMods.PreventsMemberOnlyMenu | WelveNixMods.PreventsLogin, AppConfig.AppliedMods);
 
             ApiSession.Call(OfflineModeAPI.EnterOnlineMode);
             ApiSession.Until(() => !PrimalOfflineModeState.Enabled);
-            Assert.Equal(FreeOnLinux, AppConfig.AppliedMods);
+            Assert.Equal(FreeOnDesktop, AppConfig.AppliedMods);
         }
 
         [Fact]
@@ -51,11 +51,11 @@ namespace MelveNex.Tests.API
             var bobsSpace = new SpaceMetaData(new AvailableProjectItem("Bob's", "bobs-space", "bob@melvenex.test", "713245242705494187eabd24af9cabe6", "2026-01-01"));
 
             ApiSession.Run(() => SelectionAPI.SelectSpaceMeta(bobsSpace));
-            Assert.Equal(FreeOnLinux & ~WelveNixMods.SpaceAnnotation, AppConfig.AppliedMods);
+            Assert.Equal(FreeOnDesktop & ~WelveNixMods.SpaceAnnotation, AppConfig.AppliedMods);
 
             ApiSession.Run(SelectionAPI.ResetSelection);
             ApiSession.Call(ModsAPI.ApplyMods);
-            Assert.Equal(FreeOnLinux, AppConfig.AppliedMods);
+            Assert.Equal(FreeOnDesktop, AppConfig.AppliedMods);
         }
     }
 }

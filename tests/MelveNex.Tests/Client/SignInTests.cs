@@ -53,7 +53,7 @@ namespace MelveNex.Tests.Client
 
             // As OnLogin goes on, on the main thread (a change of mods starts automatic collaboration, an endless async
             // void loop that xunit would wait for on its own context): the licence check, then the mods of the licence
-            // the gateway's token carries (none: refused, so the free one) on the Player's Linux desktop.
+            // the gateway's token carries (none: refused, so the free one) on the Player's desktop.
             Session.Await(async () =>
             {
                 Assert.True(await AuthorizationAPI.CheckIfLicenseAndTokenMatch());
@@ -61,7 +61,7 @@ namespace MelveNex.Tests.Client
             });
 
             Assert.Equal("", SignedUserData.License);
-            Assert.Equal(WelveNixMods.FreeLicense | WelveNixMods.LinuxRestrictions, AppConfig.AppliedMods);
+            Assert.Equal(WelveNixMods.FreeLicense | WelveNixMods.PreventsMemberOnlyMenu, AppConfig.AppliedMods);
         }
     }
 }

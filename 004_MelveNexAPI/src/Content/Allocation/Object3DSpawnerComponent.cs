@@ -35,9 +35,8 @@ namespace MelveNex.API.Content.Allocation
                     // dropped, not kept for later.
                     DraggableObjectControl.XRTriggerNewObject = false;
                     break;
-                case Platform.Android:
                 default:
-                    // Android and unknown platforms throw on every frame.
+                    // Other platforms throw on every frame (Android and iOS are both the Mobile player).
                     throw new System.ArgumentOutOfRangeException();
             }
 

@@ -53,7 +53,6 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Explorer
             // a new platform must be added here.
             switch (AppConfig.Platform)
             {
-                case Platform.Windows:
                 case Platform.MetaQuest3:
                 case Platform.XR:
                 case Platform.Android:

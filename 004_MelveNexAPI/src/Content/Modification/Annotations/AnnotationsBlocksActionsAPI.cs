@@ -182,7 +182,6 @@ namespace MelveNex.API.Content.Modification.Annotations
                     await FocusCameraOnViewBlock(view);
                     break;
                 case Platform.Android:
-                case Platform.iOS:
                     if (forceRotateInXR)
                     {
                         await RotateAndZoomToViewWithoutMovingCamera(view);

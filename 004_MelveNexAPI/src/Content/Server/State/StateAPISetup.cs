@@ -46,7 +46,6 @@ namespace MelveNex.API.Content.Server.State
             switch (AppConfig.Platform)
             {
                 case Platform.Android:
-                case Platform.iOS:
                 case Platform.WSA:
                 default:
                     RuntimeLevelDesignModule.RegisterActionOnGizmoPostDragEndEvent(UpdateAction);

@@ -10,16 +10,9 @@ namespace MelveNex.Core.Data
         Mobile,
         XR,
         StandaloneServer,
-        Windows,
         MacOS,
         WebGL,
         Web,
-        PCWeb,
-        Android,
-        AndroidMobile,
-        iOS,
-        Handheld,
-        Smartphone,
         MobileAccessibility,
         OpenXR,
         OpenXr,
@@ -46,13 +39,18 @@ namespace MelveNex.Core.Data
         Unassigned,
         Unknown,
         /// <summary>
-        /// A handheld mixed-reality player: mobile layout with touch transform.
+        /// The mods' Linux build, a case of its own in ModsAPI; the desktop player runs Desktop.
         /// </summary>
-        MR,
+        Linux,
         /// <summary>
-        /// A desktop player on Linux, such as the stand-in player.
+        /// The desktop player, as its desktop-only steps name it (camera speeds, gizmo, tooltips,
+        /// Liquidpedia, scenery, level design, 3D object drops).
         /// </summary>
-        Linux = Desktop,
+        Windows = Desktop,
+        /// <summary>
+        /// The desktop player's mouse input, as the spawned objects' dragger names it.
+        /// </summary>
+        PCWeb = Desktop,
         /// <summary>
         /// A desktop player (Unity's "standalone" build), as the OBJ importer names it.
         /// </summary>
@@ -62,7 +60,18 @@ namespace MelveNex.Core.Data
         /// </summary>
         UWP = Desktop,
         /// <summary>
-        /// Other names the code uses for a headset (XR/MR) player.
+        /// Names of the mobile player (an iOS or Android build of Mobile, as AppConfig's build table
+        /// maps them): its mobile layout with touch transform (MR), AR camera (iOS), touch drag
+        /// (Android), gizmo (AndroidMobile), selection (Handheld) and sketching (Smartphone).
+        /// </summary>
+        MR = Mobile,
+        iOS = Mobile,
+        Android = Mobile,
+        AndroidMobile = Mobile,
+        Handheld = Mobile,
+        Smartphone = Mobile,
+        /// <summary>
+        /// Other names the code uses for a headset (XR) player.
         /// </summary>
         HMD = XR,
         Xr = XR,
