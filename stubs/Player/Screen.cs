@@ -23,7 +23,7 @@ namespace MelveNex.Player
 
         public static bool IsDisplayed(VisualElement element)
         {
-            for (var e = element; e != null; e = e.parent)
+            for (var e = element; e != null; e = e.hierarchy.parent)
             {
                 if (e.resolvedStyle.display == DisplayStyle.None) return false;
             }

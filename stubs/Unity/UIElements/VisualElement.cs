@@ -24,6 +24,7 @@ namespace UnityEngine.UIElements
         private InlineStyle _style;
         private ResolvedStyle _resolved;
         private VisualElement _parent;
+        private VisualElement _logicalParent;
         private Rect _layout;
         private int _layoutVersion = -1;
         private Quaternion _rotation = Quaternion.identity;
@@ -49,7 +50,8 @@ namespace UnityEngine.UIElements
         public VisualElementStyleSheetSet styleSheets => new VisualElementStyleSheetSet(this);
         public Hierarchy hierarchy => new Hierarchy(this);
         public virtual VisualElement contentContainer => this;
-        public VisualElement parent => _parent;
+        /// <summary>The logical parent, as Unity's: the element a child was added to, not its content container.</summary>
+        public VisualElement parent => _logicalParent;
 
         // ----- classes -----
         public IEnumerable<string> GetClasses() => _classes;
@@ -109,12 +111,14 @@ namespace UnityEngine.UIElements
                 throw new InvalidOperationException("You can't add directly to this VisualElement. Use hierarchy.Add() if you know what you're doing.");
             }
             if (container == this) hierarchy.Add(child); else container.Add(child);
+            child._logicalParent = this;
         }
 
         public void Insert(int index, VisualElement element)
         {
             var container = contentContainer;
             if (container == this) hierarchy.Insert(index, element); else container?.Insert(index, element);
+            element._logicalParent = this;
         }
 
         public void Remove(VisualElement element)
@@ -218,7 +222,7 @@ namespace UnityEngine.UIElements
                 }
                 child.RemoveFromHierarchy();
                 _owner._children.Insert(Math.Min(index, _owner._children.Count), child);
-                child._parent = _owner;
+                child._parent = child._logicalParent = _owner;
                 LayoutVersion++;
                 child.SetPanel(_owner.panel);
             }
@@ -231,7 +235,7 @@ namespace UnityEngine.UIElements
             {
                 var child = _owner._children[index];
                 _owner._children.RemoveAt(index);
-                child._parent = null;
+                child._parent = child._logicalParent = null;
                 LayoutVersion++;
                 child.SetPanel(null);
             }

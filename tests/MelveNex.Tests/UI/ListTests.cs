@@ -54,7 +54,7 @@ namespace MelveNex.Tests.UI
             var row = Uxml.Build<ListElement4>(
                 "<WelveNia.Container.Lists.ListElement4 Label1=\"Colour\"><ui:Label name=\"inner\" /></WelveNia.Container.Lists.ListElement4>");
 
-            Assert.Equal("function-container", row.Q<Label>("inner").parent.name);
+            Assert.Equal("function-container", row.Q<Label>("inner").hierarchy.parent.name);
         }
     }
 }
