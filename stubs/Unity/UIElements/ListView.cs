@@ -94,7 +94,27 @@ namespace UnityEngine.UIElements
         public bool reorderable { get; set; }
         public bool showBorder { get; set; }
         public bool showAddRemoveFooter { get; set; }
-        public bool showFoldoutHeader { get; set; }
+        /// <summary>As Unity's: on, the list's scroll view sits in a Foldout headed by headerTitle.</summary>
+        public bool showFoldoutHeader
+        {
+            get => scrollView.parent is Foldout;
+            set
+            {
+                if (value == showFoldoutHeader) return;
+                if (value)
+                {
+                    var foldout = new Foldout { name = "unity-list-view__foldout-header", text = headerTitle };
+                    hierarchy.Add(foldout);
+                    foldout.Add(scrollView);
+                }
+                else
+                {
+                    var foldout = scrollView.parent;
+                    hierarchy.Add(scrollView);
+                    foldout.RemoveFromHierarchy();
+                }
+            }
+        }
         public bool showBoundCollectionSize { get; set; } = true;
         public bool showAlternatingRowBackgrounds { get; set; }
         public bool horizontalScrollingEnabled { get; set; }

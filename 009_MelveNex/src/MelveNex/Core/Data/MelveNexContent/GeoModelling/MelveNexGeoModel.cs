@@ -75,6 +75,7 @@ namespace MelveNex.Core.Data.MelveNexContent.GeoModelling
             };
             
             GeoModelState = new State.GeoModelState(this);
+            RootState = GeoModelState;
             
             InterpolationOptions = new InterpolationOptions();
 
