@@ -8,8 +8,10 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
+using MelveNex.API.Content.Allocation;
 using MelveNex.Core.Data;
 using MelveNex.Core.GlobalAppState;
+using MelveNex.Modules.Multiplayer.ServerAllocation;
 using MelveNex.Modules.WelveNixClient.Cosmos;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -19,7 +21,7 @@ namespace MelveNex.Player
 {
     public static class Program
     {
-        private const string Help = "commands: click <element name> | type <element-name> <text> | show <element-name> | open <link> | frames <n> | quit";
+        private const string Help = "commands: click <element name> | type <element-name> <text> | show <element-name> | open <link> | pick <path> | drag <list row> <place> | frames <n> | quit";
 
         public static int Main(string[] args)
         {
@@ -99,6 +101,26 @@ namespace MelveNex.Player
                 RunFrames(1);
                 return true;
             }
+            if (command == "pick" && parts.Length > 1)
+            {
+                // The file the user picks in the next file dialog: the picker of the program's operating system answers with it.
+                string path = Path.GetFullPath(line.Substring(command.Length).Trim());
+                if (AppConfig.AppOperatingSystem == AppOperatingSystem.Android || AppConfig.AppOperatingSystem == AppOperatingSystem.iOS) NativeFilePicker.EnqueueSelection(path);
+                else Crosstales.FB.FileBrowser.EnqueueSelection(path);
+                return true;
+            }
+            if (command == "drag" && parts.Length > 2)
+            {
+                // The list row holding the element (a name or a shown text) pressed, dragged to the given place of its list (1 = first) and released there.
+                int cut = line.LastIndexOf(' ');
+                var row = Screen.Find(line.Substring(command.Length, cut - command.Length).Trim());
+                var list = row?.GetFirstAncestorOfType<UnityEngine.UIElements.ListView>();
+                var place = int.TryParse(line.Substring(cut + 1), out int n) ? list?.GetRootElementForIndex(n - 1) : null;
+                if (place == null) Console.WriteLine("drag takes a row of a list and its new place in the list");
+                else UIInput.Drag(row, place);
+                RunFrames(1);
+                return true;
+            }
             if (parts.Length < 2 || (command != "click" && command != "type" && command != "show"))
             {
                 Console.WriteLine(Help);
@@ -141,6 +163,9 @@ namespace MelveNex.Player
             NetworkData.Host = values["GATEWAY_URL"];
             CosmosInterface.Endpoint = values["COSMOS_ENDPOINT"];
             CosmosInterface.Key = values["COSMOS_KEY"];
+            GeoModelingAPI.ComputeUrl = values["GEOMODEL_COMPUTE_URL"];
+            ServerAllocator.ServicesUrl = values["UNITY_SERVICES_URL"];
+            ServerAllocator.MultiplayUrl = values["MULTIPLAY_URL"];
         }
 
         private static Dictionary<string, string> ParseArguments(string[] args)
