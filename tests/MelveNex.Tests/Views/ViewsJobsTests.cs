@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.GlobalAppState;
@@ -32,21 +33,27 @@ namespace MelveNex.Tests.Views
             Lines("click settings-cancel-button");
         }
 
+        /// <summary>
+        /// On the mobile build the sign-in panel's button opens the Liquidpedia in the app (the desktop one opens the
+        /// web docs). This process holds the desktop start, so the Player runs as a child process, as the user starts it.
+        /// </summary>
         [Fact]
-        public void TheSignInPanelsLiquidpediaButtonOpensItsEntries()
+        public void TheSignInPanelsLiquidpediaButtonOpensItsEntriesOnMobile()
         {
-            UIJobs.TypedInput.Start();
-            LogOutIfSignedIn();
-            // Offline, the button opens the Liquidpedia in the app on every platform (online on Windows it opens the web docs).
-            Lines("click offline-start-button", "frames 5");
-            LogOutIfSignedIn();
+            string servers = Environment.GetEnvironmentVariable("MELVENEX_SERVERS_STATE") ?? Path.Combine(Path.GetTempPath(), "melvenex-servers.env");
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = TestData.RepositoryRoot };
+            string data = Directory.CreateTempSubdirectory("melvenex-liquidpedia").FullName;
+            foreach (string argument in new[] { typeof(Player.Program).Assembly.Location, "--platform", "Mobile", "--servers", servers, "--data", data })
+                start.ArgumentList.Add(argument);
+            using var player = Process.Start(start);
+            player.StandardInput.Write("click liquidpedia-button-signin\nframes 5\nshow liquidpedia-window\nquit\n");
+            player.StandardInput.Close();
+            string shown = player.StandardOutput.ReadToEnd();
+            Assert.True(player.WaitForExit(120_000));
 
-            Lines("click liquidpedia-button-signin");
-            Until(() => Displayed("liquidpedia-window"), "the Liquidpedia window open");
-
-            Assert.Contains("WelveNix", Show("liquidpedia-entries-list"));
-            Assert.Contains("entry-title: WelveNix", Show("liquidpedia-content"));
-            Lines("click liquidpedia-button-signin");
+            Assert.DoesNotContain("Trying to load liquidpedia", shown);
+            Assert.Contains("item-label: WelveNix", shown);
+            Assert.Contains("entry-title: WelveNix", shown);
         }
 
         /// <summary>The seeded space opened as the load button opens it, with the job run with Basic mods (this call only).</summary>
