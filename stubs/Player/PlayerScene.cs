@@ -101,6 +101,7 @@ namespace MelveNex.Player
                 "MelveNex.Modules.DevTools.DevToolsHelper",
                 "MelveNex.Modules.UIToolkitMelveNex.Components.GUIHelper",
                 "MelveNex.API.Content.Server.ServerSyncerComponent",
+                "MelveNex.API.Content.Allocation.Object3DSpawnerComponent",
                 "MelveNex.UI.InputControls.ControllerBehaviours.SketchAtPointer",
                 "MelveNex.UI.InputControls.ControllerBehaviours.TouchToTransform",
                 "MelveNex.UI.Hotkeys.CustomShortcutsComponent",
