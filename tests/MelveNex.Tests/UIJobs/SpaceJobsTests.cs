@@ -99,7 +99,7 @@ namespace MelveNex.Tests.UIJobs
         public void TypingAPositionInTheInspectorMovesTheSelectedSpace() => InTheLoadedSeededSpace(space =>
         {
             Vector3 before = space.Transform.localPosition;
-            Lines("type position 7");
+            Lines("click transform-top", "type position 7"); // the inspector's transform panel starts folded
             Assert.NotEqual(before, space.Transform.localPosition);
         });
 
