@@ -71,10 +71,12 @@ namespace MelveNex.Core.Helpers
         {
             VisualElement root = elementToPutScreenshot;
 
-            // Only the size of the current background image is used. A new texture of that size
-            // replaces it.
+            // Only the size of the current background image is used (the screen's when there is
+            // none yet). A new texture of that size replaces it.
             Texture2D screenShotTexture = root.resolvedStyle.backgroundImage.texture;
-            screenShotTexture = new Texture2D(screenShotTexture.width, screenShotTexture.height);
+            screenShotTexture = screenShotTexture != null
+                ? new Texture2D(screenShotTexture.width, screenShotTexture.height)
+                : new Texture2D(Screen.width, Screen.height);
             root.style.backgroundImage = screenShotTexture; 
 
             TakeScreenShotFromCameraOntoTexture(screenShotTexture);

@@ -164,7 +164,7 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Explorer
         internal static async Task AddTempNewProjectAndUpdateExplorer()
         {;
             await UserAPI.TempNewSpace();
-            UIToolkitElements.ExplorerAvailableProjectsList.SetSelection(0);
+            await SetSpaceMetaListSelection(0);
             UIToolkitElements.ExplorerAvailableProjectsList.RefreshItems();
             UIToolkitInterface.OpenInspector();
         }
