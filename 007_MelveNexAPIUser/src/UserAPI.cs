@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using MelveNex.AppState;
 using MelveNex.Core.Data;
 using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 using MelveNex.Core.Data.RemoteContent;
+using MelveNex.Core.GlobalAppState;
 using MelveNex.Modules.UIToolkitMelveNex;
 using MelveNex.Modules.WelveNixClient;
 using UnityEngine;
@@ -63,6 +65,21 @@ namespace MelveNex.API.User
             UIToolkitHelper.ApplyThumbnail(UIToolkitElements.ProjectThumbnail, thumbnail);
         }
 
+        /// <summary>
+        /// Fills the inspector's lists of the space: who has access, its data items and its
+        /// subspaces (those among the user's available spaces).
+        /// </summary>
+        public static void UpdateInspectorLists(SpaceMetaData spaceMetaData)
+        {
+            UserAPIRead.UpdateUsersWithAccessList(spaceMetaData);
+            GlobalUIToolKitList.AvailableDataList.Clear();
+            GlobalUIToolKitList.AvailableDataList.AddRange(spaceMetaData.Addresses.DataAddresses);
+            UIToolkitElements.AvailableDataListView.Rebuild();
+            GlobalUIToolKitList.SubspacesList.Clear();
+            GlobalUIToolKitList.SubspacesList.AddRange(spaceMetaData.Addresses.ChildrenSpacesId.Select(AvailableProjects.FirstWithIdOrNull).Where(item => item != null));
+            UIToolkitElements.SubspacesList.Rebuild();
+        }
+
         #endregion
 
         #region Order of the list
@@ -103,6 +120,7 @@ namespace MelveNex.API.User
             AvailableProjects.List.Remove(item);
             int targetIndex = AvailableProjects.List.IndexOf(target);
             AvailableProjects.List.Insert(targetIndex < 0 ? AvailableProjects.List.Count : targetIndex + 1, item);
+            UIToolkitElements.ExplorerAvailableProjectsList.RefreshItems();
         }
 
         private static async Task PostOrderAndLog()

@@ -5,6 +5,7 @@ using MelveNex.API.User;
 using MelveNex.Core.Data.RemoteContent;
 using MelveNex.Core.Data.GUI;
 using MelveNex.AppState;
+using MelveNex.UI.UIActions.Dynamic.Explorer;
 using UnityEngine;
 using GlobalAppState = MelveNex.Core.GlobalAppState;
 using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
@@ -24,6 +25,9 @@ namespace MelveNex.UI.UIActions
             if (spaceMetaData == null) return;
             await SelectionAPI.SelectSpaceMeta(spaceMetaData);
             UserAPI.ChangeInspectorSpaceThumbnail(GlobalAppState.SpaceThumbnails.GetThumbnail(spaceMetaData));
+            UserAPI.UpdateInspectorLists(spaceMetaData);
+            // accept-add-space adds the selected space as a subspace of the loaded space selected last.
+            GUIDynamicExplorer.SelectedParentSpace = GlobalAppState.GlobalSelector.LastSelectedSpace;
         }
 
         /// <summary>
