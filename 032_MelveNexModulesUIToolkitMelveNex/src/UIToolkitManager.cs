@@ -75,9 +75,10 @@ namespace MelveNex.Modules.UIToolkitMelveNex
                 Task settingsLoaded = SettingsUISetup.FirstFrame();
                 MelveNexInitState.InitPhase = InitPhase.AfterFirstFrame;
                 // Signing in with a saved token reads the "remember me" setting, so it waits for
-                // the saved settings; without one it opens the login panel.
+                // the saved settings; without one it opens the login panel. It goes through
+                // UIActionsInterface as the program's callers do: its first use starts the reconnect check.
                 await settingsLoaded;
-                await UIActionsLogin.StandardLoginProcedure();
+                await UIActionsInterface.StandardLoginProcedure();
             }
             catch (Exception e)
             {

@@ -285,24 +285,34 @@ namespace MelveNex.UI.UIActions
 
             UIToolkitElements.CloudConnectionStatus.text = $"<color={WelveNixColors.GreenHex}>Online</color>";
 
+            // Every sign-in fills the user GUI again; each button keeps one click handler.
             UIToolkitElements.AddUserImage.ForEach(iconButtonWithLabel =>
             {
-                iconButtonWithLabel.Button.clicked += async () =>
-                {
-                    string filePath = await FileExplorer.ExploreForFilePath();
-                    if (filePath.Equals(""))
-                    {
-                        GlobalAppState.UserLog.AddMessage("User image file selection was canceled.");
-                        return;
-                    }
-
-                    byte[] imageBytes = FilesHelper.LoadBytesFromLocalFile(filePath);
-                    ApplyUserImageEverywhere(ImagesHelper.LoadTextureFromByteArray(imageBytes));
-                    await ServerActionsAPI.PushImageToServer(ImageType.User, imageBytes, MelveNexHierarchy.UserSpace);
-                };
+                iconButtonWithLabel.Button.clicked -= AddUserImage;
+                iconButtonWithLabel.Button.clicked += AddUserImage;
             });
 
             _ = LoadAndApplyUserImage();
+        }
+
+        /// <summary>
+        /// The picture is kept where ImagesManager reads the user image first (the thumbnails by
+        /// the user's id), so a later sign-in in this run shows it.
+        /// </summary>
+        private static async void AddUserImage()
+        {
+            string filePath = await FileExplorer.ExploreForFilePath();
+            if (filePath.Equals(""))
+            {
+                GlobalAppState.UserLog.AddMessage("User image file selection was canceled.");
+                return;
+            }
+
+            byte[] imageBytes = FilesHelper.LoadBytesFromLocalFile(filePath);
+            Texture2D userImage = ImagesHelper.LoadTextureFromByteArray(imageBytes);
+            SpaceThumbnails.SetThumbnail(SignedUserData.UserSpaceID, userImage);
+            ApplyUserImageEverywhere(userImage);
+            await ServerActionsAPI.PushImageToServer(ImageType.User, imageBytes, MelveNexHierarchy.UserSpace);
         }
 
         private static async Task LoadAndApplyUserImage()

@@ -62,6 +62,8 @@ namespace MelveNex.API.Content.Allocation
         {
             if (syncStateWithServer)
             {
+                // The opened spaces are written into the user's state before it is pushed.
+                MelveNexHierarchy.UserSpace.SpaceState.UnityTransformsToSerializableObject();
                 PushStateAPI.PushStateToServerAndAllClients(MelveNexHierarchy.UserSpace.RootState);
             }
         }

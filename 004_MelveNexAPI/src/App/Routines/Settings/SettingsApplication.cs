@@ -210,7 +210,10 @@ namespace MelveNex.API.App.Routines.Settings
 
         private static void Apply(CollabSettings settings)
         {
-            MultiplayerInterface.SwitchAutomaticCollaboration(settings.AutoCollab.Value);
+            // Only a change of this setting switches automatic collaboration: switching it off
+            // disconnects any session, which a changed microphone or speaker must leave running.
+            if (!EverApplied || settings.AutoCollab.Value != SettingsAppState.AppliedSettings.Collab.AutoCollab.Value)
+                MultiplayerInterface.SwitchAutomaticCollaboration(settings.AutoCollab.Value);
 
             VoiceInterface.SetMicrophoneEnabled(settings.MicrophoneEnabled.Value);
             VoiceInterface.SetSpeakerEnabled(settings.SpeakerEnabled.Value);
