@@ -14,13 +14,14 @@ namespace MelveNex.Player
         public static IEnumerable<VisualElement> Roots => UIToolkitQueries.UIDocuments.Values.Select(d => d.rootVisualElement);
 
         /// <summary>
-        /// The element with this name, a displayed one first, and of those one that nothing covers (e.g. a choice of an
-        /// open dropdown); else the text element showing this text (a list row's label, a dropdown's choice).
+        /// The element with this name, a displayed one first; else the text element showing this text (a list row's label,
+        /// a dropdown's choice), a displayed one that nothing covers first (the choice of an open dropdown, not the text under it).
         /// </summary>
         public static VisualElement Find(string name)
         {
             var all = Roots.SelectMany(r => r.Query<VisualElement>(name).ToList()).ToList();
-            if (all.Count == 0) all = Roots.SelectMany(r => r.Query<TextElement>().ToList()).Where(t => t.text == name).Cast<VisualElement>().ToList();
+            if (all.Count > 0) return all.FirstOrDefault(IsDisplayed) ?? all.FirstOrDefault();
+            all = Roots.SelectMany(r => r.Query<TextElement>().ToList()).Where(t => t.text == name).Cast<VisualElement>().ToList();
             return all.FirstOrDefault(e => IsDisplayed(e) && OnTop(e)) ?? all.FirstOrDefault(IsDisplayed) ?? all.FirstOrDefault();
         }
 

@@ -10,6 +10,7 @@ using MelveNex.Core.Data;
 using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 using MelveNex.Core.Data.RemoteContent;
 using MelveNex.Core.GlobalAppState;
+using MelveNex.Core.PrimalAppState;
 using MelveNex.Modules.Guides;
 using MelveNex.Modules.WelveNixClient;
 using MelveNex.Tests.API;
@@ -40,21 +41,34 @@ namespace MelveNex.Tests.Controls
             }
         }
 
-        /// <summary>The projects list opened (closed first when open): opening it syncs alice's spaces into it.</summary>
+        /// <summary>
+        /// Bob signed in from the login panel, for the jobs that write to the servers: a space opened with its live session on
+        /// the free licence pushes the user's workspace state, which every later sign-in of that user refuses (other areas sign alice in).
+        /// </summary>
+        private static void SignInBob()
+        {
+            UIJobs.TypedInput.Start();
+            if (SignedUserData.LoggedIn && SignedUserData.Email == "bob@melvenex.test") return;
+            LogOutIfSignedIn();
+            Lines("type login-user bob@melvenex.test", "type login-password bob-test-1", "click login-button");
+            Until(() => SignedUserData.LoggedIn && !LoginPanelDisplayed, "bob signed in");
+        }
+
+        /// <summary>The projects list opened (closed first when open): opening it syncs the user's spaces into it.</summary>
         private static void OpenProjectsList()
         {
             if (Displayed("projects-list")) Lines("click qb-button-projects");
             Lines("click qb-button-projects");
         }
 
-        /// <summary>Alice's seeded space opened from the projects list with the load button (its live session hosted).</summary>
+        /// <summary>Bob's seeded space opened from the projects list with the load button (its live session hosted).</summary>
         private static SpaceMetaData OpenSpace()
         {
-            SignInAlice();
+            SignInBob();
             _space ??= SeedSpaces();
             if (LoadedSpaces.IsLoaded(_space)) return _space;
             OpenProjectsList();
-            Until(() => AvailableProjects.List.Any(p => p.SpaceId == _space.SpaceId), "alice's spaces listed");
+            Until(() => AvailableProjects.List.Any(p => p.SpaceId == _space.SpaceId), "bob's spaces listed");
             var row = UIToolkitElements.ExplorerAvailableProjectsList.GetRootElementForIndex(AvailableProjects.List.FindIndex(p => p.SpaceId == _space.SpaceId));
             Lines("frames 10"); // the list's own selection steps run a frame each; a click meanwhile is ignored
             OnTheMainThread(() => UnityEngine.UIElements.StandIn.UIInput.Click(row));
@@ -128,7 +142,7 @@ namespace MelveNex.Tests.Controls
         [Fact]
         public void DraggingASpaceToTheTopOfTheReorderedListPostsTheNewOrder()
         {
-            SignInAlice();
+            SignInBob();
             string tag = Guid.NewGuid().ToString("N").Substring(0, 6);
             foreach (string name in new[] { "First " + tag, "Second " + tag })
             {
