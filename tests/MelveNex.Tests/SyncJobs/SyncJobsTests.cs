@@ -68,7 +68,7 @@ namespace MelveNex.Tests.SyncJobs
         public void APositionTypedInTheInspectorReachesCosmos() => SyncSpace.InTheOpenedSpace(space =>
         {
             MelveNexContentBase rock = SyncSpace.Select(space, "rock");
-            Lines("type position 7");
+            Lines("click transform-top", "frames 30", "type position 7"); // the transform panel opened (a fold of 0.3 s)
             float x = rock.Transform.localPosition.x;
             InCosmos(() => StoredState(rock)?.GameObjectTransformStore?[0] is float stored && Math.Abs(stored - x) < 1e-4, "the typed position in Cosmos");
         });

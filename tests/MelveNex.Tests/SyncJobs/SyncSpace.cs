@@ -59,12 +59,16 @@ namespace MelveNex.Tests.SyncJobs
             NothingLogged();
         }
 
-        /// <summary>The named mesh selected (its explorer row; the selection applies the licence's mods: Basic again).</summary>
+        /// <summary>
+        /// The named mesh selected from its row in the explorer (the space's group, its Surfaces list), the explorer
+        /// closed again; the selection applies the licence's mods: Basic again.
+        /// </summary>
         public static MelveNexContentBase Select(MelveNexSpace space, string mesh)
         {
             MelveNexContentBase content = space.Contents.StaticMeshes.Single(m => m.Name == mesh);
-            ApiSession.Run(() => MelveNex.API.Selection.SelectionAPI.SelectContent(content));
-            Lines("frames 5");
+            Lines("click qb-button-explorer", "click expansion-panel-top", "click Surfaces", "click " + mesh);
+            Until(() => GlobalSelector.SelectedContent == content && !GlobalSelector.SelectionIsDirty, "the mesh selected");
+            Lines("click qb-button-explorer");
             AppConfig.Mods[0] = BasicWithoutLiveSession;
             return content;
         }
