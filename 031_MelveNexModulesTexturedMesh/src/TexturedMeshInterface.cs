@@ -207,8 +207,9 @@ namespace MelveNex.Modules.TexturedMesh
         }
 
         /// <summary>
-        /// The mesh as WelveNix raw data to upload: one master entry named after the mesh, in
-        /// data coordinates, with its texture as PNG when it has one.
+        /// The mesh as WelveNix raw data to upload: one master entry named after the mesh (with
+        /// no slave parts, the list a master's reader takes), in data coordinates, with its
+        /// texture as PNG when it has one.
         /// </summary>
         public static List<WelveNixUnstructRawData> MelveNexToWelveNix(MelveNexStaticMeshData melveNexStaticMeshData)
         {
@@ -216,6 +217,7 @@ namespace MelveNex.Modules.TexturedMesh
 
             var header = new WelveNixMeshHeader();
             header.MetaData["isMaster"] = true;
+            header.MetaData["slaveResources"] = new List<string>();
             header.MetaData["name"] = melveNexStaticMeshData.Name;
 
             var rawData = new WelveNixUnstructRawData(header, welveNixMesh);
