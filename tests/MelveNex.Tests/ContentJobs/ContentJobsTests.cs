@@ -1,0 +1,212 @@
+using System;
+using System.IO;
+using System.Linq;
+using MelveNex.AppState;
+using MelveNex.Core.Data;
+using MelveNex.Core.Data.MelveNexContent;
+using MelveNex.Core.Data.MelveNexContent.Blocks;
+using MelveNex.Core.Data.MelveNexContent.GeoModelling;
+using MelveNex.Core.Data.MelveNexContent.Probes;
+using MelveNex.Core.Data.State;
+using MelveNex.Core.GlobalAppState;
+using MelveNex.Modules.Authorization;
+using MelveNex.Modules.WelveNixClient;
+using MelveNex.Tests.API;
+using MelveNex.UI.UIActions;
+using Xunit;
+using static MelveNex.Tests.UIJobs.TypedInput;
+
+namespace MelveNex.Tests.ContentJobs
+{
+    /// <summary>
+    /// Jobs D.31 (clip and sensor blocks), E.36-38 (the import wizard, OBJ, DXF and OMF files), F.40 (tablet anchor)
+    /// and F.42 (geomodelling), typed at the running program in alice's seeded space (a mesh "rock"), with the
+    /// Basic or Super mods the jobs need set for the test's own call only.
+    /// </summary>
+    public class ContentJobsTests
+    {
+        private static readonly string Data = Path.Combine(TestData.RepositoryRoot, "tests", "MelveNex.Tests", "ContentJobs", "Data");
+
+        private const WelveNixMods SuperWithoutLiveSession = WelveNixMods.SuperLicense & ~WelveNixMods.LiveSession;
+
+        private static WelveNixMods _mods;
+
+        /// <summary>
+        /// The seeded space opened as the load button opens it, with these mods (this call only) applied from its load on
+        /// and again before each of the job's clicks (JobLines), as a try's "mods" line: selections apply the licence's.
+        /// </summary>
+        private static void InAnOpenedSpace(Action<MelveNexSpace> job, WelveNixMods mods = BasicWithoutLiveSession)
+        {
+            SignInAlice();
+            foreach (MelveNexSpace loaded in MelveNexHierarchy.UserSpace.Contents.Spaces.ToArray())
+                ApiSession.Run(() => UIActionsInterface.UnloadSpace(loaded));
+            var meta = ApiSession.SeedSpace(withWell: false);
+            Logged.Clear();
+            WelveNixMods saved = AppConfig.Mods[0];
+            _mods = mods;
+            try
+            {
+                ModsAgain();
+                job(ApiSession.Run(() => UIActionsInterface.LoadSpace(meta)));
+            }
+            finally
+            {
+                AppConfig.Mods[0] = saved;
+                OnTheMainThread(() => MelveNex.API.App.Routines.Mods.ModsAPI.ApplyMods());
+            }
+        }
+
+        private static void ModsAgain() => OnTheMainThread(() => FeaturesModsInterface.ApplyMods(_mods));
+
+        /// <summary>The job's typed lines, the test's mods applied right before them.</summary>
+        private static void JobLines(params string[] lines)
+        {
+            ModsAgain();
+            Lines(lines);
+        }
+
+        /// <summary>The explorer's group of the opened space and its lists unfolded, as the user clicks them open.</summary>
+        private static void UnfoldTheExplorer(params string[] lists)
+        {
+            Lines("click explorer-tab-button", "frames 3", "click explorer-group-top", "frames 3");
+            foreach (string list in lists) ClickIn(list, "explorer-group-top");
+        }
+
+        /// <summary>Waits for what the background sync pushes, the test's mods held meanwhile (as a licence holding them would).</summary>
+        private static void UntilPushed(Func<bool> condition, string what) => Until(() =>
+        {
+            ModsAgain();
+            return condition();
+        }, what);
+
+        private static T CosmosItem<T>(T block) where T : AnnotationBaseBlock => ApiSession.Run(() =>
+            WelveNixClientInterface.GeneralQuery<T>($"SELECT * FROM c WHERE c.id = '{block.WelveNixResourceId}'", block.SpaceId)).FirstOrDefault();
+
+        [Fact]
+        public void ClipAndSensorBlocksAreShownMovedDeletedAndSavedToCosmos() => InAnOpenedSpace(space =>
+        {
+            UnfoldTheExplorer("Surfaces", "Objects");
+            Lines("click rock");
+            var rock = space.Contents.StaticMeshes.Single();
+            Until(() => GlobalSelector.SelectedContent == rock, "the mesh selected from the explorer");
+
+            JobLines("click annotation-inspector-add-block", "click annotation-inspector-add-sensor-block");
+            Until(() => rock.LinkedAnnotation?.Blocks.Count == 1, "a sensor block added");
+            JobLines("click annotation-inspector-add-block", "click annotation-inspector-add-clipping-block");
+            Until(() => rock.LinkedAnnotation.Blocks.Count == 2, "a clip block added");
+            var sensor = (AnnotationSensorBlock)rock.LinkedAnnotation.Blocks.First();
+            var clip = (AnnotationClipBlock)rock.LinkedAnnotation.Blocks.Last();
+            Assert.NotNull(clip.GameObject);
+            Until(() => Show("annotation-inspector-blocks-new").Contains("SensorBlockControl")
+                        && Show("annotation-inspector-blocks-new").Contains("ClipBlockControl"), "both blocks shown in the inspector");
+            UntilPushed(() => CosmosItem(clip) != null && CosmosItem(sensor) != null, "both blocks in Cosmos");
+
+            JobLines("click clip-block-enable");
+            Assert.False(clip.IsEnabled);
+            UntilPushed(() => CosmosItem(clip)?.IsEnabled == false, "the clip's switch in Cosmos");
+
+            // The selected block's menu (the clip's, added last): moved up above the sensor, then deleted.
+            ModsAgain();
+            ClickIn("selected-block-simple-panel", "more-options-button");
+            Lines("click MoveUp");
+            Until(() => clip.Order == 0 && sensor.Order == 1, "the clip moved above the sensor");
+            ModsAgain();
+            ClickIn("selected-block-simple-panel", "more-options-button");
+            Lines("click Delete");
+            Until(() => rock.LinkedAnnotation.Blocks.Count == 1, "the clip deleted");
+            Assert.Same(sensor, rock.LinkedAnnotation.Blocks.Single());
+            Assert.DoesNotContain(Logged, text => text.Contains("Unexpected annotation block type") || text.Contains("Failed to add block"));
+        });
+
+        [Fact]
+        public void TheExplorersImportButtonOpensTheImportWizard()
+        {
+            SignInAlice();
+            Lines("click explorer-tab-button", "click open-data-importer");
+            Until(() => Displayed("data-wizard"), "the import wizard open");
+
+            Assert.Contains("Surfaces", Show("data-wizard"));
+            Lines("click open-data-importer");
+            Until(() => !Displayed("data-wizard"), "the import wizard closed by the same button");
+        }
+
+        /// <summary>The wizard's page for one format, its path typed into the path row, and its load button clicked.</summary>
+        private static void Import(string format, string file)
+        {
+            Lines("click explorer-tab-button");
+            if (!Displayed("data-wizard")) Lines("click open-data-importer");
+            Lines("click data-surface-tab-button");
+            Until(() => MelveNex.Player.Screen.Find($"import-{format}-button") != null, "the wizard's Surfaces page shown");
+            Lines($"click import-{format}-button", $"click {format}-path-expand-down", $"type {format}-path-expand-down {Path.Combine(Data, file)}");
+            Until(() => Show($"{format}-surface-data-name").Contains(file), "the data name taken from the file");
+            JobLines("click data-importer-load-button");
+        }
+
+        [Fact]
+        public void AnImportedObjIsShownAgainAfterTheSpaceIsReopened() => InAnOpenedSpace(space =>
+        {
+            Import("obj", "tetra.obj");
+            Until(() => space.MetaData.ScanDataAddresses.Any(a => a.EndsWith("tetra")) && space.Contents.StaticMeshes.Count == 2,
+                "the OBJ spawned and its address in the space meta");
+            Until(() => ApiSession.Run(() => WelveNixClientInterface.GetMeshesFromMultipleFiles(space.MetaData, "scan_mesh/")).Count == 1,
+                "the OBJ uploaded");
+
+            ApiSession.Run(() => UIActionsInterface.UnloadSpace(space));
+            var reopened = ApiSession.Run(() => UIActionsInterface.LoadSpace(space.MetaData));
+
+            Assert.Contains(reopened.Contents.StaticMeshes, mesh => mesh.Name.EndsWith("tetra"));
+            UnfoldTheExplorer("Surfaces", "Objects");
+            Assert.Contains("tetra", Show("explorer-list"));
+            Assert.DoesNotContain(AllLogged, text => text.Contains("slaveResources") || text.Contains("No scan_mesh/ meshes found"));
+        });
+
+        [Fact]
+        public void DxfAndOmfFilesAreUploadedAndHandedToTheImporter() => InAnOpenedSpace(space =>
+        {
+            Import("dxf", "face.dxf");
+            Until(() => Stored(space, "imports/face.dxf"), "the DXF stored by the importer");
+            Import("omf", "empty.omf");
+            Until(() => Stored(space, "imports/empty.omf"), "the OMF stored by the importer");
+        });
+
+        private static bool Stored(MelveNexSpace space, string path)
+        {
+            try
+            {
+                return ApiSession.Run(() => WelveNixClientInterface.GetByteArrayFromBlob(space.SpaceId, path)).Length > 0;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        [Fact]
+        public void TheTabletAnchorIsPlacedOnTheSpace() => InAnOpenedSpace(space =>
+        {
+            JobLines("click spawn-tablet-anchor");
+
+            var anchor = space.Contents.Dictionary.Values.OfType<MelveNexProbe>().Single();
+            Assert.Same(space, anchor.ProbedContent);
+            Assert.True(anchor.ChildrenGameObjects.mobileAvatar.activeSelf);
+            Assert.False(anchor.ChildrenGameObjects.innerSphere.activeSelf);
+            Lines("click delete-virtual-tablet");
+            Assert.Empty(space.Contents.Dictionary.Values.OfType<MelveNexProbe>());
+            NothingLogged();
+        });
+
+        [Fact]
+        public void TheSpacesGeoModelIsListedSelectedAndSaved() => InAnOpenedSpace(space =>
+        {
+            var geoModel = space.Contents.GeoModels.Single();
+            UnfoldTheExplorer("GeoModels");
+            Lines("click GeoModel");
+            Until(() => GlobalSelector.LastSelectedGeoModel == geoModel, "the geomodel selected from the explorer");
+
+            JobLines("click save-geomodel-button");
+            Until(() => ApiSession.Run(() => WelveNixClientInterface.ReadContentState<GeoModelState>(geoModel.MelveNexContentId, space.SpaceId)) != null,
+                "the geomodel's state in Cosmos");
+            Assert.DoesNotContain(Logged, text => text.Contains("NullReferenceException"));
+        }, SuperWithoutLiveSession);
+    }
+}
