@@ -24,6 +24,7 @@ namespace UnityEngine.UIElements
         private InlineStyle _style;
         private ResolvedStyle _resolved;
         private VisualElement _parent;
+        /// <summary>The element the child was added to (Add/Insert), whose contentContainer may hold it: Unity's parent.</summary>
         private VisualElement _logicalParent;
         private Rect _layout;
         private int _layoutVersion = -1;
@@ -50,7 +51,6 @@ namespace UnityEngine.UIElements
         public VisualElementStyleSheetSet styleSheets => new VisualElementStyleSheetSet(this);
         public Hierarchy hierarchy => new Hierarchy(this);
         public virtual VisualElement contentContainer => this;
-        /// <summary>The logical parent, as Unity's: the element a child was added to, not its content container.</summary>
         public VisualElement parent => _logicalParent;
 
         // ----- classes -----
@@ -111,14 +111,14 @@ namespace UnityEngine.UIElements
                 throw new InvalidOperationException("You can't add directly to this VisualElement. Use hierarchy.Add() if you know what you're doing.");
             }
             if (container == this) hierarchy.Add(child); else container.Add(child);
-            child._logicalParent = this;
+            if (child != null) child._logicalParent = this;
         }
 
         public void Insert(int index, VisualElement element)
         {
             var container = contentContainer;
             if (container == this) hierarchy.Insert(index, element); else container?.Insert(index, element);
-            element._logicalParent = this;
+            if (element?._parent != null) element._logicalParent = this;
         }
 
         public void Remove(VisualElement element)
@@ -222,7 +222,8 @@ namespace UnityEngine.UIElements
                 }
                 child.RemoveFromHierarchy();
                 _owner._children.Insert(Math.Min(index, _owner._children.Count), child);
-                child._parent = child._logicalParent = _owner;
+                child._parent = _owner;
+                child._logicalParent = _owner;
                 LayoutVersion++;
                 child.SetPanel(_owner.panel);
             }
@@ -235,7 +236,8 @@ namespace UnityEngine.UIElements
             {
                 var child = _owner._children[index];
                 _owner._children.RemoveAt(index);
-                child._parent = child._logicalParent = null;
+                child._parent = null;
+                child._logicalParent = null;
                 LayoutVersion++;
                 child.SetPanel(null);
             }

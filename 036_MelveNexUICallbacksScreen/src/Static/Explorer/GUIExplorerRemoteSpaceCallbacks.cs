@@ -53,7 +53,6 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Explorer
             // a new platform must be added here.
             switch (AppConfig.Platform)
             {
-                case Platform.Windows:
                 case Platform.MetaQuest3:
                 case Platform.XR:
                 case Platform.Android:
@@ -164,7 +163,7 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Explorer
         internal static async Task AddTempNewProjectAndUpdateExplorer()
         {;
             await UserAPI.TempNewSpace();
-            UIToolkitElements.ExplorerAvailableProjectsList.SetSelection(0);
+            await SetSpaceMetaListSelection(0);
             UIToolkitElements.ExplorerAvailableProjectsList.RefreshItems();
             UIToolkitInterface.OpenInspector();
         }
