@@ -4,12 +4,10 @@ using MelveNex.API.Content.Server;
 using MelveNex.API.User;
 using MelveNex.AppState;
 using MelveNex.Core.Data;
-using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 using MelveNex.Core.Data.RemoteContent;
 using MelveNex.Core.GlobalAppState;
 using MelveNex.Tests.API;
 using UnityEngine.UIElements;
-using WelveNia.InputControls;
 using WelveNia.InputControls.Buttons;
 using Xunit;
 using static MelveNex.Tests.SpacesJobs.SpacesInput;
@@ -59,12 +57,11 @@ namespace MelveNex.Tests.SpacesJobs
             Select(shared);
 
             Assert.Contains(Bob, Show("users-with-access-list"));
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            Until(() => clock.Elapsed.TotalSeconds > 6, "a cold sync of the selected space (every 5 s): the role rows still edit its roles");
             WithBasicMods(() =>
             {
-                Lines("click edit-mode-button");
-                var role = UIToolkitElements.UsersWithAccessList.Q<DropdownSelectorControl>();
-                OnTheMainThread(() => role._dropdownField.value = role._dropdownField.choices.First(c => c.Contains(">Revoke<")));
-                Lines("click project-accept-changes");
+                Lines("click edit-mode-button", "click User", "click Revoke", "click project-accept-changes");
                 Until(() => !ControlsState.OnEditMode, "the changes saved");
             });
 

@@ -53,5 +53,13 @@ namespace MelveNex.Core.Data.RemoteContent
         }
 
         public override string ToString() => $"{SharedWith} ({Permissions})";
+
+        /// <summary>
+        /// The same user with the same permission: a synced list equal to the held one keeps the held
+        /// instances (AvailableProjectItem.OverrideFieldsWith), which the inspector's role dropdowns edit.
+        /// </summary>
+        public override bool Equals(object obj) => obj is SpacePermissionsClass other && other.SharedWith == SharedWith && other.Permissions == Permissions;
+
+        public override int GetHashCode() => (SharedWith, Permissions).GetHashCode();
     }
 }
