@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using Crosstales.FB;
 using MelveNex.API.App.Routines;
 using MelveNex.AppState;
 using MelveNex.Core;
@@ -81,21 +80,26 @@ namespace MelveNex.Tests.SpacesJobs
             }
         }
 
-        /// <summary>Picks a picture of the given size with add-user-picture, once, until the user's state holds it.</summary>
+        /// <summary>
+        /// Picks a picture of the given size with add-user-picture, once, until the user's state holds it; with Basic mods
+        /// for the click (the free licence may not push the user's own state).
+        /// </summary>
         private static void AddUserPicture(int width)
         {
             string file = Path.Combine(TestData.Folder, $"user-{width}.png");
             File.WriteAllBytes(file, new Texture2D(width, 2).EncodeToPNG());
             string before = MelveNexHierarchy.UserSpace.SpaceState.ThumbnailAddress;
             UserLog.UserLogUpdates.Clear();
-            FileBrowser.EnqueueSelection(file);
 
-            Lines("click add-user-picture");
-            Until(() => MelveNexHierarchy.UserSpace.SpaceState.ThumbnailAddress != before, "the picture uploaded");
-            string address = MelveNexHierarchy.UserSpace.SpaceState.ThumbnailAddress;
-            Until(() => ApiSession.Run(() => WelveNixClientInterface.ReadContentState<SpaceState>(SignedUserData.UserSpaceID, SignedUserData.UserSpaceID))
-                .ThumbnailAddress == address, "the user's state saved");
-            FileBrowser.ClearSelections();
+            WithBasicMods(() =>
+            {
+                Lines("pick " + file, "click add-user-picture");
+                Until(() => MelveNexHierarchy.UserSpace.SpaceState.ThumbnailAddress != before, "the picture uploaded");
+                string address = MelveNexHierarchy.UserSpace.SpaceState.ThumbnailAddress;
+                Until(() => ApiSession.Run(() => WelveNixClientInterface.ReadContentState<SpaceState>(SignedUserData.UserSpaceID, SignedUserData.UserSpaceID))
+                    .ThumbnailAddress == address, "the user's state saved");
+                NothingLogged();
+            });
             Assert.DoesNotContain(UserLog.UserLogUpdates, u => u.UserMessage.Contains("User image file selection was canceled."));
         }
 
