@@ -41,7 +41,7 @@ namespace MelveNex.Core.Data.MelveNexContent.Annotations
         /// </summary>
         public void HidePathField()
         {
-            var pathField = VisualElement?.Q<VisualElement>("image-path");
+            var pathField = VisualElement?.Q<VisualElement>("explorer-field");
             if (pathField != null)
             {
                 pathField.style.display = DisplayStyle.None;
