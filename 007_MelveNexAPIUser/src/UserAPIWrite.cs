@@ -187,6 +187,7 @@ namespace MelveNex.API.User {
                 await WelveNixClientInterface.PatchUserWithSpace(revokePermission.SharedWith, projectItem);
                 projectItem.RemovePermission(revokePermission);
                 projectItem.IsDeleted = false;
+                UserAPIRead.UpdateUsersWithAccessList(spaceMetaData);
             });
             return Task.WhenAll(taskEnumerable.ToList());       
         }

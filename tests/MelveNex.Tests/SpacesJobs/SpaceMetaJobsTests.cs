@@ -65,6 +65,7 @@ namespace MelveNex.Tests.SpacesJobs
                 Until(() => !ControlsState.OnEditMode, "the changes saved");
             });
 
+            Assert.DoesNotContain(Bob, Show("users-with-access-list"));
             Assert.DoesNotContain(ServerMeta(shared.SpaceId).AvailableProjectItem.SpacePermissions, p => p.SharedWith == Bob);
         }
 
