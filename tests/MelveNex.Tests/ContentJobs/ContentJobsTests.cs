@@ -99,11 +99,10 @@ namespace MelveNex.Tests.ContentJobs
             Assert.NotNull(clip.GameObject);
             Until(() => Show("annotation-inspector-blocks-new").Contains("SensorBlockControl")
                         && Show("annotation-inspector-blocks-new").Contains("ClipBlockControl"), "both blocks shown in the inspector");
-            UntilPushed(() => CosmosItem(clip) != null && CosmosItem(sensor) != null, "both blocks in Cosmos");
 
             JobLines("click clip-block-enable");
             Assert.False(clip.IsEnabled);
-            UntilPushed(() => CosmosItem(clip)?.IsEnabled == false, "the clip's switch in Cosmos");
+            UntilPushed(() => CosmosItem(clip)?.IsEnabled == false && CosmosItem(sensor) != null, "both blocks in Cosmos, the clip switched off");
 
             // The selected block's menu (the clip's, added last): moved up above the sensor, then deleted.
             ModsAgain();
