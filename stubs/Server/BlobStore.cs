@@ -191,22 +191,23 @@ namespace MelveNex.StandIn.Server
 
         /// <summary>
         /// Moves an uploaded import file ("{spaceId}/{file}" in the imports container) into the
-        /// space's container as "imports/{file}". Converting DXF/OMF to meshes is the real
-        /// server's own processing; this stand-in only stores. False when nothing was uploaded.
+        /// space's container as "imports/{file}" and returns its bytes (SurfaceImport turns them
+        /// into a mesh). Null when nothing was uploaded.
         /// </summary>
-        public async Task<bool> StoreImport(string spaceId, string fileName)
+        public async Task<byte[]> StoreImport(string spaceId, string fileName)
         {
             BlobClient uploaded = _service.GetBlobContainerClient(ImportsContainer)
                 .GetBlobClient(spaceId + "/" + fileName);
             try
             {
                 BlobDownloadResult result = (await uploaded.DownloadContentAsync()).Value;
-                await Write(spaceId, "imports/" + fileName, result.Content.ToArray(), result.Details.ContentType);
-                return true;
+                byte[] content = result.Content.ToArray();
+                await Write(spaceId, "imports/" + fileName, content, result.Details.ContentType);
+                return content;
             }
             catch (RequestFailedException e) when (e.Status == 404)
             {
-                return false;
+                return null;
             }
         }
 

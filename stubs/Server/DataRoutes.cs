@@ -1,7 +1,7 @@
 // Stand-in for the app's REST gateway (data routes under data-flows-le and subsurface-le): the
 // per-user available-projects list, space_meta per space, sharing, the clone orchestration, the
-// licence (always "User not found"), SAS hand-outs on Azurite and the import/processing uploads,
-// which this stand-in only stores.
+// licence (always "User not found"), SAS hand-outs on Azurite and the import/processing uploads
+// (DXF and OMF imports are turned into meshes by SurfaceImport; process_surface parts are only stored).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -133,9 +133,16 @@ namespace MelveNex.StandIn.Server
                     return Results.NotFound();
                 }
 
-                return await blobs.StoreImport(spaceId, fileName)
-                    ? Results.Accepted(null, new Dictionary<string, string> { ["stored"] = "imports/" + fileName })
-                    : Results.NotFound($"Nothing uploaded at {spaceId}/{fileName}");
+                byte[] uploaded = await blobs.StoreImport(spaceId, fileName);
+                if (uploaded == null)
+                {
+                    return Results.NotFound($"Nothing uploaded at {spaceId}/{fileName}");
+                }
+
+                string address = await SurfaceImport.Import(spaceId, fileName, uploaded, blobs, spaces);
+                return address == null
+                    ? Results.UnprocessableEntity($"No triangle surface in {fileName}, or no space_meta for {spaceId}")
+                    : Results.Accepted(null, new Dictionary<string, string> { ["stored"] = "imports/" + fileName, ["data_address"] = address });
             });
 
             // Processing surfaces is the real server's work; this stand-in stores the parts.

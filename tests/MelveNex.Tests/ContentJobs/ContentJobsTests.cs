@@ -159,26 +159,32 @@ namespace MelveNex.Tests.ContentJobs
             Assert.DoesNotContain(AllLogged, text => text.Contains("slaveResources") || text.Contains("No scan_mesh/ meshes found"));
         });
 
+        /// <summary>
+        /// A DXF (four 3DFACEs and a polyface base) and an OMF v1 file (one surface element, its geometry at z + 1) are
+        /// turned by the import service into meshes that the opened space picks up, and that a reopening of the space
+        /// from the server's space meta shows again.
+        /// </summary>
         [Fact]
-        public void DxfAndOmfFilesAreUploadedAndHandedToTheImporter() => InAnOpenedSpace(space =>
+        public void ImportedDxfAndOmfFilesAreShownAgainAfterTheSpaceIsReopened() => InAnOpenedSpace(space =>
         {
-            Import("dxf", "face.dxf");
-            Until(() => Stored(space, "imports/face.dxf"), "the DXF stored by the importer");
-            Import("omf", "empty.omf");
-            Until(() => Stored(space, "imports/empty.omf"), "the OMF stored by the importer");
-        });
+            Import("dxf", "pyramid.dxf");
+            Until(() => space.Contents.StaticMeshes.Any(mesh => mesh.Name == "pyramid"), "the DXF's mesh added to the opened space");
+            Import("omf", "ridge.omf");
+            Until(() => space.Contents.StaticMeshes.Any(mesh => mesh.Name == "ridge"), "the OMF's mesh added to the opened space");
 
-        private static bool Stored(MelveNexSpace space, string path)
-        {
-            try
-            {
-                return ApiSession.Run(() => WelveNixClientInterface.GetByteArrayFromBlob(space.SpaceId, path)).Length > 0;
-            }
-            catch (Exception)
-            {
-                return false;
-            }
-        }
+            ApiSession.Run(() => UIActionsInterface.UnloadSpace(space));
+            var reopened = ApiSession.Run(async () => await UIActionsInterface.LoadSpace(await WelveNixClientInterface.GetProjectMetaData(space.SpaceId)));
+
+            var pyramid = reopened.Contents.StaticMeshes.Single(mesh => mesh.Name == "pyramid").FullWelveNixMesh;
+            var ridge = reopened.Contents.StaticMeshes.Single(mesh => mesh.Name == "ridge").FullWelveNixMesh;
+            Assert.Equal(6, pyramid.Cells.Length / 3);
+            Assert.Contains(new UnityEngine.Vector3(1, 1, 1.5f), pyramid.Vertices);
+            Assert.Equal(2, ridge.Cells.Length / 3);
+            Assert.Contains(new UnityEngine.Vector3(2, 1, 1.5f), ridge.Vertices);
+            UnfoldTheExplorer("Surfaces");
+            Assert.Contains("pyramid", Show("Surfaces"));
+            Assert.Contains("ridge", Show("Surfaces"));
+        });
 
         [Fact]
         public void TheTabletAnchorIsPlacedOnTheSpace() => InAnOpenedSpace(space =>
