@@ -7,6 +7,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using MelveNex.API.Content.Allocation;
 using MelveNex.Core.Data;
@@ -15,13 +16,15 @@ using MelveNex.Modules.Multiplayer.ServerAllocation;
 using MelveNex.Modules.WelveNixClient.Cosmos;
 using UnityEngine;
 using UnityEngine.StandIn;
+using UnityEngine.UIElements;
 using UnityEngine.UIElements.StandIn;
+using MelveNex.Core.Data.GUI;
 
 namespace MelveNex.Player
 {
     public static class Program
     {
-        private const string Help = "commands: click <element name> | type <element-name> <text> | show <element-name> | open <link> | pick <path> | drag <list row> <place> | frames <n> | quit";
+        private const string Help = "commands: click <element name> | type <element-name> <text> | show <element-name> | open <link> | pick <path> | drag <list row> <place> | drag <control> view | frames <n> | quit";
 
         public static int Main(string[] args)
         {
@@ -109,6 +112,14 @@ namespace MelveNex.Player
                 else Crosstales.FB.FileBrowser.EnqueueSelection(path);
                 return true;
             }
+            if (command == "drag" && parts.Length > 2 && line.EndsWith(" view"))
+            {
+                // A control pressed and dragged off the UI into the 3D view, then released there.
+                var control = Screen.Find(line.Substring(command.Length, line.Length - command.Length - " view".Length).Trim());
+                if (control == null) Console.WriteLine("drag takes a control and view");
+                else DragIntoView(control);
+                return true;
+            }
             if (command == "drag" && parts.Length > 2)
             {
                 // The list row holding the element (a name or a shown text) pressed, dragged to the given place of its list (1 = first) and released there.
@@ -149,6 +160,39 @@ namespace MelveNex.Player
             }
             RunFrames(1);
             return true;
+        }
+
+        /// <summary>
+        /// The pointer enters the control and presses what the hover brought up for dragging (the topmost element that the
+        /// hover moved and that lies on top at its new place, else the control), moves into the 3D view
+        /// (the first point from the screen's centre, row by row, where no UI document picks an element but the Center's
+        /// Screen, which the view shows through) and releases there; the mouse's button is held meanwhile.
+        /// </summary>
+        private static void DragIntoView(VisualElement control)
+        {
+            var document = UIToolkitQueries.UIDocuments.Values.First(d => d.rootVisualElement.panel == control.panel);
+            float scale = document.panelSettings.scale * UnityEngine.Screen.dpi / document.panelSettings.referenceDpi;
+            Vector2 ToScreen(Vector2 point) => new Vector2(point.x * scale, UnityEngine.Screen.height - point.y * scale);
+            var elements = control.panel.visualTree.Query<VisualElement>().ToList();
+            var before = elements.Select(element => element.worldBound).ToList();
+            InputFeed.MoveMouse(ToScreen(control.worldBound.center));
+            UIInput.Enter(control);
+            RunFrames(2);
+            var handle = elements.Where((element, i) => element.worldBound != before[i] && element.visible && element.pickingMode == PickingMode.Position
+                                                        && element.panel?.Pick(element.worldBound.center) is { } picked && element.Contains(picked)).LastOrDefault() ?? control;
+            UIInput.Press(handle);
+            InputFeed.PressKey(KeyCode.Mouse0);
+            RunFrames(1);
+            Vector2 size = control.panel.visualTree.worldBound.size;
+            Vector2 view = Enumerable.Range(0, (int)size.y / 40).SelectMany(row => Enumerable.Range(0, (int)size.x / 40).Select(column =>
+                    size / 2 + new Vector2(column, row) * 20))
+                .FirstOrDefault(point => Screen.Roots.All(root => root.panel.Pick(point) is var picked && (picked == null || picked.name == "Screen")));
+            UIInput.Move(handle, view);
+            InputFeed.MoveMouse(ToScreen(view));
+            RunFrames(5);
+            UIInput.Release(handle, view);
+            InputFeed.ReleaseKey(KeyCode.Mouse0);
+            RunFrames(1);
         }
 
         /// <summary>Points the program at the stand-in servers named in the state file of stubs/servers.sh.</summary>

@@ -27,6 +27,18 @@ namespace UnityEngine.UIElements.StandIn
             Send(Target(to), PointerUpEvent.GetPooled(to.worldBound.center));
         }
 
+        /// <summary>The pointer enters the element, as it does on its way to a press.</summary>
+        public static void Enter(VisualElement element) => Send(element, PointerEnterEvent.GetPooled(element.worldBound.center));
+
+        /// <summary>Presses the pointer on the element's centre; the element keeps the pointer (a capture).</summary>
+        public static void Press(VisualElement element) => Send(element, PointerDownEvent.GetPooled(element.worldBound.center));
+
+        /// <summary>Moves the pressed pointer to a panel position; the element that took the press gets the move.</summary>
+        public static void Move(VisualElement pressed, Vector2 position) => Send(pressed, PointerMoveEvent.GetPooled(position));
+
+        /// <summary>Releases the pointer at a panel position; the element that took the press gets the release.</summary>
+        public static void Release(VisualElement pressed, Vector2 position) => Send(pressed, PointerUpEvent.GetPooled(position));
+
         /// <summary>The deepest pickable element at the element's centre when it lies inside the element, else the element.</summary>
         private static VisualElement Target(VisualElement element)
         {

@@ -19,7 +19,7 @@ using static MelveNex.Tests.UIJobs.TypedInput;
 namespace MelveNex.Tests.ContentJobs
 {
     /// <summary>
-    /// Jobs D.31 (clip and sensor blocks), E.36-38 (the import wizard, OBJ, DXF and OMF files), F.40 (tablet anchor)
+    /// Jobs D.31 (clip and sensor blocks), E.36-39 (the import wizard, OBJ, DXF and OMF files, a 3D object), F.40 (tablet anchor)
     /// and F.42 (geomodelling), typed at the running program in alice's seeded space (a mesh "rock"), with the
     /// Basic or Super mods the jobs need set for the test's own call only.
     /// </summary>
@@ -201,12 +201,30 @@ namespace MelveNex.Tests.ContentJobs
         });
 
         [Fact]
-        public void TheSpacesGeoModelIsListedSelectedAndSaved() => InAnOpenedSpace(space =>
+        public void ASphereDraggedIntoTheSpaceIsSpawnedListedAndSaved() => InAnOpenedSpace(space =>
+        {
+            JobLines("click add-3d-object", "drag objects-3d-sphere view");
+
+            var sphere = space.Contents.Dictionary.Values.OfType<MelveNexObject3D>().Single();
+            UnfoldTheExplorer("Objects");
+            Assert.Contains(sphere.Name, Show("Objects"));
+            UntilPushed(() => ApiSession.Run(() => WelveNixClientInterface.GetProjectMetaData(space.SpaceId)).Addresses.DataAddresses.Contains("object_3d/" + sphere.WelveNixResourceId),
+                "the sphere in the space's meta");
+        });
+
+        [Fact]
+        public void TheSpacesGeoModelIsComputedFromADraggedPointAndSaved() => InAnOpenedSpace(space =>
         {
             var geoModel = space.Contents.GeoModels.Single();
             UnfoldTheExplorer("GeoModels");
             Lines("click GeoModel");
             Until(() => GlobalSelector.LastSelectedGeoModel == geoModel, "the geomodel selected from the explorer");
+
+            var feature = geoModel.StructuralFrame.StructuralFeatures[0];
+            JobLines("drag geomodeling-inspector-add-surface-point view");
+            Until(() => feature.InterpolationInputPerElement._surfacePoints.Count == 1, "a surface point placed in the view");
+            JobLines("click compute-geomodel-button");
+            Until(() => feature.StaticMeshData?.UnityMesh.vertexCount > 0, "the surface computed through the point");
 
             JobLines("click save-geomodel-button");
             Until(() => ApiSession.Run(() => WelveNixClientInterface.ReadContentState<GeoModelState>(geoModel.MelveNexContentId, space.SpaceId)) != null,
