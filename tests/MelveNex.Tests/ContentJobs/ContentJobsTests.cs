@@ -207,7 +207,8 @@ namespace MelveNex.Tests.ContentJobs
 
             var sphere = space.Contents.Dictionary.Values.OfType<MelveNexObject3D>().Single();
             UnfoldTheExplorer("Objects");
-            Assert.Contains(sphere.Name, Show("Objects"));
+            // The row shows at most the name's first 20 characters.
+            Until(() => Show("Objects").Contains(sphere.Name[..Math.Min(20, sphere.Name.Length)]), "the sphere's row under Objects");
             UntilPushed(() => ApiSession.Run(() => WelveNixClientInterface.GetProjectMetaData(space.SpaceId)).Addresses.DataAddresses.Contains("object_3d/" + sphere.WelveNixResourceId),
                 "the sphere in the space's meta");
         });
