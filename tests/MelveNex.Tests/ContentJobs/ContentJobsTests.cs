@@ -201,7 +201,7 @@ namespace MelveNex.Tests.ContentJobs
         });
 
         [Fact]
-        public void ASphereDraggedIntoTheSpaceIsSpawnedListedAndSaved() => InAnOpenedSpace(space =>
+        public void ASphereDraggedIntoTheSpaceIsListedSavedAndShownAgainAfterReopening() => InAnOpenedSpace(space =>
         {
             JobLines("click add-3d-object", "drag objects-3d-sphere view");
 
@@ -211,6 +211,12 @@ namespace MelveNex.Tests.ContentJobs
             Until(() => Show("Objects").Contains(sphere.Name[..Math.Min(20, sphere.Name.Length)]), "the sphere's row under Objects");
             UntilPushed(() => ApiSession.Run(() => WelveNixClientInterface.GetProjectMetaData(space.SpaceId)).Addresses.DataAddresses.Contains("object_3d/" + sphere.WelveNixResourceId),
                 "the sphere in the space's meta");
+            UntilPushed(() => ApiSession.Run(() => WelveNixClientInterface.ReadContentState<Object3DState>(sphere.MelveNexContentId, space.SpaceId))?.Name == sphere.Name,
+                "the sphere's state in Cosmos");
+
+            ApiSession.Run(() => UIActionsInterface.UnloadSpace(space));
+            var reopened = ApiSession.Run(() => UIActionsInterface.LoadSpace(space.MetaData));
+            Assert.Equal(sphere.Name, reopened.Contents.Dictionary.Values.OfType<MelveNexObject3D>().Single().Name);
         });
 
         [Fact]

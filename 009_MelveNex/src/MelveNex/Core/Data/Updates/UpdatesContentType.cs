@@ -13,7 +13,8 @@ namespace MelveNex.Core.Data.Updates
         ProbeBlock,
         Spaces,
         GeoModel,
-        MelveNexContent = Content,
+        /// <summary>A new content's own state (Object3DAPI's create update), pushed as a state is.</summary>
+        MelveNexContent = State,
         MelveNex = Content,
         Block = AnnotationBlock,
         Object3D = 8,
