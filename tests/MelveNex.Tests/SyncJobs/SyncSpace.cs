@@ -30,7 +30,7 @@ namespace MelveNex.Tests.SyncJobs
     {
         /// <summary>
         /// Opens the space with the load button, runs the job in it with Basic mods, and closes it with the unload
-        /// button (as SpaceJobsTests.InTheLoadedSeededSpace, with the time a load takes on a busy machine).
+        /// button, through SpaceJobsTests.InTheLoadedSeededSpace, given the time a load takes on a busy machine.
         /// </summary>
         public static void InTheOpenedSpace(Action<MelveNexSpace> job)
         {
@@ -38,25 +38,12 @@ namespace MelveNex.Tests.SyncJobs
             SpaceJobsTests._seeded ??= Seed();
             Lines("click qb-button-projects");
             Until(() => AvailableProjects.List.Any(p => p.SpaceId == SpaceJobsTests._seeded.SpaceId), "alice's spaces listed");
-            SpaceJobsTests.SelectSeeded();
-            WithBasicMods(() =>
+            // The projects panel closed once the space is open: the inspector's lists and windows uncovered.
+            SpaceJobsTests.InTheLoadedSeededSpace(space =>
             {
-                Lines("click load-project-button");
-                Until(() => LoadedSpaces.IsLoaded(SpaceJobsTests._seeded) && !LoadedSpaces.CurrentlyLoadingAnySpace, "the space loaded", 90);
-                AppConfig.Mods[0] = BasicWithoutLiveSession; // again: the load's selection applied the licence's mods
-                Lines("click qb-button-projects"); // the projects panel closed: the inspector's lists and windows uncovered
-                MelveNexSpace space = LoadedSpaces.LoadedSpace;
-                try
-                {
-                    job(space);
-                }
-                finally
-                {
-                    Lines("click meta-unload-space-button");
-                    Until(() => !LoadedSpaces.AnySpaceIsLoaded && !MelveNexHierarchy.UserSpace.Contents.Spaces.Contains(space), "the space unloaded", 60);
-                }
-            });
-            NothingLogged();
+                Lines("click qb-button-projects");
+                job(space);
+            }, loadSeconds: 90, unloadSeconds: 60);
         }
 
         /// <summary>

@@ -63,14 +63,18 @@ namespace MelveNex.Tests.UIJobs
             Assert.StartsWith("https://", GUIUtility.systemCopyBuffer);
         }
 
-        /// <summary>Opens the seeded space with the load button (or the given line), runs the job in it, and closes it with the unload button.</summary>
-        internal static void InTheLoadedSeededSpace(Action<MelveNexSpace> job, string open = "click load-project-button", bool nothingLogged = true)
+        /// <summary>
+        /// Opens the seeded space with the load button (or the given line), runs the job in it, and closes it with the unload
+        /// button, each waited for the given seconds.
+        /// </summary>
+        internal static void InTheLoadedSeededSpace(Action<MelveNexSpace> job, string open = "click load-project-button", bool nothingLogged = true,
+            double loadSeconds = 20, double unloadSeconds = 20)
         {
             SelectSeeded();
             WithBasicMods(() =>
             {
                 Lines(open);
-                Until(() => LoadedSpaces.IsLoaded(_seeded) && !LoadedSpaces.CurrentlyLoadingAnySpace, "the space loaded");
+                Until(() => LoadedSpaces.IsLoaded(_seeded) && !LoadedSpaces.CurrentlyLoadingAnySpace, "the space loaded", loadSeconds);
                 AppConfig.Mods[0] = BasicWithoutLiveSession; // again: the load's selection applied the licence's mods
                 MelveNexSpace space = LoadedSpaces.LoadedSpace;
                 try
@@ -81,7 +85,7 @@ namespace MelveNex.Tests.UIJobs
                 {
                     Lines("click meta-unload-space-button");
                     // The loaded list drops it first; the selection's reset and the hierarchy's removal follow.
-                    Until(() => !LoadedSpaces.AnySpaceIsLoaded && !MelveNexHierarchy.UserSpace.Contents.Spaces.Contains(space), "the space unloaded");
+                    Until(() => !LoadedSpaces.AnySpaceIsLoaded && !MelveNexHierarchy.UserSpace.Contents.Spaces.Contains(space), "the space unloaded", unloadSeconds);
                 }
             });
             if (nothingLogged) NothingLogged();
