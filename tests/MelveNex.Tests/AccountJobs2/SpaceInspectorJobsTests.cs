@@ -35,7 +35,7 @@ namespace MelveNex.Tests.AccountJobs2
             Select(meta);
             WithBasicMods(() =>
             {
-                Lines("click load-project-button");
+                ClickLoadButton();
                 Until(() => LoadedSpaces.IsLoaded(meta) && !LoadedSpaces.CurrentlyLoadingAnySpace, "the space loaded", 60);
                 MelveNexSpace space = MelveNexHierarchy.LocalSpace(meta.SpaceId);
                 try

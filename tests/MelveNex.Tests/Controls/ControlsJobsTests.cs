@@ -73,7 +73,8 @@ namespace MelveNex.Tests.Controls
             Lines("frames 10"); // the list's own selection steps run a frame each; a click meanwhile is ignored
             OnTheMainThread(() => UnityEngine.UIElements.StandIn.UIInput.Click(row));
             Until(() => GlobalSelector.SelectedSpaceMeta?.SpaceId == _space.SpaceId, "the space selected");
-            Lines("frames 5", "click load-project-button");
+            Lines("frames 5");
+            ClickLoadButton();
             Until(() => LoadedSpaces.IsLoaded(_space) && !LoadedSpaces.CurrentlyLoadingAnySpace, "the space loaded", 60);
             return _space;
         }

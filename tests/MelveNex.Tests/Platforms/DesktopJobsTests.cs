@@ -27,7 +27,7 @@ namespace MelveNex.Tests.Platforms
             SpaceJobsTests.SelectSeeded();
             WithBasicMods(() =>
             {
-                Lines("click load-project-button");
+                ClickLoadButton();
                 // The load ends with the camera's 2.5 s focus, run frame by frame.
                 Until(() => LoadedSpaces.IsLoaded(SpaceJobsTests._seeded) && !LoadedSpaces.CurrentlyLoadingAnySpace, "the space loaded", 90);
                 MelveNexSpace space = LoadedSpaces.LoadedSpace;

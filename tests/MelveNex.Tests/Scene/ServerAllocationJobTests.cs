@@ -27,7 +27,7 @@ namespace MelveNex.Tests.Scene
             Lines("frames 5");
             WithBasicMods(() =>
             {
-                Lines("click load-project-button");
+                ClickLoadButton();
                 Until(() => GlobalSelector.LastSelectedSpace?.SpaceId == GlobalSelector.SelectedSpaceMeta.SpaceId, "the space open");
                 Lines("click spawn-server-button");
                 string spaceId = GlobalSelector.LastSelectedSpace.SpaceId;

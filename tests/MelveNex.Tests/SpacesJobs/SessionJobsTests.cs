@@ -45,7 +45,7 @@ namespace MelveNex.Tests.SpacesJobs
             ListSpaces(space);
             Select(space);
             AppConfig.Mods[0] = mods;
-            Lines("click load-project-button");
+            ClickLoadButton();
             Until(() => LoadedSpaces.IsLoaded(space) && !LoadedSpaces.CurrentlyLoadingAnySpace, "the space loaded", 60);
             OnTheMainThread(() => MelveNex.API.App.Routines.Mods.ModsAPI.ApplyMods());
         }

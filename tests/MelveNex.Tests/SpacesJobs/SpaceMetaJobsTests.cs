@@ -121,7 +121,7 @@ namespace MelveNex.Tests.SpacesJobs
 
             WithBasicMods(() =>
             {
-                Lines("click load-project-button");
+                ClickLoadButton();
                 Until(() => LoadedSpaces.IsLoaded(parent) && !LoadedSpaces.CurrentlyLoadingAnySpace, "the space loaded", 60);
                 Select(child);
                 AppConfig.Mods[0] = BasicWithoutLiveSession | WelveNixMods.Dev; // again after the selection; the subspace is a second space loaded

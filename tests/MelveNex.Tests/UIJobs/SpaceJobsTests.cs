@@ -64,16 +64,17 @@ namespace MelveNex.Tests.UIJobs
         }
 
         /// <summary>
-        /// Opens the seeded space with the load button (or the given line), runs the job in it, and closes it with the unload
+        /// Opens the seeded space with the load button once enabled (or the given line), runs the job in it, and closes it with the unload
         /// button, each waited for the given seconds.
         /// </summary>
-        internal static void InTheLoadedSeededSpace(Action<MelveNexSpace> job, string open = "click load-project-button", bool nothingLogged = true,
+        internal static void InTheLoadedSeededSpace(Action<MelveNexSpace> job, string open = null, bool nothingLogged = true,
             double loadSeconds = 20, double unloadSeconds = 20)
         {
             SelectSeeded();
             WithBasicMods(() =>
             {
-                Lines(open);
+                if (open == null) ClickLoadButton();
+                else Lines(open);
                 Until(() => LoadedSpaces.IsLoaded(_seeded) && !LoadedSpaces.CurrentlyLoadingAnySpace, "the space loaded", loadSeconds);
                 AppConfig.Mods[0] = BasicWithoutLiveSession; // again: the load's selection applied the licence's mods
                 MelveNexSpace space = LoadedSpaces.LoadedSpace;

@@ -114,6 +114,17 @@ namespace MelveNex.Tests.UIJobs
             }
         }
 
+        /// <summary>
+        /// Clicks the load button once it is enabled, as the user waits for it: the program enables it on a 200 ms tick when
+        /// no space is loaded or loading (a click on it disabled does nothing).
+        /// </summary>
+        public static void ClickLoadButton()
+        {
+            Button button = UIToolkitElements.LoadSpaceButton.Button;
+            Until(() => button.pickingMode == PickingMode.Position && !button.ClassListContains("unity-disabled"), "the load button enabled");
+            Lines("click load-project-button");
+        }
+
         /// <summary>Alice signed in from the login panel (logging out whoever is signed in first).</summary>
         public static void SignInAlice()
         {
