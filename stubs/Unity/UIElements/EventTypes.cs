@@ -226,7 +226,6 @@ namespace UnityEngine.UIElements
     public abstract class TransitionEventBase<T> : EventBase<T> where T : TransitionEventBase<T>, new()
     {
         public double elapsedTime { get; set; }
-        public override bool bubbles => false;
     }
 
     public sealed class TransitionRunEvent : TransitionEventBase<TransitionRunEvent> { }

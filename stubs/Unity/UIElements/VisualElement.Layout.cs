@@ -2,7 +2,7 @@
 // flex-like layout. Each displayed element takes its style width/height (pixels or percent of the parent's
 // content box), stretches across its parent's cross axis otherwise, sizes to its children along the main
 // axis (a leaf is 100x20), shares free main-axis space by flexGrow, and is stacked after its previous
-// siblings; absolute elements sit at left/top. Hidden (display none) elements get an empty rect.
+// siblings; absolute elements (inline or by a style sheet's class rule) sit at left/top. Hidden (display none) elements get an empty rect.
 using System;
 using System.Collections.Generic;
 
@@ -110,7 +110,14 @@ namespace UnityEngine.UIElements
             }
         }
 
-        private bool IsAbsolute => style.position.keyword == StyleKeyword.Undefined && style.position.value == Position.Absolute;
+        private bool IsAbsolute
+        {
+            get
+            {
+                var position = StyleSheet.For(this, nameof(IStyle.position)).position;
+                return position.keyword == StyleKeyword.Undefined && position.value == Position.Absolute;
+            }
+        }
         private bool IsHidden => style.display.keyword == StyleKeyword.Undefined && style.display.value == DisplayStyle.None;
 
         private static float Clamp(float v, StyleLength min, StyleLength max, float reference)
@@ -186,9 +193,10 @@ namespace UnityEngine.UIElements
                 var size = c.Measure(cw, ch, row && !c.IsAbsolute);
                 if (c.IsAbsolute)
                 {
-                    var cs = c.style;
-                    float x = Set(cs.left) ? cs.left.value.Resolve(rect.width) : Set(cs.right) ? rect.width - cs.right.value.Resolve(rect.width) - size.x : padL;
-                    float y = Set(cs.top) ? cs.top.value.Resolve(rect.height) : Set(cs.bottom) ? rect.height - cs.bottom.value.Resolve(rect.height) - size.y : padT;
+                    StyleLength left = StyleSheet.For(c, nameof(IStyle.left)).left, right = StyleSheet.For(c, nameof(IStyle.right)).right;
+                    StyleLength top = StyleSheet.For(c, nameof(IStyle.top)).top, bottom = StyleSheet.For(c, nameof(IStyle.bottom)).bottom;
+                    float x = Set(left) ? left.value.Resolve(rect.width) : Set(right) ? rect.width - right.value.Resolve(rect.width) - size.x : padL;
+                    float y = Set(top) ? top.value.Resolve(rect.height) : Set(bottom) ? rect.height - bottom.value.Resolve(rect.height) - size.y : padT;
                     c.Arrange(new Rect(x, y, size.x, size.y));
                     continue;
                 }

@@ -62,9 +62,24 @@ namespace UnityEngine.UIElements
             if (!string.IsNullOrEmpty(className) && !_classes.Contains(className))
             {
                 _classes.Add(className);
+                ClassesChanged();
             }
         }
-        public void RemoveFromClassList(string className) => _classes.Remove(className);
+        public void RemoveFromClassList(string className) { if (_classes.Remove(className)) ClassesChanged(); }
+
+        /// <summary>
+        /// A class change may move the layout; and the stand-in draws no style transitions, so the transition a class
+        /// change starts has ended at once: its end event is sent (it bubbles, as Unity's transition events do).
+        /// </summary>
+        private void ClassesChanged()
+        {
+            LayoutVersion++;
+            using (var end = TransitionEndEvent.GetPooled())
+            {
+                end.target = this;
+                SendEvent(end);
+            }
+        }
         public void ToggleInClassList(string className) => EnableInClassList(className, !ClassListContains(className));
         public void EnableInClassList(string className, bool enable)
         {

@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Linq;
 using System.Reflection;
 using System.Xml;
@@ -85,6 +86,8 @@ namespace UnityEngine.UIElements
                     templates[key] = FromFile(ResolvePath(src));
                     return;
                 case "Style":
+                    StyleSheet.Load(ResolvePath(xe.GetAttribute("src")));
+                    return;
                 case "AttributeOverrides":
                     return;
             }
@@ -247,9 +250,36 @@ namespace UnityEngine.UIElements
         public VisualTreeAsset templateSource { get; internal set; }
     }
 
-    /// <summary>A .uss style sheet: kept by reference; no rule is applied.</summary>
+    /// <summary>
+    /// A .uss style sheet. The single-class rules (".name { property: value; }") of a sheet a UXML Style tag names apply,
+    /// once loaded, to every element that carries the class where its inline style leaves the property unset; the
+    /// stand-in layout reads position and left/top/right/bottom through them. Other selectors are skipped.
+    /// </summary>
     public class StyleSheet : ScriptableObject
     {
+        private static readonly Dictionary<string, InlineStyle> ClassRules = new Dictionary<string, InlineStyle>();
+
+        internal static void Load(string path)
+        {
+            if (!File.Exists(path)) return;
+            var text = Regex.Replace(File.ReadAllText(path), @"/\*.*?\*/", "", RegexOptions.Singleline);
+            foreach (Match rule in Regex.Matches(text, @"^\s*\.([\w-]+)\s*\{([^}]*)\}", RegexOptions.Multiline))
+            {
+                if (!ClassRules.TryGetValue(rule.Groups[1].Value, out var style)) ClassRules[rule.Groups[1].Value] = style = new InlineStyle(null);
+                InlineStyleParser.Apply(style, rule.Groups[2].Value);
+            }
+        }
+
+        /// <summary>The style that gives the element's property: its inline style when set there, else a class rule's.</summary>
+        internal static IStyle For(VisualElement element, string property)
+        {
+            if (((InlineStyle)element.style).IsSet(property)) return element.style;
+            foreach (var c in element.GetClasses())
+            {
+                if (ClassRules.TryGetValue(c, out var rule) && rule.IsSet(property)) return rule;
+            }
+            return element.style;
+        }
     }
 
     public struct VisualElementStyleSheetSet : IEquatable<VisualElementStyleSheetSet>

@@ -30,6 +30,7 @@ namespace MelveNex.Tests.SceneUberTests
                 if (!AppConfig.AppliedMods.HasFlag(WelveNixMods.Super)) FeaturesModsInterface.ApplyMods(WelveNixMods.SuperLicense);
             };
             var signedIn = new HashSet<string>();
+            string report = Path.Combine(UnityEngine.Application.persistentDataPath, "TestReports", "UberTest0", "UberTest0.md");
             AppConfig.ModsAppliedEvent += super;
             try
             {
@@ -38,8 +39,8 @@ namespace MelveNex.Tests.SceneUberTests
                 Until(() =>
                 {
                     signedIn.Add(SignedUserData.Email);
-                    return AllLogged.Any(l => l.Contains("/UberTest1/"));
-                }, "UberTest0 ended and UberTest1 begun", 120);
+                    return File.Exists(report) && AllLogged.Any(l => l.Contains("/UberTest1/"));
+                }, "UberTest0 reported and UberTest1 begun", 300);
             }
             finally
             {
@@ -47,8 +48,12 @@ namespace MelveNex.Tests.SceneUberTests
             }
 
             Assert.Contains("tester.basic@accounts.example", signedIn);
-            Assert.Contains(Logged, l => l.Contains("UberTest0"));
             Assert.DoesNotContain(Logged, l => l.Contains(nameof(TypeInitializationException)));
+            // UberTest0 ran to its end through the quick bar, the importer and the offline start: its space was made
+            // and deleted again (the screenshot checks fail: no accepted image hashes, and the stand-in draws nothing).
+            string text = File.ReadAllText(report);
+            Assert.Contains("PASSED NewSpaceAvailableBeforeCleanup", text);
+            Assert.Contains("PASSED NewSpaceUnavailableAfterCleanup", text);
         }
     }
 }
