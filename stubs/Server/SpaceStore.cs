@@ -16,11 +16,15 @@ namespace MelveNex.StandIn.Server
         private readonly string _projectsDir;
         private readonly string _metaDir;
 
+        /// <summary>True when this start gave a new data folder the seeded spaces.</summary>
+        public bool SeededOnThisStart { get; }
+
         public SpaceStore(string dataDir)
         {
             bool first = !Directory.Exists(Path.Combine(dataDir, "space_meta"));
             _projectsDir = Directory.CreateDirectory(Path.Combine(dataDir, "available_projects")).FullName;
             _metaDir = Directory.CreateDirectory(Path.Combine(dataDir, "space_meta")).FullName;
+            SeededOnThisStart = first;
             if (first)
             {
                 Seed();

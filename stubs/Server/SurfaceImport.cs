@@ -63,6 +63,23 @@ namespace MelveNex.StandIn.Server
         }
 
         /// <summary>
+        /// On the first start: the DXF files spaces.seed.json names under "surfaces" (beside it), imported into their
+        /// seeded spaces as an upload is.
+        /// </summary>
+        public static void Seed(SpaceStore spaces, BlobStore blobs)
+        {
+            JsonNode seed = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "spaces.seed.json")));
+            foreach ((string spaceId, JsonNode files) in seed["surfaces"].AsObject())
+            {
+                foreach (JsonNode file in files.AsArray())
+                {
+                    string path = Path.Combine(AppContext.BaseDirectory, (string)file);
+                    Import(spaceId, Path.GetFileName(path).Replace(".seed", ""), File.ReadAllBytes(path), blobs, spaces).GetAwaiter().GetResult();
+                }
+            }
+        }
+
+        /// <summary>
         /// An ASCII DXF's ENTITIES section: each 3DFACE (corners 10-13/20-23/30-33; a triangle when
         /// the fourth corner repeats the third) and each POLYLINE flagged a polyface mesh (70 bit 64),
         /// whose VERTEX records are points (70 bit 64) or faces (70 bit 128, 1-based corners in

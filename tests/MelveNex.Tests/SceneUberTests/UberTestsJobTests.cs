@@ -40,7 +40,7 @@ namespace MelveNex.Tests.SceneUberTests
                 {
                     signedIn.Add(SignedUserData.Email);
                     return File.Exists(report) && AllLogged.Any(l => l.Contains("/UberTest1/"));
-                }, "UberTest0 reported and UberTest1 begun", 300);
+                }, "UberTest0 reported and UberTest1 begun", 300, frameMs: 16); // the Player's pace: the uber tests count frames
             }
             finally
             {

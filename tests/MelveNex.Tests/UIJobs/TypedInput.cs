@@ -102,15 +102,18 @@ namespace MelveNex.Tests.UIJobs
         public static bool LoginPanelDisplayed =>
             Screen.Roots.Any(r => r.Contains(UIToolkitElements.SigninWindow)) && Screen.IsDisplayed(UIToolkitElements.SigninWindow);
 
-        /// <summary>Lets frames run (with real time passing, for the servers and delays) until the condition holds.</summary>
-        public static void Until(Func<bool> condition, string what, double seconds = 20)
+        /// <summary>
+        /// Lets frames run (with real time passing, for the servers and delays) until the condition holds; frameMs is the
+        /// time each frame waits (the Player's own pace is 16 ms).
+        /// </summary>
+        public static void Until(Func<bool> condition, string what, double seconds = 20, int frameMs = 5)
         {
             var clock = Stopwatch.StartNew();
             while (!condition())
             {
                 Assert.True(clock.Elapsed.TotalSeconds < seconds, $"timed out waiting for: {what}; logged: {string.Join(" | ", Logged.Take(5))}");
                 Line("frames 1");
-                Thread.Sleep(5);
+                Thread.Sleep(frameMs);
             }
         }
 
