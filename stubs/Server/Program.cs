@@ -50,7 +50,7 @@ namespace MelveNex.StandIn.Server
             var tokens = new TokenIssuer(dataDir);
             var spaces = new SpaceStore(dataDir);
             var blobs = new BlobStore(blobEndpoint);
-            if (spaces.SeededOnThisStart) SurfaceImport.Seed(spaces, blobs);
+            if (spaces.SeedSurfaces != null) SurfaceImport.Seed(spaces.SeedSurfaces, spaces, blobs);
 
             WebApplication app = builder.Build();
             app.MapGet("/", () => "MelveNex REST gateway stand-in");

@@ -16,15 +16,17 @@ namespace MelveNex.StandIn.Server
         private readonly string _projectsDir;
         private readonly string _metaDir;
 
-        /// <summary>True when this start gave a new data folder the seeded spaces.</summary>
-        public bool SeededOnThisStart { get; }
+        /// <summary>
+        /// The meshes spaces.seed.json lists under "surfaces" (space id to DXF files beside it) when this start gave a new
+        /// data folder the seeded spaces; else null.
+        /// </summary>
+        public JsonObject SeedSurfaces { get; private set; }
 
         public SpaceStore(string dataDir)
         {
             bool first = !Directory.Exists(Path.Combine(dataDir, "space_meta"));
             _projectsDir = Directory.CreateDirectory(Path.Combine(dataDir, "available_projects")).FullName;
             _metaDir = Directory.CreateDirectory(Path.Combine(dataDir, "space_meta")).FullName;
-            SeededOnThisStart = first;
             if (first)
             {
                 Seed();
@@ -37,6 +39,7 @@ namespace MelveNex.StandIn.Server
         private void Seed()
         {
             JsonNode seed = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "spaces.seed.json")));
+            SeedSurfaces = seed["surfaces"].AsObject();
             foreach (JsonNode meta in seed["space_meta"].AsArray())
             {
                 WriteMeta((string)meta["id"], meta.DeepClone());

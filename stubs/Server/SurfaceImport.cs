@@ -63,13 +63,12 @@ namespace MelveNex.StandIn.Server
         }
 
         /// <summary>
-        /// On the first start: the DXF files spaces.seed.json names under "surfaces" (beside it), imported into their
-        /// seeded spaces as an upload is.
+        /// On the first start: the seed's DXF files (SpaceStore.SeedSurfaces, beside spaces.seed.json), imported into
+        /// their seeded spaces as an upload is.
         /// </summary>
-        public static void Seed(SpaceStore spaces, BlobStore blobs)
+        public static void Seed(JsonObject surfaces, SpaceStore spaces, BlobStore blobs)
         {
-            JsonNode seed = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "spaces.seed.json")));
-            foreach ((string spaceId, JsonNode files) in seed["surfaces"].AsObject())
+            foreach ((string spaceId, JsonNode files) in surfaces)
             {
                 foreach (JsonNode file in files.AsArray())
                 {
