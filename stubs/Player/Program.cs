@@ -57,7 +57,15 @@ namespace MelveNex.Player
                     RunFrames(1);
                     continue;
                 }
-                if (!Execute(line.Trim())) break;
+                // An exception thrown by what the line does (an event handler) is logged and the next line is read, as Unity goes on with the next frame.
+                try
+                {
+                    if (!Execute(line.Trim())) break;
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
             }
             return 0;
         }

@@ -15,15 +15,14 @@ namespace MelveNex.Player
         public static IEnumerable<VisualElement> Roots => UIToolkitQueries.UIDocuments.Values.Select(d => d.rootVisualElement);
 
         /// <summary>
-        /// The element with this name, a displayed one first; else the text element showing this text (with or without its
-        /// rich-text tags: a list row's label, a dropdown's choice, a link), a displayed one that nothing covers first (the
-        /// choice of an open dropdown, not the text under it).
+        /// The element with this name, else the text element showing this text (with or without its rich-text tags: a list
+        /// row's label, a dropdown's choice, a link); of several, a displayed one that nothing covers first (of panels laid
+        /// over each other, the copy on top; the choice of an open dropdown, not the text under it), then a displayed one.
         /// </summary>
         public static VisualElement Find(string name)
         {
             var all = Roots.SelectMany(r => r.Query<VisualElement>(name).ToList()).ToList();
-            if (all.Count > 0) return all.FirstOrDefault(IsDisplayed) ?? all.FirstOrDefault();
-            all = Roots.SelectMany(r => r.Query<TextElement>().ToList()).Where(t => t.text == name || Regex.Replace(t.text, "<[^>]+>", "") == name).Cast<VisualElement>().ToList();
+            if (all.Count == 0) all = Roots.SelectMany(r => r.Query<TextElement>().ToList()).Where(t => t.text == name || Regex.Replace(t.text, "<[^>]+>", "") == name).Cast<VisualElement>().ToList();
             return all.FirstOrDefault(e => IsDisplayed(e) && OnTop(e)) ?? all.FirstOrDefault(IsDisplayed) ?? all.FirstOrDefault();
         }
 

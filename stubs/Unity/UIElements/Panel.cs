@@ -40,7 +40,7 @@ namespace UnityEngine.UIElements
 
         public VisualElement PickAll(Vector2 point, List<VisualElement> picked) => PickIn(visualTree, point, picked);
 
-        private static VisualElement PickIn(VisualElement e, Vector2 point, List<VisualElement> all)
+        internal static VisualElement PickIn(VisualElement e, Vector2 point, List<VisualElement> all)
         {
             if (e.resolvedStyle.display == DisplayStyle.None)
             {

@@ -1,7 +1,7 @@
 // Stand-in helper (no Unity counterpart): what the Player uses to play the user's mouse and keyboard on
-// UI Toolkit elements. A click goes to the deepest pickable element at the element's centre (when it lies
-// inside the element, else to the element itself) as pointer and mouse down, up and click events; a drag
-// presses on one element and moves to and releases on another.
+// UI Toolkit elements. A click goes to the deepest pickable element of the element at its centre (the part the
+// user aims at, even where the plain layout lays another element over it; else to the element itself) as pointer
+// and mouse down, up and click events; a drag presses on one element and moves to and releases on another.
 namespace UnityEngine.UIElements.StandIn
 {
     public static class UIInput
@@ -39,12 +39,8 @@ namespace UnityEngine.UIElements.StandIn
         /// <summary>Releases the pointer at a panel position; the element that took the press gets the release.</summary>
         public static void Release(VisualElement pressed, Vector2 position) => Send(pressed, PointerUpEvent.GetPooled(position));
 
-        /// <summary>The deepest pickable element at the element's centre when it lies inside the element, else the element.</summary>
-        private static VisualElement Target(VisualElement element)
-        {
-            var picked = element.panel?.Pick(element.worldBound.center);
-            return picked != null && element.Contains(picked) ? picked : element;
-        }
+        /// <summary>The deepest pickable element of the element (itself or inside it) at its centre, else the element.</summary>
+        private static VisualElement Target(VisualElement element) => Panel.PickIn(element, element.worldBound.center, null) ?? element;
 
         /// <summary>Types text into a text field (the element or the first TextField inside it), as the user's edit.</summary>
         public static bool Type(VisualElement element, string text)
