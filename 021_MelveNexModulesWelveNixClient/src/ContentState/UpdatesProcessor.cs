@@ -130,8 +130,8 @@ namespace MelveNex.Modules.WelveNixClient.ContentState
         }
         
         /// <summary>
-        /// Reads the server state that matches the content's type and applies it with false as the
-        /// second argument.
+        /// Reads the server state that matches the content's type and applies it as the content's
+        /// state and its root (stored under the content's id, where its changes are written).
         /// </summary>
         private static async Task PullAndApplyState(MelveNexContentBase melveNexContent)
         {
@@ -142,23 +142,23 @@ namespace MelveNex.Modules.WelveNixClient.ContentState
                 case MelveNexSpace space:
                     space.SetState(await
                             WelveNixClientInterface.ReadContentState<SpaceState>(space.MelveNexContentId, space.SpaceId),
-                        false);
+                        true);
                     break;
                 case MelveNexStaticMeshData staticMesh:
                     staticMesh.SetState(await
                             WelveNixClientInterface.ReadContentState<StaticMeshState>(staticMesh.MelveNexContentId,
                                 staticMesh.SpaceId),
-                            false);
+                            true);
                     break;
 
                 case MelveNexGeoModel geoModel:
                     geoModel.SetState(await
                             WelveNixClientInterface.ReadContentState<GeoModelState>(geoModel.MelveNexContentId, geoModel.SpaceId),
-                        false);
+                        true);
                     break;
                 
                 case MelveNexObject3D object3D:
-                    object3D.SetState(await WelveNixClientInterface.ReadContentState<Object3DState>(object3D.MelveNexContentId, object3D.SpaceId), false);
+                    object3D.SetState(await WelveNixClientInterface.ReadContentState<Object3DState>(object3D.MelveNexContentId, object3D.SpaceId), true);
                     break;
 
                 // Volume and well updates are not supported and throw; well tubes are ignored.
