@@ -34,6 +34,8 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Windows
 	        {
 		        UIToolkitElements.AddModifierWindow.SetEnabled(true);
 		        UIToolkitElements.AddModifierWindow.style.display = DisplayStyle.Flex;
+		        // Back into the tree, where the window's own close button (CloseWindow) takes it out.
+		        UIToolkitElements.AddModifierWindow.OpenWindow(false);
 	        };
 	        UIToolkitElements.CloseModifierPanelButton.ClosePanelOnClick(UIToolkitElements.AddModifierWindow);
 	        
