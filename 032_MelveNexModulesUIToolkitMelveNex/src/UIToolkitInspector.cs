@@ -94,6 +94,8 @@ namespace MelveNex.Modules.UIToolkitMelveNex
                 content is MelveNexSpace ? DisplayStyle.None : DisplayStyle.Flex;
 
             SwitchToShowMelveNexContent(content);
+            // The modifiers list shows the selected content's, as read with it from the server.
+            UpdateModifiersList(content);
         }
 
         /// <summary>

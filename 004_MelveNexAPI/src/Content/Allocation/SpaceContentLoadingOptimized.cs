@@ -106,8 +106,9 @@ namespace MelveNex.API.Content.Allocation
                 melveNexMeshes.Select(async melveNexStaticMesh =>
                 {
                     #region Just loading this for debugging purposes
-                    // Only gathered for inspection; nothing below reads this list.
+                    // The mesh's stored meta (its modifiers) becomes its ContentMeta, as ContentMetaAPI.GetContentMetaAndSetItToContent sets it.
                     var contentMetas = listOfContentMeta.Where(x => x.WelveNixResourceId == melveNexStaticMesh.MelveNexContentId).ToList();
+                    if (contentMetas.Count > 0) melveNexStaticMesh.ContentMeta = new ContentMeta(contentMetas[0]);
                     #endregion
                     await TexturedMeshInterface.SpawnStaticMeshAsync(melveNexStaticMesh, localSpace, saveToCacheIfNotPresent: true,
                         melveNexContentCounter: melveNexStaticMesh.MelveNexContentCounter);
