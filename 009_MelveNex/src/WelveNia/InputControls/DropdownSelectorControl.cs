@@ -137,8 +137,8 @@ namespace WelveNia.InputControls
             itemValueType = DropdownItemValueType.Enum;
             EnumType = typeof(TEnum);
 
-            // Choices are the enum's declared names in order, and values are matched by name.
-            _dropdownField.choices = Enum.GetNames(EnumType).ToList();
+            // Choices are the enum's values in order, each once under its name (an alias adds none), and values are matched by name.
+            _dropdownField.choices = Enum.GetValues(EnumType).Cast<Enum>().Distinct().Select(v => v.ToString()).ToList();
         }
 
         private void SetUpDropdown(List<string> list)
@@ -209,7 +209,7 @@ namespace WelveNia.InputControls
             itemValueType = DropdownItemValueType.Enum;
             EnumType = typeof(TEnum);
 
-            _dropdownField.choices = Enum.GetNames(EnumType).ToList();
+            _dropdownField.choices = Enum.GetValues(EnumType).Cast<Enum>().Distinct().Select(v => v.ToString()).ToList();
 
             _dropdownField.index = Convert.ToInt32(enumeratorField);
         }
@@ -539,7 +539,7 @@ namespace WelveNia.InputControls
                 return;
             }
 
-            _dropdownField.choices = Enum.GetNames(typeof(TField)).ToList();
+            _dropdownField.choices = Enum.GetValues(typeof(TField)).Cast<Enum>().Distinct().Select(v => v.ToString()).ToList();
 
 
             var memberExpression = (System.Linq.Expressions.MemberExpression)propertyExpression.Body;
