@@ -1,7 +1,7 @@
 // Stand-in helper (no Unity counterpart): what the Player uses to play the user's mouse and keyboard on
 // UI Toolkit elements. A click goes to the deepest pickable element of the element at its centre (the part the
 // user aims at, even where the plain layout lays another element over it; else to the element itself) as pointer
-// and mouse down, up and click events; a drag presses on one element and moves to and releases on another.
+// and mouse down, up and click events (the press moving the keyboard focus there); a drag presses on one element and moves to and releases on another.
 namespace UnityEngine.UIElements.StandIn
 {
     public static class UIInput
@@ -14,6 +14,8 @@ namespace UnityEngine.UIElements.StandIn
             var target = Target(element);
             Send(target, PointerDownEvent.GetPooled(center, button, clickCount));
             Send(target, MouseDownEvent.GetPooled(PointerDownEvent.GetPooled(center, button, clickCount)));
+            // The press takes the keyboard focus to what it lands on, away from a text field typed in before.
+            if (target.canGrabFocus) target.Focus(); else target.focusController.focusedElement?.Blur();
             Send(target, PointerUpEvent.GetPooled(center, button, clickCount));
             Send(target, MouseUpEvent.GetPooled(PointerUpEvent.GetPooled(center, button, clickCount)));
             Send(target, ClickEvent.GetPooled(center, button, clickCount));
