@@ -8,6 +8,7 @@ using MelveNex.Core.Data.GUI;
 using MelveNex.Core.Data.RemoteContent;
 using MelveNex.Core.GlobalAppState;
 using MelveNex.Core.PrimalRoutines;
+using MelveNex.Modules.SpacesHelper;
 using WelveNia;
 using WelveNia.Container.Lists;
 using Unity.Services.Lobbies.Models;
@@ -29,21 +30,18 @@ namespace MelveNex.Modules.UIToolkitMelveNex
 
         //----------------------
         private static readonly List<ListElement3> _projectItemPool;
-        private static int _poolCount;
 
         const int MaxPoolSize = 40;
 
         static UIToolkitStaticLists()
         {
             _projectItemPool = new List<ListElement3>();
-            _poolCount = 0;
             
             
             AnnotationListItem = MelveNexLoader.Addressable<VisualTreeAsset>("annotation-list-item.uxml");
             DefaultThumbnail = MelveNexLoader.Addressable<Texture2D>("Icons/custom-icons/space2.png");
 
-            // Fire and forget: the pool fills over several frames, one row per yield, so it can
-            // still be short or empty when rows are first requested.
+            // Fire and forget: the pool fills over several frames, one row per yield.
             _ = AddItemsToThePool(MaxPoolSize);
         }
 
@@ -51,17 +49,9 @@ namespace MelveNex.Modules.UIToolkitMelveNex
         {
             get
             {
-                // Rows are handed out round robin, so the pool index wraps to 0. With 40 rows the
-                // 41st request gets the first row back, so more visible rows than the pool holds
-                // would share elements.
-                var item = _projectItemPool[_poolCount];
-                _poolCount++;
-                    
-                // Wraps against the pool's current count, which can still be growing.
-                if (_poolCount >= _projectItemPool.Count) 
-                    _poolCount = 0;
-                
-                return item;
+                // A pooled row is handed out only while no list holds it; when every pooled row is in use
+                // (the pool still filling, or more rows than it holds), a new row is made, so no row is shared.
+                return _projectItemPool.FirstOrDefault(row => row.parent == null) ?? new ListElement3();
             } 
         }
 
@@ -133,6 +123,10 @@ namespace MelveNex.Modules.UIToolkitMelveNex
                     // Unity objects test false when missing or destroyed, so the default icon
                     // covers both cases.
                     imageElement.style.backgroundImage = thumbnail ? thumbnail : DefaultThumbnail;
+                    // A picture the server holds for the space and not yet here is shown once GrabTexture has
+                    // downloaded (and stored) it, while the row still shows this space.
+                    if (!thumbnail && item.ThumbnailId != null && await SpacesHelperInterface.GrabTexture(item.ThumbnailId, item.SpaceId, ImageType.SpaceMetaThumbnail) is { } grabbed && item.Element == element)
+                        imageElement.style.backgroundImage = grabbed;
 
                     await Task.Yield();
                 };

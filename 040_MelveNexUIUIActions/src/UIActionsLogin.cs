@@ -201,7 +201,8 @@ namespace MelveNex.UI.UIActions
                 }
             }
 
-            else if (SettingsAppState.AppliedSettings.GUIContent.ShowPopUpWelcome.Value
+            // The welcome branch is taken only when a welcome window is assigned to show; otherwise the restore pop-up may come.
+            else if (ShowWelcomeWindow != null && SettingsAppState.AppliedSettings.GUIContent.ShowPopUpWelcome.Value
                      && !AppConfig.AppliedMods.HasFlag(WelveNixMods.PM)
                      && !GlobalAppState.SessionData.WasAppOpenedViaUri)
                 ShowWelcomeWindow?.Invoke();

@@ -2,7 +2,9 @@ using System.Threading.Tasks;
 using MelveNex.API.Content.Allocation;
 using MelveNex.API.Selection;
 using MelveNex.API.User;
+using MelveNex.Core.Data;
 using MelveNex.Core.Data.RemoteContent;
+using MelveNex.Modules.SpacesHelper;
 using MelveNex.Core.Data.GUI;
 using MelveNex.AppState;
 using MelveNex.UI.UIActions.Dynamic.Explorer;
@@ -24,6 +26,9 @@ namespace MelveNex.UI.UIActions
         {
             if (spaceMetaData == null) return;
             await SelectionAPI.SelectSpaceMeta(spaceMetaData);
+            // GrabTexture downloads a picture the server holds for the space (once: it stores it) for the inspector.
+            if (spaceMetaData.AvailableProjectItem.ThumbnailId != null)
+                await SpacesHelperInterface.GrabTexture(spaceMetaData.AvailableProjectItem.ThumbnailId, spaceMetaData.SpaceId, ImageType.SpaceMetaThumbnail);
             UserAPI.ChangeInspectorSpaceThumbnail(GlobalAppState.SpaceThumbnails.GetThumbnail(spaceMetaData));
             UserAPI.UpdateInspectorLists(spaceMetaData);
             // accept-add-space adds the selected space as a subspace of the loaded space selected last.

@@ -60,11 +60,11 @@ namespace MelveNex.Tests.SpacesJobs
         }
 
         [Fact]
-        public void WithTheWelcomePopUpOffTheNextSignInRestoresTheSpaceOpenedBefore()
+        public void WithDefaultSettingsTheNextSignInRestoresTheSpaceOpenedBefore()
         {
+            Assert.True(Applied.GUIContent.ShowPopUpWelcome.Value); // the default: no welcome window is assigned to show
             SpaceMetaData space = Seed("Restored");
             Load(space, WelveNixMods.BasicLicense);
-            SwitchSetting("settings-popup-welcome-toggle", () => !Applied.GUIContent.ShowPopUpWelcome.Value);
             try
             {
                 SignInAgain();
@@ -75,7 +75,6 @@ namespace MelveNex.Tests.SpacesJobs
             }
             finally
             {
-                SwitchSetting("settings-popup-welcome-toggle", () => Applied.GUIContent.ShowPopUpWelcome.Value);
                 SignInAgain(); // the spaces unloaded
             }
         }

@@ -101,7 +101,7 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Explorer
         
         #region Private methods.
 
-        private static async Task SetSpaceMetaListSelection(int index)
+        internal static async Task SetSpaceMetaListSelection(int index)
         {
             // Clears and yields one frame before reselecting, so the selection event fires even
             // when the same index is chosen again.

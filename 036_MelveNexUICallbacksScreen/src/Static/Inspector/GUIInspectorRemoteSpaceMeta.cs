@@ -275,10 +275,14 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
 
             // A temporary new space is taken out of the available list before leaving edit mode,
             // so a cancelled creation does not remain listed.
-            UIToolkitElements.CancelEditProjectData.clicked += () =>
+            UIToolkitElements.CancelEditProjectData.clicked += async () =>
             {
+                bool newSpaceSelected = GlobalSelector.IsSelected(UserAPI.TempNewSpaceMetaData);
                 UserAPI.RemoveTempNewSpaceFromAvailableList();
                 CancelEditingMode();
+                // The selection goes back to a listed space, so no sync asks the server for the cancelled one.
+                if (newSpaceSelected && AvailableProjects.List.Count > 0)
+                    await Explorer.GUIExplorerRemoteSpaceCallbacks.SetSpaceMetaListSelection(0);
             };
 
             UIToolkitElements.DuplicateSpaceButton.Button.clicked += Workspace.CloneSelectedSpace;
