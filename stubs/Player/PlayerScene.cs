@@ -7,6 +7,8 @@ using System.Linq;
 using System.Reflection;
 using MelveNex.Core.Data;
 using MelveNex.Modules.UIToolkitMelveNex;
+using MelveNex.UI.InputControls.ControllerBehaviours;
+using MelveNex.UI.InputControls.GlobalInputActions;
 using MelveNex.UI.MixedReality;
 using MelveNex.UI.MixedReality.Panel;
 using Microsoft.MixedReality.Toolkit.UI;
@@ -54,7 +56,8 @@ namespace MelveNex.Player
             camera.transform.position = new Vector3(0, 1, -10);
             var centerDocument = uiDocuments.transform.Find("Whole/Center").GetComponent<UIDocument>();
 
-            Scripts(SceneObject("MelveNex.UI.InputControls"),
+            var inputControls = SceneObject("MelveNex.UI.InputControls");
+            Scripts(inputControls,
                 "MelveNex.UI.InputControls.Components.GetPointerGeoLocatedCoordsComponent",
                 "MelveNex.UI.InputControls.GlobalInputActions.GlobalInputActionManager",
                 "MelveNex.UI.InputControls.CustomShortcutsComponent",
@@ -111,6 +114,10 @@ namespace MelveNex.Player
                 typeof(UIToolkitManager).FullName);
             typeof(UIToolkitManager).GetField("platform", BindingFlags.Instance | BindingFlags.NonPublic)
                 .SetValue(melveNex.GetComponent<UIToolkitManager>(), platform);
+            // The scene links the pointer's press and release to the sketch pen.
+            var selectEvents = inputControls.GetComponent<GlobalInputActionManager>();
+            selectEvents.SelectStartedEvent.AddListener(melveNex.GetComponent<SketchAtPointer>().GlobalInputActionSelectStart);
+            selectEvents.SelectEndedEvent.AddListener(melveNex.GetComponent<SketchAtPointer>().GlobalInputActionSelectEnd);
             melveNex.SetActive(true);
             return melveNex;
         }

@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -24,7 +25,7 @@ namespace MelveNex.Player
 {
     public static class Program
     {
-        private const string Help = "commands: click <element name> | type <element-name> <text> | show <element-name> | open <link> | pick <path> | drag <list row> <place> | drag <control> view | frames <n> | quit";
+        private const string Help = "commands: click <element name> | type <element-name> <text> | show <element-name> | open <link> | pick <path> | drag <list row> <place> | drag <control> view | stroke <x,y> <x,y> ... | frames <n> | quit";
 
         public static int Main(string[] args)
         {
@@ -140,6 +141,17 @@ namespace MelveNex.Player
                 RunFrames(1);
                 return true;
             }
+            if (command == "stroke" && parts.Length > 1)
+            {
+                // The pointer pressed in the 3D view at the first screen point (pixels from the bottom left, as Unity's mouse
+                // position), moved through the others and released at the last.
+                var points = line.Substring(command.Length).Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(point => point.Split(','))
+                    .Select(xy => xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)
+                                  && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float y) ? new Vector2(x, y) : (Vector2?)null).ToList();
+                if (points.Contains(null)) Console.WriteLine("stroke takes screen points x,y");
+                else Stroke(points.Select(point => point.Value).ToList());
+                return true;
+            }
             if (parts.Length < 2 || (command != "click" && command != "type" && command != "show"))
             {
                 Console.WriteLine(Help);
@@ -199,6 +211,25 @@ namespace MelveNex.Player
             InputFeed.MoveMouse(ToScreen(view));
             RunFrames(5);
             UIInput.Release(handle, view);
+            InputFeed.ReleaseKey(KeyCode.Mouse0);
+            RunFrames(1);
+        }
+
+        /// <summary>
+        /// The mouse moved to the first point, resting there while the program sees it leave the UI, and pressed; moved
+        /// through the others and released at the last, frames running at each.
+        /// </summary>
+        private static void Stroke(List<Vector2> points)
+        {
+            InputFeed.MoveMouse(points[0]);
+            RunFrames(5);
+            InputFeed.PressKey(KeyCode.Mouse0);
+            RunFrames(2);
+            foreach (Vector2 point in points.Skip(1))
+            {
+                InputFeed.MoveMouse(point);
+                RunFrames(2);
+            }
             InputFeed.ReleaseKey(KeyCode.Mouse0);
             RunFrames(1);
         }

@@ -36,6 +36,8 @@ namespace MelveNex.Modules.Annotations.Sketching.GameObjects
             switch (_sketch.ActivePenMode)
             {
                 case PenMode.Sketch:
+                case PenMode.PointWise:
+                case PenMode.StraightLine:
                 case PenMode.Erase:
                 case PenMode.Move:
                     // The pen is stretched vertically by the space's vertical exaggeration so it

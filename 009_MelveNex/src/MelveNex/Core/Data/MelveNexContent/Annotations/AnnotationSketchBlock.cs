@@ -31,7 +31,10 @@ namespace MelveNex.Core.Data.MelveNexContent.Annotations
         public PenMode ActivePenMode = PenMode.FreeHand;
         public Color PenColor = Color.white;
         public float PenSize { get; set; } = 0.01f;
-        public readonly List<SketchPolyline> Polylines = new();
+        /// <summary>
+        /// The strokes' ids, thicknesses and colours; their points are saved in the mesh at MeshBlobPathWithoutExtension.
+        /// </summary>
+        [JsonProperty("polylines")] public readonly List<SketchPolyline> Polylines = new();
 
         [JsonProperty("is_active")] public bool IsActive { get; set; } = true;
 

@@ -1,4 +1,5 @@
 using MelveNex.Core.CustomCollections;
+using Newtonsoft.Json;
 using UnityEngine;
 
 namespace MelveNex.Core.Data.MelveNexContent.Annotations
@@ -7,10 +8,14 @@ namespace MelveNex.Core.Data.MelveNexContent.Annotations
     /// One stroke of a sketch block: its control points, thickness and colour, and the tube mesh
     /// objects it is drawn with once spawned.
     /// </summary>
+    [JsonObject(MemberSerialization.OptIn)]
     public class SketchPolyline
     {
-        public int Id;
-        public float Thickness;
+        [JsonProperty("id")] public int Id;
+        [JsonProperty("thickness")] public float Thickness;
+        /// <summary>
+        /// Not serialized directly; it is saved and loaded through ColorStore.
+        /// </summary>
         public Color Color;
         public ObservableList<Vector3> ControlPoints = new();
 
@@ -31,6 +36,18 @@ namespace MelveNex.Core.Data.MelveNexContent.Annotations
             Id = id;
             Thickness = thickness;
             Color = color;
+        }
+
+        [JsonConstructor]
+        private SketchPolyline()
+        {
+        }
+
+        [JsonProperty("color")]
+        private float[] ColorStore
+        {
+            get => new[] { Color.r, Color.g, Color.b, Color.a };
+            set => Color = new Color(value[0], value[1], value[2], value[3]);
         }
     }
 }
