@@ -437,6 +437,18 @@ namespace MelveNex.Modules.HyperLink
                             texture2DIcon =
                                 MelveNexLoader.Addressable<Texture2D>("icons-white/pen-tool.png");
                             break;
+                        case BlockType.View:
+                            texture2DIcon =
+                                MelveNexLoader.Addressable<Texture2D>("icons-white/camera.png");
+                            break;
+                        case BlockType.Sketch:
+                            texture2DIcon =
+                                MelveNexLoader.Addressable<Texture2D>("icons-white/pen-tool.png");
+                            break;
+                        case BlockType.Sensor:
+                            texture2DIcon =
+                                MelveNexLoader.Addressable<Texture2D>("icons-white/command.png");
+                            break;
 
                         default:
                             throw new ArgumentOutOfRangeException(nameof(block), block, null);
@@ -486,6 +498,15 @@ namespace MelveNex.Modules.HyperLink
                             break;
                         case BlockType.Note:
                             icon = 8;
+                            break;
+                        case BlockType.View:
+                            icon = 9;
+                            break;
+                        case BlockType.Sketch:
+                            icon = 10;
+                            break;
+                        case BlockType.Sensor:
+                            icon = 11;
                             break;
 
                         default:

@@ -44,6 +44,9 @@ namespace UnityEngine.UIElements
 
         internal ScrollView scrollView { get; }
 
+        /// <summary>As Unity's: the list's children (its items) are its scroll view's content.</summary>
+        public override VisualElement contentContainer => scrollView.contentContainer;
+
         public event Action<IEnumerable<object>> itemsChosen;
         public event Action<IEnumerable<object>> selectionChanged;
         public event Action<IEnumerable<int>> selectedIndicesChanged;
