@@ -16,6 +16,7 @@ using MelveNex.Core.Data.RemoteContent;
 using MelveNex.Core.GlobalAppState;
 using MelveNex.Core.PrimalAppState;
 using MelveNex.Modules.SpacesHelper;
+using MelveNex.Modules.UIToolkitMelveNex;
 using MelveNex.UI.UIActions.Dynamic.Explorer;
 using WelveNia.Container.Advanced;
 using UnityEngine;
@@ -240,6 +241,9 @@ namespace MelveNex.UI.UIActions
             }
 
             space.ExplorerVisualElement.RebuildListViews();
+            // A folded list is out of the tree that RebuildListViews queries: new meshes (a DXF's,
+            // an OMF's) are listed as an OBJ import lists its own.
+            UIToolkitInterface.RefreshExplorerProjectContentListView(space, MelveNexContentType.StaticMesh);
 
             foreach (MelveNexSpace childSpace in space.Contents.Spaces)
             {
