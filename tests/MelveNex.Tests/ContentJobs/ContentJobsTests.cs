@@ -35,7 +35,7 @@ namespace MelveNex.Tests.ContentJobs
         /// The seeded space opened as the load button opens it, with these mods (this call only) applied from its load on
         /// and again before each of the job's clicks (JobLines), as a try's "mods" line: selections apply the licence's.
         /// </summary>
-        private static void InAnOpenedSpace(Action<MelveNexSpace> job, WelveNixMods mods = BasicWithoutLiveSession)
+        internal static void InAnOpenedSpace(Action<MelveNexSpace> job, WelveNixMods mods = BasicWithoutLiveSession)
         {
             SignInAlice();
             foreach (MelveNexSpace loaded in MelveNexHierarchy.UserSpace.Contents.Spaces.ToArray())
@@ -56,30 +56,30 @@ namespace MelveNex.Tests.ContentJobs
             }
         }
 
-        private static void ModsAgain() => OnTheMainThread(() => FeaturesModsInterface.ApplyMods(_mods));
+        internal static void ModsAgain() => OnTheMainThread(() => FeaturesModsInterface.ApplyMods(_mods));
 
         /// <summary>The job's typed lines, the test's mods applied right before them.</summary>
-        private static void JobLines(params string[] lines)
+        internal static void JobLines(params string[] lines)
         {
             ModsAgain();
             Lines(lines);
         }
 
         /// <summary>The explorer's group of the opened space and its lists unfolded, as the user clicks them open.</summary>
-        private static void UnfoldTheExplorer(params string[] lists)
+        internal static void UnfoldTheExplorer(params string[] lists)
         {
             Lines("click explorer-tab-button", "frames 3", "click explorer-group-top", "frames 3");
             foreach (string list in lists) ClickIn(list, "explorer-group-top");
         }
 
         /// <summary>Waits for what the background sync pushes, the test's mods held meanwhile (as a licence holding them would).</summary>
-        private static void UntilPushed(Func<bool> condition, string what) => Until(() =>
+        internal static void UntilPushed(Func<bool> condition, string what) => Until(() =>
         {
             ModsAgain();
             return condition();
         }, what);
 
-        private static T CosmosItem<T>(T block) where T : AnnotationBaseBlock => ApiSession.Run(() =>
+        internal static T CosmosItem<T>(T block) where T : AnnotationBaseBlock => ApiSession.Run(() =>
             WelveNixClientInterface.GeneralQuery<T>($"SELECT * FROM c WHERE c.id = '{block.WelveNixResourceId}'", block.SpaceId)).FirstOrDefault();
 
         [Fact]
@@ -130,7 +130,7 @@ namespace MelveNex.Tests.ContentJobs
         }
 
         /// <summary>The wizard's page for one format, its path typed into the path row, and its load button clicked.</summary>
-        private static void Import(string format, string file)
+        internal static void Import(string format, string file)
         {
             Lines("click explorer-tab-button");
             if (!Displayed("data-wizard")) Lines("click open-data-importer");
