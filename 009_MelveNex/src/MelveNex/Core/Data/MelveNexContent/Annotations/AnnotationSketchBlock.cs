@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using MelveNex.Core.Data.MelveNexContent.Blocks;
 using MelveNex.Core.Data.Updates;
 using Newtonsoft.Json;
@@ -31,12 +32,21 @@ namespace MelveNex.Core.Data.MelveNexContent.Annotations
         public PenMode ActivePenMode = PenMode.FreeHand;
         public Color PenColor = Color.white;
         public float PenSize { get; set; } = 0.01f;
-        /// <summary>
-        /// The strokes' ids, thicknesses and colours; their points are saved in the mesh at MeshBlobPathWithoutExtension.
-        /// </summary>
-        [JsonProperty("polylines")] public readonly List<SketchPolyline> Polylines = new();
+        public readonly List<SketchPolyline> Polylines = new();
 
         [JsonProperty("is_active")] public bool IsActive { get; set; } = true;
+
+        /// <summary>
+        /// The strokes' ids, thicknesses and colours as saved (their points are in the mesh at
+        /// MeshBlobPathWithoutExtension). Written from a copy, as the push serialises the block off
+        /// the main thread while strokes are added; read by adding the strokes not held yet.
+        /// </summary>
+        [JsonProperty("polylines")]
+        private SketchPolyline[] PolylinesStore
+        {
+            get => Polylines.ToArray();
+            set => Polylines.AddRange(value.Where(saved => Polylines.All(polyline => polyline.Id != saved.Id)).ToList());
+        }
 
         public Color SelectedColor
         {
