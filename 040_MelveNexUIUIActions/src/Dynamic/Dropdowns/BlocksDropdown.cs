@@ -41,7 +41,7 @@ namespace MelveNex.UI.UIActions.Dynamic.Dropdowns
 
             // Each action captures this block instance. Later menu clicks act on that block even
             // after it has been moved.
-            btnMenu.AppendAction("Delete", _ => { AnnotationsBlocksAPI.RemoveBlock(block); }, 
+            btnMenu.AppendAction("Delete", _ => { UIActionsAnnotationsProbes.RemoveBlock(block); }, 
                                  DropdownMenuAction.AlwaysEnabled, trashCIData);
             btnMenu.AppendAction("MoveUp", _ => { AnnotationsBlocksAPI.MoveBlockUp(block); }, 
                                  DropdownMenuAction.AlwaysEnabled, arrowUpCircleCIData);
