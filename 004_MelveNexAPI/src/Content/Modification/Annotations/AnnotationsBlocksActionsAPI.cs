@@ -333,6 +333,9 @@ namespace MelveNex.API.Content.Modification.Annotations
                 // keeps its local path.
                 block.IsUploaded = true;
                 block.ImagePath = fileName;
+                block.TrySetUpdateBuffer(Update.CreateUpdateForBlocks(UpdatesContentType.AnnotationBlock, ActionType.Modify,
+                    block.MelveNexContentId, block.Annotation.MelveNexContentId, "Image Path", block.ImagePath, entryName: block.Name));
+                AnnotationBaseBlock.OnBaseBlockChanged?.Invoke(block);
                 block.HidePathField();
             }
             catch (System.Exception e)

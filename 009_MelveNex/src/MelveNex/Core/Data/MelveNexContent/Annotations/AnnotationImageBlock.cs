@@ -24,10 +24,12 @@ namespace MelveNex.Core.Data.MelveNexContent.Annotations
             BlockType = baseBlockArgs.BlockType;
             IsNew = baseBlockArgs.IsNew;
             DataContainerId = baseBlockArgs.DataContainerId ?? $"{MelveNex.Core.PrimalRoutines.Random.SystemRandom.Next()}";
+            _name = baseBlockArgs.BlockName ?? MelveNex.Core.PrimalRoutines.Random.GetRandomAnimalName() ?? "";
             Address = $"{BlockType}/{WelveNixResourceId}";
             VisualElement = new WelveNia.Container.Blocks.ImageBlockControl();
             AllInstances.Add(this);
             Annotation = annotation;
+            _order = annotation.Blocks.Count;
             annotation.AddBlockToAnnotation(this);
         }
 

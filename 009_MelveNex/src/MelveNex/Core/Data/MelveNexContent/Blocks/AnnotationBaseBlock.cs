@@ -19,7 +19,7 @@ namespace MelveNex.Core.Data.MelveNexContent.Blocks
         private MelveNexAnnotation _annotation;
 
         [JsonProperty("name")]
-        private string _name;
+        protected string _name;
 
         private WelveNia.WelveNixVisualElement _tempVisualElementForBindingBecauseOOPIsEvil;
         public string Address;
@@ -95,7 +95,7 @@ namespace MelveNex.Core.Data.MelveNexContent.Blocks
         /// Position of the block within its annotation; -1 until the constructor places it.
         /// </summary>
         [JsonProperty("block_index")]
-        private int _order = -1;
+        protected int _order = -1;
 
         /// <summary>
         /// Every constructed block is registered here and only Dispose removes it, so blocks that
