@@ -211,12 +211,13 @@ namespace MelveNex.Tests.ContentJobs
             Until(() => Show("Objects").Contains(sphere.Name[..Math.Min(20, sphere.Name.Length)]), "the sphere's row under Objects");
             UntilPushed(() => ApiSession.Run(() => WelveNixClientInterface.GetProjectMetaData(space.SpaceId)).Addresses.DataAddresses.Contains("object_3d/" + sphere.WelveNixResourceId),
                 "the sphere in the space's meta");
-            UntilPushed(() => ApiSession.Run(() => WelveNixClientInterface.ReadContentState<Object3DState>(sphere.MelveNexContentId, space.SpaceId))?.Name == sphere.Name,
-                "the sphere's state in Cosmos");
+            UnityEngine.Vector3 dropped = sphere.Transform.localPosition;
+            UntilPushed(() => ApiSession.Run(() => WelveNixClientInterface.ReadContentState<Object3DState>(sphere.MelveNexContentId, space.SpaceId))?.GameObjectTransformStore?.Take(3).SequenceEqual(new[] { dropped.x, dropped.y, dropped.z }) == true,
+                "the sphere's state in Cosmos, where it was dropped");
 
             ApiSession.Run(() => UIActionsInterface.UnloadSpace(space));
-            var reopened = ApiSession.Run(() => UIActionsInterface.LoadSpace(space.MetaData));
-            Assert.Equal(sphere.Name, reopened.Contents.Dictionary.Values.OfType<MelveNexObject3D>().Single().Name);
+            var reopened = ApiSession.Run(() => UIActionsInterface.LoadSpace(space.MetaData)).Contents.Dictionary.Values.OfType<MelveNexObject3D>().Single();
+            Assert.Equal((sphere.Name, dropped), (reopened.Name, reopened.Transform.localPosition));
         });
 
         [Fact]

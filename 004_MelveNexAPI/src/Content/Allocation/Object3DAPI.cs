@@ -59,6 +59,7 @@ namespace MelveNex.API.Content.Allocation
                 var newUpdate = Update.CreateUpdateForState(UpdatesContentType.MelveNexContent, ActionType.Create,
                     melveNexObject3D.MelveNexContentId, "Content", null, null, melveNexObject3D.Name);
                 melveNexObject3D.Object3DState.TrySetUpdateBuffer(newUpdate);
+                melveNexObject3D.Object3DState.UnityTransformsToSerializableObject();
                 melveNexObject3D.Object3DState.ApplyBaseState();
             }
             catch (System.Exception e)
