@@ -362,7 +362,9 @@ namespace MelveNex.Modules.TexturedMesh
             Mesh unityMesh = melveNexStaticMeshData.UnityMesh;
             if (welveNixMesh == null || unityMesh == null) return;
 
-            if (welveNixMesh.ScalingParam == null && melveNexStaticMeshData.ScalingParam != null)
+            // A geomodel's computed surface comes in the model's coordinates, as its points were sent: not scaled again.
+            if (welveNixMesh.ScalingParam == null && melveNexStaticMeshData.ScalingParam != null &&
+                !melveNexStaticMeshData.Space.Contents.GeoModels.Any(model => model.StructuralFrame.StructuralFeatures.Any(feature => feature.StaticMeshData == melveNexStaticMeshData)))
             {
                 welveNixMesh.ScalingParam = melveNexStaticMeshData.ScalingParam;
                 unityMesh.vertices = welveNixMesh.VerticesGame;

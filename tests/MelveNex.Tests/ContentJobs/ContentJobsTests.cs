@@ -233,11 +233,21 @@ namespace MelveNex.Tests.ContentJobs
             Until(() => feature.InterpolationInputPerElement._surfacePoints.Count == 1, "a surface point placed in the view");
             JobLines("click compute-geomodel-button");
             Until(() => feature.StaticMeshData?.UnityMesh.vertexCount > 0, "the surface computed through the point");
+            // The plane shown (its mesh filter's mesh) at the dragged point's height.
+            UnityEngine.Transform point = feature.InterpolationInputPerElement._surfacePoints.Single().GameObject.transform;
+            UnityEngine.Vector3 Plane() => feature.StaticMeshData.GameObject.transform.TransformPoint(feature.StaticMeshData.MeshFilter.sharedMesh.vertices[0]);
+            Until(() => UnityEngine.Mathf.Abs(Plane().y - point.position.y) < 1e-3, "the plane at the point's height");
+            UnityEngine.Vector3 placed = point.localPosition;
 
             JobLines("click save-geomodel-button");
-            Until(() => ApiSession.Run(() => WelveNixClientInterface.ReadContentState<GeoModelState>(geoModel.MelveNexContentId, space.SpaceId)) != null,
-                "the geomodel's state in Cosmos");
+            Until(() => ApiSession.Run(() => WelveNixClientInterface.ReadContentState<GeoModelState>(geoModel.MelveNexContentId, space.SpaceId))?.StructuralFrameStore != null,
+                "the geomodel's state in Cosmos, with its structural frame");
             Assert.DoesNotContain(Logged, text => text.Contains("NullReferenceException"));
+
+            ApiSession.Run(() => UIActionsInterface.UnloadSpace(space));
+            var reopened = ApiSession.Run(() => UIActionsInterface.LoadSpace(space.MetaData)).Contents.GeoModels.Single();
+            Until(() => reopened.StructuralFrame.StructuralFeatures[0].InterpolationInputPerElement._surfacePoints.Count == 1, "the point back in the reopened geomodel");
+            Assert.Equal(placed, reopened.StructuralFrame.StructuralFeatures[0].InterpolationInputPerElement._surfacePoints[0].GameObject.transform.localPosition);
         }, SuperWithoutLiveSession);
     }
 }

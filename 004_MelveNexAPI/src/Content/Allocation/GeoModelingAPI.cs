@@ -34,6 +34,7 @@ namespace MelveNex.API.Content.Allocation
         public static void PushModelStateToServer()
         {
             // Sends the last selected geo model's state to the server and to the other clients.
+            GlobalSelector.LastSelectedGeoModel.GeoModelState.UnityTransformsToSerializableObject();
             PushStateAPI.PushStateToServerAndAllClients(GlobalSelector.LastSelectedGeoModel.GeoModelState);
         }
         

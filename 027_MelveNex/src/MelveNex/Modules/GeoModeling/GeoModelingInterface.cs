@@ -30,8 +30,8 @@ namespace MelveNex.Modules.GeoModeling
 
         /// <summary>
         /// Takes the names and colours of the stored structural elements (adding the elements the
-        /// model lacks, in the first group) and the stored interpolation options, then points the
-        /// state at the model's own frame and schema.
+        /// model lacks, in the first group), the stored interpolation options and surface points,
+        /// then points the state at the model's own frame and schema.
         /// </summary>
         public static void UpdateGeoModelState(GeoModelState state)
         {
@@ -55,6 +55,26 @@ namespace MelveNex.Modules.GeoModeling
                 state.GemPyInputSchemaStore.InterpolationOptionsSchema != null)
             {
                 geoModel.GemPyInputSchema.InterpolationOptionsSchema = state.GemPyInputSchemaStore.InterpolationOptionsSchema;
+            }
+
+            // The stored surface points (the schema's coordinates: x, z, y of their local positions, counted per surface
+            // id) placed again on a model that has none yet, as on a load.
+            var storedSchema = state.GemPyInputSchemaStore;
+            float[][] coords = storedSchema?.InterpolatorInputSchema?.SurfacePointsSchema?.SurfacePointsCoords;
+            int[] perSurface = storedSchema?.InputDataDescriptorSchema?.NumberOfPointsPerSurface;
+            if (coords != null && perSurface != null && storedSchema != geoModel.GemPyInputSchema &&
+                geoModel.GemPyInputSchema.InterpolatorInputSchema.SurfacePointsSchema.SurfacePoints.Count == 0)
+            {
+                int next = 0;
+                for (int surface = 0; surface < perSurface.Length; surface++)
+                {
+                    StructuralElement element = frame.StructuralFeatures.Find(e => e.Id == surface);
+                    for (int i = 0; i < perSurface[surface] && next < coords.Length; i++, next++)
+                    {
+                        if (element != null)
+                            AddNewSurfacePoint(element).GameObject.transform.localPosition = new Vector3(coords[next][0], coords[next][2], coords[next][1]);
+                    }
+                }
             }
 
             state.StructuralFrameStore = frame;

@@ -85,6 +85,15 @@ namespace MelveNex.Core.Data.GeoModeling
             }
         }
 
+        /// <summary>
+        /// A stored element, read back with only its ids, name and colour (held by its own drag template).
+        /// </summary>
+        [JsonConstructor]
+        private StructuralElement()
+        {
+            Object3D = new Object3D(Object3DType.StructuralElement);
+        }
+
         public StructuralElement(MelveNexGeoModel linkedGeoModel, StructuralGroup structuralGroup, int id, int idInGroup,
             string name, Color color)
         {

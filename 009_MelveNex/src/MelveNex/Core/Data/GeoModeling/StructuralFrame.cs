@@ -35,6 +35,14 @@ namespace MelveNex.Core.Data.GeoModeling
         }
 
         /// <summary>
+        /// A stored frame, read back with only its groups and elements.
+        /// </summary>
+        [JsonConstructor]
+        private StructuralFrame()
+        {
+        }
+
+        /// <summary>
         /// Adds a surface to the group, numbered after the last one, with the next default
         /// colour.
         /// </summary>
