@@ -38,6 +38,7 @@ namespace MelveNex.Tests.ContentJobs
         internal static void InAnOpenedSpace(Action<MelveNexSpace> job, WelveNixMods mods = BasicWithoutLiveSession)
         {
             SignInAlice();
+            Until(() => !LoadedSpaces.CurrentlyLoadingAnySpace, "an earlier job's load ended", 60);
             foreach (MelveNexSpace loaded in MelveNexHierarchy.UserSpace.Contents.Spaces.ToArray())
                 ApiSession.Run(() => UIActionsInterface.UnloadSpace(loaded));
             var meta = ApiSession.SeedSpace(withWell: false);

@@ -1,6 +1,8 @@
 using System.IO;
 using System.Linq;
+using MelveNex.AppState;
 using MelveNex.Core.Data.MelveNexContent;
+using MelveNex.Core.GlobalAppState;
 using MelveNex.Core.Data.MelveNexContent.Annotations;
 using MelveNex.Core.Data.State;
 using MelveNex.Modules.WelveNixClient;
@@ -20,10 +22,22 @@ namespace MelveNex.Tests.Scene
     /// </summary>
     public class SavedContentJobsTests
     {
-        private static MelveNexSpace Reopened(MelveNexSpace space)
+        /// <summary>The space closed and opened again from what the servers hold, checked, then closed (no space left selected).</summary>
+        private static void Reopened(MelveNexSpace space, System.Action<MelveNexSpace> check)
         {
             ApiSession.Run(() => UIActionsInterface.UnloadSpace(space));
-            return ApiSession.Run(() => UIActionsInterface.LoadSpace(space.MetaData));
+            MelveNexSpace reopened = ApiSession.Run(() => UIActionsInterface.LoadSpace(space.MetaData));
+            try
+            {
+                check(reopened);
+            }
+            finally
+            {
+                // With the space inspector's remove button, as the user closes it: the selection left with no space.
+                ModsAgain();
+                Lines("click project-button-remove");
+                Until(() => !MelveNexHierarchy.UserSpace.Contents.Spaces.Contains(reopened) && GlobalSelector.LastSelectedSpace == null, "the space closed");
+            }
         }
 
         private static int? StoredBlocks(MelveNexSpace space) => ApiSession.Run(() =>
@@ -55,7 +69,7 @@ namespace MelveNex.Tests.Scene
             Until(() => space.LinkedAnnotation.Blocks.Count == 1, "a block deleted");
 
             UntilPushed(() => StoredBlocks(space) == 1, "the deletion in the space's state");
-            Assert.Equal(kept.Address, Reopened(space).LinkedAnnotation.Blocks.Single().Address);
+            Reopened(space, reopened => Assert.Equal(kept.Address, reopened.LinkedAnnotation.Blocks.Single().Address));
         });
 
         [Fact]
@@ -73,9 +87,12 @@ namespace MelveNex.Tests.Scene
             JobLines("click upload-image-block-button");
             UntilPushed(() => Stored(block)?.IsUploaded == true, "the uploaded block in Cosmos");
 
-            var reopened = Reopened(space).LinkedAnnotation.Blocks.OfType<AnnotationImageBlock>().Single();
-            Until(() => reopened.Texture?.width == width, "the picture downloaded again");
-            Assert.Equal((block.Name, block.ImagePath), (reopened.Name, reopened.ImagePath));
+            Reopened(space, reopened =>
+            {
+                var image = reopened.LinkedAnnotation.Blocks.OfType<AnnotationImageBlock>().Single();
+                Until(() => image.Texture?.width == width, "the picture downloaded again");
+                Assert.Equal((block.Name, block.ImagePath), (image.Name, image.ImagePath));
+            });
         });
     }
 }
