@@ -364,7 +364,8 @@ namespace MelveNex.Modules.TexturedMesh
 
             // A geomodel's computed surface comes in the model's coordinates, as its points were sent: not scaled again.
             if (welveNixMesh.ScalingParam == null && melveNexStaticMeshData.ScalingParam != null &&
-                !melveNexStaticMeshData.Space.Contents.GeoModels.Any(model => model.StructuralFrame.StructuralFeatures.Any(feature => feature.StaticMeshData == melveNexStaticMeshData)))
+                !melveNexStaticMeshData.Space.Contents.GeoModels.Any(model =>
+                    model.StructuralFrame.StructuralFeatures.Any(feature => feature.StaticMeshData == melveNexStaticMeshData)))
             {
                 welveNixMesh.ScalingParam = melveNexStaticMeshData.ScalingParam;
                 unityMesh.vertices = welveNixMesh.VerticesGame;

@@ -91,7 +91,8 @@ namespace MelveNex.Modules.UIToolkitMelveNex
         {
             if (block is AnnotationBaseBlock annotationBaseBlock)
             {
-                UIToolkitElements.AnnotationInspectorBlocks.Remove(annotationBaseBlock.VisualElement);
+                // Wherever it is shown: the inspector's list may not hold it (found emptied after a move while the block was selected).
+                annotationBaseBlock.VisualElement.RemoveFromHierarchy();
             }
             else if (block is ProbeBaseBlock probeBaseBlock)
             {
