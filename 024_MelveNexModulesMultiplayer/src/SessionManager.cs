@@ -268,6 +268,8 @@ namespace MelveNex.Modules.Multiplayer
             }
 
             CurrentLobby = null;
+            // No session, no connected space: a later allocation goes to the last selected space, if any.
+            MultiplayerState.ConnectedSpace = null;
             _tryingToDisconnect = false;
             _tryingToConnect = false;
             Debug.Log("Multiplayer Disconnected");

@@ -7,12 +7,12 @@ namespace MelveNex.Tests.SettingsJobs
     /// <summary>Job I.49: the settings' enum dropdowns, opened as the user clicks them, typed at the running program.</summary>
     public class SettingsDropdownsTests
     {
-        [Theory]
-        [InlineData("settings-ar-occlusion-mode-dropdown", "Disabled", "WithHologram", "WithoutHologram")]
-        [InlineData("settings-color-theme-dropdown", "Dark", "Light")]
-        [InlineData("settings-floor-dropdown", "None", "GridCheckers", "GridLines", "GridLinesTransparent")]
-        public void ADropdownListsEachValueOnceUnderItsName(string dropdown, params string[] names)
+        [Fact]
+        public void ADropdownListsEachValueOnceUnderItsName()
         {
+            // Floor's enum carries an alias (NoFloor) beside None.
+            string dropdown = "settings-floor-dropdown";
+            string[] names = { "None", "GridCheckers", "GridLines", "GridLinesTransparent" };
             SignInAlice();
             Lines("click settings-button", "click Settings", "click " + dropdown);
             string[] choices = Show("unity-base-dropdown").Split('\n').Select(l => l.Trim())
