@@ -10,7 +10,6 @@ using MelveNex.Core.GlobalAppState;
 using MelveNex.Core.PrimalAppState;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using UnityEngine.UIElements;
 using Xunit;
 using static MelveNex.Tests.SpacesJobs.SpacesInput;
 using static MelveNex.Tests.UIJobs.TypedInput;
@@ -50,13 +49,7 @@ namespace MelveNex.Tests.SpacesJobsStart
             Until(() => SignedUserData.LoggedIn && !LoginPanelDisplayed, "signed in at the start");
             Until(() => Rows().Length == AvailableProjects.List.Count && added.All(p => AvailableProjects.SpaceIsAvailable(p.SpaceId)), "the spaces listed");
             Assert.Equal(AvailableProjects.List.Select(p => p.Name), Rows());
-            foreach (var item in added) // each row selects its own space
-            {
-                var row = MelveNex.Player.Screen.Find("projects-list").Query<TextElement>().Where(t => t.text == item.Name).First();
-                OnTheMainThread(() => UnityEngine.UIElements.StandIn.UIInput.Click(row)); // as SpacesInput.Select (rows below the screen)
-                Until(() => GlobalSelector.SelectedSpaceMeta?.SpaceId == item.SpaceId, "the space selected: " + item.Name);
-                Lines("frames 5"); // the selection's scene steps run a frame each
-            }
+            foreach (var item in added) Select(new SpaceMetaData(item)); // each row selects its own space
             http.PostAsync(listUri, new StringContent(before)).Result.EnsureSuccessStatusCode();
             OnTheMainThread(() => NetworkData.ServerConnectionLost = true); // as a sync that finds no server marks it
 
