@@ -115,6 +115,15 @@ namespace MelveNex.Tests.ContentJobs
             Lines("click Delete");
             Until(() => rock.LinkedAnnotation.Blocks.Count == 1, "the clip deleted");
             Assert.Same(sensor, rock.LinkedAnnotation.Blocks.Single());
+
+            // After the delete the orders are the places again: a new block's MoveUp gives one order each.
+            JobLines("click annotation-inspector-add-block", "click annotation-inspector-add-note-block");
+            Until(() => rock.LinkedAnnotation.Blocks.Count == 2 && GlobalSelector.IsSelected(rock.LinkedAnnotation.Blocks.Last()), "a note block added");
+            var note = rock.LinkedAnnotation.Blocks.Last();
+            ModsAgain();
+            ClickIn("selected-block-simple-panel", "more-options-button");
+            Lines("click MoveUp");
+            UntilPushed(() => (note.Order, sensor.Order, CosmosItem(note)?.Order, CosmosItem(sensor)?.Order) == (0, 1, 0, 1), "the note moved above the sensor, saved");
             Assert.DoesNotContain(Logged, text => text.Contains("Unexpected annotation block type") || text.Contains("Failed to add block"));
         });
 

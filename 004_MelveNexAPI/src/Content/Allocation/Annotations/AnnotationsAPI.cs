@@ -219,6 +219,10 @@ namespace MelveNex.API.Content.Allocation.Annotations
             Debug.Log($"Deleted block {block.Name} from content {block.ParentContent.Name}");
             if (syncWithServer)
             {
+                // The blocks left take their places as orders (MoveBlock reads Order as the place),
+                // each pushed as a move.
+                block.Annotation.SortList();
+                for (var i = 0; i < block.Annotation.Blocks.Count; i++) block.Annotation.Blocks[i].Order = i;
                 block.ParentContent.BaseState.TrySetUpdateBuffer(
                     UpdatesFactory.CreateUpdateRemoveBlock(block));
                 block.ParentContent.BaseState.ApplyBaseState();
