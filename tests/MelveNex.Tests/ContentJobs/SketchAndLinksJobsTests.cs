@@ -36,15 +36,15 @@ namespace MelveNex.Tests.ContentJobs
         {
             var sketch = AddedBlock<AnnotationSketchBlock>(space, "sketch");
 
-            JobLines("click pen-mode-straightline-button");
-            Until(() => GlobalSelector.IsSelected(sketch), "the block selected by its pen button");
-            JobLines("stroke 900,480 950,500 1000,520");
-            JobLines("click pen-mode-freehand-button", "stroke 900,500 920,510 940,520 960,540 980,560 1000,570");
+            // The new block selected in view mode: a press and release draw nothing; the first click on a pen arms it.
+            Until(() => GlobalSelector.IsSelected(sketch), "the new block selected");
+            JobLines("stroke 900,460 1000,470", "click pen-mode-freehand-button", "stroke 900,500 920,510 940,520 960,540 980,560 1000,570");
+            JobLines("click pen-mode-straightline-button", "stroke 900,480 950,500 1000,520");
             JobLines("stroke 900,530 950,540 1000,550", "click undo-button");
             Until(() => sketch.Polylines.Count == 3 && sketch.Polylines[2].ControlPoints.Count == 0, "the third stroke undone");
             var drawn = sketch.Polylines.Take(2).Select(polyline => polyline.ControlPoints.ToList()).ToList();
-            Assert.Equal(2, drawn[0].Count);
-            Assert.True(drawn[1].Count > 2);
+            Assert.True(drawn[0].Count > 2);
+            Assert.Equal(2, drawn[1].Count);
             // The block (its three strokes) and then the mesh of the points left after the undo.
             UntilPushed(() => CosmosItem(sketch)?.Polylines.Count == 3 && ApiSession.Run(() => WelveNixClientInterface.GetUnstructuredMesh(
                 space.SpaceId, sketch.MeshBlobPathWithoutExtension)).Mesh.Vertices.Length == drawn.Sum(points => points.Count), "the two strokes' points pushed");

@@ -102,7 +102,7 @@ namespace MelveNex.UI.InputControls.ControllerBehaviours
                 return;
             }
 
-            // Unknown pen modes throw. None and Eraser start nothing because erasing happens
+            // Unknown pen modes throw. None, ViewMode and Eraser start nothing because erasing happens
             // through click actions instead.
             switch (ActivePenMode)
             {
@@ -118,6 +118,7 @@ namespace MelveNex.UI.InputControls.ControllerBehaviours
                 default:
                     throw new ArgumentOutOfRangeException();
                 case PenMode.None:
+                case PenMode.ViewMode:
                 case PenMode.Eraser:
                     break;
             }
@@ -183,6 +184,7 @@ namespace MelveNex.UI.InputControls.ControllerBehaviours
                 default:
                     throw new ArgumentOutOfRangeException();
                 case PenMode.None:
+                case PenMode.ViewMode:
                 case PenMode.Point:
                 case PenMode.Eraser:
                     break;

@@ -29,7 +29,7 @@ namespace MelveNex.Core.Data.MelveNexContent.Annotations
 
         public static Action<AnnotationSketchBlock> OnValuesChanged;
 
-        public PenMode ActivePenMode = PenMode.FreeHand;
+        public PenMode ActivePenMode = PenMode.Undefined;
         public Color PenColor = Color.white;
         public float PenSize { get; set; } = 0.01f;
         public readonly List<SketchPolyline> Polylines = new();
