@@ -17,13 +17,14 @@ namespace MelveNex.Player
         /// <summary>
         /// The element with this name, else the text element showing this text (with or without its rich-text tags: a list
         /// row's label, a dropdown's choice, a link); of several, a displayed one that nothing covers first (of panels laid
-        /// over each other, the copy on top; the choice of an open dropdown, not the text under it), then a displayed one.
+        /// over each other, the copy on top; the choice of an open dropdown, not the text under it), then a displayed one;
+        /// null where it is only on hidden elements (the user's pointer does not reach them).
         /// </summary>
         public static VisualElement Find(string name)
         {
             var all = Roots.SelectMany(r => r.Query<VisualElement>(name).ToList()).ToList();
             if (all.Count == 0) all = Roots.SelectMany(r => r.Query<TextElement>().ToList()).Where(t => t.text == name || Regex.Replace(t.text, "<[^>]+>", "") == name).Cast<VisualElement>().ToList();
-            return all.FirstOrDefault(e => IsDisplayed(e) && OnTop(e)) ?? all.FirstOrDefault(IsDisplayed) ?? all.FirstOrDefault();
+            return all.FirstOrDefault(e => IsDisplayed(e) && OnTop(e)) ?? all.FirstOrDefault(IsDisplayed);
         }
 
         /// <summary>Whether a pointer at the element's centre reaches it or an element inside it.</summary>
@@ -33,13 +34,14 @@ namespace MelveNex.Player
             return picked != null && element.Contains(picked);
         }
 
+        /// <summary>Whether the element is displayed and visible (a hidden visibility hides what it holds, as in Unity).</summary>
         public static bool IsDisplayed(VisualElement element)
         {
             for (var e = element; e != null; e = e.hierarchy.parent)
             {
                 if (e.resolvedStyle.display == DisplayStyle.None) return false;
             }
-            return true;
+            return element.resolvedStyle.visibility == Visibility.Visible;
         }
 
         /// <summary>The displayed text of the element and its displayed descendants, one named or texted element a line.</summary>

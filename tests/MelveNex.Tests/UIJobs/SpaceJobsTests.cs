@@ -98,6 +98,9 @@ namespace MelveNex.Tests.UIJobs
             InTheLoadedSeededSpace(space => Assert.Same(space, GlobalSelector.SelectedContent));
 
             Assert.False(LoadedSpaces.IsLoaded(_seeded));
+            if (Displayed("projects-list")) Lines("click qb-button-projects");
+            Until(() => !Displayed("breadcrumb1"), "the breadcrumbs emptied");
+            Assert.Contains("no element named", Line("click " + _seeded.RemoteName)); // only the hidden breadcrumb holds its name
         }
 
         [Fact]
