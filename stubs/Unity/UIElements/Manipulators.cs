@@ -129,6 +129,8 @@ namespace UnityEngine.UIElements
             {
                 Invoke(evt);
             }
+            // As Unity's Clickable: the release is the button's too (a row header holding it does not fold).
+            evt.StopPropagation();
         }
 
         private void OnSubmit(NavigationSubmitEvent evt)

@@ -166,6 +166,8 @@ namespace MelveNex.Tests.ContentJobs
             Assert.Contains(reopened.Contents.StaticMeshes, mesh => mesh.Name.EndsWith("tetra"));
             UnfoldTheExplorer("Surfaces", "Objects");
             Assert.Contains("tetra", Show("explorer-list"));
+            ClickIn("Surfaces", "visibility-toggle"); // the eye leaves its row unfolded
+            Assert.Contains("expansion-panel-toggle: [x]", Show("Surfaces"));
             Assert.DoesNotContain(AllLogged, text => text.Contains("slaveResources") || text.Contains("No scan_mesh/ meshes found"));
         });
 
