@@ -166,8 +166,10 @@ namespace MelveNex.Tests.ContentJobs
             Assert.Contains(reopened.Contents.StaticMeshes, mesh => mesh.Name.EndsWith("tetra"));
             UnfoldTheExplorer("Surfaces", "Objects");
             Assert.Contains("tetra", Show("explorer-list"));
-            ClickIn("Surfaces", "visibility-toggle"); // the eye leaves its row unfolded
-            Assert.Contains("expansion-panel-toggle: [x]", Show("Surfaces"));
+            string Fold() => Show("Surfaces").Split('\n').First(line => line.Contains("expansion-panel-toggle:"));
+            string fold = Fold();
+            ClickIn("Surfaces", "visibility-toggle");
+            Assert.Equal(fold, Fold()); // the eye leaves its row as it was
             Assert.DoesNotContain(AllLogged, text => text.Contains("slaveResources") || text.Contains("No scan_mesh/ meshes found"));
         });
 
@@ -236,6 +238,7 @@ namespace MelveNex.Tests.ContentJobs
         public void TheSpacesGeoModelIsComputedFromADraggedPointAndSaved() => InAnOpenedSpace(space =>
         {
             var geoModel = space.Contents.GeoModels.Single();
+            ModsAgain(); // the GeoModels list is shown with the geomodelling mod
             UnfoldTheExplorer("GeoModels");
             Lines("click GeoModel");
             Until(() => GlobalSelector.LastSelectedGeoModel == geoModel, "the geomodel selected from the explorer");

@@ -30,7 +30,7 @@ namespace MelveNex.Tests.Platforms
             Assert.Contains(Environment.NewLine + "popUp" + Environment.NewLine, output);
             Assert.DoesNotContain("(popUp is not displayed)", output);
             // The mobile layout leaves the camera speeds out of the settings (touch moves the camera).
-            Assert.Contains("(settings-camera-look-speed is not displayed)", output);
+            Assert.Contains("no element named settings-camera-look-speed", output);
         }
     }
 }

@@ -69,9 +69,10 @@ namespace MelveNex.Tests.SpacesJobs
             Seeded.Clear();
         }
 
-        /// <summary>Clicks the space's row in the spaces list (among rows of the same name, the one at its place) until it is selected.</summary>
+        /// <summary>Clicks the space's row in the spaces list (opened first when closed; among rows of the same name, the one at its place) until it is selected.</summary>
         public static void Select(SpaceMetaData space)
         {
+            if (!Displayed("projects-list")) ListSpaces(space);
             int place = AvailableProjects.List.Where(p => p.Name == space.RemoteName).ToList().FindIndex(p => p.SpaceId == space.SpaceId);
             var row = MelveNex.Player.Screen.Find("projects-list").Query<TextElement>().Where(t => t.text == space.RemoteName).AtIndex(place);
             OnTheMainThread(() => UnityEngine.UIElements.StandIn.UIInput.Click(row));
