@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using MelveNex.API.Content.Server;
 using MelveNex.API.User;
@@ -7,6 +8,7 @@ using MelveNex.Core.Data;
 using MelveNex.Core.Data.GUI.UIToolkitElementsQueries;
 using MelveNex.Core.Data.RemoteContent;
 using MelveNex.Core.GlobalAppState;
+using MelveNex.Modules.WelveNixClient;
 using MelveNex.Tests.API;
 using UnityEngine;
 using UnityEngine.UIElements;
@@ -45,18 +47,37 @@ namespace MelveNex.Tests.SpacesJobs
         }
 
         [Fact]
-        public void CancellingANewSpaceSelectsAListedSpaceAndShowsNoPopUp()
+        public void CancellingANewSpaceSelectsAListedSpaceOrNoneAndShowsNoPopUp()
         {
+            // As a new account's first action: on an empty list, the cancelled space is not left selected.
+            var before = ApiSession.Run(WelveNixClientInterface.GetAvailableProjects);
+            ApiSession.RunWithMods(WelveNixMods.BasicLicense, () => UserAPI.PostAvailableProjects(new List<AvailableProjectItem>()));
+            try
+            {
+                ListSpaces();
+                Until(() => AvailableProjects.List.Count == 0, "the empty list synced");
+                AddAndCancel(() => GlobalSelector.SelectedSpaceMeta == null, "no space selected");
+            }
+            finally
+            {
+                ApiSession.RunWithMods(WelveNixMods.BasicLicense, () => UserAPI.PostAvailableProjects(before));
+            }
+
             SpaceMetaData kept = Seed("Kept");
             ListSpaces(kept);
             Select(kept);
+            AddAndCancel(() => GlobalSelector.SelectedSpaceMeta != null && AvailableProjects.SpaceIsAvailable(GlobalSelector.SelectedSpaceMeta.SpaceId), "a listed space selected");
+        }
 
+        /// <summary>A new space added and cancelled, then no pop-up after a cold sync of the selection (every 5 s).</summary>
+        private static void AddAndCancel(Func<bool> selected, string what)
+        {
             WithBasicMods(() =>
             {
                 Lines("click add-button");
                 Until(() => GlobalSelector.SelectedSpaceMeta != null && GlobalSelector.SelectedSpaceMeta == UserAPI.TempNewSpaceMetaData, "the new space selected");
                 Lines("frames 5", "click cancel-edits-button");
-                Until(() => GlobalSelector.SelectedSpaceMeta != null && AvailableProjects.SpaceIsAvailable(GlobalSelector.SelectedSpaceMeta.SpaceId), "a listed space selected");
+                Until(selected, what);
             });
             var clock = System.Diagnostics.Stopwatch.StartNew();
             Until(() => clock.Elapsed.TotalSeconds > 6, "a cold sync of the selected space (every 5 s)");

@@ -280,9 +280,10 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
                 bool newSpaceSelected = GlobalSelector.IsSelected(UserAPI.TempNewSpaceMetaData);
                 UserAPI.RemoveTempNewSpaceFromAvailableList();
                 CancelEditingMode();
-                // The selection goes back to a listed space, so no sync asks the server for the cancelled one.
+                // The selection goes back to a listed space (or is cleared), so no sync asks the server for the cancelled one.
                 if (newSpaceSelected && AvailableProjects.List.Count > 0)
                     await Explorer.GUIExplorerRemoteSpaceCallbacks.SetSpaceMetaListSelection(0);
+                else if (newSpaceSelected) await SelectionAPI.ResetSelection();
             };
 
             UIToolkitElements.DuplicateSpaceButton.Button.clicked += Workspace.CloneSelectedSpace;
