@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using MelveNex.AppState;
 using MelveNex.Core.Data;
+using MelveNex.Core.Data.RemoteContent;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.MelveNexContent.Blocks;
 using MelveNex.Core.Data.State;
@@ -62,6 +63,25 @@ namespace MelveNex.Tests.SyncJobs
             Assert.Equal(before, space.SpaceState.VerticalExaggeration);
             ApiSession.Run(() => ServerActions.LookForUpdatesAndPull(bob));
             Assert.Equal(edited, space.SpaceState.VerticalExaggeration);
+        });
+
+        [Fact]
+        public void AnotherSpacesRowSelectedLoadsNothingIntoTheOpenedSpace() => SyncSpace.InTheOpenedSpace(space =>
+        {
+            var addresses = space.MetaData.Addresses.DataAddresses.ToList();
+            // Another space of alice's, with data the opened one has not (a well).
+            SpaceMetaData other = ApiSession.SeedSpace();
+            SpacesJobs.SpacesInput.ListSpaces(other);
+            SpacesJobs.SpacesInput.Select(other);
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            Until(() =>
+            {
+                Line("frames 30");
+                return clock.Elapsed.TotalSeconds > 6;
+            }, "cold syncs of the selected row (every 5 s of frame time)");
+
+            Assert.Equal(addresses, space.MetaData.Addresses.DataAddresses);
+            SpacesJobs.SpacesInput.Select(space.MetaData); // the opened space's row again, for its unload button
         });
 
         [Fact]

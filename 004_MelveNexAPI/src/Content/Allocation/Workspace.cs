@@ -311,7 +311,8 @@ namespace MelveNex.API.Content.Allocation
         /// </summary>
         public static async Task CheckIfDataHasBeenAddedAndLoad(MelveNexSpace space, SpaceMetaData newSpaceMetaData)
         {
-            if(space == null)
+            // Only the space the fetched meta describes takes its new data: the selected row may be another space's.
+            if(space == null || space.SpaceId != newSpaceMetaData.SpaceId)
                 return;
             
             // NOTE: We don't support changing anything but the addresses of a space at runtime.
