@@ -9,6 +9,7 @@ using MelveNex.Modules.WelveNixClient;
 using MelveNex.Tests.API;
 using MelveNex.UI.UIActions;
 using UnityEngine;
+using UnityEngine.UIElements;
 using Xunit;
 using static MelveNex.Tests.ContentJobs.ContentJobsTests;
 using static MelveNex.Tests.UIJobs.TypedInput;
@@ -16,9 +17,9 @@ using static MelveNex.Tests.UIJobs.TypedInput;
 namespace MelveNex.Tests.Scene
 {
     /// <summary>
-    /// Jobs D.32 (a block deleted from its menu) and D.35 (image blocks) in alice's seeded space opened with Basic mods as
-    /// the content jobs open it (ContentJobsTests.InAnOpenedSpace), what they leave in Cosmos read back by opening the
-    /// space again, as a reopen does.
+    /// Jobs C.27 (a space hidden by its explorer eye), D.32 (a block deleted from its menu) and D.35 (image blocks) in
+    /// alice's seeded space opened with Basic mods as the content jobs open it (ContentJobsTests.InAnOpenedSpace), what
+    /// they leave in Cosmos read back by opening the space again, as a reopen does.
     /// </summary>
     public class SavedContentJobsTests
     {
@@ -70,6 +71,20 @@ namespace MelveNex.Tests.Scene
 
             UntilPushed(() => StoredBlocks(space) == 1, "the deletion in the space's state");
             Reopened(space, reopened => Assert.Equal(kept.Address, reopened.LinkedAnnotation.Blocks.Single().Address));
+        });
+
+        [Fact]
+        public void ASpaceHiddenByItsExplorerEyeStaysHiddenAfterAReopen() => InAnOpenedSpace(space =>
+        {
+            UnfoldTheExplorer();
+            ModsAgain();
+            // The space's eye (its group's first) starts unknown: a first click shows the space, the second hides it.
+            for (int i = 0; i < 2; i++) OnTheMainThread(() => UnityEngine.UIElements.StandIn.UIInput.Click(space.ExplorerVisualElement.Q("visibility-toggle")));
+            Assert.False(space.GameObject.activeSelf);
+            UntilPushed(() => ApiSession.Run(() => WelveNixClientInterface.ReadContentState<SpaceState>(space.MelveNexContentId, space.SpaceId))?.IsActive == false,
+                "the hidden space's state in Cosmos");
+
+            Reopened(space, reopened => Assert.False(reopened.GameObject.activeSelf));
         });
 
         [Fact]
