@@ -239,7 +239,7 @@ namespace MelveNex.Tests.ContentJobs
         {
             var geoModel = space.Contents.GeoModels.Single();
             ModsAgain(); // the GeoModels list is shown with the geomodelling mod
-            UnfoldTheExplorer("GeoModels");
+            UnfoldTheExplorer("Surfaces", "GeoModels");
             Lines("click GeoModel");
             Until(() => GlobalSelector.LastSelectedGeoModel == geoModel, "the geomodel selected from the explorer");
 
@@ -258,6 +258,13 @@ namespace MelveNex.Tests.ContentJobs
             Until(() => ApiSession.Run(() => WelveNixClientInterface.ReadContentState<GeoModelState>(geoModel.MelveNexContentId, space.SpaceId))?.StructuralFrameStore != null,
                 "the geomodel's state in Cosmos, with its structural frame");
             Assert.DoesNotContain(Logged, text => text.Contains("NullReferenceException"));
+            // The Surfaces list shown during the compute: each row selects the surface it shows, the computed one among them.
+            foreach (var surface in space.Contents.StaticMeshes.ToList())
+            {
+                Lines("click " + surface.Name);
+                Until(() => GlobalSelector.SelectedContent == surface && !GlobalSelector.SelectionIsDirty, "the row of " + surface.Name + " selecting it");
+            }
+            ModsAgain(); // the selections applied the licence's
 
             ApiSession.Run(() => UIActionsInterface.UnloadSpace(space));
             var reopened = ApiSession.Run(() => UIActionsInterface.LoadSpace(space.MetaData)).Contents.GeoModels.Single();

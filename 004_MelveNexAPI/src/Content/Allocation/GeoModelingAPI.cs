@@ -13,6 +13,7 @@ using MelveNex.Modules.GeoModeling;
 using MelveNex.Modules.WelveNixClient;
 using MelveNex.Modules.TexturedMesh;
 using MelveNex.Modules.TexturedMesh.GameObjects;
+using MelveNex.Modules.UIToolkitMelveNex;
 using ElvaRix.Modules.REST_API;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -122,6 +123,8 @@ namespace MelveNex.API.Content.Allocation
                 // their colliders are turned off after spawning.
                 await TexturedMeshInterface.SpawnStaticMeshAsync(mesh, space, false, false);
                 mesh.MeshCollider.enabled = false;
+                // The Surfaces list (once the explorer shows the space) is rebound to the meshes, the new surface among them.
+                if (mesh.ExplorerListView != null) UIToolkitInterface.RefreshExplorerProjectContentListView(space, MelveNexContentType.StaticMesh);
             }
 
             // Features past the number of returned meshes have their geometry cleared, so surfaces
