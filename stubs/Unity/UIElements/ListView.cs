@@ -2,7 +2,8 @@
 // UIElementsModule): one element per item of itemsSource, made by makeItem and filled by bindItem, in a
 // ScrollView; a pointer press on an item selects it (selectionChanged), a double press chooses it
 // (itemsChosen); on a reorderable list, a press on one item released on another moves the first to the
-// other's place in itemsSource (itemIndexChanged). No virtualisation: every item has its element.
+// other's place in itemsSource (itemIndexChanged). No virtualisation: every item has its element. As in Unity, a new
+// itemsSource or makeItem has its items made and bound when the list is next laid out (the next frame), with the bindItem set then.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,6 +23,7 @@ namespace UnityEngine.UIElements
         private Action<VisualElement, int> _bindItem;
         private float _fixedItemHeight = 22f;
         private int _pressed = -1;
+        private bool _layOut;
 
         public ListView()
         {
@@ -65,14 +67,14 @@ namespace UnityEngine.UIElements
                 _itemsSource = value;
                 _selected.Clear();
                 itemsSourceChanged?.Invoke();
-                Rebuild();
+                LayOutLater();
             }
         }
 
         public Func<VisualElement> makeItem
         {
             get => _makeItem;
-            set { _makeItem = value; Rebuild(); }
+            set { _makeItem = value; LayOutLater(); }
         }
 
         public Action<VisualElement, int> bindItem
@@ -139,6 +141,7 @@ namespace UnityEngine.UIElements
         /// <summary>Drops all item elements and makes and binds one per item of itemsSource.</summary>
         public void Rebuild()
         {
+            _layOut = false;
             foreach (var item in _items)
             {
                 Unbind(item);
@@ -181,6 +184,12 @@ namespace UnityEngine.UIElements
             if (index < 0 || index >= _items.Count) return;
             Unbind(_items[index]);
             Bind(_items[index], index);
+        }
+
+        private void LayOutLater()
+        {
+            _layOut = true;
+            schedule.Execute(() => { if (_layOut) Rebuild(); });
         }
 
         [Obsolete("Use RefreshItems or Rebuild.")]

@@ -65,7 +65,8 @@ namespace MelveNex.Tests.ContentJobs
             var blocks = note.Annotation.Blocks;
             Until(() => blocks.Count == 5, "the view, callout, sketch and sensor blocks added");
 
-            JobLines("click edit-block", "type text @");
+            // After a search with no match the picker lists every block again.
+            JobLines("click edit-block", "type text @", "type text @zzz", "type text @");
             string offered = Show("hyperlink-popup");
             Assert.All(blocks, block => Assert.Contains(block.Name.ToLower(), offered));
             var sketch = blocks.OfType<AnnotationSketchBlock>().Single();
