@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using MelveNex.Core.Data;
 using MelveNex.Core.PrimalAppState;
 using MelveNex.Modules.Authorization;
@@ -30,7 +29,8 @@ namespace MelveNex.Tests.SceneUberTests
                 if (!AppConfig.AppliedMods.HasFlag(WelveNixMods.Super)) FeaturesModsInterface.ApplyMods(WelveNixMods.SuperLicense);
             };
             var signedIn = new HashSet<string>();
-            string report = Path.Combine(UnityEngine.Application.persistentDataPath, "TestReports", "UberTest0", "UberTest0.md");
+            string Report(int test) => Path.Combine(UnityEngine.Application.persistentDataPath, "TestReports", $"UberTest{test}", $"UberTest{test}.md");
+            string report = Report(0);
             AppConfig.ModsAppliedEvent += super;
             try
             {
@@ -39,8 +39,8 @@ namespace MelveNex.Tests.SceneUberTests
                 Until(() =>
                 {
                     signedIn.Add(SignedUserData.Email);
-                    return File.Exists(report) && AllLogged.Any(l => l.Contains("/UberTest1/"));
-                }, "UberTest0 reported and UberTest1 begun", 300, frameMs: 16); // the Player's pace: the uber tests count frames
+                    return File.Exists(report) && File.Exists(Report(1));
+                }, "UberTest0 and UberTest1 reported", 300, frameMs: 16); // the Player's pace: the uber tests count frames
             }
             finally
             {
