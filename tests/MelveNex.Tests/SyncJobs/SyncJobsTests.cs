@@ -81,7 +81,8 @@ namespace MelveNex.Tests.SyncJobs
             }, "cold syncs of the selected row (every 5 s of frame time)");
 
             Assert.Equal(addresses, space.MetaData.Addresses.DataAddresses);
-            SpacesJobs.SpacesInput.Select(space.MetaData); // the opened space's row again, for its unload button
+            SpacesJobs.SpacesInput.Select(space.MetaData); // the opened space's row again, for its unload button (polled every 200 ms)
+            Until(() => Displayed("meta-unload-space-button"), "the unload button shown");
         });
 
         [Fact]
