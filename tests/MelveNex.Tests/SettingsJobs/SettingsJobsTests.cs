@@ -12,7 +12,6 @@ using MelveNex.Core.PrimalAppState;
 using MelveNex.Tests.Start;
 using Newtonsoft.Json;
 using UnityEngine;
-using UnityEngine.UIElements.StandIn;
 using Xunit;
 using static MelveNex.Tests.UIJobs.TypedInput;
 
@@ -51,12 +50,8 @@ namespace MelveNex.Tests.SettingsJobs
             Lines("click settings-performance-monitor-toggle");
             Until(() => Applied.GUIContent.ShowPerformanceMonitor.Value == monitor, "the setting applied");
 
-            // Accept and a gizmo button clicked within one frame: two saves at once.
-            OnTheMainThread(() =>
-            {
-                UIInput.Click(MelveNex.Player.Screen.Find("settings-accept-button"));
-                UIInput.Click(MelveNex.Player.Screen.Find("scale-gizmo-button"));
-            });
+            // Accept, then a gizmo button clicked at once (its control in the inspector, the one shown): two saves that follow one another.
+            Lines("click settings-accept-button", "click scale-gizmo-button");
 
             // The gizmo the controls end on (the clicked one, or the active one a control's poll puts back) and the
             // accepted setting are both in the file.
