@@ -9,7 +9,6 @@ using MelveNex.Modules.WelveNixClient;
 using MelveNex.Tests.API;
 using MelveNex.UI.UIActions;
 using UnityEngine;
-using UnityEngine.UIElements;
 using Xunit;
 using static MelveNex.Tests.ContentJobs.ContentJobsTests;
 using static MelveNex.Tests.UIJobs.TypedInput;
@@ -79,7 +78,7 @@ namespace MelveNex.Tests.Scene
             UnfoldTheExplorer();
             ModsAgain();
             // The space's eye (its group's first) starts unknown: a first click shows the space, the second hides it.
-            for (int i = 0; i < 2; i++) OnTheMainThread(() => UnityEngine.UIElements.StandIn.UIInput.Click(space.ExplorerVisualElement.Q("visibility-toggle")));
+            for (int i = 0; i < 2; i++) ClickIn("explorer-group-top", "visibility-toggle");
             Assert.False(space.GameObject.activeSelf);
             UntilPushed(() => ApiSession.Run(() => WelveNixClientInterface.ReadContentState<SpaceState>(space.MelveNexContentId, space.SpaceId))?.IsActive == false,
                 "the hidden space's state in Cosmos");
