@@ -16,14 +16,24 @@ namespace MelveNex.Player
 
         /// <summary>
         /// The element with this name, else the text element showing this text (with or without its rich-text tags: a list
-        /// row's label, a dropdown's choice, a link); of several, a displayed one that nothing covers first (of panels laid
-        /// over each other, the copy on top; the choice of an open dropdown, not the text under it), then a displayed one;
-        /// null where it is only on hidden elements (the user's pointer does not reach them).
+        /// row's label, a dropdown's choice, a link), else for "&lt;row&gt; &lt;name&gt;" the element of that name in that row; of
+        /// several, a displayed one that nothing covers first (of panels laid over each other, the copy on top; the choice of
+        /// an open dropdown, not the text under it), then a displayed one; null where it is only on hidden elements (the
+        /// user's pointer does not reach them).
         /// </summary>
         public static VisualElement Find(string name)
         {
             var all = Roots.SelectMany(r => r.Query<VisualElement>(name).ToList()).ToList();
             if (all.Count == 0) all = Roots.SelectMany(r => r.Query<TextElement>().ToList()).Where(t => t.text == name || Regex.Replace(t.text, "<[^>]+>", "") == name).Cast<VisualElement>().ToList();
+            int cut = name.LastIndexOf(' ');
+            if (all.Count == 0 && cut > 0)
+            {
+                // "<row> <name>": the element of that name in the nearest element that holds the row (a list row's eye).
+                for (var holder = Find(name.Substring(0, cut)); holder != null; holder = holder.hierarchy.parent)
+                {
+                    if (holder.Q(name.Substring(cut + 1)) is { } inner) return IsDisplayed(inner) ? inner : null;
+                }
+            }
             return all.FirstOrDefault(e => IsDisplayed(e) && OnTop(e)) ?? all.FirstOrDefault(IsDisplayed);
         }
 

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UI Toolkit panel (UnityEngine.UIElements.IPanel, FocusController, Focusable;
-// UIElementsModule): a panel holds a visual tree, picks the deepest displayed pickable element under a
-// point and keeps the focused element.
+// UIElementsModule): a panel holds a visual tree, picks the deepest displayed, visible and enabled pickable element
+// under a point (a disabled one lets the pointer through, as Unity's) and keeps the focused element.
 using System.Collections.Generic;
 
 namespace UnityEngine.UIElements
@@ -57,7 +57,7 @@ namespace UnityEngine.UIElements
                     if (all == null) return found;
                 }
             }
-            bool self = e.pickingMode == PickingMode.Position && e.visible && e.worldBound.Contains(point);
+            bool self = e.pickingMode == PickingMode.Position && e.visible && e.enabledInHierarchy && e.worldBound.Contains(point);
             if (self) all?.Add(e);
             return found ?? (self ? e : null);
         }

@@ -1,8 +1,9 @@
 // Stand-in for Unity's UI Toolkit layout (UnityEngine.UIElements.VisualElement, UIElementsModule): a plain
 // flex-like layout. Each displayed element takes its style width/height (pixels or percent of the parent's
-// content box), stretches across its parent's cross axis otherwise, sizes to its children along the main
-// axis (a leaf is 100x20), shares free main-axis space by flexGrow, and is stacked after its previous
-// siblings; absolute elements (inline or by a style sheet's class rule) sit at left/top. Hidden (display none) elements get an empty rect.
+// content box), stretches across its parent's cross axis otherwise (when placed; measured, it takes its
+// content's size), sizes to its children along the main axis (a leaf is 100x20), shares free main-axis space
+// by flexGrow, and is stacked after its previous siblings; absolute elements (inline or by a style sheet's
+// class rule) sit at left/top. Hidden (display none) elements get an empty rect.
 using System;
 using System.Collections.Generic;
 
@@ -128,16 +129,15 @@ namespace UnityEngine.UIElements
         }
 
         /// <summary>The size this element asks for inside a content box of the given size.</summary>
-        private Vector2 Measure(float availW, float availH, bool parentIsRow)
+        private Vector2 Measure(float availW, float availH)
         {
             var s = style;
             float w, h;
+            Vector2? content = null;
             if (Set(s.width)) w = s.width.value.Resolve(availW);
-            else if (!parentIsRow && !IsAbsolute) w = availW - Px(s.marginLeft, availW) - Px(s.marginRight, availW);
-            else w = ContentSize(availW, availH).x;
+            else w = (content = ContentSize(availW, availH)).Value.x;
             if (Set(s.height)) h = s.height.value.Resolve(availH);
-            else if (parentIsRow && !IsAbsolute) h = availH - Px(s.marginTop, availW) - Px(s.marginBottom, availW);
-            else h = ContentSize(w, availH).y;
+            else h = (content ?? ContentSize(w, availH)).y;
             return new Vector2(Clamp(w, s.minWidth, s.maxWidth, availW), Clamp(h, s.minHeight, s.maxHeight, availH));
         }
 
@@ -154,7 +154,7 @@ namespace UnityEngine.UIElements
             {
                 if (c.IsHidden || c.IsAbsolute) continue;
                 any = true;
-                var cs = c.Measure(Math.Max(0, availW - padW), Math.Max(0, availH - padH), row);
+                var cs = c.Measure(Math.Max(0, availW - padW), Math.Max(0, availH - padH));
                 var m = c.style;
                 if (row)
                 {
@@ -190,7 +190,7 @@ namespace UnityEngine.UIElements
                     c.Arrange(new Rect(0, 0, 0, 0));
                     continue;
                 }
-                var size = c.Measure(cw, ch, row && !c.IsAbsolute);
+                var size = c.Measure(cw, ch);
                 if (c.IsAbsolute)
                 {
                     StyleLength left = StyleSheet.For(c, nameof(IStyle.left)).left, right = StyleSheet.For(c, nameof(IStyle.right)).right;
@@ -219,6 +219,9 @@ namespace UnityEngine.UIElements
                 }
                 float ml = Px(m.marginLeft, cw), mt = Px(m.marginTop, cw);
                 float relX = Set(m.left) ? m.left.value.Resolve(cw) : 0, relY = Set(m.top) ? m.top.value.Resolve(ch) : 0;
+                // Children stretch across the cross axis when placed (measured, they take their content's size).
+                if (row && !Set(m.height)) size.y = Clamp(ch - mt - Px(m.marginBottom, cw), m.minHeight, m.maxHeight, ch);
+                if (!row && !Set(m.width)) size.x = Clamp(cw - ml - Px(m.marginRight, cw), m.minWidth, m.maxWidth, cw);
                 if (row)
                 {
                     c.Arrange(new Rect(pos + ml + relX, padT + mt + relY, size.x, size.y));

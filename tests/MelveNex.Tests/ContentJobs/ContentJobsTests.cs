@@ -167,9 +167,22 @@ namespace MelveNex.Tests.ContentJobs
             UnfoldTheExplorer("Surfaces", "Objects");
             Assert.Contains("tetra", Show("explorer-list"));
             string Fold() => Show("Surfaces").Split('\n').First(line => line.Contains("expansion-panel-toggle:"));
-            string fold = Fold();
-            ClickIn("Surfaces", "visibility-toggle");
+            string fold = Fold(), groupEye = Show("Surfaces visibility-toggle");
+            JobLines("click Surfaces visibility-toggle");
+            Assert.NotEqual(groupEye, Show("Surfaces visibility-toggle"));
             Assert.Equal(fold, Fold()); // the eye leaves its row as it was
+
+            // A mesh row's eye (a row nested in the Surfaces row) hides the mesh and shows it again, each saved.
+            var tetra = reopened.Contents.StaticMeshes.Single(mesh => mesh.Name.EndsWith("tetra"));
+            foreach (bool shown in new[] { !tetra.BaseState.IsActive, tetra.BaseState.IsActive })
+            {
+                JobLines($"click {tetra.Name} visibility-toggle");
+                Assert.Equal(shown, tetra.BaseState.IsActive);
+                UntilPushed(() => ApiSession.Run(() => WelveNixClientInterface.ReadContentState<StaticMeshState>(tetra.MelveNexContentId, tetra.SpaceId))?.IsActive == shown,
+                    "the mesh's visibility in Cosmos");
+            }
+            Assert.NotSame(tetra, GlobalSelector.SelectedContent);
+            Assert.Equal(fold, Fold());
             Assert.DoesNotContain(AllLogged, text => text.Contains("slaveResources") || text.Contains("No scan_mesh/ meshes found"));
         });
 

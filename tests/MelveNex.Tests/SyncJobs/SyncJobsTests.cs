@@ -9,6 +9,7 @@ using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.MelveNexContent.Blocks;
 using MelveNex.Core.Data.State;
 using MelveNex.Core.Data.Updates;
+using MelveNex.Core.GlobalAppState;
 using MelveNex.Modules.WelveNixClient;
 using MelveNex.Tests.API;
 using Newtonsoft.Json.Linq;
@@ -97,13 +98,18 @@ namespace MelveNex.Tests.SyncJobs
         [Fact]
         public void HidingAndAppearanceEditsReachCosmos() => SyncSpace.InTheOpenedSpace(space =>
         {
+            Assert.Same(space, GlobalSelector.SelectedContent);
+            Assert.StartsWith("no element", Show("color-picker-button")); // the mesh inspector's control, not the space's
             MelveNexContentBase rock = SyncSpace.Select(space, "rock");
             SyncSpace.ClickIn("inspector-show-selected-content-toggle", "toggle");
             Assert.False(rock.BaseState.IsActive);
             InCosmos(() => StoredState(rock)?.IsActive == false, "the hidden mesh in Cosmos");
 
-            Lines("click color-picker-button", "click toggle-translucent");
-            InCosmos(() => StoredState(rock)?.IsTranslucent == true, "the translucent mesh in Cosmos");
+            Lines("click color-picker-button");
+            Until(() => Displayed("hexadecimal-input"), "the colour picker opened");
+            Lines("frames 10", "type hexadecimal-input FF0000", "frames 3", "click toggle-translucent");
+            InCosmos(() => StoredState(rock) is { IsTranslucent: true } stored && stored.ColorStore[..3].SequenceEqual(new[] { 1f, 0f, 0f }),
+                "the red, translucent mesh in Cosmos");
         });
 
         [Fact]
