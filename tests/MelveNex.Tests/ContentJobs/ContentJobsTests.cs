@@ -243,8 +243,22 @@ namespace MelveNex.Tests.ContentJobs
                 "the sphere's state in Cosmos, where it was dropped");
 
             ApiSession.Run(() => UIActionsInterface.UnloadSpace(space));
-            var reopened = ApiSession.Run(() => UIActionsInterface.LoadSpace(space.MetaData)).Contents.Dictionary.Values.OfType<MelveNexObject3D>().Single();
+            MelveNexSpace again = ApiSession.Run(() => UIActionsInterface.LoadSpace(space.MetaData));
+            var reopened = again.Contents.Dictionary.Values.OfType<MelveNexObject3D>().Single();
             Assert.Equal((sphere.Name, dropped), (reopened.Name, reopened.Transform.localPosition));
+
+            // The reopened sphere selected and another dropped: the reopened one's state is pushed again, to its own document.
+            UnfoldTheExplorer("Objects");
+            Lines("click " + reopened.Name[..Math.Min(20, reopened.Name.Length)]);
+            Until(() => GlobalSelector.SelectedContent == reopened, "the reopened sphere selected from the explorer");
+            JobLines("click go-to-object-button", "click add-3d-object", "drag objects-3d-sphere view");
+            var another = again.Contents.Dictionary.Values.OfType<MelveNexObject3D>().Single(o => o != reopened);
+            UnityEngine.Vector3 droppedAgain = another.Transform.localPosition;
+            UntilPushed(() => ApiSession.Run(() => WelveNixClientInterface.ReadContentState<Object3DState>(another.MelveNexContentId, again.SpaceId))?.GameObjectTransformStore?.Take(3).SequenceEqual(new[] { droppedAgain.x, droppedAgain.y, droppedAgain.z }) == true,
+                "the other sphere's state in Cosmos, where it was dropped");
+            var saved = ApiSession.Run(() => WelveNixClientInterface.ReadContentState<Object3DState>(reopened.MelveNexContentId, again.SpaceId));
+            Assert.Equal(sphere.Name, saved.Name);
+            Assert.Equal(new[] { dropped.x, dropped.y, dropped.z }, saved.GameObjectTransformStore?.Take(3));
         });
 
         [Fact]

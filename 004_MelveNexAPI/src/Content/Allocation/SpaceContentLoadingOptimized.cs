@@ -154,7 +154,7 @@ namespace MelveNex.API.Content.Allocation
 
                     object3D.SetState(
                         await WelveNixClientInterface.ReadContentState<Object3DState>(object3D.MelveNexContentId,
-                            object3D.SpaceId));
+                            object3D.SpaceId), true);
                 }
                 catch (Exception e)
                 {
