@@ -123,9 +123,9 @@ namespace MelveNex.API.Content.Allocation
                 // their colliders are turned off after spawning.
                 await TexturedMeshInterface.SpawnStaticMeshAsync(mesh, space, false, false);
                 mesh.MeshCollider.enabled = false;
-                // The Surfaces list (once the explorer shows the space) is rebound to the meshes, the new surface among them.
-                if (mesh.ExplorerListView != null) UIToolkitInterface.RefreshExplorerProjectContentListView(space, MelveNexContentType.StaticMesh);
             }
+            // The Surfaces list (once the explorer shows the space) is rebound to the meshes, the new surfaces among them.
+            if (meshes.Exists(mesh => mesh.ExplorerListView != null)) UIToolkitInterface.RefreshExplorerProjectContentListView(space, MelveNexContentType.StaticMesh);
 
             // Features past the number of returned meshes have their geometry cleared, so surfaces
             // missing from this result no longer show.
