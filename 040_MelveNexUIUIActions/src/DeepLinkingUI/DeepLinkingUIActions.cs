@@ -285,7 +285,7 @@ namespace MelveNex.UI.UIActions.DeepLinkingUI
             Texture2D code = await DeepLinkingAPI.GetNewQRCode(blockView.SharingLink.Url);
             sharingLink.Code = code;
                 
-            await ServerActionsAPI.PutImageInBlobTask(ImageType.View, 
+            await ServerActionsAPI.PutImageInBlobTask(ImageType.QrCode, 
                                                       blockView.SharingLink.Code.EncodeToPNG(), 
                                                       blockView.SharingLink.Id,
                                                       blockView.SpaceId);

@@ -69,14 +69,17 @@ namespace MelveNex.Tests.SpacesJobs
             AddAndCancel(() => GlobalSelector.SelectedSpaceMeta != null && AvailableProjects.SpaceIsAvailable(GlobalSelector.SelectedSpaceMeta.SpaceId), "a listed space selected");
         }
 
-        /// <summary>A new space added and cancelled, then no pop-up after a cold sync of the selection (every 5 s).</summary>
+        /// <summary>A new space added and cancelled after 6 s, then no pop-up after a cold sync of the selection (every 5 s).</summary>
         private static void AddAndCancel(Func<bool> selected, string what)
         {
             WithBasicMods(() =>
             {
                 Lines("click add-button");
                 Until(() => GlobalSelector.SelectedSpaceMeta != null && GlobalSelector.SelectedSpaceMeta == UserAPI.TempNewSpaceMetaData, "the new space selected");
-                Lines("frames 5", "click cancel-edits-button");
+                // The name's edit takes the user past a cold sync's interval (5 s), which kept counting through it.
+                var editing = System.Diagnostics.Stopwatch.StartNew();
+                Until(() => editing.Elapsed.TotalSeconds > 6, "the new space edited past a cold sync's interval");
+                Lines("click cancel-edits-button");
                 Until(selected, what);
             });
             var clock = System.Diagnostics.Stopwatch.StartNew();

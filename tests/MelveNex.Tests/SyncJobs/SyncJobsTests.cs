@@ -20,7 +20,7 @@ using static MelveNex.Tests.UIJobs.TypedInput;
 namespace MelveNex.Tests.SyncJobs
 {
     /// <summary>
-    /// Jobs C.26-C.30, D.32 and H.48 typed at the running program in alice's space with two meshes: each edit's
+    /// Jobs C.26-C.30, D.32, D.33 and H.48 typed at the running program in alice's space with two meshes: each edit's
     /// result read back from Cosmos through the program's own reads.
     /// </summary>
     public class SyncJobsTests
@@ -162,6 +162,43 @@ namespace MelveNex.Tests.SyncJobs
                 SyncSpace.ClickIn(noteElement, "edit-block");
                 InCosmos(() => StoredBlock(note, space)?.Text == "Faulted sandstone", "the note's text in Cosmos");
             });
+        }
+
+        [Fact]
+        public void AViewBlocksQrCodeComesBackWhenItsSpaceIsOpenedAgain()
+        {
+            AnnotationViewBlock view = null;
+            // The share button shows to a space administrator: Basic given again when the block's selection applies the
+            // licence's mods (as a try gives its mods line again).
+            Action basic = () =>
+            {
+                if (AppConfig.AppliedMods != BasicWithoutLiveSession) MelveNex.Modules.Authorization.FeaturesModsInterface.ApplyMods(BasicWithoutLiveSession);
+            };
+            UIJobs.TypedInput.Start();
+            AppConfig.ModsAppliedEvent += basic;
+            try
+            {
+                SyncSpace.InTheOpenedSpace(space =>
+                {
+                    Lines("click annotation-inspector-add-block", "click annotation-inspector-add-view-block");
+                    view = space.LinkedAnnotation.Blocks.OfType<AnnotationViewBlock>().Last();
+                    Until(() => Displayed("share-view-button"), "the share button shown");
+                    Lines("click share-view-button");
+                    InCosmos(() => view.SharingLink.Code != null && ServerSyncingAppState.StatesToPush.Count == 0 && Stored(() =>
+                        WelveNixClientInterface.GeneralQuery<AnnotationViewBlock>($"SELECT * FROM c WHERE c.id = '{view.WelveNixResourceId}'", space.SpaceId)).SingleOrDefault()?.SharingLink.Url == view.SharingLink.Url, "the shared view in Cosmos");
+                });
+
+                // Opened again, the view's QR code is read back from the blob it was written to.
+                SyncSpace.InTheOpenedSpace(space =>
+                {
+                    Until(() => (space.LinkedAnnotation?.DictionaryBlocks.GetValueOrDefault(view.MelveNexContentId) as AnnotationViewBlock)?.SharingLink.Code != null, "the QR code loaded");
+                    Assert.DoesNotContain(Logged, text => text.Contains("ResourceNotFoundException"));
+                });
+            }
+            finally
+            {
+                AppConfig.ModsAppliedEvent -= basic;
+            }
         }
 
         private static AnnotationNoteBlock StoredBlock(AnnotationNoteBlock note, MelveNexSpace space) =>

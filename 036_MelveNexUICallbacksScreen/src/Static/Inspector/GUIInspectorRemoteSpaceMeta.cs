@@ -279,11 +279,12 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
             {
                 bool newSpaceSelected = GlobalSelector.IsSelected(UserAPI.TempNewSpaceMetaData);
                 UserAPI.RemoveTempNewSpaceFromAvailableList();
+                // The selection leaves the cancelled space before edit mode (which pauses the syncs) ends,
+                // then goes back to a listed space, so no sync asks the server for the cancelled one.
+                if (newSpaceSelected) await SelectionAPI.ResetSelection();
                 CancelEditingMode();
-                // The selection goes back to a listed space (or is cleared), so no sync asks the server for the cancelled one.
                 if (newSpaceSelected && AvailableProjects.List.Count > 0)
                     await Explorer.GUIExplorerRemoteSpaceCallbacks.SetSpaceMetaListSelection(0);
-                else if (newSpaceSelected) await SelectionAPI.ResetSelection();
             };
 
             UIToolkitElements.DuplicateSpaceButton.Button.clicked += Workspace.CloneSelectedSpace;
