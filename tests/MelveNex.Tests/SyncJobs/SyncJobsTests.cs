@@ -184,8 +184,7 @@ namespace MelveNex.Tests.SyncJobs
                     view = space.LinkedAnnotation.Blocks.OfType<AnnotationViewBlock>().Last();
                     Until(() => Displayed("share-view-button"), "the share button shown");
                     Lines("click share-view-button");
-                    InCosmos(() => view.SharingLink.Code != null && ServerSyncingAppState.StatesToPush.Count == 0 && Stored(() =>
-                        WelveNixClientInterface.GeneralQuery<AnnotationViewBlock>($"SELECT * FROM c WHERE c.id = '{view.WelveNixResourceId}'", space.SpaceId)).SingleOrDefault()?.SharingLink.Url == view.SharingLink.Url, "the shared view in Cosmos");
+                    InCosmos(() => view.SharingLink.Code != null && ServerSyncingAppState.StatesToPush.Count == 0 && ContentJobs.ContentJobsTests.CosmosItem(view)?.SharingLink.Url == view.SharingLink.Url, "the shared view in Cosmos");
                 });
 
                 // Opened again, the view's QR code is read back from the blob it was written to.
