@@ -249,7 +249,7 @@ namespace MelveNex.Tests.ContentJobs
 
             // The reopened sphere selected and another dropped: the reopened one's state is pushed again, to its own document.
             UnfoldTheExplorer("Objects");
-            Lines("click " + reopened.Name);
+            Lines("click " + (reopened.Name.Length > 20 ? reopened.Name[..20] + "..." : reopened.Name)); // the row's text (DynamicLists cuts it)
             Until(() => GlobalSelector.SelectedContent == reopened, "the reopened sphere selected from the explorer");
             JobLines("click go-to-object-button", "click add-3d-object", "drag objects-3d-sphere view");
             var another = again.Contents.Dictionary.Values.OfType<MelveNexObject3D>().Single(o => o != reopened);
