@@ -110,7 +110,7 @@ run_tests() {
   local tests="$STUBS/../tests/MelveNex.Tests/MelveNex.Tests.csproj" area failed=0
   dotnet build "$tests"
   # One process per area: the program keeps its state in statics, so each area starts it afresh.
-  for area in Core UI Start Client Modules Collaboration XR UIJobs API DeepLinks SettingsJobs Controls Views Scene Platforms SpacesJobs SyncJobs ContentJobs SpacesJobsStart SceneUberTests AccountJobs2; do
+  for area in Core UI Start Client Modules Collaboration XR UIJobs API DeepLinks SettingsJobs Controls Views Scene Platforms SpacesJobs SyncJobs ContentJobs SpacesJobsStart SceneUberTests AccountJobs2 QuitJob; do
     dotnet test "$tests" --no-build --filter "FullyQualifiedName~MelveNex.Tests.$area." --blame-hang-timeout 5m || failed=1
   done
   return $failed

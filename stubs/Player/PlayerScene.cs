@@ -110,6 +110,8 @@ namespace MelveNex.Player
                 "MelveNex.UI.Hotkeys.CustomShortcutsComponent",
                 "MelveNex.UI.UIActions.Components.SyncAnnotationInspectorComponent",
                 "MelveNex.Testing.MelveNexTestingManager",
+                "MelveNex.Core.MelveNexRoutines.Components.UserLogWatcher",
+                "MelveNex.API.Components.SyncAndCleanBeforeClose",
                 // The start comes last, so that its Awake finds the whole scene.
                 typeof(UIToolkitManager).FullName);
             typeof(UIToolkitManager).GetField("platform", BindingFlags.Instance | BindingFlags.NonPublic)

@@ -68,6 +68,7 @@ namespace MelveNex.Player
                     Debug.LogException(e);
                 }
             }
+            Quit(); // the end of the input closes the player as quit does
             return 0;
         }
 
@@ -94,13 +95,37 @@ namespace MelveNex.Player
             }
         }
 
+        private static bool _quit;
+
+        /// <summary>
+        /// The player quits, as the user closing the window: Application.quitting and OnApplicationQuit on the active scripts,
+        /// then frames while the calls these started run (five seconds at most), the time the player's shutdown gives the
+        /// program's last calls to reach its servers.
+        /// </summary>
+        public static void Quit()
+        {
+            if (_quit) return;
+            _quit = true;
+            Func<bool> running = PlayerLoop.Quit();
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (running() && clock.Elapsed.TotalSeconds < 5)
+            {
+                RunFrames(1);
+                Thread.Sleep(16);
+            }
+        }
+
         /// <summary>Runs one typed line; false on quit.</summary>
         public static bool Execute(string line)
         {
             if (line.Length == 0) return true;
             string[] parts = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
             string command = parts[0];
-            if (command == "quit") return false;
+            if (command == "quit")
+            {
+                Quit();
+                return false;
+            }
             if (command == "frames")
             {
                 RunFrames(parts.Length > 1 && int.TryParse(parts[1], out int n) ? n : 1);

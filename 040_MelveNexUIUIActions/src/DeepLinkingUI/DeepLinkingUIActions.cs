@@ -195,8 +195,8 @@ namespace MelveNex.UI.UIActions.DeepLinkingUI
             // This causes the app to generate a new link every time it's copied.
             view.QueueSharingLinkUpdate();
             
-            // Refreshes the inspector only when the selected block control is a view control.
-            if (UIToolkitInterface.SelectedBlockControl is ViewBlockControl viewBlockControl)
+            // Refreshes the inspector only when it shows this view (the selected block) in a view control.
+            if (GlobalAppState.GlobalSelector.IsSelected(view) && UIToolkitInterface.SelectedBlockControl is ViewBlockControl viewBlockControl)
             {
                 viewBlockControl.UpdateControl(view);
             }

@@ -183,8 +183,20 @@ namespace MelveNex.Tests.SyncJobs
                     Lines("click annotation-inspector-add-block", "click annotation-inspector-add-view-block");
                     view = space.LinkedAnnotation.Blocks.OfType<AnnotationViewBlock>().Last();
                     Until(() => Displayed("share-view-button"), "the share button shown");
+                    Assert.False(Displayed("copy-link-button")); // an unshared view shows no link controls
                     Lines("click share-view-button");
                     InCosmos(() => view.SharingLink.Code != null && ServerSyncingAppState.StatesToPush.Count == 0 && ContentJobs.ContentJobsTests.CosmosItem(view)?.SharingLink.Url == view.SharingLink.Url, "the shared view in Cosmos");
+
+                    // Another view selected, the first view's own refresh (the one refresh button shown) leaves the selected view's name.
+                    Lines("click annotation-inspector-add-block", "click annotation-inspector-add-view-block");
+                    AnnotationViewBlock selected = space.LinkedAnnotation.Blocks.OfType<AnnotationViewBlock>().Last();
+                    string name = selected.Name, url = view.SharingLink.Url;
+                    Until(() => GlobalSelector.IsSelected(selected), "the second view selected");
+                    Lines("click refresh-link-button");
+                    InCosmos(() => view.SharingLink.Code != null && view.SharingLink.Url != url && ServerSyncingAppState.StatesToPush.Count == 0 && ContentJobs.ContentJobsTests.CosmosItem(view)?.SharingLink.Url == view.SharingLink.Url
+                                  && ContentJobs.ContentJobsTests.CosmosItem(selected) != null, "the refreshed link and both views in Cosmos");
+                    Assert.Equal(name, selected.Name);
+                    Assert.Equal(name, ContentJobs.ContentJobsTests.CosmosItem(selected).Name);
                 });
 
                 // Opened again, the view's QR code is read back from the blob it was written to.

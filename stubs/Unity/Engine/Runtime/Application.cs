@@ -75,8 +75,10 @@ namespace UnityEngine
         public static void Quit(int exitCode)
         {
             Console.WriteLine("Application.Quit(" + exitCode + ")");
-            quitting?.Invoke();
+            RaiseQuitting();
         }
+
+        internal static void RaiseQuitting() => quitting?.Invoke();
 
         public static void SetFocus(bool focused)
         {

@@ -1,6 +1,7 @@
 // Stand-in for Unity's player loop (stand-in only API, driven by stubs/Player and tests): one RunFrame call is one
 // frame: time advances, posted main-thread callbacks run, Start/Update/LateUpdate are called on active enabled
-// MonoBehaviours, coroutines advance, and objects passed to Destroy are destroyed at the end of the frame.
+// MonoBehaviours, coroutines advance, and objects passed to Destroy are destroyed at the end of the frame. Quit is the
+// player quitting (Application.quitting, then OnApplicationQuit).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -32,6 +33,38 @@ namespace UnityEngine.StandIn
         {
             if (s_PendingDestroy.Any(p => ReferenceEquals(p.obj, obj))) return;
             s_PendingDestroy.Add((obj, Time.time + Math.Max(0f, delay)));
+        }
+
+        /// <summary>
+        /// The player quits: Application.quitting is raised, then OnApplicationQuit is sent to the active scripts. Returns
+        /// whether the async void calls that those started are still running (their awaits go on in the frames).
+        /// </summary>
+        public static Func<bool> Quit()
+        {
+            Application.RaiseQuitting();
+            var context = new QuitContext();
+            System.Threading.SynchronizationContext previous = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(context);
+            try
+            {
+                foreach (MonoBehaviour mb in s_Behaviours.OfType<MonoBehaviour>().Where(b => !b.m_Destroyed && b.isActiveAndEnabled).ToList())
+                    Lifecycle.Invoke(mb, "OnApplicationQuit", null);
+            }
+            finally
+            {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(previous);
+            }
+            return () => context.Running > 0;
+        }
+
+        /// <summary>The main thread's context for the quit messages, counting the async void calls started under it.</summary>
+        private sealed class QuitContext : System.Threading.SynchronizationContext
+        {
+            internal int Running;
+            public override void OperationStarted() => System.Threading.Interlocked.Increment(ref Running);
+            public override void OperationCompleted() => System.Threading.Interlocked.Decrement(ref Running);
+            public override void Post(System.Threading.SendOrPostCallback d, object state) => MainThreadContext.Instance.Post(d, state);
+            public override void Send(System.Threading.SendOrPostCallback d, object state) => MainThreadContext.Instance.Send(d, state);
         }
 
         /// <summary>Runs the given number of frames.</summary>
