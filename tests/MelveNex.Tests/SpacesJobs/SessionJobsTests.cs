@@ -88,7 +88,7 @@ namespace MelveNex.Tests.SpacesJobs
             string file = Path.Combine(TestData.Folder, $"user-{width}.png");
             File.WriteAllBytes(file, new Texture2D(width, 2).EncodeToPNG());
             string before = MelveNexHierarchy.UserSpace.SpaceState.ThumbnailAddress;
-            UserLog.UserLogUpdates.Clear();
+            int messages = UserLog.UserLogUpdates.Count; // the session's messages stay (the activity feed shows them)
 
             WithBasicMods(() =>
             {
@@ -99,7 +99,7 @@ namespace MelveNex.Tests.SpacesJobs
                     .ThumbnailAddress == address, "the user's state saved");
                 NothingLogged();
             });
-            Assert.DoesNotContain(UserLog.UserLogUpdates, u => u.UserMessage.Contains("User image file selection was canceled."));
+            Assert.DoesNotContain(UserLog.UserLogUpdates.Skip(messages), u => u.UserMessage.Contains("User image file selection was canceled."));
         }
 
         [Fact]
