@@ -7,7 +7,10 @@ using static MelveNex.Tests.UIJobs.TypedInput;
 
 namespace MelveNex.Tests.UIJobs
 {
-    /// <summary>Jobs A.1 (sign in from the login panel), A.5 (log out) and A.8 (work offline), typed at the running program.</summary>
+    /// <summary>
+    /// Jobs A.1 (sign in from the login panel), A.5 (log out), A.8 (work offline) and N.61 (the activity feed), typed at the
+    /// running program.
+    /// </summary>
     public class AccountJobsTests
     {
         public AccountJobsTests()
@@ -26,6 +29,16 @@ namespace MelveNex.Tests.UIJobs
             Assert.True(AppConfig.AppliedMods.HasFlag(WelveNixMods.FreeLicense));
             Assert.False(AppConfig.AppliedMods.HasFlag(WelveNixMods.BasicAccess));
             NothingLogged();
+        }
+
+        [Fact]
+        public void TheActivityFeedListsTheSessionsMessagesAndShowsTheNewestOnItsLine()
+        {
+            Lines($"type login-user {Alice}", $"type login-password {AlicePassword}", "click login-button");
+            Until(() => SignedUserData.LoggedIn && Show("log-list").Contains("Logged in."), "the sign-in's message listed");
+
+            Assert.Contains("Logging in...", Show("log-list"));
+            Assert.Contains(UserLog.InterfaceLogMessages[0].UserMessage, Show("user-message-text-field"));
         }
 
         [Fact]

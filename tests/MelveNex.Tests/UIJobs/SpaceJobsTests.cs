@@ -13,7 +13,7 @@ using static MelveNex.Tests.UIJobs.TypedInput;
 namespace MelveNex.Tests.UIJobs
 {
     /// <summary>
-    /// Jobs B.10/B.11 (browse and select a space), B.23 (copy a space link) and N.61 (the activity feed), typed at the running program on
+    /// Jobs B.10/B.11 (browse and select a space) and B.23 (copy a space link), typed at the running program on
     /// alice's seeded spaces.
     /// </summary>
     public class SpaceJobsTests
@@ -61,19 +61,6 @@ namespace MelveNex.Tests.UIJobs
             Until(() => GUIUtility.systemCopyBuffer.Length > 0, "the link copied");
 
             Assert.StartsWith("https://", GUIUtility.systemCopyBuffer);
-        }
-
-        [Fact]
-        public void TheActivityFeedShowsTheNewestMessageOnItsLineAndListsTheSessions()
-        {
-            SelectSeeded();
-
-            Lines("click copy-deep-link-button");
-            Until(() => Show("user-message-text-field").Contains("Copied public sharing link to clipboard"), "the copy's message on the feed line");
-
-            string listed = Show("log-list");
-            Assert.Contains("Copied public sharing link to clipboard", listed);
-            Assert.Contains("Logged in.", listed);
         }
 
         /// <summary>
