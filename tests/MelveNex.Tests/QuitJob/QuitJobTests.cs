@@ -2,12 +2,8 @@ using System.Linq;
 using MelveNex.AppState;
 using MelveNex.Core.Data;
 using MelveNex.Core.Data.RemoteContent;
-using MelveNex.Core.Data.State;
 using MelveNex.Core.GlobalAppState;
-using MelveNex.Core.PrimalAppState;
-using MelveNex.Modules.WelveNixClient;
 using MelveNex.Player;
-using MelveNex.Tests.API;
 using Xunit;
 using static MelveNex.Tests.SpacesJobs.SpacesInput;
 using static MelveNex.Tests.UIJobs.TypedInput;
@@ -17,9 +13,6 @@ namespace MelveNex.Tests.QuitJob
     /// <summary>Job N.62 (quit), alone in its process: the quit ends the program's loops for the rest of it.</summary>
     public class QuitJobTests
     {
-        private static SpaceState SavedUserState() =>
-            ApiSession.Run(() => WelveNixClientInterface.ReadContentState<SpaceState>(SignedUserData.UserSpaceID, SignedUserData.UserSpaceID));
-
         [Fact]
         public void QuittingSavesTheSpacesStillOpenInTheUsersState()
         {

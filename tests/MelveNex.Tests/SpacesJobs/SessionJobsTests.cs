@@ -95,8 +95,7 @@ namespace MelveNex.Tests.SpacesJobs
                 Lines("pick " + file, "click add-user-picture");
                 Until(() => MelveNexHierarchy.UserSpace.SpaceState.ThumbnailAddress != before, "the picture uploaded");
                 string address = MelveNexHierarchy.UserSpace.SpaceState.ThumbnailAddress;
-                Until(() => ApiSession.Run(() => WelveNixClientInterface.ReadContentState<SpaceState>(SignedUserData.UserSpaceID, SignedUserData.UserSpaceID))
-                    .ThumbnailAddress == address, "the user's state saved");
+                Until(() => SavedUserState().ThumbnailAddress == address, "the user's state saved");
                 NothingLogged();
             });
             Assert.DoesNotContain(UserLog.UserLogUpdates.Skip(messages), u => u.UserMessage.Contains("User image file selection was canceled."));

@@ -5,7 +5,9 @@ using MelveNex.API.User;
 using MelveNex.AppState;
 using MelveNex.Core.Data;
 using MelveNex.Core.Data.RemoteContent;
+using MelveNex.Core.Data.State;
 using MelveNex.Core.GlobalAppState;
+using MelveNex.Core.PrimalAppState;
 using MelveNex.Modules.WelveNixClient;
 using MelveNex.Tests.API;
 using UnityEngine.UIElements;
@@ -83,6 +85,10 @@ namespace MelveNex.Tests.SpacesJobs
         /// <summary>The space as the server lists it for alice.</summary>
         public static AvailableProjectItem Listed(string spaceId) =>
             ApiSession.Run(WelveNixClientInterface.GetAvailableProjects).FirstOrDefault(p => p.SpaceId == spaceId);
+
+        /// <summary>The signed-in user's own state as Cosmos holds it (their open spaces, their picture).</summary>
+        public static SpaceState SavedUserState() =>
+            ApiSession.Run(() => WelveNixClientInterface.ReadContentState<SpaceState>(SignedUserData.UserSpaceID, SignedUserData.UserSpaceID));
 
         /// <summary>The space's meta as the server holds it.</summary>
         public static SpaceMetaData ServerMeta(string spaceId) => ApiSession.Run(() => WelveNixClientInterface.GetProjectMetaData(spaceId));

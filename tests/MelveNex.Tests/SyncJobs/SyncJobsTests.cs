@@ -185,7 +185,10 @@ namespace MelveNex.Tests.SyncJobs
                     Until(() => Displayed("share-view-button"), "the share button shown");
                     Assert.False(Displayed("copy-link-button")); // an unshared view shows no link controls
                     Lines("click share-view-button");
-                    InCosmos(() => view.SharingLink.Code != null && ServerSyncingAppState.StatesToPush.Count == 0 && ContentJobs.ContentJobsTests.CosmosItem(view)?.SharingLink.Url == view.SharingLink.Url, "the shared view in Cosmos");
+                    // The view's link and QR code made, and the link pushed to Cosmos.
+                    bool SharedInCosmos() => view.SharingLink.Code != null && ServerSyncingAppState.StatesToPush.Count == 0
+                                             && ContentJobs.ContentJobsTests.CosmosItem(view)?.SharingLink.Url == view.SharingLink.Url;
+                    InCosmos(SharedInCosmos, "the shared view in Cosmos");
 
                     // Another view selected, the first view's own refresh (the one refresh button shown) leaves the selected view's name.
                     Lines("click annotation-inspector-add-block", "click annotation-inspector-add-view-block");
@@ -193,8 +196,8 @@ namespace MelveNex.Tests.SyncJobs
                     string name = selected.Name, url = view.SharingLink.Url;
                     Until(() => GlobalSelector.IsSelected(selected), "the second view selected");
                     Lines("click refresh-link-button");
-                    InCosmos(() => view.SharingLink.Code != null && view.SharingLink.Url != url && ServerSyncingAppState.StatesToPush.Count == 0 && ContentJobs.ContentJobsTests.CosmosItem(view)?.SharingLink.Url == view.SharingLink.Url
-                                  && ContentJobs.ContentJobsTests.CosmosItem(selected) != null, "the refreshed link and both views in Cosmos");
+                    InCosmos(() => view.SharingLink.Url != url && SharedInCosmos() && ContentJobs.ContentJobsTests.CosmosItem(selected) != null,
+                        "the refreshed link and both views in Cosmos");
                     Assert.Equal(name, selected.Name);
                     Assert.Equal(name, ContentJobs.ContentJobsTests.CosmosItem(selected).Name);
                 });
