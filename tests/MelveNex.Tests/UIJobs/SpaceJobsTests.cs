@@ -31,6 +31,8 @@ namespace MelveNex.Tests.UIJobs
         internal static void SelectSeeded()
         {
             if (!Displayed("projects-list")) Lines("click qb-button-projects"); // the button toggles the panel an earlier job left open
+            // Opening the list syncs it and then selects the remembered space again: a click before that ends is undone by it.
+            Until(() => !OtherVolatileState.IsLoading, "the spaces list synced");
             Lines("frames 5", "click " + OtherSpaceName);
             Until(() => GlobalSelector.SelectedSpaceMeta?.RemoteName == OtherSpaceName, "the other space selected");
             Lines("frames 5"); // the selection's scene steps run a frame each; a click meanwhile is ignored
