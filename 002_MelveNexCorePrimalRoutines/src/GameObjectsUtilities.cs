@@ -130,9 +130,9 @@ namespace MelveNex.Core.PrimalRoutines {
 
       public static Bounds WorldBoundsOfAllMeshes(in MeshCollider[] colliders)
       {
-         // Starts from a zero-size Bounds at the origin as well, so the origin is always inside
-         // the result.
-         var bounds = new Bounds();
+         // Starts from the first collider's bounds as well; an empty array gives a zero-size Bounds
+         // at the world origin.
+         var bounds = colliders.Length > 0 ? colliders[0].bounds : new Bounds();
          foreach (var meshRenderer in colliders)
          {
             bounds.Encapsulate(meshRenderer.bounds);
@@ -143,12 +143,12 @@ namespace MelveNex.Core.PrimalRoutines {
 
       public static void AddBoxColliderContainingAllMeshes(ref GameObject container)
       {
-         // Only the size is copied; the collider keeps its default local center, and the size is
-         // in world units while BoxCollider size is local, so any scale on the container rescales
-         // it.
+         // The world-space bounds are converted into the container's local space.
          var totalBounds = WorldBoundsOfAllMeshes(in container);
          var collider = container.AddComponent<BoxCollider>();
-         collider.size = totalBounds.size;
+         collider.center = container.transform.InverseTransformPoint(totalBounds.center);
+         var localSize = container.transform.InverseTransformVector(totalBounds.size);
+         collider.size = new Vector3(Mathf.Abs(localSize.x), Mathf.Abs(localSize.y), Mathf.Abs(localSize.z));
       }
       
       public static void AddCollidersToAllMeshes(ref GameObject container)

@@ -17,7 +17,31 @@ namespace MelveNex.Core.PrimalRoutines
 		/// This object is created the first time the class is used. ScaleAround and
 		/// LocalScaleAround parent it to their target and detach it again before returning.
 		/// </summary>
-		private static readonly GameObject PivotGameObject = new GameObject("MelveNex.Core.Helpers.GameObjectsUtilities.Pivot");
+		private static readonly GameObject PivotGameObject = KeepAcrossScenes(new GameObject("MelveNex.Core.Helpers.GameObjectsUtilities.Pivot"));
+
+		private static GameObject KeepAcrossScenes(GameObject gameObject)
+		{
+			if (Application.isPlaying)
+			{
+				Object.DontDestroyOnLoad(gameObject);
+			}
+			return gameObject;
+		}
+
+		private static Bounds TransformBounds(Transform transform, Bounds localBounds)
+		{
+			var worldBounds = new Bounds(transform.TransformPoint(localBounds.center), Vector3.zero);
+			var extents = localBounds.extents;
+			for (var i = 0; i < 8; ++i)
+			{
+				var corner = new Vector3(
+					(i & 1) == 0 ? -extents.x : extents.x,
+					(i & 2) == 0 ? -extents.y : extents.y,
+					(i & 4) == 0 ? -extents.z : extents.z);
+				worldBounds.Encapsulate(transform.TransformPoint(localBounds.center + corner));
+			}
+			return worldBounds;
+		}
 
 	#region Hierarchal searches
 
@@ -133,14 +157,23 @@ namespace MelveNex.Core.PrimalRoutines
 		[PublicAPI]
 		public static Bounds BoundsOfAllMeshes(in GameObject container)
 		{
-			// The box starts at the origin with zero size, so the result always contains the
-			// origin. With no meshes, it is that empty box.
+			// The box starts from the first mesh. With no meshes, it is an empty box at the origin.
 			var bounds = new Bounds();
+			var hasBounds = false;
 			foreach (var meshFilter in container.GetComponentsInChildren<MeshFilter>())
 			{
 				// Reading .mesh gives each filter its own mesh instance. mesh.bounds is in that
-				// mesh's local space, not world space.
-				bounds.Encapsulate(meshFilter.mesh.bounds);
+				// mesh's local space, so it is converted to world space.
+				var meshBounds = TransformBounds(meshFilter.transform, meshFilter.mesh.bounds);
+				if (hasBounds)
+				{
+					bounds.Encapsulate(meshBounds);
+				}
+				else
+				{
+					bounds = meshBounds;
+					hasBounds = true;
+				}
 			}
 			return bounds;
 		}
@@ -153,12 +186,21 @@ namespace MelveNex.Core.PrimalRoutines
 		[PublicAPI]
 		public static Bounds BoundsOfAllMeshRenderers(in GameObject container)
 		{
-			// The box starts at the origin with zero size, as in BoundsOfAllMeshes. Renderer
+			// The box starts from the first renderer, as in BoundsOfAllMeshes. Renderer
 			// bounds are in world space.
 			var bounds = new Bounds();
+			var hasBounds = false;
 			foreach (var meshRenderer in container.GetComponentsInChildren<MeshRenderer>())
 			{
-				bounds.Encapsulate(meshRenderer.bounds);
+				if (hasBounds)
+				{
+					bounds.Encapsulate(meshRenderer.bounds);
+				}
+				else
+				{
+					bounds = meshRenderer.bounds;
+					hasBounds = true;
+				}
 			}
 			return bounds;
 		}
@@ -170,9 +212,11 @@ namespace MelveNex.Core.PrimalRoutines
 		public static void AddBoxColliderContainingAllMeshes(ref GameObject container)
 		{
 			var bounds = BoundsOfAllMeshRenderers(container);
-			// Only the size is set. The collider keeps its default centre at the container's local
-			// origin.
-			container.AddComponent<BoxCollider>().size = bounds.size;
+			// The world-space bounds are converted into the container's local space.
+			var boxCollider = container.AddComponent<BoxCollider>();
+			boxCollider.center = container.transform.InverseTransformPoint(bounds.center);
+			var localSize = container.transform.InverseTransformVector(bounds.size);
+			boxCollider.size = new Vector3(Mathf.Abs(localSize.x), Mathf.Abs(localSize.y), Mathf.Abs(localSize.z));
 		}
 
 		/// <summary>
@@ -256,6 +300,7 @@ namespace MelveNex.Core.PrimalRoutines
 			// Detaching prevents the shared pivot from being destroyed along with the target's
 			// hierarchy.
 			PivotGameObject.transform.SetParent(null);
+			KeepAcrossScenes(PivotGameObject);
 		}
 
 		/// <summary>
@@ -273,6 +318,7 @@ namespace MelveNex.Core.PrimalRoutines
 
 			transform.position += pivotPosition - PivotGameObject.transform.position;
 			PivotGameObject.transform.SetParent(null);
+			KeepAcrossScenes(PivotGameObject);
 		}
 
 		/// <summary>
@@ -302,6 +348,7 @@ namespace MelveNex.Core.PrimalRoutines
 			transform.localScale = newScale;
 			transform.position += pivotPosition - PivotGameObject.transform.position;
 			PivotGameObject.transform.SetParent(null);
+			KeepAcrossScenes(PivotGameObject);
 		}
 
 		/// <summary>
