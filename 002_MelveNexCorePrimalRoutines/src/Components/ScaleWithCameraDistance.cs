@@ -19,8 +19,8 @@ namespace MelveNex.Core.PrimalRoutines.Components
 
         void Start()
         {
-            // Throws when no main camera exists, even if targetCamera is already assigned.
-            if (Camera.main == null) throw new Exception("Main camera is null.");
+            // Throws when no camera is assigned and no main camera exists.
+            if (targetCamera == null && Camera.main == null) throw new Exception("Main camera is null.");
 
             if (targetCamera == null)
             {
