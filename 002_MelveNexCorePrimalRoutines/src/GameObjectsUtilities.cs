@@ -117,9 +117,9 @@ namespace MelveNex.Core.PrimalRoutines {
       
       public static Bounds WorldBoundsOfAllMeshes(in MeshRenderer[] renderers)
       {
-         // A default Bounds sits at the world origin with zero size, so the result always includes
-         // the origin even when every renderer lies far from it.
-         var bounds = new Bounds();
+         // Starts from the first renderer's bounds, so the origin is only included when a renderer
+         // covers it; an empty array gives a zero-size Bounds at the world origin.
+         var bounds = renderers.Length > 0 ? renderers[0].bounds : new Bounds();
          foreach (var meshRenderer in renderers)
          {
             bounds.Encapsulate(meshRenderer.bounds);
