@@ -295,10 +295,16 @@ namespace MelveNex.Core.PrimalRoutines
             HandleLinkActions(label, linkActionsById);
         }
 
+        private static string UncolorLinks(string text, string linkId = @"[\w\d]+")
+        {
+            return Regex.Replace(text, @$"<color=#[0-9A-Fa-f]+>(<link={linkId}>.*?<\/link>)<\/color>", "$1");
+        }
+
         private static void HandleLinkStyles(Label label)
         {
             label.RegisterCallback<PointerOverLinkTagEvent>(evt =>
             {
+                label.text = UncolorLinks(label.text, evt.linkID);
                 label.text = ColorLink(label.text, evt.linkID, HoverLinkColor);
                 label.text = UnderlineLink(label.text, evt.linkID);
             });
@@ -307,6 +313,7 @@ namespace MelveNex.Core.PrimalRoutines
             // the pointer left.
             label.RegisterCallback<PointerOutLinkTagEvent>(_ =>
             {
+                label.text = UncolorLinks(label.text);
                 label.text = ColorLinks(label.text, LinkColor);
                 label.text = RemoveUnderlineFromAnyLinks(label.text);
             });
