@@ -59,9 +59,13 @@ namespace MelveNex.API.App.Routines
         
         public static async Task<bool> OpenIosSignUpSessionAndLogin()
         {
-            // Takes the text after the first "code="; a redirect without it throws
-            // IndexOutOfRangeException here, which is not caught.
-            string code = (await IosSignUp.OpenWebAuthenticationSessionWithRedirectURL()).Split("code=")[1];
+            // Takes the text after the first "code=" up to the next parameter; a redirect
+            // without it counts as a failed login.
+            string redirect = await IosSignUp.OpenWebAuthenticationSessionWithRedirectURL();
+            int codeStart = redirect?.IndexOf("code=") ?? -1;
+            if (codeStart < 0)
+                return false;
+            string code = redirect.Substring(codeStart + 5).Split('&', '#')[0];
             Debug.Log("code received");
             return await LoginWithAuthCode(code, false);
         }
