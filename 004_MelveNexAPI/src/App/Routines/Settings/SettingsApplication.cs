@@ -254,6 +254,11 @@ namespace MelveNex.API.App.Routines.Settings
 
         private static float MaxScale => AppConfig.Platform == Platform.Android ? 1.2f : 1.5f;
 
+        /// <summary>
+        /// The GUI scale computed by the last call to SetGUIScale.
+        /// </summary>
+        private static float _appliedGUIScale = 1f;
+
         private static void SetGUIScale(DisplaySettings settings)
         {
             var guiScale = settings.GUIScale;
@@ -279,6 +284,7 @@ namespace MelveNex.API.App.Routines.Settings
                 }
             }
 
+            _appliedGUIScale = scale;
             UIToolkitInterface.SetGUIScale(scale);
             DevToolsInterface.SetConsoleScale(scale);
         }
@@ -287,9 +293,9 @@ namespace MelveNex.API.App.Routines.Settings
         {
             var safeArea = Screen.safeArea;
 
-            // The left inset is divided by the GUI scale setting, so that the border, given in
+            // The left inset is divided by the computed GUI scale, so that the border, given in
             // panel units, matches the safe-area inset in pixels.
-            UIToolkitElements.PanelsArea.style.borderLeftWidth = new StyleFloat(safeArea.xMin / settings.GUIScale.Value);
+            UIToolkitElements.PanelsArea.style.borderLeftWidth = new StyleFloat(safeArea.xMin / _appliedGUIScale);
         }
 
         private static void Apply(GUIContentSettings settings)
