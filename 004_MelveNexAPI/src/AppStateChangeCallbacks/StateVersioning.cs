@@ -63,6 +63,7 @@ namespace MelveNex.API.AppStateChangeCallbacks
             }
             
             BaseState clonedState = StateVersioningMain.CloneAndSetState(melvenexContent, activeState, commitId, rootState);
+            _privateIdx = int.MinValue;
             
             if (syncToServer)
             {
@@ -80,6 +81,7 @@ namespace MelveNex.API.AppStateChangeCallbacks
         /// is never skipped.
         /// </summary>
         private static int _privateIdx = int.MinValue;
+        private static MelveNexSpace _privateSpace;
         
         public static async Task CheckoutStateVersioning(int versionIdx, MelveNexSpace space = null)
         {
@@ -94,15 +96,24 @@ namespace MelveNex.API.AppStateChangeCallbacks
         {
             int versionIdx = GrabVersionIdx(space, versioningData);
             // Checking out the version that is already active returns at once. This guard is
-            // shared by every space.
-            if (versionIdx == _privateIdx) return;
+            // kept for the last checked-out space only.
+            if (space == _privateSpace && versionIdx == _privateIdx) return;
             _privateIdx = versionIdx;
+            _privateSpace = space;
             
-            // The space state is checked out first because the static meshes and 3D objects
-            // resolve backups against the space root state.
-            await CheckOutVersion<MelveNexSpace, SpaceState>(new List<MelveNexSpace>{space}, versioningData);
-            await CheckOutVersion<MelveNexStaticMeshData, StaticMeshState>(space.Contents.StaticMeshes, versioningData, space.RootState);
-            await CheckOutVersion<MelveNexObject3D, Object3DState>(space.Contents.Objects3D, versioningData, space.RootState);
+            try
+            {
+                // The space state is checked out first because the static meshes and 3D objects
+                // resolve backups against the space root state.
+                await CheckOutVersion<MelveNexSpace, SpaceState>(new List<MelveNexSpace>{space}, versioningData);
+                await CheckOutVersion<MelveNexStaticMeshData, StaticMeshState>(space.Contents.StaticMeshes, versioningData, space.RootState);
+                await CheckOutVersion<MelveNexObject3D, Object3DState>(space.Contents.Objects3D, versioningData, space.RootState);
+            }
+            catch
+            {
+                _privateIdx = int.MinValue;
+                throw;
+            }
         }
 
         public static async Task CheckoutStateVersion<TContent, TState>(
