@@ -90,7 +90,7 @@ namespace MelveNex.API.Content.Allocation.Annotations
             if (IsServer || IsHost)
             {
                 TriggerPushInputOnEveryone(polylineId, x, y, z);
-                PushInput(polylineId, new Vector3(x, y, z));
+                if (!IsHost) PushInput(polylineId, new Vector3(x, y, z));
             }
         }
 
