@@ -226,6 +226,8 @@ namespace MelveNex.API.Content.Allocation
             
             OtherVolatileState.ASpaceIsLoading = true;
             _nameOfProjectBeingLoaded = spaceMetaData.RemoteName;
+            try
+            {
             
             
             var loadingToken = new LoadingToken(spaceMetaData);
@@ -272,25 +274,35 @@ namespace MelveNex.API.Content.Allocation
             catch (System.Exception e)
             {
                 Debug.LogException(e);
+                if (loadedSpace != null)
+                {
+                    loadedSpace.ParentSpace?.Contents.Remove(loadedSpace);
+                    loadedSpace.Dispose();
+                    loadedSpace = null;
+                }
             }
             
             UIToolkitElementsQueries.UIToolkitElements.ExplorerAvailableProjectsList.RefreshItems();
 
-            LoadedSpaces.Add(loadedSpace);
+            if (loadedSpace != null)
+                LoadedSpaces.Add(loadedSpace);
             
             await loadingToken.Complete();
             
             // The workspace state is shared only in multiplayer, and not while the shared-space
             // tutorial runs. In offline mode the push is skipped.
-            if (MelveNex.Core.Data.AppConfig.AppliedMods.HasFlag(WelveNixMods.Multiplayer) && !ServerSyncingAppState.TutorialWithSharedSpaceIsActive)
+            if (loadedSpace != null && MelveNex.Core.Data.AppConfig.AppliedMods.HasFlag(WelveNixMods.Multiplayer) && !ServerSyncingAppState.TutorialWithSharedSpaceIsActive)
             {
                 PushSpaceToActiveUserSpaceState(!PrimalOfflineModeState.Enabled);
             }
 
-            OtherVolatileState.ASpaceIsLoading = false;
-            _nameOfProjectBeingLoaded = "";
-
             return loadedSpace;
+            }
+            finally
+            {
+                OtherVolatileState.ASpaceIsLoading = false;
+                _nameOfProjectBeingLoaded = "";
+            }
         }
 
         public static bool SpaceIsAlreadyLoaded(SpaceMetaData spaceMetaData)
