@@ -32,10 +32,11 @@ namespace MelveNex.API.Content.Server
         /// <summary>
         /// The modifier is added first, then optionally pushed. Only FixAnchorClosest then
         /// recomputes the space extent and reloads the space. Returns the content that was passed
-        /// in.
+        /// in, or the selected content (which gets the modifier) when none was.
         /// </summary>
         public static async Task<MelveNexContentBase> AddNewModifierToContent(ModifierBase modifier, [CanBeNull] MelveNexContentBase content = null, bool syncWithServer = true)
         {
+            content ??= MelveNex.Core.GlobalAppState.GlobalSelector.SelectedContent;
             ContentGeolocation.AddModifierToContent(modifier, content);
 
             if (syncWithServer)
