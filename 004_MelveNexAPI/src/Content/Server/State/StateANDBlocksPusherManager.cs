@@ -141,10 +141,10 @@ namespace MelveNex.API.Content.Server.State
 
         static async Task ProcessBlocks()
         {
+            // loop through a copy of the list to avoid "Collection was modified" error
+            var copyOfBlocksToPush = new List<BaseBlock>(ServerSyncingAppState.BlocksToPush);
             try
             {
-                // loop through a copy of the list to avoid "Collection was modified" error
-                var copyOfBlocksToPush = new List<BaseBlock>(ServerSyncingAppState.BlocksToPush);
                 // Cast throws if a queued block is not an AnnotationBaseBlock; the catch logs it
                 // and the finally still empties the queue.
                 foreach (var block in copyOfBlocksToPush.Cast<AnnotationBaseBlock>())
@@ -166,9 +166,12 @@ namespace MelveNex.API.Content.Server.State
             }
             finally
             {
-                // The queue is always cleared, even after a failure, so failed items are dropped
-                // rather than retried.
-                ServerSyncingAppState.BlocksToPush.Clear();
+                // The copied blocks are always removed from the queue, even after a failure, so failed
+                // items are dropped rather than retried.
+                foreach (var copiedBlock in copyOfBlocksToPush)
+                {
+                    ServerSyncingAppState.BlocksToPush.Remove(copiedBlock);
+                }
             }
         }
 
