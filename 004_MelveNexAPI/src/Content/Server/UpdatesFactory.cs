@@ -227,7 +227,7 @@ namespace MelveNex.API.Content.Server
 
         /// <summary>
         /// Maps a colour to the name of the nearest entry in KnownColors by straight-line RGB
-        /// distance. Alpha is ignored, so "Transparent" and "White" measure the same. Example:
+        /// distance. Alpha only breaks exact ties, so opaque white gives "White", not "Transparent". Example:
         /// (0.6, 0, 0) is 0.4 from Red, about 0.098 from Maroon and about 0.055 from DarkRed, so it
         /// returns "DarkRed".
         /// </summary>
@@ -254,10 +254,12 @@ namespace MelveNex.API.Content.Server
             foreach ((string key, Color value) in KnownColors)
             {
                 float distance = ColorDistance(color, value);
-                // Strict less-than keeps the earlier entry on a tie. Aqua and Cyan, Fuchsia and
-                // Magenta, and White and Transparent have identical RGB, so the name returned for
-                // those colours depends on the dictionary's enumeration order.
-                if (distance < lowestDistance)
+                // Strict less-than keeps the earlier entry on a tie unless the later entry is closer
+                // in alpha. Aqua and Cyan, and Fuchsia and Magenta, have identical RGB and alpha, so
+                // the name returned for those colours depends on the dictionary's enumeration order.
+                if (distance < lowestDistance ||
+                    (distance == lowestDistance &&
+                     Mathf.Abs(color.a - value.a) < Mathf.Abs(color.a - KnownColors[result].a)))
                 {
                     result = key;
                     lowestDistance = distance;
