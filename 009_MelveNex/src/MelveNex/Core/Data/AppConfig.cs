@@ -113,6 +113,14 @@ namespace MelveNex.Core.Data
             #endif
 #elif NETFX_CORE
             AppOperatingSystem = AppOperatingSystem.Windows;
+#elif UNITY_STANDALONE_OSX
+            AppOperatingSystem = AppOperatingSystem.macOS;
+#elif UNITY_IOS
+            AppOperatingSystem = AppOperatingSystem.iOS;
+#elif UNITY_ANDROID
+            AppOperatingSystem = AppOperatingSystem.Android;
+#elif UNITY_WEBGL
+            AppOperatingSystem = AppOperatingSystem.WebGL;
 #else
             AppOperatingSystem = AppOperatingSystem.Windows;
 #endif
