@@ -156,9 +156,12 @@ namespace MelveNex.Core.Data.GUI
         {
             foreach (var root in AllRoots)
             {
-                // A root with no focus gives null, and the null cast succeeds, so the method
-                // returns null right away without checking the other roots.
+                // A root with no focus gives null, so the search moves on to the next root.
                 var focused = root.focusController.focusedElement;
+                if (focused == null)
+                {
+                    continue;
+                }
 
                 try
                 {
