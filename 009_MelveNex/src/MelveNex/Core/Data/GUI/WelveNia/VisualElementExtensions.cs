@@ -32,15 +32,17 @@ namespace MelveNex.Core.Data.GUI.WelveNia
             // each element tracks its own press.
             var isPointerDown = false;
             var pointerDownPosition = new Vector3();
+            var pressId = 0;
             visualElement.RegisterCallback(async (PointerDownEvent evt) => {
                 isPointerDown = true;
+                var thisPress = ++pressId;
                 pointerDownPosition = evt.position;
                 // The delay is not cancelled; a release and new press within the threshold leaves
-                // this wait pending, so the flag check below sees the newer press.
+                // this wait pending, so the press counter below tells it apart from the newer press.
                 await Task.Delay(LongPressTimeThresholdOnMs);
                 // Cleared by a pointer up or by moving beyond the pixel range, either of which
                 // cancels the long press.
-                if (!isPointerDown) return;
+                if (!isPointerDown || thisPress != pressId) return;
                 callbackOnPointerDown();
             });
             // Moves are measured against the down position in panel space; with a range of 10, a
