@@ -22,7 +22,7 @@ namespace MelveNex.Tests.QuitJob
             Select(space);
             ClickLoadButton();
             Until(() => SavedUserState().ProjectsTransforms.Any(t => t.ProjectId == space.SpaceId), "the space opened and saved by its load", 60);
-            Lines("click meta-unload-space-button");
+            ClickUnloadButton();
             // The unload's syncs ended (StatePusher pushes nothing while anything loads), as the user sees the feed settle.
             Until(() => !LoadedSpaces.AnySpaceIsLoaded && !OtherVolatileState.IsLoading, "the space unloaded");
             // Basic mods (the free licence may not push the user's state), set as a try's mods line sets them.

@@ -29,11 +29,12 @@ namespace MelveNex.Tests.Scene
             {
                 ClickLoadButton();
                 Until(() => GlobalSelector.LastSelectedSpace?.SpaceId == GlobalSelector.SelectedSpaceMeta.SpaceId, "the space open");
+                Assert.InRange(GlobalSelector.LastSelectedSpace.MetaData.loadingToken.loadingPercentage, 95f, 100f); // its load's progress, with no data files to load
                 Lines("click spawn-server-button");
                 string spaceId = GlobalSelector.LastSelectedSpace.SpaceId;
                 Until(() => AllLogged.Any(l => l.Contains($"{{\"allocationId\":\"{spaceId}\",\"href\":\"/multiplay/v1/allocations/")),
                     "the allocation's result logged");
-                Lines("click meta-unload-space-button");
+                ClickUnloadButton();
             });
             NothingLogged();
         }

@@ -135,7 +135,7 @@ namespace MelveNex.Tests.SpacesJobs
             {
                 Lines("click stop-collab-button");
                 SwitchSetting("settings-auto-collab-toggle", () => Applied.Collab.AutoCollab.Value);
-                Lines("click meta-unload-space-button");
+                ClickUnloadButton();
                 Until(() => !LoadedSpaces.AnySpaceIsLoaded, "the space unloaded");
             }
         }

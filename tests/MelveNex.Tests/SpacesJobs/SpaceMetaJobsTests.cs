@@ -136,7 +136,7 @@ namespace MelveNex.Tests.SpacesJobs
                 // The row's own button (the stand-in's plain layout puts the list's rows below the screen).
                 OnTheMainThread(() => UnityEngine.UIElements.StandIn.UIInput.Click(subspaces.Q<IconButtonWithLabel>("available-data-del").Button));
                 Until(() => !LoadedSpaces.IsLoaded(child), "the subspace removed");
-                Lines("click meta-unload-space-button");
+                ClickUnloadButton();
                 Until(() => !LoadedSpaces.AnySpaceIsLoaded, "the space unloaded");
             });
 

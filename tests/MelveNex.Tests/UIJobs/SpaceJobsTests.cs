@@ -86,7 +86,7 @@ namespace MelveNex.Tests.UIJobs
                 }
                 finally
                 {
-                    Lines("click meta-unload-space-button");
+                    ClickUnloadButton();
                     // The loaded list drops it first; the selection's reset and the hierarchy's removal follow.
                     Until(() => !LoadedSpaces.AnySpaceIsLoaded && !MelveNexHierarchy.UserSpace.Contents.Spaces.Contains(space), "the space unloaded", unloadSeconds);
                 }
@@ -101,7 +101,7 @@ namespace MelveNex.Tests.UIJobs
 
             Assert.False(LoadedSpaces.IsLoaded(_seeded));
             if (Displayed("projects-list")) Lines("click qb-button-projects");
-            Until(() => !Displayed("breadcrumb1"), "the breadcrumbs emptied");
+            Until(() => !Displayed("projects-list") && !Displayed("breadcrumb1"), "the spaces list closed and the breadcrumbs emptied");
             Assert.Contains("no element named", Line("click " + _seeded.RemoteName)); // only the hidden breadcrumb holds its name
         }
 

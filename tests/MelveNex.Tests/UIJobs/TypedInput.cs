@@ -128,6 +128,13 @@ namespace MelveNex.Tests.UIJobs
             Lines("click load-project-button");
         }
 
+        /// <summary>The opened space unloaded by the unload button its inspector shows: the space's own (its load selected it), or its row's (polled every 200 ms).</summary>
+        public static void ClickUnloadButton()
+        {
+            Until(() => Displayed("project-button-remove") || Displayed("meta-unload-space-button"), "an unload button shown");
+            Lines("click " + (Displayed("project-button-remove") ? "project-button-remove" : "meta-unload-space-button"));
+        }
+
         /// <summary>Alice signed in from the login panel (logging out whoever is signed in first).</summary>
         public static void SignInAlice()
         {

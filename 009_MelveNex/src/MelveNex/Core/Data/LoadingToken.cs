@@ -60,9 +60,8 @@ namespace MelveNex.Core.Data
 		{
 			while (isLoading)
 			{
-				// With 0 target units this divides by zero and the float result is infinity or NaN
-				// before the int cast.
-				int targetLoadingPercentage = (int) ((completionUnits / _targetCompletionUnits) * 100f);
+				// With 0 target units there is nothing to load, so the target is treated as full.
+				int targetLoadingPercentage = _targetCompletionUnits > 0 ? (int) ((completionUnits / _targetCompletionUnits) * 100f) : 100;
 				// Step size grows with distance, e.g. at 20 with target 80 the value moves 60% of
 				// the gap, to 56.
 				float t = Mathf.Abs(loadingPercentage - targetLoadingPercentage) / 100f;
