@@ -96,7 +96,11 @@ namespace MelveNex.Core.Data.MelveNexContent
             
             
             // Reuses an existing component, so repeated calls don't add duplicates.
-            _component = blockGameObject.GetComponent<MelveNexBlockComponent>() ?? blockGameObject.AddComponent<MelveNexBlockComponent>();
+            _component = blockGameObject.GetComponent<MelveNexBlockComponent>();
+            if (_component == null)
+            {
+                _component = blockGameObject.AddComponent<MelveNexBlockComponent>();
+            }
             _component.SetBlock(this);
 
             // An interactable that is already assigned is kept. This stays null if the object has
