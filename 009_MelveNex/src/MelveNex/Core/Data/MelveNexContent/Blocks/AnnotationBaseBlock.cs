@@ -76,7 +76,7 @@ namespace MelveNex.Core.Data.MelveNexContent.Blocks
         [JsonProperty("project")]
         public string SpaceId
         {
-            get => Space == null ? ContentId : Space.SpaceId;
+            get => Space == null ? _spaceId : Space.SpaceId;
             set => _spaceId = value;
         }
 
