@@ -92,6 +92,16 @@ namespace MelveNex.Core.Data.MelveNexContent.GeoModelling
 
         public override void Dispose()
         {
+            ActiveBlock = null;
+            _listOfBlocks.Clear();
+            DictionaryBlocks.Clear();
+            if (BoxGameObject != null)
+            {
+                var pivot = BoxGameObject.transform.parent;
+                Object.Destroy(pivot != null ? pivot.gameObject : BoxGameObject);
+            }
+            if (GameObject != null)
+                Object.Destroy(GameObject);
         }
     }
 }
