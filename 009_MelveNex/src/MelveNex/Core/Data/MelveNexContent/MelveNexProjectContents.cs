@@ -209,8 +209,8 @@ namespace MelveNex.Core.Data.MelveNexContent
         }
 
         /// <summary>
-        /// Removal sends a delete update only once, guarded by HasBeenRemoved. Removal only touches
-        /// this registry and not the ancestors' down-tree dictionaries.
+        /// Removal sends a delete update only once, guarded by HasBeenRemoved. Removal also clears
+        /// this item's entries from this registry's and the ancestors' down-tree dictionaries.
         /// </summary>
         public void Remove(MelveNexContentBase content)
         {
@@ -229,6 +229,9 @@ namespace MelveNex.Core.Data.MelveNexContent
 
             contentList.Remove(content);
             Dictionary.Remove(melveNexDbId);
+            for (var space = _space; space != null; space = space.ParentSpace)
+                if (space.Contents.DownTreeContentDictionary.TryGetValue(melveNexDbId, out var entry) && ReferenceEquals(entry, content))
+                    space.Contents.DownTreeContentDictionary.Remove(melveNexDbId);
             addressesList.Remove(cockroachDbId);
         }
 
