@@ -76,8 +76,26 @@ namespace MelveNex.Core.Data.MelveNexContent.Space
         }
 
 
+        private bool AddAsContentType(MelveNexContentBase content)
+        {
+            switch (content)
+            {
+                case MelveNexSpace item: Add(item); return true;
+                case MelveNexGeoModel item: Add(item); return true;
+                case MelveNexStaticMeshData item: Add(item); return true;
+                case MelveNexVolume item: Add(item); return true;
+                case MelveNexWell item: Add(item); return true;
+                case MelveNexWellTubes item: Add(item); return true;
+                case MelveNexObject3D item: Add(item); return true;
+                case MelveNexClippingPrimitive item: Add(item); return true;
+                default: return false;
+            }
+        }
+
         public void Add<TMelveNex>(TMelveNex content) where TMelveNex : MelveNexContentBase
         {
+            if (typeof(TMelveNex) == typeof(MelveNexContentBase) && AddAsContentType(content))
+                return;
             var type = content.Type;
             MelveNexSpace space = null;
             // A space added as content becomes its own Space; any other content belongs to this
