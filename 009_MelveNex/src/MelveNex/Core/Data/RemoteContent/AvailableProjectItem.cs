@@ -112,9 +112,9 @@ namespace MelveNex.Core.Data.RemoteContent
             OriginalPropertyId = string.IsNullOrEmpty(newAvailableProjectItem.OriginalPropertyId)
                 ? OriginalPropertyId
                 : newAvailableProjectItem.OriginalPropertyId;
-            CurrentOwnerEmail = string.IsNullOrEmpty(newAvailableProjectItem.CurrentOwnerEmail)
-                ? CurrentOwnerEmail
-                : newAvailableProjectItem.CurrentOwnerEmail;
+            CurrentOwnerEmail = string.IsNullOrEmpty(newAvailableProjectItem._displayedOwner)
+                ? _displayedOwner
+                : newAvailableProjectItem._displayedOwner;
             Name = string.IsNullOrEmpty(newAvailableProjectItem.Name) ? Name : newAvailableProjectItem.Name;
             var didSpacePermissionsChange = newAvailableProjectItem.SpacePermissions.Any() &&
                                              !SpacePermissions.SequenceEqual(newAvailableProjectItem.SpacePermissions);
