@@ -159,6 +159,7 @@ namespace MelveNex.Core.Data.RemoteContent
 
         internal SpaceExtent()
         {
+            ServerExtent = _serverExtent;
         }
     }
 
