@@ -1,3 +1,4 @@
+using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -24,8 +25,8 @@ namespace MelveNex.Core.Data.Settings
         /// </summary>
         public void CopyValueFrom(ColorSetting other) => Value = other.Value;
         public override void CopyValueFrom(SettingBase other) => CopyValueFrom((ColorSetting)other);
-        public bool ValueEquals(ColorSetting other) => Value.Equals(other.Value);
+        public bool ValueEquals(ColorSetting other) => Value.SequenceEqual(other.Value);
         public override bool ValueEquals(SettingBase other) => ValueEquals((ColorSetting)other);
-        public override string ValueToString() => Value.ToString();
+        public override string ValueToString() => string.Join(", ", Value);
     }
 }
