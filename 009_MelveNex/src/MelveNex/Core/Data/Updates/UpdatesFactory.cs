@@ -16,7 +16,7 @@ namespace MelveNex.Core.Data.Updates
     {
         /// <summary>
         /// Reference palette for naming mesh colours, with channels as fractions of 255 to match
-        /// Unity's 0..1 Color range. Matching uses RGB only, so alpha here plays no part.
+        /// Unity's 0..1 Color range. Matching uses RGB only; entries with zero alpha are never matched.
         /// </summary>
         private static readonly Dictionary<string, Color> KnownColors = new Dictionary<string, Color>
         {
@@ -391,6 +391,7 @@ namespace MelveNex.Core.Data.Updates
             var closestColorName = "Unknown";
             foreach (var knownColor in KnownColors)
             {
+                if (knownColor.Value.a == 0f) continue;
                 var colorDistance = ColorDistance(color, knownColor.Value);
                 // Strict less-than keeps the first of equal matches in the dictionary's
                 // enumeration order. Pure cyan (0, 1, 1) is exactly equal to both Aqua and Cyan.
