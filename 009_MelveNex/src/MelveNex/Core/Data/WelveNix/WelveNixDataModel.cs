@@ -353,7 +353,7 @@ namespace MelveNex.Core.Data.WelveNix
             Texture = new Texture2D(header.data_shape[1], header.data_shape[0], TextureFormat.RGBA32, false);
             int nbLines = header.data_shape[0];
             int nbPoints = header.data_shape[1];
-            float[,,] pixels = new float[header.data_shape[0], header.data_shape[1], header.data_shape[2]];
+            float[,,] pixels = new float[header.data_shape[0], header.data_shape[1], 4];
             
             // BlockCopy fills the float array in row-major order, line by line and point by point,
             // and copies only the bytes the check above guaranteed.
