@@ -155,6 +155,7 @@ namespace WelveNia.Advanced
             try {
                 Texture2D icon = MelveNexLoader.Addressable<Texture2D>(address);
                 _titleIcon.style.backgroundImage = icon;
+                _titleIcon.style.display         = DisplayStyle.Flex;
             }
             catch (InvalidKeyException error) {
                 Debug.LogWarning(error);
