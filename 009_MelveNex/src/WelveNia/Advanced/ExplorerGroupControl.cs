@@ -448,7 +448,7 @@ namespace WelveNia.Advanced
 
         public override VisualElement contentContainer { get; }
 
-        ExplorerList()
+        public ExplorerList()
         {
             if (_template == null)
             {
@@ -504,7 +504,7 @@ namespace WelveNia.Advanced
         #endregion
 
         [UnityEngine.Scripting.Preserve]
-        public new class UxmlFactory : UxmlFactory<ExplorerGroupControl, UxmlTraits> { }
+        public new class UxmlFactory : UxmlFactory<ExplorerList, UxmlTraits> { }
         [UnityEngine.Scripting.Preserve]
         public new class UxmlTraits : WelveNixUxmlTraits
         {
