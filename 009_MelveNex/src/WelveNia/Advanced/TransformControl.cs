@@ -67,9 +67,9 @@ namespace WelveNia.Advanced
         /// </summary>
         public void SetImage(string address)
         {
-            // This query goes through UIToolkitQueries rather than this element's own children, so
-            // the icon it changes may not belong to this control.
-            var iconElement = UIToolkitQueries.QueryFirst<VisualElement>("icon-button-icon");
+            // This query searches only this element's own hierarchy, so the icon it changes
+            // belongs to this control.
+            var iconElement = this.Q<VisualElement>("icon-button-icon");
             try
             {
                 iconElement.style.backgroundImage = MelveNexLoader.Addressable<Texture2D>(address);
