@@ -161,6 +161,7 @@ namespace WelveNia
                         B / 255,
                         i / (float)(_colorSliderTexture.width - 1)
                     ),
+                    BarRange.Hue => Color.HSVToRGB(i / (float)(_colorSliderTexture.width - 1), 1, 1),
                     // ReSharper disable once HollowTypeName
                     _ => throw new ArgumentOutOfRangeException(),
                 };
