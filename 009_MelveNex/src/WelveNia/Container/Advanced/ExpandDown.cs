@@ -4,6 +4,7 @@ namespace WelveNia.Container.Advanced
     using MelveNex.Core.Data.GUI;
     using MelveNex.Core.PrimalAppState;
     using MelveNex.Core.PrimalRoutines;
+    using System.Linq;
     using UnityEngine.UIElements;
     using ExpansionPanel;
     using Lists;
@@ -71,7 +72,7 @@ namespace WelveNia.Container.Advanced
 
         void _moveChildrenToRightContainer()
         {
-            ListElement.contentContainer.QueryAll<WelveNixVisualElementContainer>().ForEach(
+            ListElement.contentContainer.Children().OfType<WelveNixVisualElementContainer>().ToList().ForEach(
                 container => _expansionPanelLower.contentContainer.Add(container));
         }
 
