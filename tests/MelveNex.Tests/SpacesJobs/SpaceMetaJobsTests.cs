@@ -17,7 +17,7 @@ using Permission = MelveNex.Core.Data.RemoteContent.SpacePermissionsClass;
 namespace MelveNex.Tests.SpacesJobs
 {
     /// <summary>
-    /// Jobs B.14 (create a space), B.15 (roles of a shared space), B.18 (duplicate), B.20 (thumbnail) and B.21
+    /// Jobs B.14 (create a space), B.15 (roles of a shared space), B.17 (share by e-mail), B.18 (duplicate), B.20 (thumbnail) and B.21
     /// (subspaces, data items), typed at the running program on alice's spaces, with Basic mods set in the test's call.
     /// </summary>
     public class SpaceMetaJobsTests : IDisposable
@@ -67,6 +67,17 @@ namespace MelveNex.Tests.SpacesJobs
 
             Assert.DoesNotContain(Bob, Show("users-with-access-list"));
             Assert.DoesNotContain(ServerMeta(shared.SpaceId).AvailableProjectItem.SpacePermissions, p => p.SharedWith == Bob);
+        }
+
+        [Fact]
+        public void AnInvalidEmailToShareTheSpaceWithIsRefusedWithAMessage()
+        {
+            SpaceMetaData space = Seed("Share");
+            ListSpaces(space);
+            Select(space);
+
+            Lines("type share-space-with-email bob-at-melvenex.test", "click accept-sharing-project");
+            Assert.Contains("Invalid email address bob-at-melvenex.test", Show("share-space-with-email"));
         }
 
         [Fact]

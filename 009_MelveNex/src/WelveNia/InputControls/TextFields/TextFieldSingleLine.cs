@@ -191,6 +191,7 @@ public class TextFieldSingleLine : WelveNixVisualElementInput {
 
     // The help text is replaced even for None, so an empty message clears the previous one.
     TextFieldHelp.text = message;
+    TextFieldHelp.style.display = string.IsNullOrEmpty(message) ? DisplayStyle.None : DisplayStyle.Flex;
   }
 
   private void RegisterIsPasswordCallback() {
