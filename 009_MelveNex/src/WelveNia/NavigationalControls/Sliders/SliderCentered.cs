@@ -106,6 +106,7 @@ namespace WelveNia.NavigationalControls.Sliders
             _slider.direction = _direction;
             _slider.inverted = _inverted;
             _slider.value = _value;
+            _numTextField.value = _slider.value.ToString();
 
             // Both visibility and display are set; display None also removes the field from the
             // layout.
