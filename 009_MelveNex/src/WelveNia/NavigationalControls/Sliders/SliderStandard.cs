@@ -586,6 +586,7 @@ namespace WelveNia.NavigationalControls.Sliders {
 
                     BasicSlider.RegisterCallback<PointerCaptureEvent>(_ => {
                         _pointerCaptured = true;
+                        _capturedFloat = BasicSlider.value;
                     });
                     
                     // Releasing the pointer applies the last value stored during the drag.
@@ -633,6 +634,7 @@ namespace WelveNia.NavigationalControls.Sliders {
                     
                     INTSlider.RegisterCallback<PointerCaptureEvent>(_ => {
                         _pointerCaptured = true;
+                        _capturedInt = INTSlider.value;
                     });
 
                     INTSlider.RegisterCallback<PointerCaptureOutEvent>(_ => {
