@@ -30,11 +30,11 @@ namespace WelveNia.Style
             // A 10 pixel tall element with only its 1 pixel bottom border visible draws the line.
             style.height = 10f;
 
-            // Color takes 0 to 1 components, so 55 is out of that range for each channel.
-            style.borderLeftColor = new Color(55, 55, 55);
-            style.borderRightColor = new Color(55, 55, 55);
-            style.borderTopColor = new Color(55, 55, 55);
-            style.borderBottomColor = new Color(55, 55, 55);
+            // Color takes 0 to 1 components, so 55 is scaled down from the 0 to 255 range for each channel.
+            style.borderLeftColor = new Color(55f / 255f, 55f / 255f, 55f / 255f);
+            style.borderRightColor = new Color(55f / 255f, 55f / 255f, 55f / 255f);
+            style.borderTopColor = new Color(55f / 255f, 55f / 255f, 55f / 255f);
+            style.borderBottomColor = new Color(55f / 255f, 55f / 255f, 55f / 255f);
 
             style.borderBottomWidth = 1;
         }
