@@ -473,7 +473,7 @@ namespace WelveNia
             if (triggerRelatedActions)
             {
                 //This should only run in toggle connected transitions
-                var oppositeVisualElement = linkedElement.TransitionsElementsSet?.OpenedElement;
+                var oppositeVisualElement = linkedElement.TransitionsElementsSet?.OppositeElement;
                 if (oppositeVisualElement != null)
                 {
                     // Passes triggerRelatedActions false so the element being opened does not
@@ -521,7 +521,7 @@ namespace WelveNia
             if (triggerRelatedActions)
             {
                 //This should only run in toggle connected transitions
-                var oppositeVisualElement = linkedElement.TransitionsElementsSet?.OpenedElement;
+                var oppositeVisualElement = linkedElement.TransitionsElementsSet?.OppositeElement;
                 if (oppositeVisualElement != null)
                 {
                     Open(oppositeVisualElement, 0, true, false);
@@ -558,7 +558,7 @@ namespace WelveNia
                 var oppositeVisualElement = linkedElement.TransitionsElementsSet?.OppositeElement;
                 if (oppositeVisualElement != null) CloseWithoutTransition(oppositeVisualElement, false);
 
-                linkedElement.TransitionsElementsSet?.TriggerElement?.FlipToggleState(VisualElementTree.Inactive);
+                linkedElement.TransitionsElementsSet?.TriggerElement?.FlipToggleState(VisualElementTree.Active);
             }
 
             linkedElement.CurrentVisualElementTree = VisualElementTree.Active;
