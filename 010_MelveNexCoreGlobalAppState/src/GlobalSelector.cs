@@ -50,7 +50,7 @@ namespace MelveNex.Core.GlobalAppState
                 // Selected content takes priority, so while any content is selected the stored
                 // metadata is ignored and the content's own space metadata is returned.
                 if (AnyContentIsSelected)
-                    return SelectedContent.Space.MetaData;
+                    return SelectedContent.Space?.MetaData;
                 else if (_selectedSpaceMeta != null)
                     return _selectedSpaceMeta;
                 else
