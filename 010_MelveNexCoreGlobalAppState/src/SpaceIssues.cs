@@ -54,12 +54,12 @@ namespace MelveNex.Core.GlobalAppState
     }
 
     /// <summary>
-    /// The highest severity is not reset here, so the next added issue still shows the earlier,
-    /// higher icon.
+    /// The highest severity is reset here, so the next added issue shows its own icon.
     /// </summary>
     public static void ClearIssues()
     {
       IssuesList.Clear();
+      _highestSeverity = IssueSeverity.Info;
 
       UIToolkitElements.IssuesButton.style.display = DisplayStyle.None;
     }
