@@ -59,13 +59,46 @@ namespace MelveNex.Core
             latitude_hemisphere_decimal = latitude >= 0 ? 1 : -1;
             longitude_hemisphere_decimal = longitude >= 0 ? 1 : -1;
 
-            utm_easting = longitude_decimal_degrees * longitude_hemisphere_decimal;
-            utm_northing = latitude_decimal_degrees * latitude_hemisphere_decimal;
             // Zones are 6 degrees wide and start at -180. For example, longitude 3 gives 183 / 6 =
             // 30, plus 1, which is zone 31.
             utm_zone = (int)((longitude_decimal_degrees + 180) / 6) + 1;
+            ProjectToUTM(latitude, longitude, utm_zone, out utm_easting, out utm_northing);
             utm_hemisphere = latitude >= 0 ? "N" : "S";
             utm_zone_letter = GetUTMLetterDesignator(latitude);
+        }
+
+        /// <summary>
+        /// Transverse Mercator projection on the WGS84 ellipsoid, giving easting and northing in metres.
+        /// </summary>
+        private static void ProjectToUTM(double lat, double lon, double zone, out double east, out double north)
+        {
+            const double a = 6378137.0;
+            const double f = 1 / 298.257223563;
+            const double k0 = 0.9996;
+            double e2 = f * (2 - f);
+            double e4 = e2 * e2;
+            double e6 = e4 * e2;
+            double ep2 = e2 / (1 - e2);
+            double phi = lat * Math.PI / 180;
+            double lon0 = (zone - 1) * 6 - 180 + 3;
+            double sinPhi = Math.Sin(phi);
+            double cosPhi = Math.Cos(phi);
+            double tanPhi = Math.Tan(phi);
+            double N = a / Math.Sqrt(1 - e2 * sinPhi * sinPhi);
+            double T = tanPhi * tanPhi;
+            double C = ep2 * cosPhi * cosPhi;
+            double A = cosPhi * (lon - lon0) * Math.PI / 180;
+            double M = a * ((1 - e2 / 4 - 3 * e4 / 64 - 5 * e6 / 256) * phi
+                - (3 * e2 / 8 + 3 * e4 / 32 + 45 * e6 / 1024) * Math.Sin(2 * phi)
+                + (15 * e4 / 256 + 45 * e6 / 1024) * Math.Sin(4 * phi)
+                - (35 * e6 / 3072) * Math.Sin(6 * phi));
+            east = k0 * N * (A + (1 - T + C) * Math.Pow(A, 3) / 6
+                + (5 - 18 * T + T * T + 72 * C - 58 * ep2) * Math.Pow(A, 5) / 120) + 500000.0;
+            north = k0 * (M + N * tanPhi * (A * A / 2
+                + (5 - T + 9 * C + 4 * C * C) * Math.Pow(A, 4) / 24
+                + (61 - 58 * T + T * T + 600 * C - 330 * ep2) * Math.Pow(A, 6) / 720));
+            if (lat < 0)
+                north += 10000000.0;
         }
 
         /// <summary>
