@@ -131,7 +131,7 @@ namespace MelveNex.Core.Helpers
                 case AppOperatingSystem.Android:
                 {
                     var filePath0 = await PickFileAsync(fileTypes);
-                    filePath = new []{filePath0}; 
+                    filePath = filePath0 == null ? null : new []{filePath0}; 
                     break;
                 }
                 default: throw new System.NotSupportedException();
