@@ -41,6 +41,9 @@ namespace MelveNex.Core.MelveNexRoutines
                     Update.IsCompletedStatic = false;
                     action();
                     triggerSpacedActionData.RecentlyTriggered = true;
+                    yield return new WaitForSeconds(triggerSpacedActionData.SpacedTime);
+                    triggerSpacedActionData.RecentlyTriggered = false;
+                    triggerSpacedActionData.CoroutineIsNotDone = false;
                     yield break;
                 }
 
