@@ -163,7 +163,7 @@ namespace MelveNex.Core.MelveNexRoutines.Components
             }
 
             // Press and release counters must stay balanced; they only change on edges detected in
-            // Update.
+            // Update or when the component is disabled.
             _onPressActions.Add(() =>
             {
                 var content = _interactableData.ContentToSelect;
@@ -209,6 +209,21 @@ namespace MelveNex.Core.MelveNexRoutines.Components
 
             _interactableData.OnManipulationStartedEvent.AddListener(DoManipulationStartedActions);
             _interactableData.OnManipulationEndedEvent.AddListener(DoManipulationEndedActions);
+        }
+
+        private void OnDisable()
+        {
+            if (_pressed)
+            {
+                _pressed = false;
+                DoOnReleaseActions();
+            }
+
+            if (_focused)
+            {
+                _focused = false;
+                DoOnFocusExitActions();
+            }
         }
 
         private void Update()
