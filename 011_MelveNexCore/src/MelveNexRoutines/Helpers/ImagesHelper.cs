@@ -32,6 +32,7 @@ namespace MelveNex.Core.MelveNexRoutines.Helpers
                 .Select(p =>
                     new Color32((byte)(p.r * 255), (byte)(p.g * 255), (byte)(p.b * 255), (byte)(p.a * 255)))
                 .ToArray();
+            Object.Destroy(loadedTexture);
 
             // Fixed 70x100x70 volume needs exactly 490000 pixels; an image of any other pixel
             // count makes SetPixels32 fail.
