@@ -120,9 +120,9 @@ namespace MelveNex.Core.Routines
                 return;
 
             //  modifies transform before using scale
-            finalTransform += space.GameObject.transform.localPosition; // Position of the content in parent space
+            finalTransform -= space.GameObject.transform.localPosition; // Position of the content in parent space
             // This uses PivotGameObject's transform, while the forward walk uses PivotTransform.
-            finalTransform += space.Space.PivotGameObject.transform.localPosition; // Position of the parent space. Pivot is important.
+            finalTransform -= space.Space.PivotGameObject.transform.localPosition; // Position of the parent space. Pivot is important.
             inverseMiddleStepSpaceTransform(space.ParentSpace, ref finalTransform);
         }
     }
