@@ -197,10 +197,10 @@ namespace MelveNex.Modules.Annotations
             }
             else
             {
-                // The world position is used as a local offset here. For an object at (1,0,0) the
-                // label goes to local (1.01,0.07,0): 0.07 above the point.
+                // The offset is applied in world space here. For an object at (1,0,0) the
+                // label goes to world (1.01,0.07,0): 0.07 above the point.
                 var labelOffset = position + offset + new Vector3(0, .07f, 0);
-                labelObject.transform.localPosition = labelOffset;
+                labelObject.transform.position = labelOffset;
             }
 
             if (callout.PointLocalTransformStore != null)
@@ -211,7 +211,7 @@ namespace MelveNex.Modules.Annotations
             else
             {
                 var pointOffset = position + offset;
-                pointObject.transform.localPosition = pointOffset;
+                pointObject.transform.position = pointOffset;
             }
 
             var calloutComponent = callout.GameObject.GetComponent<AnnotationCalloutComponent>();
