@@ -13,7 +13,7 @@ using UIToolkitElementsQueries = MelveNex.Core.Data.GUI.UIToolkitElementsQueries
 namespace MelveNex.Modules.Guides
 {
     /// <summary>
-    /// Keeps a fixed pool of section progress lines that are reused across guides instead of built
+    /// Keeps a pool of section progress lines that are reused across guides instead of built
     /// again.
     /// </summary>
     internal static class GuideProgressGUI
@@ -23,7 +23,7 @@ namespace MelveNex.Modules.Guides
 
         private static readonly List<GuideSectionGUI> SectionGUIPool = new List<GuideSectionGUI>();
         /// <summary>
-        /// A guide with more sections than this makes the index lookup in _Reinit go out of range.
+        /// A guide with more sections than this makes _Reinit grow the pool to fit.
         /// </summary>
         private const int SectionPoolSize = 8;
 
@@ -69,6 +69,9 @@ namespace MelveNex.Modules.Guides
             {
                 // Index is a linear search over the sections, which makes this loop quadratic;
                 // that is fine for small guides.
+                while (SectionGUIPool.Count <= section.Index)
+                    SectionGUIPool.Add(new GuideSectionGUI(
+                        MelveNexLoader.Addressable<VisualTreeAsset>(SectionTemplateAddress).Instantiate()));
                 SectionGUIPool[section.Index].Bind(section);
                 section.GUI = SectionGUIPool[section.Index];
             }
