@@ -15,6 +15,8 @@ namespace MelveNex.Modules.Guides
         internal static void SetRequiredButtonToClick(Button button)
         {
             RequiredButtonClicked = false;
+            if (_buttonThatRequiresClick != null)
+                _buttonThatRequiresClick.clicked -= OnRequiredButtonClick;
             _buttonThatRequiresClick = button;
             _buttonThatRequiresClick.clicked += OnRequiredButtonClick;
         }
