@@ -347,7 +347,7 @@ namespace MelveNex.Modules.WelveNixClient
                 var serverUpdate = serverPage.UpdatesList[i];
                 var localUpdate = localPage.UpdatesList[i];
 
-                if (serverUpdate == null || serverUpdate.TimeStamp == localUpdate.TimeStamp) continue;
+                if (serverUpdate == null || (localUpdate != null && serverUpdate.TimeStamp == localUpdate.TimeStamp)) continue;
                 serverUpdate.updateIsProcessed = flagUpdateAsProcessed;
                 localPage.UpdatesList[i] = serverUpdate;
             }
@@ -428,7 +428,7 @@ namespace MelveNex.Modules.WelveNixClient
                 foreach (var update in localUpdatesPage.UpdatesList)
                 {
                     //Only acceppts
-                    if (update.updateIsProcessed ||
+                    if (update == null || update.updateIsProcessed ||
                         updatesToProcess.Any(
                             u => u.SubjectWelveNixResourceId == update.SubjectWelveNixResourceId)) continue;
                     // Only the first unprocessed update per resource in page order is applied;
