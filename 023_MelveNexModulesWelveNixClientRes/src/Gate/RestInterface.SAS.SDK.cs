@@ -104,8 +104,8 @@ namespace MelveNex.Modules.WelveNixClient.Rest.Gate
             //not sure if we could avoid it, because annoying
             blobClient = new BlobClient(new Uri(blobUri));
 
-            // .Result blocks the calling thread until the existence check completes.
-            if (blobClient.ExistsAsync().Result)
+            // Await the existence check without blocking the calling thread.
+            if (await blobClient.ExistsAsync())
             {
                 await using MemoryStream ms = new MemoryStream();
                 // this downloads the data in blob parallelly in defined block size chunk 
