@@ -35,8 +35,8 @@ namespace MelveNex.Modules.WelveNixClient.Rest.Requests
                 throw;
             }
 
-            // The header result may be null when its request failed with HttpRequestException,
-            // because GetWelveNixMeshAttributesAndParseAsync returns null in that case.
+            // A header request that failed with HttpRequestException is rethrown by
+            // GetWelveNixMeshAttributesAndParseAsync, so it surfaces in the catch above.
             WelveNixMesh meshData = new WelveNixMesh(meshSpecificTask.Result, bodyTask.Result);
             WelveNixUnstructRawData leRaw =
                 new WelveNixUnstructRawData(meshSpecificTask.Result, meshData);
@@ -75,7 +75,7 @@ namespace MelveNex.Modules.WelveNixClient.Rest.Requests
         }
 
         /// <summary>
-        /// Unlike the mesh variant, an HTTP failure is rethrown rather than turned into null.
+        /// As in the mesh variant, an HTTP failure is rethrown rather than turned into null.
         /// </summary>
         private static async Task<WelveNixGridHeader> GetWelveNixGridAttributesAndParseAsync(
             string headerEndPoint, CacheMode cacheMode)
@@ -153,7 +153,7 @@ namespace MelveNex.Modules.WelveNixClient.Rest.Requests
             {
                 Debug.Log(
                     "The resource" + headerEndPoint + " does not exist. Exception message:" + e.Message);
-                return null;
+                throw;
             }
 
             WelveNixMeshHeader header = Newtonsoft.Json.JsonConvert.DeserializeObject<WelveNixMeshHeader>(rawMeshJson);
