@@ -147,8 +147,8 @@ namespace MelveNex.Modules.WelveNixClient.Rest.StaticData
         }
 
         /// <summary>
-        /// Failures, including non-success status, are only logged and never rethrown, so callers
-        /// see a completed task either way.
+        /// Failures, including non-success status, are logged and then rethrown, so callers
+        /// see a faulted task.
         /// </summary>
         private static async Task HttpPostMultiPartFileStream(HttpClient client, string requestURL, List<FileToUpload> filesToUpload)
         {
@@ -175,6 +175,7 @@ namespace MelveNex.Modules.WelveNixClient.Rest.StaticData
                 catch (Exception e)
                 {
                     Debug.Log(e);
+                    throw;
                 }
                 finally
                 {
