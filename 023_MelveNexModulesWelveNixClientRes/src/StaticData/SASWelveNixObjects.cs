@@ -26,8 +26,8 @@ namespace MelveNex.Modules.WelveNixClient.Rest.StaticData
             if (!response.IsSuccessStatusCode)
             {
                 Debug.LogError("Error uploading file" + response.StatusCode + " " + response.ReasonPhrase);
-                // On failure nothing is uploaded and the caller is not told beyond the log.
-                return;
+                // On failure nothing is uploaded and the caller receives an exception.
+                throw new HttpRequestException("Error uploading file " + response.StatusCode + " " + response.ReasonPhrase);
             }
 
             var content = await response.Content.ReadAsStringAsync();
