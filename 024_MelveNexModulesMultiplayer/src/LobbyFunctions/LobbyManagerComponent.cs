@@ -122,9 +122,9 @@ namespace MelveNex.Modules.Multiplayer.LobbyFunctions
                 Player = this.PlayerOptions(allocationId)
             };
             
-            // Compares by Player equality; LocalPlayer is the last object built by PlayerOptions,
-            // so this only finds a match if the instances compare equal, not just the ids.
-            if (lobbyToJoin.Players.Contains(LocalPlayer))
+            // Compares by player id, since LocalPlayer is the last object built by PlayerOptions
+            // and never equals the instance the service returned.
+            if (lobbyToJoin.Players.Exists(p => p.Id == AuthenticationService.Instance.PlayerId))
             {
                 // If the user is already in the lobby, disconnect that player first as there can only be one instance of
                 // a player in a lobby.
