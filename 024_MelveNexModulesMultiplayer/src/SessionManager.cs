@@ -344,21 +344,22 @@ namespace MelveNex.Modules.Multiplayer
 
         public static async Task StartAutomaticCollaboration()
         {
+            CancellationTokenSource ownSource;
             lock (_lock)
             {
                 // A second start cancels the loop already running, so at most one automatic loop
-                // keeps going; its finally block then sets _isRunning to false, possibly after the
-                // new loop has set it.
+                // keeps going; only the loop owning the current source sets _isRunning to false.
                 if (_isRunning)
                     _cancellationTokenSource.Cancel();
                 _cancellationTokenSource = new CancellationTokenSource();
+                ownSource = _cancellationTokenSource;
                 _isRunning = true;
             }
 
             const int delay = 600;
-            // The token is read after leaving the lock, so a concurrent start may already have
-            // replaced the source and this loop would then watch the newer token.
-            CancellationToken ct = _cancellationTokenSource.Token;
+            // The token is read from the source this loop created, so a concurrent start cannot
+            // make this loop watch a newer token.
+            CancellationToken ct = ownSource.Token;
 
             Debug.Log("Starting automatic mode now");
             try
@@ -396,7 +397,8 @@ namespace MelveNex.Modules.Multiplayer
 
                 lock (_lock)
                 {
-                    _isRunning = false;
+                    if (_cancellationTokenSource == ownSource)
+                        _isRunning = false;
                 }
             }
         }
