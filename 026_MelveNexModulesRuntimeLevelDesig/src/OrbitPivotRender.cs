@@ -96,10 +96,11 @@ namespace MelveNex.Modules.RuntimeLevelDesign
 
       var content = GlobalSelector.SelectedContent.GameObject;
 
-      // Uses only the first renderer found under the content; content without any renderer makes
-      // this throw.
+      // Uses only the first renderer found under the content; content without any renderer uses
+      // its transform position.
+      var contentRenderer = content.GetComponentInChildren<Renderer>();
       MonoSingleton<RTFocusCamera>.Get.UpdateOrbitPoint(
-        content.GetComponentInChildren<Renderer>().bounds.center);
+        contentRenderer != null ? contentRenderer.bounds.center : content.transform.position);
     }
   }
 }
