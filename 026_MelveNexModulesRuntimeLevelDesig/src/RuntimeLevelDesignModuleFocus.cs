@@ -185,9 +185,10 @@ namespace MelveNex.Modules.RuntimeLevelDesign
 
       var finalPosition = targetPosition - currentPosition;
 
-      // Expands to 2·(target − current) − moveToTabletPosition. For example, with target − current
-      // = (1,0,0) and moveToTabletPosition = (0,0,2), the result is (2,0,−2).
-      finalPosition -= moveToTabletPosition - finalPosition;
+      // Expands to moveToTabletPosition − (target − current), so the target lands in front of the
+      // camera. For example, with target − current = (1,0,0) and moveToTabletPosition = (0,0,2),
+      // the result is (−1,0,2).
+      finalPosition = moveToTabletPosition - finalPosition;
 
       var targetTransform = targetGameObject.transform;
       Quaternion finalRotation = mainCamera.transform.localRotation
@@ -228,7 +229,7 @@ namespace MelveNex.Modules.RuntimeLevelDesign
       if (allowXZRotation)
       {
         finalTransformRotation =
-          a.rotation * c.rotation * Quaternion.Inverse(b.rotation);
+          c.rotation * Quaternion.Inverse(b.rotation) * a.rotation;
       }
       else
       {
