@@ -28,10 +28,10 @@ namespace MelveNex.Modules.SelectionHistory
             if (SelectionHistoryData.SelectionHistoryList.Count == SelectionHistoryData.MaxHistorySize)
             {
                 // Dropping the oldest entry shifts every later entry down by one, so the index is
-                // lowered to keep pointing at the same entry. This runs before the repeat check,
+                // lowered, when above zero, to keep pointing at the same entry. This runs before the repeat check,
                 // so reselecting the current item on a full list still drops the oldest entry.
                 SelectionHistoryData.SelectionHistoryList.RemoveAt(0);
-                SelectionHistoryData.CurrentIndex--;
+                if (SelectionHistoryData.CurrentIndex > 0) SelectionHistoryData.CurrentIndex--;
             }
 
             // A repeat is judged against the entry at the current index, not against the last
@@ -43,8 +43,8 @@ namespace MelveNex.Modules.SelectionHistory
 
             // Add the new content to the history list and move the current index forward.
             SelectionHistoryData.SelectionHistoryList.Add(content);
-            // The new entry is added at the end of the list, and the index moves forward by one.
-            SelectionHistoryData.CurrentIndex++;
+            // The new entry is added at the end of the list, and the index moves to that entry.
+            SelectionHistoryData.CurrentIndex = SelectionHistoryData.SelectionHistoryList.Count - 1;
         }
 
         public static void ClearHistory()

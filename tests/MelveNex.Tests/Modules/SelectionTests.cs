@@ -32,6 +32,15 @@ namespace MelveNex.Tests.Modules
             UIInput.Click(UIToolkitElements.ForwardButton.Button);
             ModulesProgram.Frames(10);
             Assert.Same(second, GlobalSelector.SelectedContent);
+
+            // A selection made after going back is the newest entry: going back from it reselects the one before it.
+            var third = ModulesProgram.NewPage(space);
+            UIInput.Click(UIToolkitElements.BackwardButton.Button);
+            ModulesProgram.Frames(10);
+            ModulesProgram.Run(() => SelectionAPI.SelectContent(third));
+            UIInput.Click(UIToolkitElements.BackwardButton.Button);
+            ModulesProgram.Frames(10);
+            Assert.Same(second, GlobalSelector.SelectedContent);
         }
 
         [Fact]
