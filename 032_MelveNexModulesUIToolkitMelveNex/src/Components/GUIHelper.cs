@@ -103,8 +103,9 @@ namespace MelveNex.Modules.UIToolkitMelveNex.Components
 
             // Converts screen pixels to panel units. For example, scale 1, screen dpi 192 and
             // reference dpi 96 gives a factor of 2, so pixel 400 becomes panel 200.
+            var screenDpi = Screen.dpi > 0 ? Screen.dpi : uiDocument.panelSettings.fallbackDpi;
             var scaleFactor = uiDocument.panelSettings.scale
-                              * Screen.dpi / uiDocument.panelSettings.referenceDpi;
+                              * screenDpi / uiDocument.panelSettings.referenceDpi;
 
             pointerPositionInScreenSpace = Input.mousePosition;
             // Input has y pointing up and panels have y pointing down, so y is flipped against

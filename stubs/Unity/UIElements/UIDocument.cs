@@ -53,6 +53,7 @@ namespace UnityEngine.UIElements
         private Panel _panel;
         public float scale = 1f;
         public float referenceDpi = 96f;
+        public float fallbackDpi = 96f;
         public RenderTexture targetTexture;
         internal Panel Panel => _panel ??= new Panel(name);
     }
