@@ -162,22 +162,24 @@ namespace MelveNex.Modules.UIToolkitMelveNex.Liquidpedia
             // Link text has "%20" decoded so that it matches the file-name keys. For example,
             // "Foo%20abc.md" becomes "Foo abc.md".
             var separatedLastSpace = link.Replace("%20", " ");
+            var linkIsOnline = link.Contains("http://") || link.Contains("https://");
 
-            if (!LiquidpediaEntry.EntriesByFileName.ContainsKey(separatedLastSpace))
+            if (!linkIsOnline && !LiquidpediaEntry.EntriesByFileName.ContainsKey(separatedLastSpace))
             {
                 Debug.LogWarning("Entry " + separatedLastSpace + " not found for hyperlink");
                 return null;
             }
 
-            // The display text is everything before the last space, which drops the id suffix. So
+            // For an entry, the display text is everything before the last space, which drops the id suffix. So
             // "Foo abc.md" shows as "Foo". A name with no space would throw here.
-            var text = separatedLastSpace.Substring(0, separatedLastSpace.LastIndexOf(" ",
-                StringComparison.Ordinal));
+            var text = linkIsOnline
+                ? link
+                : separatedLastSpace.Substring(0, separatedLastSpace.LastIndexOf(" ",
+                    StringComparison.Ordinal));
             var visualElement = new VisualElement();
 
             // Only URLs get a clickable HyperLink. Local entries are shown as colored text, and
             // their tooltip opens the linked entry's help.
-            var linkIsOnline = link.Contains("http://") || link.Contains("https://");
             var label = new Label();
             var innerText = linkIsOnline
                 ? new Core.PrimalRoutines.HyperLink(label, text, () => { Application.OpenURL(link); }).ToString()
@@ -185,6 +187,8 @@ namespace MelveNex.Modules.UIToolkitMelveNex.Liquidpedia
 
             label.text = innerText;
             visualElement.Add(label);
+            if (linkIsOnline)
+                return visualElement;
             var targetEntry = LiquidpediaEntry.EntriesByFileName[separatedLastSpace];
             visualElement.tooltip = targetEntry.Tooltip;
             visualElement.AddManipulator(new TooltipManipulatorPro(targetEntry));
