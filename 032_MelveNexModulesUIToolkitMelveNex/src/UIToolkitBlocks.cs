@@ -41,13 +41,13 @@ namespace MelveNex.Modules.UIToolkitMelveNex
                 BlockType.Tag => new TagBlockControl(),
                 BlockType.Image => new ImageBlockControl(),
                 BlockType.Note => new NoteBlockControl(),
-                BlockType.Sketch2D => new ViewBlockControl(),
+                BlockType.Sketch2D => new SketchBlockControl(),
                 BlockType.Video => new VideoBlockControl(),
-                BlockType.ViewPoint3D => new SketchBlockControl(),
-                BlockType.Gps => visualElement.Q<VisualElement>("sensor-block"),
-                BlockType.Magnetometer =>  visualElement.Q<VisualElement>("orientation-block"),
+                BlockType.ViewPoint3D => new ViewBlockControl(),
+                BlockType.Gps => visualElement.Q<VisualElement>("gps-block"),
+                BlockType.Magnetometer =>  visualElement.Q<VisualElement>("sensor-block"),
                 BlockType.TapeMeasure => visualElement.Q<VisualElement>("tape-measure-block"),
-                BlockType.Orientation => visualElement.Q<VisualElement>("gps-block"),
+                BlockType.Orientation => visualElement.Q<VisualElement>("orientation-block"),
                 _ => throw new ArgumentOutOfRangeException()
             };
         }
