@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UIElements;
@@ -7,6 +8,16 @@ namespace MelveNex.Modules.UIToolkitMelveNex
 {
     public static class UIToolkitHelper
     {
+        private static readonly ConditionalWeakTable<VisualElement, Texture2D> CroppedTextures = new ConditionalWeakTable<VisualElement, Texture2D>();
+
+        private static void ReleaseCroppedTexture(VisualElement visualElement)
+        {
+            if (!CroppedTextures.TryGetValue(visualElement, out var previous)) return;
+            CroppedTextures.Remove(visualElement);
+            if (previous == null) return;
+            if (Application.isPlaying) UnityEngine.Object.Destroy(previous);
+            else UnityEngine.Object.DestroyImmediate(previous);
+        }
         /// <summary>
         /// With crop set, a centered square is cut from the thumbnail. A 300x200 texture gives a
         /// 200x200 square read from x = 50, y = 0. A new Texture2D is created on every call. The
@@ -14,6 +25,7 @@ namespace MelveNex.Modules.UIToolkitMelveNex
         /// </summary>
         public static void ApplyThumbnail(VisualElement visualElement, Texture2D thumbnail, bool crop = false)
         {
+            ReleaseCroppedTexture(visualElement);
             if (crop)
             {
                 var squareSize = Mathf.Min(thumbnail.width, thumbnail.height);
@@ -24,6 +36,7 @@ namespace MelveNex.Modules.UIToolkitMelveNex
                 // uninitialised texture.
                 croppedTexture.Apply();
                 visualElement.style.backgroundImage = croppedTexture;
+                CroppedTextures.Add(visualElement, croppedTexture);
                 return;
             }
 
