@@ -41,8 +41,7 @@ namespace MelveNex.Modules.UIToolkitMelveNex
             }
         }
         /// <summary>
-        /// Sets the picking mode on TextField children at this level; the deeper levels go through
-        /// the button-aware walk.
+        /// Sets the picking mode on TextField children at this level and at every deeper level.
         /// </summary>
         public static void FindAllTextFieldsAndSetPickingMode(VisualElement v, PickingMode pickingMode)
         {
@@ -59,7 +58,7 @@ namespace MelveNex.Modules.UIToolkitMelveNex
                     child.Q<VisualElement>("unity-text-input").pickingMode = pickingMode;
                 }
 
-                FindAllTextFieldsAndButtonsAndSetPickingMode(child, pickingMode);
+                FindAllTextFieldsAndSetPickingMode(child, pickingMode);
             }
         }
     }
