@@ -43,9 +43,9 @@ namespace MelveNex.Modules.WellSpawner
 
                 var endIndex = segments[closestIndex];
 
-                // Copies endIndex - startIndex vertices, so the vertex at endIndex itself is left
-                // out. Example: start 4, end 9 copies vertices 4 to 8.
-                var welveNixWellTubes = SplitTubesIntoSingleWells(melveNexWellTubes, startIndex, endIndex);
+                // Passes endIndex + 1 as an exclusive end, so the vertex at endIndex itself is
+                // kept. Example: start 4, end 9 copies vertices 4 to 9.
+                var welveNixWellTubes = SplitTubesIntoSingleWells(melveNexWellTubes, startIndex, endIndex + 1);
 
                 var vizParamCollection = melveNexWellTubes.VizParamCollection;
                 var melveNexWell = new MelveNexWell(wellName, welveNixMesh, welveNixWellTubes, vizParamCollection, dataId, pointId);
