@@ -105,13 +105,13 @@ namespace MelveNex.Testing.Helpers
 
         internal static Image<Rgba32> LoadImage(string path)
         {
-            // The cast assumes the loaded image is already Rgba32.
-            return (Image<Rgba32>)Image.Load(path);
+            // The image is decoded straight into Rgba32.
+            return Image.Load<Rgba32>(path);
         }
 
         internal static Image<Rgba32> ConvertImage(Texture2D texture)
         {
-            return (Image<Rgba32>)Image.Load(texture.EncodeToPNG());
+            return Image.Load<Rgba32>(texture.EncodeToPNG());
         }
 
         internal static async Task Save(string path, Image<Rgba32> image)
