@@ -32,9 +32,16 @@ namespace MelveNex.Testing
             if (!File.Exists(JsonFilePath))
             {
                 Instance = new WelveNixTestConfig();
-                // Save validates too, so a default path that does not exist throws from this
-                // static constructor, which is outside the try below.
-                Save(Instance);
+                // Save validates too, so a default path that does not exist throws; that is only
+                // logged, like a bad file below.
+                try
+                {
+                    Save(Instance);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
                 return;
             }
 
