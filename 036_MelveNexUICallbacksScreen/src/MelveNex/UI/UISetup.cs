@@ -76,7 +76,7 @@ namespace MelveNex.UI
                 view =>
                 {
                     // ListView keeps its own ScrollView inside it. That inner view is reached here
-                    // and again by the ScrollView query below, so it may get two wheel handlers.
+                    // and skipped by the ScrollView query below, so it gets one wheel handler.
                     HackScrollSpeedForLists(view.Q<ScrollView>());
                     // On MR and XR, list views get this class so they are styled differently from
                     // desktop.
@@ -84,9 +84,13 @@ namespace MelveNex.UI
                         view.AddToClassList("remove-base-melvenex-list");
                 }
             );
-            // This covers standalone scroll views too. Any view that already got a handler above
-            // now has two, and both add to the offset.
-            UIToolkitQueries.QueryAll<ScrollView>().ForEach(HackScrollSpeedForLists);
+            // This covers standalone scroll views too. Scroll views owned by a ListView already
+            // got a handler above and are skipped here.
+            UIToolkitQueries.QueryAll<ScrollView>().ForEach(s =>
+            {
+                if (!(s.parent is ListView))
+                    HackScrollSpeedForLists(s);
+            });
 
             UIToolkitQueries.QueryAll<Notebook>().ForEach(notebook => notebook.StartInit());
 
