@@ -47,6 +47,8 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Dropdowns {
             : UIToolkitElements.Screen,
             CustomDropdownItemOperations.MakeCustomItem, CustomDropdownItemOperations.SetCustomItem);
 
+        static bool helpButtonsHooked;
+
         static void AppendHelpActions() {
             AppendQuickGuidesActions();
             AppendTutorialActions();
@@ -82,12 +84,14 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Dropdowns {
                 _ => GuidesInterface.Begin(LiveSessionQuickGuide.Guide),
                 DropdownMenuAction.AlwaysEnabled, menuActionLiveSession);
 
-            // These handlers are added each time the menu is rebuilt, so after N mods changes one
-            // click starts the guide N+1 times.
-            GuestViewerInterface.LiveSessionHelpButton.Button.clicked +=
-                async () => await GuidesInterface.Begin(LiveSessionQuickGuide.Guide);
-            GuestViewerInterface.DisplaySettingsHelpButton.Button.clicked +=
-                async () => await GuidesInterface.Begin(DisplaySettingsQuickGuide.Guide);
+            // These handlers are added only on the first build, so one click starts the guide once.
+            if (!helpButtonsHooked) {
+                helpButtonsHooked = true;
+                GuestViewerInterface.LiveSessionHelpButton.Button.clicked +=
+                    async () => await GuidesInterface.Begin(LiveSessionQuickGuide.Guide);
+                GuestViewerInterface.DisplaySettingsHelpButton.Button.clicked +=
+                    async () => await GuidesInterface.Begin(DisplaySettingsQuickGuide.Guide);
+            }
         }
 
         static void AppendTutorialActions() {
