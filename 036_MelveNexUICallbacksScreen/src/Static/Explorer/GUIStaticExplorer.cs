@@ -65,11 +65,11 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Explorer {
                 };
 
                 selectedTab = OtherVolatileState.SelectedExplorerTab;
-                // Annotation has no case here, so deleting on the Annotation tab throws before any
-                // popup appears.
+                // Annotation, like Local, maps to an empty name.
                 var nameText = selectedTab switch {
                     ExplorerTab.Space => GlobalSelector.SelectedSpaceMeta.RemoteName,
                     ExplorerTab.Local => "",
+                    ExplorerTab.Annotation => "",
                     ExplorerTab.Probe => GlobalSelector.LastSelectedProbe.Name,
                     _ => throw new ArgumentOutOfRangeException(),
                 };
