@@ -359,8 +359,8 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
         }
 
         /// <summary>
-        /// The order matches EnterEditingMode in reverse. The list is rebuilt while OnEditMode is
-        /// still true, and BindUserWithAccessItem reads the flag at bind time.
+        /// The order matches EnterEditingMode in reverse. The list is rebuilt after OnEditMode is
+        /// cleared, and BindUserWithAccessItem reads the flag at bind time.
         /// </summary>
         internal static void CancelEditingMode()
         {
@@ -369,8 +369,8 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
                 PickingMode.Ignore);
             WelveNixVisualElement.OpenWithoutTransition(UIToolkitElements.ProjectsMetaButtonsDefault);
 
-            UIToolkitElements.UsersWithAccessList.Rebuild();
             ControlsState.OnEditMode = false;
+            UIToolkitElements.UsersWithAccessList.Rebuild();
         }
 
 
@@ -575,12 +575,14 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
 
             dropdownField.SetValueWithoutNotify(item.Permissions.ToString());
 
-            // The callback is added on every bind of a reused row and captures index i at the time
-            // of binding.
-            dropdownSelector.RegisterValueChangedCallback((evt) =>
-            {
-                OnValueChanged(evt, i, listView);
-            });
+            // The callback is added once per row and reads the index stored at the latest binding.
+            var alreadyRegistered = dropdownSelector.userData is int;
+            dropdownSelector.userData = i;
+            if (!alreadyRegistered)
+                dropdownSelector.RegisterValueChangedCallback((evt) =>
+                {
+                    OnValueChanged(evt, (int)dropdownSelector.userData, listView);
+                });
 
             if (ControlsState.OnEditMode)
                 dropdownSelector.Enable();
