@@ -36,10 +36,10 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
 
             UIToolkitElements.MeshVertexCountValue.text =
                 GlobalSelector.LastSelectedStaticMesh.UnityMesh.vertexCount.ToString();
-            // This is the length of the triangle index array, so it counts indices, three per
-            // triangle; a mesh with 12 triangles shows 36.
+            // The triangle index array holds three indices per triangle, so its length is divided
+            // by three; a mesh with 12 triangles shows 12.
             UIToolkitElements.MeshCellCountValue.text =
-                GlobalSelector.LastSelectedStaticMesh.UnityMesh.triangles.Length.ToString();
+                (GlobalSelector.LastSelectedStaticMesh.UnityMesh.triangles.Length / 3).ToString();
         }
 
         public static void RegisterCallbackRollbacks()
