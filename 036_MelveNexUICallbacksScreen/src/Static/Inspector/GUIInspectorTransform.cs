@@ -82,6 +82,10 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
             {
                 // Resets only the scale, then pushes the state so the server and other clients
                 // match.
+                if (GlobalSelector.SelectedContent == null)
+                {
+                    return;
+                }
                 GlobalSelector.SelectedContent.Transform.localScale = Vector3.one;
                 PushStateAPI.PushStateToServerAndAllClients(GlobalSelector.SelectedContent.BaseState);
             };
@@ -124,6 +128,8 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
                     // replacing the current value.
                     if (specialKeyWasPressed)
                     {
+                        // Remove the converted origin so only the typed offset is applied.
+                        newLocalPosition -= GameObjectsMelveNexUtilities.GeoLocatedToUnityLocalPosition(Vector3.zero, melveNexContent);
                         melveNexContent.Transform.localPosition += newLocalPosition.RoundedVector3();
                     }
                     else
@@ -219,9 +225,8 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
             var lastSelectedContent = GlobalSelector.SelectedContent;
             if (lastSelectedContent?.Space != null)
             {
-                // Returns world eulerAngles, while the edit handler writes localEulerAngles. These
-                // match only when the parent has no rotation.
-                return lastSelectedContent.Transform.eulerAngles;
+                // Returns localEulerAngles, matching what the edit handler writes.
+                return lastSelectedContent.Transform.localEulerAngles;
             }
             else
             {
@@ -310,6 +315,11 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
             {
                 var lastSelectedContent = GlobalSelector.SelectedContent;
                 _tempContent = lastSelectedContent;
+                if (lastSelectedContent == null)
+                {
+                    _moveBack = false;
+                    return;
+                }
                 var transform = lastSelectedContent.Transform;
                 
                 _tempLocalPosition = transform.localPosition;
@@ -337,6 +347,10 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
             });
             transformRollback.RegisterCallback<PointerLeaveEvent>(_ =>
             {
+                if (_tempContent == null)
+                {
+                    return;
+                }
                 if (_moveBack)
                 {
                     // Restores the transform saved on hover, undoing the preview reset.
