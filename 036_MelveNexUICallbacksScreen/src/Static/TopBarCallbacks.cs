@@ -81,11 +81,12 @@ namespace MelveNex.UI.Callbacks.Screen.Static
 		}
 
 		/// <summary>
-		/// async void: a reused row can finish loading after it has been rebound, showing the
-		/// previous entry's image.
+		/// async void: a reused row can finish loading after it has been rebound; the image is
+		/// only applied if the row still shows the same entry.
 		/// </summary>
 		internal static async void PaintUserLogItem(ListElementUserLog listElementUserLog, MelveNex.Core.Data.Updates.Update interfaceLogMessage)
 		{
+			listElementUserLog.userData = interfaceLogMessage;
 			listElementUserLog.labelMessage.text = interfaceLogMessage.UserMessage;
 			
 			listElementUserLog.labelDate.text = interfaceLogMessage.HumanizeTimeStamp();
@@ -95,6 +96,9 @@ namespace MelveNex.UI.Callbacks.Screen.Static
 				return;
 
 			var tex = await ImagesManager.GetUserImageFromId(interfaceLogMessage.UserId);
+
+			if (!Equals(listElementUserLog.userData, interfaceLogMessage))
+				return;
 
 			listElementUserLog.image.style.backgroundImage = tex;
 		}
