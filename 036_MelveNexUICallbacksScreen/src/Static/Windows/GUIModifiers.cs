@@ -197,13 +197,13 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Windows
         /// <summary>
         /// Global is chosen when position or scale is at least two orders of magnitude above the
         /// content. For example, with a content magnitude of 0 and a position length of 150, log10
-        /// rounds to 2, so the result is Global. A zero vector gives log10 of 0, which is negative
-        /// infinity, and casting that to int has no defined value in C#.
+        /// rounds to 2, so the result is Global. A zero vector takes the content's own order of
+        /// magnitude, so it never counts as large.
         /// </summary>
         static ModifierType SelectModifierType(Vector3 position, Vector3 scale, int contentOrderOfMagnitude)
         {
-	        var positionOrderOfMagnitude = (int) Math.Round(Math.Log10(position.magnitude));
-	        var scaleOrderOfMagnitude = (int) Math.Round(Math.Log10(scale.magnitude));
+	        var positionOrderOfMagnitude = position.magnitude > 0 ? (int) Math.Round(Math.Log10(position.magnitude)) : contentOrderOfMagnitude;
+	        var scaleOrderOfMagnitude = scale.magnitude > 0 ? (int) Math.Round(Math.Log10(scale.magnitude)) : contentOrderOfMagnitude;
 	        var isPositionLarge = positionOrderOfMagnitude - contentOrderOfMagnitude >= 2;
 	        var isScaleLarge = scaleOrderOfMagnitude - contentOrderOfMagnitude >= 2;
 
