@@ -104,12 +104,11 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Windows.Importers
 
                     if (uploadScan)
 					{
-                        // The uploads are not awaited, because ForEach ignores the Task of an
-                        // async lambda.
-                        melveNexMeshAssetDatas.ForEach(async data =>  
+                        // Each upload is awaited before the next one starts.
+                        foreach (var data in melveNexMeshAssetDatas)
 						{
 							await RawDataProcess.SaveScannedSurface(data);
-						});
+						}
 						
 					}
 					
