@@ -215,7 +215,7 @@ namespace MelveNex.UI.Guides.Tutorials.T0
                         GuidesInterface.RequireClick(_newViewBlock.Control.ZoomButton);
                         await Tutorial0Common.MoveSpaceOrCameraSoTheyAreFarApart();
                     },
-                    () => GlobalSelector.LastSelectedViewBlock.Control.ZoomButton, null, null,
+                    () => _newViewBlock.Control.ZoomButton, null, null,
                     () => GuidesInterface.RequiredButtonClicked, null, "Returning to a View", "To return to a view, click the 'Zoom To' button.",
                     null, "Use the 'Zoom To View' function to continue."));
 
