@@ -176,7 +176,7 @@ namespace MelveNex.UI.ControllerBehaviours
 			_undoneSketchItems.Remove( undoneSketchItemToRedo );
 
 			var       originalParentOfUndoneSketchItemToRedo = _originalParentsOfUndoneSketchItems.Last();
-			_originalParentsOfUndoneSketchItems.Remove( originalParentOfUndoneSketchItemToRedo );
+			_originalParentsOfUndoneSketchItems.RemoveAt( _originalParentsOfUndoneSketchItems.Count - 1 );
 			undoneSketchItemToRedo.transform.SetParent( originalParentOfUndoneSketchItemToRedo.transform );
 
 			_undoableSketchItems.Add( undoneSketchItemToRedo );
