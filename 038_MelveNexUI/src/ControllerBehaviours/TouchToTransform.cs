@@ -242,7 +242,7 @@ namespace MelveNex.UI.ControllerBehaviours
 					GameObjectsUtilities.ScaleAround( targetTransform, ref originalTargetSpacePosition, ref multiplicationFactor );
 				}
 
-			if ( applyRotate && IsValid( _touchSpan ) && IsValid( _touchSpanLastFrame ) )
+			if ( applyRotate && targetSpaceContainedPressedInteractableWhenGestureBegan && IsValid( _touchSpan ) && IsValid( _touchSpanLastFrame ) )
 				if ( ( _touchSpan - _touchSpanLastFrame ).magnitude > Tolerance )
 					_targetSpace.Transform.RotateAround( originalTargetSpacePosition, Vector3.up, -Vector2.SignedAngle( _touchSpanLastFrame, _touchSpan ) );
 		}
