@@ -194,7 +194,14 @@ namespace MelveNex.UI.UIActions.Dynamic
 
                 explorerItemVe.Callback = OnVisibilityChanged;
                 explorerItemVe.Update = hideShowUpdate;
-                openInspector.Button.clicked += OnOpenInspectorClicked;
+                // The recycled row's button keeps its handler in userData, so the previous item's is removed.
+                if (openInspector.Button.userData is Action previousClick)
+                {
+                    openInspector.Button.clicked -= previousClick;
+                }
+                Action onInspectorClick = OnOpenInspectorClicked;
+                openInspector.Button.userData = onInspectorClick;
+                openInspector.Button.clicked += onInspectorClick;
                 return;
 
                 void OnVisibilityChanged(ChangeEvent<bool> evt)
