@@ -184,7 +184,13 @@ namespace MelveNex.UI.UIActions
             
             if(_CoordinateSystem.IsValid)
             {
-                GlobalSelector.LastSelectedSpace.CoordinateSystem = GlobalSelector.LastSelectedSpace._CoordinateSystem;
+                GlobalSelector.LastSelectedSpace.CoordinateSystem = new CoordinateReferenceSystem
+                {
+                    datum = _CoordinateSystem.datum,
+                    projection = _CoordinateSystem.projection,
+                    Zone = _CoordinateSystem.Zone,
+                    Hemisphere = _CoordinateSystem.Hemisphere
+                };
                 Debug.Log("coordinate System set");
             }
         }

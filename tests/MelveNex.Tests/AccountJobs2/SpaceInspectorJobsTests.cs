@@ -59,6 +59,9 @@ namespace MelveNex.Tests.AccountJobs2
             CoordinateReferenceSystem set = space.CoordinateSystem;
             Assert.NotNull(set);
             Assert.Equal((CoordinateReferenceSystem.Datum.WGS84, CoordinateReferenceSystem.Projection.UTM, 'N', 33), (set.datum, set.projection, set.Hemisphere, set.Zone));
+
+            Lines("type zone-textfield 99"); // no UTM zone: the system set stays as it was
+            Assert.Equal(33, space.CoordinateSystem.Zone);
         });
 
         [Fact]
