@@ -150,15 +150,22 @@ namespace MelveNex.UI.UIActions
             if (GlobalAppState.DeviceData.ProjectsDownloadingForOfflineAvailability.Contains(spaceId)) return;
             GlobalAppState.DeviceData.ProjectsDownloadingForOfflineAvailability.Add(spaceId);
             
-            MelveNex.Core.Data.MelveNexContent.MelveNexSpace space = await UIActionsInterface.LoadSpace
-                (await WelveNixClientInterface.GetProjectMetaData(spaceMeta.AvailableProjectItem), 
-                    null, 
-                    false,
-                    false);
-            // The id leaves the downloading set whether or not the load returned a space; only a
-            // non-null space counts as available offline. If the load throws, the id stays in the
-            // set.
-            GlobalAppState.DeviceData.ProjectsDownloadingForOfflineAvailability.Remove(spaceId);
+            MelveNex.Core.Data.MelveNexContent.MelveNexSpace space;
+            try
+            {
+                space = await UIActionsInterface.LoadSpace
+                    (await WelveNixClientInterface.GetProjectMetaData(spaceMeta.AvailableProjectItem), 
+                        null, 
+                        false,
+                        false);
+            }
+            finally
+            {
+                // The id leaves the downloading set whether or not the load returned a space; only a
+                // non-null space counts as available offline. If the load throws, the id also leaves
+                // the set.
+                GlobalAppState.DeviceData.ProjectsDownloadingForOfflineAvailability.Remove(spaceId);
+            }
             if (space != null)
             {
                 GlobalAppState.DeviceData.ProjectsAvailableOffline.Add(spaceId);    
