@@ -70,9 +70,9 @@ namespace Plugins.DissonanceVoice
             }
             else if (PlayerState.Amplitude == 0f)
             {
-                volume0.enabled = false;
+                volume0.enabled = true;
                 volume1.enabled = false;
-                volume2.enabled = true;
+                volume2.enabled = false;
             }
             else
             {
