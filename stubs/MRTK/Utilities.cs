@@ -1,5 +1,5 @@
 // Stand-in for MRTK2's Microsoft.MixedReality.Toolkit.Utilities (Handedness, ClippingPrimitive,
-// ClippingPlane, HoverLight): components keep the values set and the renderers added; nothing is
+// ClippingPlane, HoverLight): components keep the values set and the renderers added or removed; nothing is
 // clipped or lit, as nothing is drawn.
 using System;
 using System.Collections.Generic;
@@ -40,6 +40,14 @@ namespace Microsoft.MixedReality.Toolkit.Utilities
             if (renderer != null && !_renderers.Contains(renderer))
             {
                 _renderers.Add(renderer);
+                IsDirty = true;
+            }
+        }
+
+        public void RemoveRenderer(Renderer renderer)
+        {
+            if (_renderers.Remove(renderer))
+            {
                 IsDirty = true;
             }
         }

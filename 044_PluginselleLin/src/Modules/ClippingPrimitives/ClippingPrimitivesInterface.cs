@@ -116,6 +116,7 @@ namespace Plugins.elleLin.Modules.ClippingPrimitives {
             clipper.transform.SetParent(go.transform, false);
 
             AddRenderersOfStaticMeshes(clipper, clippedMeshes);
+            clipper.GetComponent<ClippingPrimitive>().RemoveRenderer(go.GetComponent<Renderer>());
 
             return clipper;
         }
