@@ -41,7 +41,8 @@ namespace Plugins.elleLin.Modules.MixedReality
                         // Only the first pointer of the first detected controller whose handedness
                         // matches exactly is read, so Any or Both match only controllers reporting
                         // that exact value.
-                        return controller.InputSource.Pointers[0].BaseCursor.Position;
+                        var cursor = controller.InputSource.Pointers[0].BaseCursor;
+                        return cursor != null ? cursor.Position : DefaultPosition;
                     }
                 }
                 return DefaultPosition;
