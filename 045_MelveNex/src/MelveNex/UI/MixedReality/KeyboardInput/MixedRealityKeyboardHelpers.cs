@@ -82,9 +82,8 @@ namespace MelveNex.UI.MixedReality.KeyboardInput
         {
             foreach(var keyCode in KeysDownThisFrame)
             {
-                // The character is the first letter of the enum name, e.g. KeyCode.Return sends
-                // 'R'.
-                KeyboardFocusedTextField.SendEvent(KeyDownEvent.GetPooled(keyCode.ToString()[0], keyCode));
+                // No character is sent; the text itself arrives through DirectKeyboardTextUpdate.
+                KeyboardFocusedTextField.SendEvent(KeyDownEvent.GetPooled('\0', keyCode));
             }
 
             foreach(var keyCode in KeysUpThisFrame)
@@ -104,7 +103,7 @@ namespace MelveNex.UI.MixedReality.KeyboardInput
             // Places the caret at the end of the existing text in both the field and the keyboard.
             KeyboardFocusedTextField.SelectRange(previousText.Length, previousText.Length);
 
-            var previousSelection = new RangeInt(previousText.Length, previousText.Length);
+            var previousSelection = new RangeInt(previousText.Length, 0);
 
             try
             {
