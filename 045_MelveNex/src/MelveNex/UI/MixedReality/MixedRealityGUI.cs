@@ -50,8 +50,8 @@ namespace MelveNex.UI.MixedReality
         private static float _nearClipDistanceBeforeOverride;
         
         /// <summary>
-        /// Static and filled with Add in Awake, so a second Awake in the same session throws on the
-        /// duplicate key.
+        /// Static and filled by key in Awake, so a second Awake in the same session overwrites the
+        /// entries.
         /// </summary>
         static readonly Dictionary<Anchor, Transform> Anchors = new Dictionary<Anchor, Transform>();
 
@@ -195,11 +195,11 @@ namespace MelveNex.UI.MixedReality
         private void Awake()
         {
             // Filled before Start so every panel can be matched against these transforms there.
-            Anchors.Add(Anchor.CameraFar, cameraFarAnchor);
-            Anchors.Add(Anchor.CameraNear, cameraNearAnchor);
-            Anchors.Add(Anchor.LeftHand, leftHandAnchor);
-            Anchors.Add(Anchor.RightHand, rightHandAnchor);
-            Anchors.Add(Anchor.World, worldAnchor);
+            Anchors[Anchor.CameraFar] = cameraFarAnchor;
+            Anchors[Anchor.CameraNear] = cameraNearAnchor;
+            Anchors[Anchor.LeftHand] = leftHandAnchor;
+            Anchors[Anchor.RightHand] = rightHandAnchor;
+            Anchors[Anchor.World] = worldAnchor;
 
             // Includes inactive-skipping default, so only panels on active children are collected.
             Panels = gameObject.GetComponentsInChildren<MixedRealityGUIPanel>().ToList();
