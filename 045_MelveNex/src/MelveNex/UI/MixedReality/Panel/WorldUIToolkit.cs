@@ -247,7 +247,7 @@ namespace MelveNex.UI.MixedReality.Panel
                 {
                     // In the editor, if the mouse was last used and a non-mouse pointer is still
                     // active, the non-mouse pointer is kept so the mouse does not steal focus.
-                    if(_lastMousePrimaryPointer != null && _pointer.Equals(_lastMousePrimaryPointer) &&
+                    if(_lastMousePrimaryPointer != null && _pointer != null && _pointer.Equals(_lastMousePrimaryPointer) &&
                        _lastNonMousePrimaryPointer is { IsActive: true })
                     {
                         _pointer = _lastNonMousePrimaryPointer;
