@@ -144,6 +144,7 @@ namespace Plugins.elleLin.UI {
 			switch (projectCount) {
 				case 0:
 					blockedByNoSpacesLoaded = true;
+					_gripHandednessLastFrame = Handedness.None;
 					return;
 				// Only the first space is moved; the warning is logged once per component
 				// lifetime.
@@ -157,16 +158,19 @@ namespace Plugins.elleLin.UI {
 
 			if (TrackingAPI.ControllerType != ControllerType.MotionController) {
 				blockedByWrongControllerType = true;
+				_gripHandednessLastFrame = Handedness.None;
 				return;
 			}
 
 			if (GlobalAppState.OtherVolatileState.ASpaceIsLoading) {
 				blockedByLoadingSpace = true;
+				_gripHandednessLastFrame = Handedness.None;
 				return;
 			}
 
 			if (GlobalAppState.UserManipulatingObjects.UserIsManipulatingObject) {
 				blockedByManipulatingObject = true;
+				_gripHandednessLastFrame = Handedness.None;
 				return;
 			}
 
