@@ -43,12 +43,11 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Windows.Importers
 
             if (uploadScan)
             {
-                // ForEach does not await an async lambda. The uploads therefore run in the
-                // background, and the window closes before they finish.
-                gltfStaticMeshData.ForEach(async data =>  
+                // Each upload is awaited before the next one starts, and the window closes after them.
+                foreach (var data in gltfStaticMeshData)
 				{
 					await RawDataProcess.SaveScannedSurface(data);
-				});
+				}
             }
 
 			UIToolkitElements.DataWizardWindow.CloseWindow();
