@@ -61,9 +61,9 @@ namespace Plugins.elleLin.API
         /// </summary>
         private static Vector3 GetCursorPosition()
         {
-            // Position of the current primary pointer's cursor; this dereferences the primary
-            // pointer and its cursor without a null check.
-            return CoreServices.FocusProvider.PrimaryPointer.BaseCursor.Position;
+            // Position of the current primary pointer's cursor, or DefaultPosition when there is none.
+            var cursor = CoreServices.FocusProvider.PrimaryPointer?.BaseCursor;
+            return cursor != null ? cursor.Position : MixedRealityInterface.DefaultPosition;
         }
 
         public static void DisableGazePointer()
