@@ -52,7 +52,7 @@ namespace MelveNex.Modules.Probes
             probe.ChildrenGameObjects.innerSphere = FindChild(gameObject, "InnerSphere");
             probe.ChildrenGameObjects.mobileAvatar = FindChild(gameObject, "MobileAvatar");
 
-            var snapper = gameObject.GetComponent<SnapperComponent>() ?? gameObject.AddComponent<SnapperComponent>();
+            var snapper = gameObject.TryGetComponent(out SnapperComponent found) ? found : gameObject.AddComponent<SnapperComponent>();
             snapper.Probe = probe;
 
             probedContent.Space?.Contents.Dictionary.TryAdd(probe.MelveNexContentId, probe);
@@ -63,7 +63,7 @@ namespace MelveNex.Modules.Probes
         {
             if (probe.GameObject == null) return;
 
-            var snapper = probe.GameObject.GetComponent<SnapperComponent>() ?? probe.GameObject.AddComponent<SnapperComponent>();
+            var snapper = probe.GameObject.TryGetComponent(out SnapperComponent found) ? found : probe.GameObject.AddComponent<SnapperComponent>();
             snapper.Probe = probe;
             snapper.IsSnapping = isSnapping;
         }
