@@ -90,7 +90,7 @@ namespace MelveNex.Modules.VolumesRenderer
             }
 
             particlesObject.name = melveNexVolume.Name;
-            var visualEffect = particlesObject.GetComponent<VisualEffect>() ?? particlesObject.AddComponent<VisualEffect>();
+            var visualEffect = particlesObject.TryGetComponent(out VisualEffect found) ? found : particlesObject.AddComponent<VisualEffect>();
             visualEffect.SetTexture("Texture", melveNexVolume.ParticlesTexture);
             melveNexVolume.visualEffect = visualEffect;
 
