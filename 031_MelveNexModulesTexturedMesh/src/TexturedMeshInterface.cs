@@ -144,11 +144,11 @@ namespace MelveNex.Modules.TexturedMesh
             gameObject.name = melveNexStaticMeshData.Name;
             melveNexStaticMeshData.SetupCoreComponents(gameObject);
 
-            var helper = gameObject.GetComponent<TexturedMeshHelper>() ?? gameObject.AddComponent<TexturedMeshHelper>();
+            var helper = gameObject.TryGetComponent(out TexturedMeshHelper foundHelper) ? foundHelper : gameObject.AddComponent<TexturedMeshHelper>();
             helper.MelveNexMesh = melveNexStaticMeshData;
-            helper.meshFilter ??= gameObject.GetComponent<MeshFilter>() ?? gameObject.AddComponent<MeshFilter>();
-            helper.meshRenderer ??= gameObject.GetComponent<MeshRenderer>() ?? gameObject.AddComponent<MeshRenderer>();
-            helper.meshCollider ??= gameObject.GetComponent<MeshCollider>() ?? gameObject.AddComponent<MeshCollider>();
+            if (helper.meshFilter == null) helper.meshFilter = gameObject.TryGetComponent(out MeshFilter filter) ? filter : gameObject.AddComponent<MeshFilter>();
+            if (helper.meshRenderer == null) helper.meshRenderer = gameObject.TryGetComponent(out MeshRenderer meshRenderer) ? meshRenderer : gameObject.AddComponent<MeshRenderer>();
+            if (helper.meshCollider == null) helper.meshCollider = gameObject.TryGetComponent(out MeshCollider meshCollider) ? meshCollider : gameObject.AddComponent<MeshCollider>();
 
             melveNexStaticMeshData.MeshFilter = helper.meshFilter;
             melveNexStaticMeshData.MeshRenderer = helper.meshRenderer;
