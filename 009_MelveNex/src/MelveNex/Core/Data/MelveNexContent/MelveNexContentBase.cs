@@ -185,8 +185,7 @@ namespace MelveNex.Core.Data.MelveNexContent
                 return;
             }
 
-            var component = gameObject.GetComponent<MelveNexContentComponent>() ??
-                            gameObject.AddComponent<MelveNexContentComponent>();
+            var component = gameObject.TryGetComponent(out MelveNexContentComponent found) ? found : gameObject.AddComponent<MelveNexContentComponent>();
             component.Content = this;
             WorldInteractableData ??= gameObject.GetComponent<MelveNexWorldInteractableData>();
         }
