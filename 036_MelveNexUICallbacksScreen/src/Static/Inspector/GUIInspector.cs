@@ -59,8 +59,8 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
             // run many times on the same element.
             Func<VisualElement> makeItem = () => MelveNexLoader.ClippingPrimitivesListItem.Instantiate();
 
-            // Because rows are recycled, each bind adds another clicked handler and value callback
-            // to the same buttons, and earlier handlers keep the content captured at that time.
+            // Because rows are recycled, each bind adds another value callback to the same toggle; each
+            // button keeps its handler in userData, so a bind replaces the handler of the row's earlier content.
             void BindItem(VisualElement e, int i)
             {
                 var annotationIcon = e.Q<ExpansionPanelTop>("clipping-list-item").TitleText;
@@ -70,18 +70,18 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
                 // Title shows the list index, so "Clipping plane: 0" is the first entry and
                 // numbers shift when an earlier plane is deleted.
                 annotationIcon.text = "Clipping plane: " + i;
-                e.Q<IconButtonWithLabel>("clipping-primitives-inspector-select-content-button").Button.clicked += () => { SelectionAPI.SelectContent(content); };
+                ReplaceClickHandler(e.Q<IconButtonWithLabel>("clipping-primitives-inspector-select-content-button").Button, () => { SelectionAPI.SelectContent(content); });
                 var toggle = e.Q<IconButtonWithLabel>("clipping-primitives-inspector-show").Toggle;
                 toggle.value = true;
                 toggle.RegisterValueChangedCallback(evt =>
             {
                 UnityEngine.Debug.LogError("Obsolete method no longer implemented.");
 });
-                e.Q<IconButtonWithLabel>("clipping-primitives-inspector-delete").Button.clicked += () =>
+                ReplaceClickHandler(e.Q<IconButtonWithLabel>("clipping-primitives-inspector-delete").Button, () =>
                 {
                     ClippingPrimitivesAPI.DeletePlaneForCurrentProject(content);
                     UpdateClippingPrimitivesList(GlobalSelector.LastSelectedSpace);
-                };
+                });
             }
 
             clippingPrimitiveListView.itemsSource = GlobalUIToolKitList.ClippingPrimitivesPerProject;
@@ -106,7 +106,7 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
         {
             var clippingPrimitiveListView = UIToolkitElements.ModifiersList;
             Func<VisualElement> makeItem = () => MelveNexLoader.ModifiersListItem.Instantiate();
-            // Rows are recycled here too, so the delete handler is added again on every bind.
+            // Rows are recycled here too, so each bind replaces the delete handler of the row's earlier modifier.
             void BindItem(VisualElement e, int i)
             {
                 var expansionPanelTop = e.Q<ExpansionPanelTop>("modifiers-list-item");
@@ -142,7 +142,7 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
 
                         // The handler dereferences selectedContentBase without the null check used
                         // for the tooltip below.
-                        button.clicked += () => { MelveNex.API.Content.Server.ContentMetaAPI.RemoveModifer(modifier, selectedContentBase.ContentMeta, true); };
+                        ReplaceClickHandler(button, () => { MelveNex.API.Content.Server.ContentMetaAPI.RemoveModifer(modifier, selectedContentBase.ContentMeta, true); });
                         // The checkbox only displays IsApplied; ignoring picking keeps clicks from
                         // changing it.
                         isApplied.pickingMode = PickingMode.Ignore;
@@ -164,6 +164,16 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
             clippingPrimitiveListView.itemsSource = GlobalUIToolKitList.ModifiersPerContent;
             clippingPrimitiveListView.bindItem = BindItem;
             clippingPrimitiveListView.makeItem = makeItem;
+        }
+
+        /// <summary>
+        /// A recycled row's button keeps its handler in userData, so the handler of the row's earlier item is removed.
+        /// </summary>
+        static void ReplaceClickHandler(Button button, Action onClick)
+        {
+            if (button.userData is Action previousClick) button.clicked -= previousClick;
+            button.userData = onClick;
+            button.clicked += onClick;
         }
     }
 }
