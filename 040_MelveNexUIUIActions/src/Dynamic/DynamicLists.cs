@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using MelveNex.API.Content.Modification;
 using MelveNex.API.Selection;
+using MelveNex.Core.Data.GUI.WelveNia;
 using MelveNex.Core.Data.MelveNexContent;
 using MelveNex.Core.Data.MelveNexContent.Blocks;
 using MelveNex.Core.Data.MelveNexContent.Space;
@@ -194,14 +195,7 @@ namespace MelveNex.UI.UIActions.Dynamic
 
                 explorerItemVe.Callback = OnVisibilityChanged;
                 explorerItemVe.Update = hideShowUpdate;
-                // The recycled row's button keeps its handler in userData, so the previous item's is removed.
-                if (openInspector.Button.userData is Action previousClick)
-                {
-                    openInspector.Button.clicked -= previousClick;
-                }
-                Action onInspectorClick = OnOpenInspectorClicked;
-                openInspector.Button.userData = onInspectorClick;
-                openInspector.Button.clicked += onInspectorClick;
+                openInspector.Button.ReplaceClickHandler(OnOpenInspectorClicked);
                 return;
 
                 void OnVisibilityChanged(ChangeEvent<bool> evt)

@@ -10,6 +10,7 @@ using MelveNexContent = MelveNex.Core.Data.MelveNexContent;
 using Plugins.elleLin.API;
 using MelveNex.API.Selection;
 using System;
+using MelveNex.Core.Data.GUI.WelveNia;
 using UnityEngine.UIElements;
 using MelveNex.Modules.UIToolkitMelveNex.Tooltips;
 using WelveNia.Container.ExpansionPanel;
@@ -70,14 +71,14 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
                 // Title shows the list index, so "Clipping plane: 0" is the first entry and
                 // numbers shift when an earlier plane is deleted.
                 annotationIcon.text = "Clipping plane: " + i;
-                ReplaceClickHandler(e.Q<IconButtonWithLabel>("clipping-primitives-inspector-select-content-button").Button, () => { SelectionAPI.SelectContent(content); });
+                e.Q<IconButtonWithLabel>("clipping-primitives-inspector-select-content-button").Button.ReplaceClickHandler(() => { SelectionAPI.SelectContent(content); });
                 var toggle = e.Q<IconButtonWithLabel>("clipping-primitives-inspector-show").Toggle;
                 toggle.value = true;
                 toggle.RegisterValueChangedCallback(evt =>
             {
                 UnityEngine.Debug.LogError("Obsolete method no longer implemented.");
 });
-                ReplaceClickHandler(e.Q<IconButtonWithLabel>("clipping-primitives-inspector-delete").Button, () =>
+                e.Q<IconButtonWithLabel>("clipping-primitives-inspector-delete").Button.ReplaceClickHandler(() =>
                 {
                     ClippingPrimitivesAPI.DeletePlaneForCurrentProject(content);
                     UpdateClippingPrimitivesList(GlobalSelector.LastSelectedSpace);
@@ -142,7 +143,7 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
 
                         // The handler dereferences selectedContentBase without the null check used
                         // for the tooltip below.
-                        ReplaceClickHandler(button, () => { MelveNex.API.Content.Server.ContentMetaAPI.RemoveModifer(modifier, selectedContentBase.ContentMeta, true); });
+                        button.ReplaceClickHandler(() => { MelveNex.API.Content.Server.ContentMetaAPI.RemoveModifer(modifier, selectedContentBase.ContentMeta, true); });
                         // The checkbox only displays IsApplied; ignoring picking keeps clicks from
                         // changing it.
                         isApplied.pickingMode = PickingMode.Ignore;
@@ -164,16 +165,6 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
             clippingPrimitiveListView.itemsSource = GlobalUIToolKitList.ModifiersPerContent;
             clippingPrimitiveListView.bindItem = BindItem;
             clippingPrimitiveListView.makeItem = makeItem;
-        }
-
-        /// <summary>
-        /// A recycled row's button keeps its handler in userData, so the handler of the row's earlier item is removed.
-        /// </summary>
-        static void ReplaceClickHandler(Button button, Action onClick)
-        {
-            if (button.userData is Action previousClick) button.clicked -= previousClick;
-            button.userData = onClick;
-            button.clicked += onClick;
         }
     }
 }

@@ -17,6 +17,16 @@ namespace MelveNex.Core.Data.GUI.WelveNia
         /// </summary>
         public static int LongPressRangeThresholdOnPixels { private get; set; }
 
+        /// <summary>
+        /// A recycled list row's button keeps its handler in userData, so the handler of the row's earlier item is removed.
+        /// </summary>
+        public static void ReplaceClickHandler(this Button button, Action onClick)
+        {
+            if (button.userData is Action previousClick) button.clicked -= previousClick;
+            button.userData = onClick;
+            button.clicked += onClick;
+        }
+
 
         /// <summary>
         /// Registers the PointerDownEvent and does regular checks, if threshold was not exceeded, for the desired amount of milliseconds.
