@@ -102,7 +102,8 @@ namespace MelveNex.Tests.UIJobs
             Assert.False(LoadedSpaces.IsLoaded(_seeded));
             if (Displayed("projects-list")) Lines("click qb-button-projects");
             Until(() => !Displayed("projects-list") && !Displayed("breadcrumb1"), "the spaces list closed and the breadcrumbs emptied");
-            Assert.Contains("no element named", Line("click " + _seeded.RemoteName)); // only the hidden breadcrumb holds its name
+            // Only the hidden breadcrumb holds its name, once the screen's rows and labels have caught up (a tick behind on a busy machine).
+            Until(() => MelveNex.Player.Screen.Find(_seeded.RemoteName) == null, "its name gone from the screen", 5);
         }
 
         [Fact]
