@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using MelveNex.Core.Data;
 using MelveNex.Core.Data.GUI;
+using MelveNex.Core.Data.GUI.WelveNia;
 using MelveNex.Core.PrimalRoutines;
 using WelveNia;
 using WelveNia.Container.Dropdowns;
@@ -135,13 +136,6 @@ namespace MelveNex.Modules.Guides
         private readonly DropdownPanel _dropdownPanel;
         private readonly TextButtonWithIcon _restartButton;
 
-        /// <summary>
-        /// Shared by all instances so that a rebind can remove the earlier restart handler before
-        /// adding the new one.
-        /// </summary>
-        private static readonly Dictionary<Button, System.Action> RestartButtonActions =
-            new Dictionary<Button, System.Action>();
-
         internal GuideSectionGUI(TemplateContainer container)
         {
             Container = container;
@@ -217,14 +211,7 @@ namespace MelveNex.Modules.Guides
             _dropdownPanel.Q<VisualElement>("panel-content").Q<Label>().text = section.Description;
             // Swaps out the previous restart handler so that one click restarts only the newly
             // bound section.
-            if (RestartButtonActions.TryGetValue(_restartButton.Button, out var action))
-            {
-                _restartButton.Button.clicked -= action;
-                RestartButtonActions.Remove(_restartButton.Button);
-            }
-            System.Action restartAction = () => GuideActions.Begin(section);
-            RestartButtonActions.Add(_restartButton.Button, restartAction);
-            _restartButton.Button.clicked += restartAction;
+            _restartButton.Button.ReplaceClickHandler(() => GuideActions.Begin(section));
         }
     }
 }
