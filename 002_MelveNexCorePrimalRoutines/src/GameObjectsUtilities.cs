@@ -181,15 +181,15 @@ namespace MelveNex.Core.PrimalRoutines {
       }
       
       /// <summary>
-      /// A true flag keeps the target's own coordinate on that axis; a false flag takes it from
-      /// from. With all flags true, the position does not change.
+      /// A true flag takes that axis's coordinate from from; a false flag keeps the target's own.
+      /// With all flags true, the target snaps to from's position.
       /// </summary>
       public static void SnapTransformPosition(in Transform from, Transform to, bool snapX = true, bool snapY = true, bool snapZ = true)
       {
          to.position = new Vector3(
-            snapX ? to.position.x : from.position.x, 
-            snapY ? to.position.y : from.position.y, 
-            snapZ ? to.position.z : from.position.z);
+            snapX ? from.position.x : to.position.x, 
+            snapY ? from.position.y : to.position.y, 
+            snapZ ? from.position.z : to.position.z);
       }
 
       public static void ScaleAround(ref Transform transform, in Vector3 pivotPosition, in float scaleFactor)

@@ -47,6 +47,14 @@ namespace MelveNex.Modules.HyperLink
                 HyperLinkPopUpControl.CloseHyperLinkWindow();
             }
 
+            // With the count unchanged, an edit before the "@" moves it: the stored index follows
+            // the same "@" by its place among them.
+            if (indicesOfAtSymbolNew.Length == indicesOfAtSymbolOld.Length && noteBlockControl.NoteSearchMode)
+            {
+                var placeOfAddSymbol = Array.IndexOf(indicesOfAtSymbolOld, _indexOfAddSymbol);
+                if (placeOfAddSymbol >= 0) _indexOfAddSymbol = indicesOfAtSymbolNew[placeOfAddSymbol];
+            }
+
             // While in search mode every keystroke re-filters the list from the stored "@" index.
             if (!noteBlockControl.NoteSearchMode) return;
             NoteBlockListSearch(noteBlockControl, inputValue, _indexOfAddSymbol);

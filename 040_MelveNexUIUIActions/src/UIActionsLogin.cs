@@ -118,9 +118,10 @@ namespace MelveNex.UI.UIActions
             var loadingToken = new LoadingToken(LoginLoadingTokenName, true);
             GlobalAppState.UserLog.AddMessage(loadingToken);
             UIToolkitInterface.Close(UIToolkitElements.SigninWindow);
-            bool validAccess = await AuthorizationAPI.LoginWithRefreshTokenFromCache();
+            bool validAccess = false;
             try
             {
+                validAccess = await AuthorizationAPI.LoginWithRefreshTokenFromCache();
                 if (validAccess)
                 {
                     await OnLogin();
@@ -266,9 +267,9 @@ namespace MelveNex.UI.UIActions
         {
             UIToolkitElements.UserNameLabels.ForEach(label => label.text = SignedUserData.DisplayedName);
 
-            char[] initials = SignedUserData.DisplayedName.Split(' ').Length <= 1
+            char[] initials = SignedUserData.DisplayedName.Split(' ', StringSplitOptions.RemoveEmptyEntries).Length <= 1
                 ? SignedUserData.DisplayedName.Take(2).ToArray()
-                : SignedUserData.DisplayedName.Split(' ').Select(s => s[0]).Take(2).ToArray();
+                : SignedUserData.DisplayedName.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(s => s[0]).Take(2).ToArray();
 
             UIToolkitElements.UserInitials.text = new string(initials);
             UIToolkitElements.UserLicense.ForEach(label => label.text = SignedUserData.License);

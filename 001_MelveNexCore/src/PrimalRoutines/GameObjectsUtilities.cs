@@ -264,17 +264,17 @@ namespace MelveNex.Core.PrimalRoutines
 		}
 
 		/// <summary>
-		/// For each axis, a true flag keeps `to`'s current coordinate and a false flag takes
-		/// `from`'s. With every flag true, the position does not change.
+		/// For each axis, a true flag takes `from`'s coordinate and a false flag keeps `to`'s.
+		/// With every flag true, `to` moves to `from`'s position.
 		/// </summary>
 		[PublicAPI]
 		public static void SnapTransformPosition(in Transform from, Transform to,
 			bool snapX = true, bool snapY = true, bool snapZ = true)
 		{
 			to.position = new Vector3(
-				snapX ? to.position.x : from.position.x,
-				snapY ? to.position.y : from.position.y,
-				snapZ ? to.position.z : from.position.z);
+				snapX ? from.position.x : to.position.x,
+				snapY ? from.position.y : to.position.y,
+				snapZ ? from.position.z : to.position.z);
 		}
 
 		/// <summary>

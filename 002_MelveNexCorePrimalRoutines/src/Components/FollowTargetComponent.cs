@@ -31,9 +31,10 @@ namespace MelveNex.Core.PrimalRoutines.Components
                     Quaternion.LookRotation(_LookTarget.position - Target.position) * Quaternion.Euler(90, 0, 0);
                 _UndistortedTarget.transform.rotation = Target.rotation;
 
-                // This can deactivate this object, which stops its own Update, so nothing here
-                // will turn it back on.
-                gameObject.SetActive(Target.gameObject.activeSelf);
+                // Hides with the target by its renderers: deactivating this object would stop its own
+                // Update, and nothing would turn it back on.
+                foreach (var followerRenderer in GetComponentsInChildren<Renderer>(true))
+                    followerRenderer.enabled = Target.gameObject.activeSelf;
             }
         }
     }

@@ -39,9 +39,9 @@ namespace MelveNex.Modules.Annotations.Sketching
             sketch.GameObject.transform.localRotation = Quaternion.identity;
             sketch.GameObject.transform.localScale = Vector3.one;
             
-            // The pen colour is the opposite of the theme: a white theme gives a white pen,
-            // otherwise black.
-            sketch.PenColor = ColorTheme == Core.Data.Settings.ColorTheme.Light? Color.white : Color.black;
+            // The pen colour is the opposite of the theme: a light theme gives a black pen,
+            // otherwise white.
+            sketch.PenColor = ColorTheme == Core.Data.Settings.ColorTheme.Light? Color.black : Color.white;
             
             Debug.Log("Spawned sketch " + sketch.Name + "as child of content " + sketch.Annotation.AnnotatedContent.Name);
         }

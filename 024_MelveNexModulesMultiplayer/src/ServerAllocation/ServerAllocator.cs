@@ -16,8 +16,9 @@ namespace MelveNex.Modules.Multiplayer.ServerAllocation
         /// </summary>
         private static readonly HttpClient httpClient = new HttpClient();
 
-        private static string keyId = "<SERVICE_ACCOUNT_KEY_ID>";
-        private static string keySecret = "<SERVICE_ACCOUNT_KEY_SECRET>";
+        // The service account's key is read from the environment of the machine that allocates, never built in.
+        private static string keyId = Environment.GetEnvironmentVariable("UNITY_SERVICE_ACCOUNT_KEY_ID");
+        private static string keySecret = Environment.GetEnvironmentVariable("UNITY_SERVICE_ACCOUNT_KEY_SECRET");
         private static string projectId = "<PROJECT_ID>";
         private static string environmentId = "<ENVIRONMENT_ID>";
         private static string fleetId = "<FLEET_ID>";

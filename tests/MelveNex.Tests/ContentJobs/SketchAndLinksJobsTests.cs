@@ -35,6 +35,7 @@ namespace MelveNex.Tests.ContentJobs
         public void AStraightAndAFreehandStrokeComeBackAfterReopeningAndUndoRemovesTheLast() => InAnOpenedSpace(space =>
         {
             var sketch = AddedBlock<AnnotationSketchBlock>(space, "sketch");
+            Assert.Equal(UnityEngine.Color.white, sketch.PenColor); // the pen stands out from the default dark theme
 
             // The new block selected in view mode: a press and release draw nothing; the first click on a pen arms it.
             Until(() => GlobalSelector.IsSelected(sketch), "the new block selected");
@@ -73,6 +74,11 @@ namespace MelveNex.Tests.ContentJobs
             JobLines("click " + sketch.Name.ToLower());
 
             Assert.Contains($"[{sketch.WelveNixResourceId}/{sketch.Name} (AnnotationSketchBlock)]", note.Control.TextFieldNoteContent.value);
+
+            // A letter deleted before the "@" while searching moves it: the search still reads from it.
+            JobLines("type text ab", "type text ab@", "type text b@");
+            Assert.All(blocks, block => Assert.Contains(block.Name.ToLower(), Show("hyperlink-popup")));
+            JobLines("type text b"); // the "@" deleted: the picker closes
             NothingLogged();
         });
 

@@ -31,6 +31,11 @@ namespace MelveNex.Tests.Core
 
             Assert.True(loaded.Network.RememberMe.Value);
             Assert.Contains("RememberMe", await File.ReadAllTextAsync(SettingsSerializer.JsonFilePath));
+
+            // A blank file (a write cut short) parses to nothing: defaults too.
+            await File.WriteAllTextAsync(SettingsSerializer.JsonFilePath, " \n");
+            Assert.True((await SettingsSerializer.Load())?.Network.RememberMe.Value);
+            Assert.Contains("RememberMe", await File.ReadAllTextAsync(SettingsSerializer.JsonFilePath));
         }
     }
 }

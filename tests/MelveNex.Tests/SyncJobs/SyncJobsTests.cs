@@ -161,6 +161,8 @@ namespace MelveNex.Tests.SyncJobs
                 SyncSpace.TypeIn(noteElement, "text", "Faulted sandstone");
                 SyncSpace.ClickIn(noteElement, "edit-block");
                 InCosmos(() => StoredBlock(note, space)?.Text == "Faulted sandstone", "the note's text in Cosmos");
+                // Its update names the new text (the last ten letters), not the one before the edit.
+                Assert.Contains(space.SpaceUpdatesManager.GetLastUpdatesFromArrays(5), update => update?.Property == "Text" && update.Value == "... sandstone");
             });
         }
 

@@ -32,6 +32,14 @@ namespace MelveNex.Tests.UIJobs
         }
 
         [Fact]
+        public void ANameWithTwoSpacesInARowShowsTheInitialsOfItsWords()
+        {
+            Lines("type login-user carol@melvenex.test", "type login-password carol-test-1", "click login-button");
+            Until(() => SignedUserData.LoggedIn && Show("user-initials").Contains("CA"), "carol signed in, her initials shown");
+            NothingLogged();
+        }
+
+        [Fact]
         public void TheActivityFeedListsTheSessionsMessagesAndShowsTheNewestOnItsLine()
         {
             Lines($"type login-user {Alice}", $"type login-password {AlicePassword}", "click login-button");

@@ -82,12 +82,12 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Explorer {
                     $"Are you sure you want to delete the {tabNameSingular} named {nameText}? Verify its content in the Inspector.";
 
                 selectedTab = OtherVolatileState.SelectedExplorerTab;
-                // Probe has no case here, so deleting on the Probe tab throws after its name was
-                // already read; Local and Annotation only log a warning.
+                // Local and Annotation only log a warning.
                 Action deleteProjectAndUpdateExplorerAction = selectedTab switch {
                     ExplorerTab.Space => () => { UIActionsSpaceMeta.DeleteSpaceOnServerAndUpdateExplorer(spaceMeta); },
                     ExplorerTab.Local => () => { Debug.LogWarning("Not implemented"); },
                     ExplorerTab.Annotation => () => { Debug.LogWarning("Not implemented"); },
+                    ExplorerTab.Probe => () => { MelveNex.API.Content.Allocation.Probes.RemoveProbe(probe, true); },
                     _ => throw new ArgumentOutOfRangeException(),
                 };
 

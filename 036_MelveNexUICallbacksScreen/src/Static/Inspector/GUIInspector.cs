@@ -134,12 +134,9 @@ namespace MelveNex.UI.Callbacks.Screen.Static.Inspector
                         titleElement.text = modifier.Name;
                         Button button = e.Q<IconButtonWithLabel>("modifiers-delete").Button;
                         Checkbox isApplied = e.Q<Checkbox>("is-applied");
-                        // A disabled button is never re-enabled here, so a recycled row that once
-                        // held a non-removable modifier keeps its delete button disabled.
-                        if (modifier.CanBeRemoved == false)
-                        {
-                            button.SetEnabled(false);
-                        }
+                        // Set on every bind, so a recycled row that once held a non-removable
+                        // modifier enables its delete button again.
+                        button.SetEnabled(modifier.CanBeRemoved);
 
                         // The handler dereferences selectedContentBase without the null check used
                         // for the tooltip below.

@@ -310,10 +310,8 @@ namespace MelveNex.API.Content.Modification.Annotations
                         block.MelveNexContentId, "Image Path", block.ImagePath, block.Annotation.MelveNexContentId);
                     BlocksServer.PushAnnotationToServerAndAllClients(block.Annotation);
                 };
-            // A spaced push is queued and an immediate push also runs, so one change can push
-            // twice.
+            // The spaced action pushes at once for the first change, then once at the end of a burst.
             AdvancedCoroutines.TriggerSpacedAction(pushImagePath, TriggerSpacedImagePath);
-            pushImagePath();
         }
 
         public static async void UploadImageToBlob(AnnotationImageBlock block)

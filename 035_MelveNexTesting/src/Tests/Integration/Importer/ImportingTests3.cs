@@ -100,7 +100,7 @@ namespace MelveNex.Testing.Tests.Integration.Importer
             await InputSimulation.Activate(UIToolkitElementsQueries.UIToolkitElements.AddTextureField);
             UIToolkitElementsQueries.UIToolkitElements.ObjDataNameField.value = dataName;
             ((BaseField<string>)UIToolkitElementsQueries.UIToolkitElements.PathToObj).value =
-                @"D:\OneDrive - Jalrabex Solutions GmbH\Documents\Products and Services\WelveNix\Test Data Sets\Obj\Tunnelnetz Bochum\tunnelnetz_Bonn.obj";
+                WelveNixTestConfig.Instance.InputDataPath + "Obj/Tunnelnetz Bochum/tunnelnetz_Bonn.obj";
 
             // Waits two frames so the assigned field values show up in the screenshot.
             await Async.WaitForFrames(2);

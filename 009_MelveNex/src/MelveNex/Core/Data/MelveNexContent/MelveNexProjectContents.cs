@@ -163,7 +163,10 @@ namespace MelveNex.Core.Data.MelveNexContent
                 contentList.Add(content);
     
             // The first entry for an id wins in Dictionary, while DownTreeContentDictionary below
-            // always takes the newest.
+            // always takes the newest. An annotation has its annotated content's id, so it stays
+            // out of these tables and lookups by that id keep finding the content.
+            if (content is not MelveNexAnnotation)
+            {
             if(!Dictionary.ContainsKey(melveNexDbId))
             Dictionary.Add(melveNexDbId, content);
 
@@ -173,6 +176,7 @@ namespace MelveNex.Core.Data.MelveNexContent
             DownTreeContentDictionary.Add(melveNexDbId, content);
 
             AddContentToAllParentDictionaries(contentSpace);
+            }
 
             // Store addresses use the database DataId, not the content id used as dictionary keys.
             if (!addressesList.Contains(cockroachDbId))
@@ -228,7 +232,8 @@ namespace MelveNex.Core.Data.MelveNexContent
             content.HasBeenRemoved = true;
 
             contentList.Remove(content);
-            Dictionary.Remove(melveNexDbId);
+            // An annotation's id is its content's, whose entry stays.
+            if (content is not MelveNexAnnotation) Dictionary.Remove(melveNexDbId);
             for (var space = _space; space != null; space = space.ParentSpace)
                 if (space.Contents.DownTreeContentDictionary.TryGetValue(melveNexDbId, out var entry) && ReferenceEquals(entry, content))
                     space.Contents.DownTreeContentDictionary.Remove(melveNexDbId);

@@ -62,7 +62,8 @@ namespace MelveNex.Core.Data.Settings
             try
             {
                 string input = await File.ReadAllTextAsync(JsonFilePath);
-                settings = JsonConvert.DeserializeObject<AllSettings>(input);
+                // An empty or blank file parses to null, and gets defaults like a missing one.
+                settings = JsonConvert.DeserializeObject<AllSettings>(input) ?? await InitializeCache();
             }
             catch (DirectoryNotFoundException)
             {

@@ -45,9 +45,9 @@ namespace MelveNex.Core.Data.MelveNexContent.Blocks
                 // An unchanged text (the control given the block's text again when it is rebuilt, on a load or a
                 // pull) is no edit: no update queued.
                 if (value == _text) return;
+                _text = value;
                 TrySetUpdateBuffer(UpdatesFactory.CreateUpdateBlockNoteText(this));
                 OnValuesChanged?.Invoke(this);
-                _text = value;
             }
         }
 

@@ -81,7 +81,7 @@ namespace MelveNex.Core.Data.MelveNexContent.Probes
                     SensingAttribute = VertexAttributes.Keys.FirstOrDefault();
                     break;
                 case MelveNexVolume volume:
-                    // The grid field is not set for volumes here.
+                    _welveNixGrid = volume.WelveNixVolume?.Grid;
                     SensingAttribute = volume.GridAttrNames.FirstOrDefault();
                     SelectedAttributeLocation = AttributesLocation.Voxel;
                     break;

@@ -151,6 +151,7 @@ namespace MelveNex.Core.Data.MelveNexContent.Probes
                     break;
                 // Volumes set no mesh, and reads go through the voxel branch.
                 case MelveNexVolume melveNexVolume:
+                    _welveNixGrid = melveNexVolume.WelveNixVolume?.Grid;
                     SensingAttribute = melveNexVolume.GridAttrNames.FirstOrDefault();
                     SelectedAttributeLocation = AttributesLocation.Voxel;
                     break;
