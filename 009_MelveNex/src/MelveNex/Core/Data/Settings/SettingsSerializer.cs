@@ -62,8 +62,7 @@ namespace MelveNex.Core.Data.Settings
             try
             {
                 string input = await File.ReadAllTextAsync(JsonFilePath);
-                // An empty or blank file parses to null, and gets defaults like a missing one.
-                settings = JsonConvert.DeserializeObject<AllSettings>(input) ?? await InitializeCache();
+                settings = JsonConvert.DeserializeObject<AllSettings>(input);
             }
             catch (DirectoryNotFoundException)
             {
@@ -81,7 +80,8 @@ namespace MelveNex.Core.Data.Settings
                 settings = await InitializeCache();
             }
 
-            return settings;
+            // An empty or blank file parses to null, and gets defaults like a missing one.
+            return settings ?? await InitializeCache();
         }
 
         /// <summary>
