@@ -12,6 +12,8 @@ namespace MelveNex.Core.PrimalRoutines.Components
 
         private Quaternion _latestSetRotation;
 
+        private Renderer[] _renderers;
+
         [SerializeField]
         private Transform _UndistortedTarget;
 
@@ -33,7 +35,8 @@ namespace MelveNex.Core.PrimalRoutines.Components
 
                 // Hides with the target by its renderers: deactivating this object would stop its own
                 // Update, and nothing would turn it back on.
-                foreach (var followerRenderer in GetComponentsInChildren<Renderer>(true))
+                _renderers ??= GetComponentsInChildren<Renderer>(true);
+                foreach (var followerRenderer in _renderers)
                     followerRenderer.enabled = Target.gameObject.activeSelf;
             }
         }
