@@ -83,6 +83,17 @@ namespace MelveNex.Tests.API
         }
 
         /// <summary>
+        /// The signed-in user's spaces list synced, after a list sync already running (the program's cold sync):
+        /// this one would be skipped, and that one can end with the list as the server held it before a space
+        /// seeded meanwhile, which the seed's post of the list would then leave out on the server too.
+        /// </summary>
+        public static async Task SyncSpacesList()
+        {
+            while (SyncingState.SyncingAvailableSpaces) await Task.Yield();
+            await UserAPI.SyncAvailableProjects();
+        }
+
+        /// <summary>
         /// A space of alice's with one static mesh ("rock") and one well file ("field"), its meta, content
         /// meta and state stored (the well left out on request: wells are not versioned). Creating a space
         /// needs Basic mods: set for this call only.
@@ -93,7 +104,7 @@ namespace MelveNex.Tests.API
             AppConfig.Mods[0] = WelveNixMods.BasicLicense;
             try
             {
-                await UserAPI.SyncAvailableProjects();
+                await SyncSpacesList();
                 await UserAPI.TempNewSpace();
                 SpaceMetaData meta = UserAPI.TempNewSpaceMetaData;
                 meta.AvailableProjectItem.Name = SeededSpaceName;

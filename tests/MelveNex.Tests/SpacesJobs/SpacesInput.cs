@@ -49,7 +49,7 @@ namespace MelveNex.Tests.SpacesJobs
             SpaceMetaData meta = null;
             ApiSession.RunWithMods(WelveNixMods.BasicLicense, async () =>
             {
-                await UserAPI.SyncAvailableProjects();
+                await ApiSession.SyncSpacesList();
                 await UserAPI.TempNewSpace();
                 meta = UserAPI.TempNewSpaceMetaData;
                 meta.AvailableProjectItem.Name = name + " " + Guid.NewGuid().ToString("N")[..6];

@@ -23,11 +23,12 @@ namespace MelveNex.API.Content.Server
         }
         public static async Task PushSpaceThumbnailToServer(ImageType imageType, byte[] imageBytes, AvailableProjectItem availableProjectItem)
         {
-            // This id is set on the item and used as the blob file name. The whole available
-            // projects list is posted only after the image is stored.
+            // This id is used as the blob file name and set on the item once the image is stored, right
+            // before the whole available projects list is posted (a list sync ending during the upload
+            // would otherwise put back the item's old id, and the list would be posted with it).
             var timeStamp = Core.PrimalRoutines.Random.SystemRandom.Next().ToString(); //random id to avoid cached blobs
-            availableProjectItem.ThumbnailId = timeStamp;
             await ServerActions.PutImageInBlobTask(imageType, imageBytes, timeStamp, availableProjectItem.SpaceId);
+            availableProjectItem.ThumbnailId = timeStamp;
             await WelveNixClientInterface.PostAvailableProjects(AvailableProjects.List);
         }
 
