@@ -47,16 +47,17 @@ namespace MelveNex.Modules.HyperLink
                 HyperLinkPopUpControl.CloseHyperLinkWindow();
             }
 
+            // While in search mode every keystroke re-filters the list from the stored "@" index.
+            if (!noteBlockControl.NoteSearchMode) return;
+
             // With the count unchanged, an edit before the "@" moves it: the stored index follows
             // the same "@" by its place among them.
-            if (indicesOfAtSymbolNew.Length == indicesOfAtSymbolOld.Length && noteBlockControl.NoteSearchMode)
+            if (indicesOfAtSymbolNew.Length == indicesOfAtSymbolOld.Length)
             {
                 var placeOfAddSymbol = Array.IndexOf(indicesOfAtSymbolOld, _indexOfAddSymbol);
                 if (placeOfAddSymbol >= 0) _indexOfAddSymbol = indicesOfAtSymbolNew[placeOfAddSymbol];
             }
 
-            // While in search mode every keystroke re-filters the list from the stored "@" index.
-            if (!noteBlockControl.NoteSearchMode) return;
             NoteBlockListSearch(noteBlockControl, inputValue, _indexOfAddSymbol);
         }
 
